@@ -1,0 +1,247 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using ApiClient;
+using ApiModels;
+using App.Applications;
+using App.Multimedia;
+using Resources;
+using Tunnel;
+
+namespace Nordevio.Client;
+
+public partial class MainWindow : Window
+{
+    private async Task InstallTunnelAsync()
+    {
+        ConnectButton.IsEnabled = false;
+        try
+        {
+            FileLogger.LogWarning(StringTable.LoadCachedString744(), StringTable.GetString6231(), StringTable.GetString6232(), null);
+            await TunnelManager.StopTunnelAsync();
+            await CheckServicesAsync();
+            var exitCode = await RemovalTasks.DownloadAndInstallAsync();
+            var install = RemovalTasks.GetInstallStatus();
+            FileLogger.LogWarning(StringTable.LoadCachedString744(), StringTable.GetString6233(), $"{StringTable.InstallExitCodeLabel()}{exitCode}{StringTable.GetString6234()}{install.SdkFound}{StringTable.GetString6235()}{install.AdapterFound}", null);
+            RefreshWireSockStatus();
+
+            bool restartRequired = exitCode == 1641 || exitCode == 3010;
+            if (restartRequired || (exitCode == 0 && install.SdkFound && !install.AdapterFound))
+            {
+                if (MessageBoxHelper.ShowConfirm(StringTable.GetString6236(), StringTable.GetString6237(), StringTable.GetString6238(), StringTable.GetString6239(), MessageBoxImage.Information, null) == MessageBoxResult.Yes)
+                {
+                    Process.Start(new ProcessStartInfo { FileName = StringTable.GetString6240(), Arguments = StringTable.GetString6241(), UseShellExecute = false, CreateNoWindow = true });
+                }
+            }
+            else if (exitCode == 0)
+            {
+                MessageBoxHelper.ShowConfirm(StringTable.GetString6242(), StringTable.GetString6243(), StringTable.TextAt7330(), null, MessageBoxImage.Information, null);
+            }
+            else
+            {
+                MessageBoxHelper.ShowConfirm(StringTable.GetString6244(), $"{StringTable.GetString6245()}{exitCode}{StringTable.GetString6246()}" + StringTable.GetString6247(), StringTable.TextAt7330(), null, MessageBoxImage.Warning, null);
+            }
+        }
+        catch (Win32Exception)
+        {
+            MessageBoxHelper.ShowConfirm(StringTable.GetString6248(), StringTable.GetString6249(), StringTable.TextAt7330(), null, MessageBoxImage.Warning, null);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogEventInformation(StringTable.LoadCachedString744(), StringTable.GetString6250(), ex, null, null);
+            MessageBoxHelper.ShowConfirm(StringTable.GetString6251(), StringTable.GetString6252() + ex.Message, StringTable.TextAt7330(), null, MessageBoxImage.Error, null);
+        }
+        finally
+        {
+            ConnectButton.IsEnabled = true;
+        }
+    }
+
+    private async Task StartSessionAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
+    {
+        if (string.IsNullOrWhiteSpace(activityDetails))
+        {
+            return;
+        }
+
+        try
+        {
+            using var timeoutSource = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+            var payload = new Dictionary<string, object>
+            {
+                [StringTable.GetString6254()] = (int)elapsedSeconds,
+                [StringTable.GetString6255()] = retryCount,
+                [StringTable.GetString6256()] = averagePingMs,
+                [StringTable.GetString6257()] = maxPingMs,
+                [StringTable.ProfileNameKey()] = ProfileName,
+                [StringTable.ProfileEmailKey()] = ProfileEmail,
+                [StringTable.TextAt13045()] = connectedGame?.Name,
+                [StringTable.GetString6258()] = elapsedSeconds <= 60
+            };
+            await ApiClient.UpdatePresence(activityDetails, StringTable.GetString6253(), serverInfo.Id, null, payload, timeoutSource.Token);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogWarning(StringTable.TelemetryCategory(), StringTable.GetString6259(), ex.GetType().Name, null);
+        }
+    }
+
+    private async Task ConfirmAndExitAsync()
+    {
+        bool wasConnecting = !isConnected && (ConnectingPage.Visibility == Visibility.Visible || TunnelManager.ConnectInProgress);
+        var message = isConnected
+            ? StringTable.ConfirmDisconnectText()
+            : wasConnecting ? StringTable.ConfirmCancelConnectText() : StringTable.ConfirmExitText();
+        if (MessageBoxHelper.Show(message, StringTable.ExitTitle(), MessageBoxButton.YesNo, MessageBoxImage.Question, null) != MessageBoxResult.Yes)
+        {
+            return;
+        }
+
+        bool failed = false;
+        try
+        {
+            if (discordConnected)
+            {
+                await SetDiscordPresenceAsync(false);
+            }
+
+            if (isConnected)
+            {
+                isClosingToTray = true;
+                await RunDiagnosisAsync(false);
+                ResetConnectedState();
+                await TunnelManager.StopTunnelWithLockAsync();
+                await CheckServicesAsync();
+                await PresenceClient.ClearPresenceAsync();
+                isConnected = false;
+                isDownloadMode = false;
+            }
+            else if (wasConnecting)
+            {
+                isLanguageChanged = true;
+                isClosingToTray = true;
+                await TunnelManager.ShutdownWithTimeoutAsync(4);
+                await CheckServicesAsync();
+            }
+        }
+        catch
+        {
+            failed = true;
+        }
+
+        if (failed)
+        {
+            await TunnelManager.StopTunnelAsync();
+        }
+
+        isTrayVisible = true;
+        Close();
+    }
+
+    private async void RequestGameAppButton_Click(object sender, RoutedEventArgs e)
+    {
+        NotificationCenterPanel.Visibility = Visibility.Collapsed;
+        GameAppRequestFormStatus.Text = string.Empty;
+        GameAppRequestOverlay.Visibility = Visibility.Visible;
+        await ReloadGameAppRequestsAsync();
+        GameAppRequestNameTextBox.Focus();
+    }
+
+    private async Task<RouteEntry> PickServerAsync()
+    {
+        var candidates = GetActiveServers().Where(PassesFilter).ToList();
+        var best = await RunServerChecksAsync(candidates, SetConnectButtonText, ResetConnectButton);
+        if (best != null)
+        {
+            ServersListBox.SelectedItem = best;
+        }
+
+        return best;
+    }
+
+    private async Task<RouteEntry> RunServerChecksAsync(List<RouteEntry> servers, Action<string> log, Action onDone)
+    {
+        if (servers.Count == 0)
+        {
+            return null;
+        }
+
+        isVlanBannerVisible = false;
+        if (!isConnected && !servers.Any(DelegateCache2.Instance.HasDeepTest))
+        {
+            isVlanTimerRunning = true;
+            isConsoleLocked = false;
+            try
+            {
+                for (int index = 0; index < servers.Count; index++)
+                {
+                    if (isConsoleLocked)
+                    {
+                        break;
+                    }
+
+                    log($"{StringTable.GetString6260()}{index + 1}{StringTable.OfSeparator()}{servers.Count}{StringTable.ServerProbeSuffix()}");
+                    await ConnectToServerAsync(servers[index], (Button)null);
+                }
+            }
+            finally
+            {
+                isVlanBannerVisible = isConsoleLocked;
+                isVlanTimerRunning = false;
+                isConsoleLocked = false;
+                onDone();
+            }
+
+            if (isVlanBannerVisible)
+            {
+                return null;
+            }
+        }
+
+        var best = servers
+            .Where(DelegateCache2.Instance.HasDeepTestFlag)
+            .OrderBy(DelegateCache2.Instance.GetRouteScore)
+            .ThenBy(DelegateCache2.Instance.GetServerNameText, StringComparer.OrdinalIgnoreCase)
+            .FirstOrDefault();
+        if (best == null)
+        {
+            best = servers
+                .OrderBy(DelegateCache2.Instance.GetSortKey)
+                .ThenBy(DelegateCache2.Instance.GetEndpointKey)
+                .First();
+        }
+
+        return best;
+    }
+
+    private async void ResetSettingsButton_Click(object sender, RoutedEventArgs e)
+    {
+        settings = new AppSettings();
+        ApplySettingsToUi();
+        SettingsStore.SetStartWithWindows(false);
+        await SettingsStore.SaveAsync(settings);
+        await NetworkStateManager.SetEnabledAsync(settings.BlockIpv6WhileConnected);
+    }
+
+    private async void RestorePcBoostButton_Click(object sender, RoutedEventArgs e)
+    {
+        try
+        {
+            await TweakApplier.RestoreDefaultsAsync();
+            ResetOptimizationSettings();
+            ApplySettingsToUi();
+            await SettingsStore.SaveAsync(settings);
+            PcBoostStatusText.Text = StringTable.PcBoostRestoredText();
+        }
+        catch (Exception ex)
+        {
+            MessageBoxHelper.Show(ex.Message, StringTable.ErrorTitle(), MessageBoxButton.OK, MessageBoxImage.Error, null);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Nordevio.Client;
+
+public partial class MainWindow
+{
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using Microsoft.Win32;
+using ApiClient;
+using ApiModels;
+using App.Applications;
+using App.Multimedia;
+using Resources;
+
+namespace Nordevio.Client
+{
+    public partial class MainWindow : Window
+    {
+        private static async Task<long?> MeasurePingAsync(RouteEntry endpoint, CancellationToken cancellation = default(CancellationToken))
+        {
+            string? host = endpoint.EntryHost?.Trim();
+            bool flag = string.IsNullOrWhiteSpace(host);
+            if (flag)
+            {
+                return null;
+            }
+            try
+            {
+                bool flag2 = !MainWindow.resolvedAddresses.TryGetValue(host!, out IPAddress? address);
+                if (flag2)
+                {
+                    IPAddress? parsedAddress;
+                    bool flag3 = IPAddress.TryParse(host, out parsedAddress);
+                    if (flag3)
+                    {
+                        address = parsedAddress;
+                    }
+                    else
+                    {
+                        address = (from candidate in await Dns.GetHostAddressesAsync(host!, cancellation)
+                                   where candidate.AddressFamily == AddressFamily.InterNetwork
+                                   select candidate).FirstOrDefault<IPAddress>();
+                    }
+                    bool flag4 = address is null;
+                    if (flag4)
+                    {
+                        return null;
+                    }
+                    MainWindow.resolvedAddresses[host!] = address;
+                }
+                using (UdpClient udpClient = new UdpClient(address!.AddressFamily))
+                {
+                    udpClient.Connect(address, 39999);
+                    byte[] bytes = Encoding.ASCII.GetBytes(StringTable.BHf() + Guid.NewGuid().ToString(StringTable.atA()).Substring(0, 12));
+                    using (CancellationTokenSource timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellation))
+                    {
+                        timeoutSource.CancelAfter(TimeSpan.FromMilliseconds(1500.0));
+                        Stopwatch stopwatch = Stopwatch.StartNew();
+                        await udpClient.SendAsync(bytes, timeoutSource.Token);
+                        UdpReceiveResult udpReceiveResult = await udpClient.ReceiveAsync(timeoutSource.Token);
+                        stopwatch.Stop();
+                        return udpReceiveResult.Buffer.SequenceEqual(bytes) ? new long?(Math.Max(1L, stopwatch.ElapsedMilliseconds)) : null;
+                    }
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                bool isCancellationRequested = cancellation.IsCancellationRequested;
+                if (isCancellationRequested)
+                {
+                    throw;
+                }
+                return null;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        private async void OnProfileNavClick(object sender, RoutedEventArgs e)
+        {
+            this.ShowOnlyPage(this.ProfilePage);
+            this.SelectNavButton(this.ProfileNavButton);
+            await this.RefreshServersAsync();
+        }
+
+        private async Task ConfirmSaveProfilesAsync()
+        {
+            this.LastLoginTime = DateTime.UtcNow;
+            FileLogger.LogError(StringTable.LoadCachedString744(), StringTable.BHG(), StringTable.BHg(), null);
+            bool flag = MessageBoxHelper.ShowConfirm(StringTable.BHH(), StringTable.BHh() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHI() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHi() + MainWindow.DecorateText(StringTable.BfF()) + StringTable.BHJ() + MainWindow.DecorateText(StringTable.PO()) + StringTable.BHj() + MainWindow.DecorateText(StringTable.Pp()) + StringTable.BHK() + MainWindow.DecorateText(StringTable.BHk()) + StringTable.BHL() + MainWindow.DecorateText(StringTable.BHl()) + StringTable.BHM(), StringTable.BHm(), StringTable.aaG(), MessageBoxImage.Warning, null) == MessageBoxResult.Yes;
+            if (flag)
+            {
+                await this.SaveProfilesAsync();
+            }
+        }
+
+        private async void OnAddAllowListFileClick(object sender, RoutedEventArgs e)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = StringTable.BHN();
+            openFileDialog.Multiselect = false;
+            OpenFileDialog openFileDialog2 = openFileDialog;
+            bool? flag = openFileDialog2.ShowDialog();
+            bool flag2 = flag.GetValueOrDefault();
+            if (flag2)
+            {
+                string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(openFileDialog2.FileName);
+                bool flag3 = !this.settings.RamCleanerAllowList.Contains(fileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
+                if (flag3)
+                {
+                    this.settings.RamCleanerAllowList.Add(fileNameWithoutExtension);
+                }
+                await SettingsStore.SaveAsync(this.settings);
+                this.RefreshAllowList();
+            }
+        }
+
+        private async void OnRamCleanClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                this.RamCleanResultText.Text = StringTable.aqQ();
+                MetricsSnapshot result = await RamCleaner.A(this.settings.RamCleanerAllowList);
+                this.RamCleanResultText.Text = StringTable.BHn() + result.ProcessesTrimmed + StringTable.BHO() + (result.FreedBytes / 1024.0 / 1024.0).ToString(StringTable.TextAt12665()) + StringTable.TextAt7244();
+                this.RefreshRamUsage();
+            }
+            catch (Exception ex)
+            {
+                this.RamCleanResultText.Text = ex.Message;
+            }
+        }
+
+        private async void OnRemoveAllowListItemClick(object sender, RoutedEventArgs e)
+        {
+            string? selected = this.RamAllowListBox.SelectedItem as string;
+            bool flag = selected is null;
+            if (!flag)
+            {
+                this.settings.RamCleanerAllowList.RemoveAll(item => string.Equals(item, selected, StringComparison.OrdinalIgnoreCase));
+                await SettingsStore.SaveAsync(this.settings);
+                this.RefreshAllowList();
+            }
+        }
+
+        private async Task StopTunnelAndRefreshAsync()
+        {
+            bool flag = this.isQuitRequested || this.isClosingToTray;
+            if (flag)
+            {
+                return;
+            }
+            this.isClosingToTray = true;
+            try
+            {
+                try
+                {
+                    await global::Tunnel.TunnelManager.StopTunnelWithLockAsync();
+                }
+                catch (Exception ex)
+                {
+                    FileLogger.LogEventInformation(StringTable.LoadCachedString744(), StringTable.BHo(), ex, null, null);
+                }
+            }
+            finally
+            {
+                this.isClosingToTray = false;
+            }
+            await this.RefreshStateAsync();
+        }
+
+        private async Task RefreshDeviceAsync(SavedSelection target)
+        {
+            MainWindow.ServerItem dashboardEntry = this.FindItemByKey(target.TargetKey);
+            IReadOnlyList<string> readOnlyList = await this.GetProcessNamesAsync(dashboardEntry);
+            bool flag = readOnlyList.Count != 0;
+            if (flag)
+            {
+                readOnlyList = this.PassThroughList(target.TargetKey, readOnlyList);
+                bool flag2 = false;
+                try
+                {
+                    int mode = target.TargetKey.StartsWith(StringTable.dn(), StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+                    flag2 = await global::App.Multimedia.TunnelManager.ConnectAsync(this.ApiClient, this.activityDetails, this.settings, readOnlyList, target.ExitId, default(CancellationToken), target.RelayIds, target.TargetKey, mode, target.TargetName);
+                }
+                catch (Exception ex)
+                {
+                    FileLogger.LogError(StringTable.TextAt13032(), StringTable.BHP(), ex.GetType().Name, null);
+                }
+                this.LastSeenByKey[target.TargetKey] = DateTime.UtcNow.AddSeconds((double)(flag2 ? 0 : 20));
+                this.TrafficSnapshotsByKey.Remove(target.TargetKey);
+                FileLogger.LogWarning(StringTable.TextAt13032(), flag2 ? StringTable.BHQ() : StringTable.BHp(), target.TargetKey, null);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Net;
+
+namespace Tunnel;
+
+internal sealed record SessionProfile(
+    uint SessionId,
+    byte[] Key,
+    IReadOnlyList<IPEndPoint> Paths,
+    bool Encrypt = false,
+    int MaxPayload = 0,
+    IReadOnlyList<bool>? DirectFlags = null);

@@ -1,0 +1,257 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Threading;
+using ApiModels;
+using ApiClient;
+using Tunnel;
+using App.Multimedia;
+using Resources;
+
+namespace Nordevio.Client;
+
+public partial class MainWindow : Window
+{
+    private async Task LoadBanEntriesAsync()
+    {
+        if (string.IsNullOrWhiteSpace(activityDetails))
+        {
+            return;
+        }
+
+        try
+        {
+            BanEntries = await ApiClient.j(activityDetails);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogWarning(StringTable.BfJ(), StringTable.BgU(), ex.GetType().Name, null);
+            ShowErrorMessage2(Localizer.TranslateText(StringTable.fg()));
+        }
+
+        RefreshVlanBanList();
+    }
+
+    private async void LoginButton_Click(object sender, RoutedEventArgs e)
+    {
+        LoginMessage.Text = string.Empty;
+        var username = LoginTextBox.Text.Trim();
+        var password = LoginPasswordBox.Password;
+        if (string.IsNullOrWhiteSpace(username) || string.IsNullOrWhiteSpace(password))
+        {
+            LoginMessage.Text = StringTable.ahR();
+            return;
+        }
+
+        await A(LoginButton, async () =>
+        {
+            AuthResponse auth;
+            try
+            {
+                auth = await ApiClient.bubrm(username, password);
+            }
+            catch (ApiException ex) when (ex.StatusCode != 404)
+            {
+                FileLogger.LogWarning(StringTable.bubd(), StringTable.bfwem(), ex.GetType().Name, null);
+                auth = await ApiClient.lj(username, password);
+            }
+            CompleteLogin();
+            await oqu();
+        }, LoginMessage);
+    }
+
+    private async void LogoutButton_Click(object sender, RoutedEventArgs e)
+    {
+        NotificationTimer.Stop();
+        GameRequestTimer.Stop();
+        VlanPollTimer.Stop();
+        isAppRequestOpen = false;
+        VlanSessionState = new AccessStatus();
+        UpdateSubscriptionPanel();
+        UpdateContinueButton();
+        NotificationCenterPanel.Visibility = Visibility.Collapsed;
+        try
+        {
+            if (discordConnected)
+            {
+                await b(false);
+            }
+
+            await RunDiagnosisAsync(false);
+            await TunnelManager.StopTunnelWithLockAsync();
+            await CheckServicesAsync();
+        }
+        catch
+        {
+            await CheckServicesAsync();
+        }
+
+        SessionStore.DeleteSessionFiles();
+        activityDetails = null;
+        shopCategory = null;
+        rewardsApi = null;
+        isConnected = false;
+        isDownloadMode = false;
+        LoginPasswordBox.Password = string.Empty;
+        LoginMessage.Text = string.Empty;
+        DashboardShell.Visibility = Visibility.Collapsed;
+        AuthShell.Visibility = Visibility.Visible;
+    }
+
+    private async void MainWindow_Closed(object sender, EventArgs e)
+    {
+        isClosingToTray = true;
+        TunnelManager.TunnelProcessExited -= A;
+        if (trayIcon is not null)
+        {
+            trayIcon.Visible = false;
+            trayIcon.Dispose();
+            trayIcon = null;
+        }
+
+        try
+        {
+            await StartAsync();
+        }
+        catch
+        {
+        }
+
+        try
+        {
+            await RunDiagnosisAsync(false);
+            await TunnelManager.StopTunnelWithLockAsync();
+            await CheckServicesAsync();
+        }
+        catch
+        {
+            await CheckServicesAsync();
+        }
+
+        FileLogger.LogWarning(StringTable.TextAt10921(), StringTable.Bgu(), null, null);
+    }
+
+    private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
+    {
+        ProxyController.ClearOwnProxyValue();
+        await StartSessionAsync();
+        MaybeShowEngineChoice();
+        if (AppEntries.Count > 0)
+        {
+            RefreshRememberedApps();
+        }
+
+        if (App.ForceVisibleStartup)
+        {
+            ShowInTaskbar = true;
+            WindowState = WindowState.Normal;
+            Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(RegisterWithApp));
+        }
+
+        try
+        {
+            var apiAvailable = isElevated ? isFirstRun : await ApiClient.A();
+            ApiStatusText.Text = apiAvailable ? StringTable.ahn() : StringTable.aho();
+            ApiStatusDot.Fill = new SolidColorBrush(apiAvailable
+                ? Color.FromRgb(63, 185, 80)
+                : Color.FromRgb(248, 81, 73));
+            if (!apiAvailable)
+            {
+                return;
+            }
+
+            if (isElevated)
+            {
+                if (vlanApi is not null && !isVlanOwner)
+                {
+                    await StopSessionAsync();
+                }
+                return;
+            }
+
+            SessionCredentials credentials = await SessionStore.LoadSessionAsync();
+            if (credentials is null || string.IsNullOrWhiteSpace(credentials.RefreshToken))
+            {
+                return;
+            }
+
+            try
+            {
+                ApiStatusText.Text = StringTable.ahp();
+                SessionTokens tokens = await ApiClient.A(credentials.RefreshToken);
+                var auth = new AuthResponse
+                {
+                    AccessToken = tokens.AccessToken,
+                    RefreshToken = tokens.RefreshToken,
+                    User = credentials.User
+                };
+                shopCategory = auth.RefreshToken;
+                await SessionStore.SaveSessionAsync(auth.RefreshToken, auth.User);
+                await ApplyLaunchOptionsAsync(auth, false);
+                ApiStatusText.Text = StringTable.ahn();
+            }
+            catch (ApiException ex) when (ex.StatusCode == 401)
+            {
+                SessionStore.DeleteSessionFiles();
+                ApiStatusText.Text = StringTable.ahn();
+            }
+        }
+        catch
+        {
+            ApiStatusText.Text = StringTable.aho();
+            ApiStatusDot.Fill = ThemeBrushes.Danger;
+        }
+    }
+
+    private async void StatusTickTimer_Tick(object sender, EventArgs e)
+    {
+        if (!isLobbyBusy)
+        {
+            return;
+        }
+
+        StatusTickTimer.Stop();
+        try
+        {
+            await StartSamplingAsync();
+        }
+        finally
+        {
+            if (isLobbyBusy)
+            {
+                StatusTickTimer.Interval = TimeSpan.FromSeconds(RetryLimit);
+                StatusTickTimer.Start();
+            }
+        }
+    }
+
+    private async void NotificationsButton_Click(object sender, RoutedEventArgs e)
+    {
+        var show = NotificationCenterPanel.Visibility != Visibility.Visible;
+        NotificationCenterPanel.Visibility = show
+            ? Visibility.Visible
+            : Visibility.Collapsed;
+        if (show)
+        {
+            await SetRoutingAsync(false);
+        }
+    }
+
+    private async void PcTweakToggle_Click(object sender, RoutedEventArgs e)
+    {
+        PcTweakToggle_Changed(sender, e);
+    }
+
+    private async void AutoRamCleanCheckBox_Changed(object sender, RoutedEventArgs e)
+    {
+        if (isRewardsLoaded)
+        {
+            return;
+        }
+
+        settings.AutoRamCleanOnConnect = AutoRamCleanCheckBox.IsChecked.GetValueOrDefault();
+        settings.RamCleanerAutomationEnabled = settings.AutoRamCleanOnConnect;
+        await SettingsStore.SaveAsync(settings);
+    }
+}

@@ -1,0 +1,313 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using ApiClient;
+using ApiModels;
+using App.Models;
+using App.Multimedia;
+using Resources;
+using Tunnel;
+
+namespace Nordevio.Client;
+
+public partial class MainWindow : Window
+{
+    private async void SubmitRouteLists()
+    {
+        if (string.IsNullOrWhiteSpace(activityDetails))
+            return;
+
+        if (isBanListLoaded)
+        {
+            isLobbyVisible = true;
+            return;
+        }
+
+        isBanListLoaded = true;
+        try
+        {
+            do
+            {
+                var submitter = new MultiListSubmitter();
+                submitter.Owner = this;
+                isLobbyVisible = false;
+                submitter.Name7 = activityDetails;
+                if (string.IsNullOrWhiteSpace(submitter.Name7))
+                    break;
+
+                submitter.Items1 = DownloadSnapshot.Cast<IRouteModel>().ToList();
+                submitter.Items2 = AppEntries.Cast<IRouteModel>().ToList();
+                submitter.Items3 = ServerSnapshot.Cast<IRouteModel>().ToList();
+
+                try
+                {
+                    await Task.Run(submitter.SubmitLists);
+                }
+                catch (Exception ex)
+                {
+                    FileLogger.LogError(StringTable.og(), StringTable.GetString6367(), ex.GetType().Name, null);
+                }
+            }
+            while (isLobbyVisible && !isTrayVisible);
+        }
+        finally
+        {
+            isBanListLoaded = false;
+        }
+    }
+
+    private async Task ConnectDeviceAsync(SavedSelection selection)
+    {
+        var server = FindItemByKey(selection.TargetKey);
+        var processes = await GetProcessNamesAsync(server);
+        if (processes.Count == 0 || string.IsNullOrWhiteSpace(activityDetails))
+            return;
+
+        processes = PassThroughList(selection.TargetKey, processes);
+
+        bool success;
+        try
+        {
+            int mode = selection.TargetKey.StartsWith(StringTable.dn(), StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+            success = await TunnelManager.ConnectAsync(
+                ApiClient,
+                activityDetails,
+                settings,
+                processes,
+                selection.ExitId,
+                default,
+                selection.RelayIds,
+                selection.TargetKey,
+                mode,
+                selection.TargetName);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogError(StringTable.ca(), StringTable.GetString6368(), ex.GetType().Name, null);
+            success = false;
+        }
+
+        if (!success)
+        {
+            LastSeenByKey[selection.TargetKey] = DateTime.UtcNow.AddSeconds(30.0);
+
+            if (TunnelManager.LastFailure == StringTable.GetString6369())
+            {
+                ExitKeys.KnownCodes[selection.ExitId] = 0;
+                RefreshCollectionViews();
+            }
+
+            string failure = TunnelManager.LastFailure;
+            FileLogger.LogWarning(
+                StringTable.ca(),
+                StringTable.GetString6370(),
+                selection.TargetKey + (failure != null ? StringTable.TextAt7070() + failure : StringTable.EmptyTextAt9382()),
+                null);
+            return;
+        }
+
+        LastSeenByKey.Remove(selection.TargetKey);
+        discordConnected = true;
+        ServerRecordsByName[selection.TargetKey] = selection;
+        StartTrafficMonitoring();
+        ExitKeys.KnownIds[selection.TargetKey] = 0;
+        RetryCountsByKey[selection.TargetKey] = 0;
+        isClosingToTray = false;
+        ShowSummaryStatus();
+        RefreshCollectionViews();
+        UpdateSidebarStatusDot();
+        StartRefreshTimer();
+
+        await InitializeAsync();
+
+        FileLogger.LogWarning(
+            StringTable.ca(),
+            StringTable.GetString6371(),
+            $"{selection.TargetKey}{StringTable.dd()}{selection.ExitName}{StringTable.dE()}{selection.RelayIds.Count}{StringTable.Bfw()}{ServerRecordsByName.Count}",
+            null);
+    }
+
+    private async Task OpenSteamLinkAsync()
+    {
+        if (string.IsNullOrWhiteSpace(activityDetails))
+        {
+            MessageBoxHelper.ShowTitled(Localize(StringTable.aOg()), Localize(StringTable.uu()), this);
+            return;
+        }
+
+        try
+        {
+            var link = await ApiClient.GetSteamLinkAsync(activityDetails, default);
+            if (string.IsNullOrWhiteSpace(link.Url) || !link.Url.StartsWith(StringTable.GetString6372(), StringComparison.OrdinalIgnoreCase))
+                throw new InvalidOperationException(StringTable.GetString6373());
+
+            Process.Start(new ProcessStartInfo(link.Url) { UseShellExecute = true });
+            SetStatusText(Localize(StringTable.uv()));
+            if (AboutSteamStatusText != null)
+                AboutSteamStatusText.Text = Localize(StringTable.oJ());
+            RefreshRiotStatusAsync();
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogEventInformation(StringTable.og(), StringTable.GetString6374(), ex, null, null);
+            MessageBoxHelper.ShowTitled(Localize(StringTable.aOg()), Localize(StringTable.uX()), this);
+        }
+    }
+
+    private async Task RunConnection(Func<string, CancellationToken, Task<ConnectResult>> requestSession, bool isReconnect, bool isRetry)
+    {
+        if (isCatalogLoaded || string.IsNullOrWhiteSpace(activityDetails))
+            return;
+
+        if (TryWarnBeforeCreate())
+            return;
+
+        SetBusyState(true);
+        ShowBusyOverlay(isReconnect);
+        VlanConnectError.Visibility = Visibility.Collapsed;
+
+        string logSessionId = null;
+        bool sessionOpen = false;
+        try
+        {
+            try
+            {
+                var access = await ApiClient.GetAccessAsync(activityDetails, default);
+                if (!access.Allowed)
+                {
+                    ShowErrorMessage2(GetErrorMessage(access.Reason));
+                    return;
+                }
+
+                BuildBusySteps(StringTable.Fk(), isReconnect);
+
+                var keyPair = await AuthService.GenerateKeyPairAsync();
+                var result = await requestSession(keyPair.PublicKey, CancellationToken.None);
+                sessionOpen = true;
+                logSessionId = SessionLogger.StartSession(null, StringTable.BfJ(), StringTable.BfJ(), null, 0);
+                var config = result.Config;
+
+                try
+                {
+                    await ResourceCleanup.StartTunnelAsync(
+                        keyPair,
+                        $"{config.EndpointHost}{StringTable.TextAt12773()}{config.EndpointPort}",
+                        config.ServerPublicKey,
+                        config.Address,
+                        config.AllowedIps,
+                        config.Mtu,
+                        config.PersistentKeepalive,
+                        logSessionId,
+                        ShowErrorOnUiThread);
+                }
+                catch (Exception ex)
+                {
+                    FileLogger.LogWarning(StringTable.BfJ(), StringTable.GetString6375(), ex.GetType().Name, null);
+                    SessionLogger.AbandonSession(logSessionId, StringTable.GetString6376());
+                    await RefreshLobbyAsync();
+                    sessionOpen = false;
+                    ShowErrorMessage2(Localizer.TranslateText(StringTable.ada()));
+                    return;
+                }
+
+                sessionId = logSessionId;
+                activeDownload = config;
+                OnLobbyJoined(result.Lobby, config);
+                sessionOpen = false;
+            }
+            catch (ApiException ex)
+            {
+                string message = GetErrorMessage(ex.ErrorCode);
+                bool showInline = isRetry
+                    && (ex.ErrorCode == StringTable.Fu() || ex.ErrorCode == StringTable.FX());
+                if (showInline)
+                {
+                    VlanConnectError.Text = message;
+                    VlanConnectError.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    ShowErrorMessage2(message);
+                }
+            }
+            catch (Exception ex)
+            {
+                FileLogger.LogWarning(StringTable.BfJ(), StringTable.GetString6377(), ex.GetType().Name, null);
+                ShowErrorMessage2(Localizer.TranslateText(StringTable.fg()));
+            }
+        }
+        finally
+        {
+            if (sessionOpen)
+                await RefreshLobbyAsync();
+            HideBusyOverlay();
+            SetBusyState(false);
+        }
+    }
+
+    private async Task ShutdownRoutingAsync()
+    {
+        var runner = new ConnectAndReportRunner();
+        runner.Window = this;
+
+        if (!isPaused && currentGameName == null && !ConnectivityProbe.IsRunning)
+            return;
+
+        HealthCheckTimer.Stop();
+        StopUptimeTracking();
+
+        try { await Task.Run(ConnectivityProbe.Stop2); } catch { }
+
+        try { await ResourceCleanup.StopTunnelAsync(); } catch { }
+
+        runner.Profile = currentGameName;
+        currentGameName = null;
+
+        isPaused = false;
+
+        if (isAutoTestRunning && DownloadConnectedPage.Visibility == Visibility.Visible)
+        {
+            ShowOnlyPage(ConsoleRoutePage);
+        }
+        isAutoTestRunning = false;
+
+        if (!string.IsNullOrWhiteSpace(runner.Profile) && !string.IsNullOrWhiteSpace(activityDetails))
+        {
+            runner.ServerId = activityDetails;
+            _ = Task.Run(runner.RunAsync);
+        }
+
+        ConsoleRouteInfoText.Text = StringTable.aMI();
+    }
+
+    private async Task RemoveRouteAsync(string targetKey)
+    {
+        if (ServerRecordsByName.Count <= 1)
+        {
+            await StopAllRoutesAsync(false);
+            return;
+        }
+
+        SampleTrafficTotals();
+        bandwidthHistory?.appTotals.Remove(targetKey);
+        ServerRecordsByName.Remove(targetKey);
+        RetryCountsByKey.Remove(targetKey);
+        ExitKeys.KnownIds.TryRemove(targetKey, out _);
+
+        try
+        {
+            await TunnelManager.DisconnectRouteAsync(ApiClient, activityDetails, targetKey, true);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogError(StringTable.ca(), StringTable.GetString6378(), ex.GetType().Name, null);
+        }
+
+        ShowSummaryStatus();
+        RefreshCollectionViews();
+        await InitializeAsync();
+    }
+}
