@@ -170,7 +170,7 @@ namespace Nordevio.Client
             }
             catch (Exception ex)
             {
-                statusText.Text = StringTable.Rk + ex.Message;
+                statusText.Text = StringTable.Rk() + ex.Message;
                 statusText.Foreground = ThemeBrushes.Danger;
             }
             button.IsEnabled = true;

@@ -4,7 +4,7 @@ using System.Text;
 namespace Resources
 {
   [StructLayout (LayoutKind.Auto, CharSet=CharSet.Auto)]
-  class StringTable
+  partial class StringTable
   {
     internal static byte[]       Utf8Data;
 
