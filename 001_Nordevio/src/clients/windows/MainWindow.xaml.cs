@@ -18,7 +18,7 @@ public partial class MainWindow
         await SaveSettingsAsync2();
     }
 
-    private async void OnVlanNavClick(object sender, MouseButtonEventArgs e)
+    private async void OnVlanNavClick(object sender, RoutedEventArgs e)
     {
         ShowOnlyPage(VlanPage);
         SelectNavButton(VlanNavButton);
