@@ -100,7 +100,7 @@ foreach ($block in $blocks) {
             string sdkPath = GetCandidateSdkPaths().FirstOrDefault(File.Exists);
             bool sdkFound = !string.IsNullOrWhiteSpace(sdkPath);
             string version = GetFileVersion(sdkPath);
-            c adapter = TunnelManager.GetTunnelAdapterInfo();
+            WireGuardStatus adapter = TunnelManager.GetTunnelAdapterInfo();
             string message;
             if (sdkFound && adapter.Found)
             {
