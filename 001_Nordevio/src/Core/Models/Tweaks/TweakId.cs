@@ -1,0 +1,30 @@
+namespace App.Multimedia
+{
+    public enum TweakId
+    {
+        FullscreenOptimizations,
+        MouseAcceleration,
+        TimerResolution,
+        GamesTaskPriority,
+        SystemResponsiveness,
+        PowerThrottling,
+        GameCapture,
+        PerformancePlan,
+        DynamicTick,
+        PrimaryService,
+        SecondaryService,
+        PowerScheme,
+        ReduceInputLag,
+        ReduceKeyboardInputTime,
+        DisablePerformanceCounters,
+        MaximumGamePerformance,
+        MinimumBackgroundPriority,
+        DisableNetworkPowerSaving,
+        DisableGameBarRecording,
+        KeepAllCoresActive,
+        DisableNtfsLastAccess,
+        DisableSysMain,
+        DisableWindowsSearch,
+        UltimatePerformanceMode
+    }
+}
