@@ -39,7 +39,7 @@ Loaded += Window_Loaded;
 private void CreateChecks()
 {
 checks.Clear();
-installationCheck = new DiagnosticCheck(){ Title = StringTable.TextAt9713(), CheckAsync = static check => { ProbeResult result = NetworkCheck.CheckInstallation(); ApplyResult(check, result, true); return Task.CompletedTask; }, FixAsync = ConfirmFixAsync };
+installationCheck = new DiagnosticCheck(){ Title = StringTable.TextAt9713(), CheckAsync = static check => { CheckResult result = NetworkCheck.CheckInstallation(); ApplyResult(check, result, true); return Task.CompletedTask; }, FixAsync = ConfirmFixAsync };
 checks.Add(installationCheck);
 checks.Add(CreateProbeCheck(StringTable.TextAt9752(), NetworkCheck.CheckInstallationAsync, NetworkCheck.IsPathInstalledAsync));
 checks.Add(CreateProbeCheck(StringTable.TextAt9822(), NetworkCheck.CheckSdkStatusAsync, NetworkCheck.IsConfiguredAsync));
@@ -48,12 +48,12 @@ checks.Add(new DiagnosticCheck(){ Title = StringTable.TextAt9908(), CheckAsync =
 checks.Add(new DiagnosticCheck(){ Title = StringTable.TextAt9942(), CheckAsync = ScanServersAsync });
 checks.Add(new DiagnosticCheck(){ Title = StringTable.TextAt9956(), CheckAsync = CheckHostsAsync, FixAsync = static async check => { List<string> lines = await NetworkCheck.GetOutputLinesAsync(); await NetworkCheck.RunCommandsAsync(lines); return true; } });
 }
-private DiagnosticCheck CreateProbeCheck(string title, Func<Task<ProbeResult>> probe, Func<Task<bool>> confirm)
+private DiagnosticCheck CreateProbeCheck(string title, Func<Task<CheckResult>> probe, Func<Task<bool>> confirm)
 {
-return new DiagnosticCheck(){ Title = title, CheckAsync = async check => { ProbeResult result = await probe(); ApplyResult(check, result, true); }, FixAsync = async check => { check.Detail = StringTable.ApplyingFixText(); bool fixedOk = await confirm();
+return new DiagnosticCheck(){ Title = title, CheckAsync = async check => { CheckResult result = await probe(); ApplyResult(check, result, true); }, FixAsync = async check => { check.Detail = StringTable.ApplyingFixText(); bool fixedOk = await confirm();
 return fixedOk; } };
 }
-private static void ApplyResult(DiagnosticCheck check, ProbeResult result, bool canFix)
+private static void ApplyResult(DiagnosticCheck check, CheckResult result, bool canFix)
 {
 check.State = result.Ok ? CheckState.Passed : CheckState.Failed;
 check.Detail = result.Detail;
@@ -84,10 +84,10 @@ return;
 }
 check.Detail = StringTable.HostProbePrefix() + ToPersianDigits(25L) + StringTable.HostProbeSuffix();
 check.Progress = 0.0;
-List<ApiClient.HostGroup> results = await NetworkCheck.ProbeHostGroupsAsync(groups, (int done, IReadOnlyList<ApiClient.HostGroup> partial) => { check.Progress = done * 100.0 / 25.0; check.Detail = FormatHostGroups(partial, StringTable.LoadString5225() + ToPersianDigits(done) + StringTable.ProgressSeparator() + ToPersianDigits(25L) + StringTable.LoadString5199()); }, cancellation.Token);
+List<HostGroupResult> results = await NetworkCheck.ProbeHostGroupsAsync(groups, (int done, IReadOnlyList<HostGroupResult> partial) => { check.Progress = done * 100.0 / 25.0; check.Detail = FormatHostGroups(partial, StringTable.LoadString5225() + ToPersianDigits(done) + StringTable.ProgressSeparator() + ToPersianDigits(25L) + StringTable.LoadString5199()); }, cancellation.Token);
 check.Progress = null;
 check.Detail = FormatHostGroups(results, string.Empty);
-List<ApiClient.HostGroup> lossy = results.Where(static group => group.HasLoss).ToList();
+List<HostGroupResult> lossy = results.Where(static group => group.HasLoss).ToList();
 if (lossy.Count == 0)
 {
 check.State = CheckState.Passed;
@@ -97,12 +97,12 @@ check.State = CheckState.Warning;
 check.Note = string.Join(StringTable.TextAt9960(), lossy.Select(static group => StringTable.GroupNamePrefix() + group.Name + StringTable.GroupNameSuffix()));
 }
 }
-private static string FormatHostGroups(IReadOnlyList<ApiClient.HostGroup> groups, string prefix)
+private static string FormatHostGroups(IReadOnlyList<HostGroupResult> groups, string prefix)
 {
 IEnumerable<string> lines = groups.SelectMany(static group => group.Hosts).Select(FormatHostLine);
 return prefix + string.Join(StringTable.TextAt9960(), lines);
 }
-private static string FormatHostLine(HostEntry host)
+private static string FormatHostLine(HostStat host)
 {
 System.Text.StringBuilder text = new System.Text.StringBuilder();
 text.Append(host.Label).Append(StringTable.TextAt13138()).Append(ToPersianDigits(host.Received)).Append('/').Append(ToPersianDigits(host.Sent)).Append(StringTable.ReceivedSuffix());
