@@ -1,0 +1,5 @@
+namespace ApiModels;
+
+public interface IRouteModel
+{
+}
