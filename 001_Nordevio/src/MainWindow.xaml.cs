@@ -126,7 +126,7 @@ public partial class MainWindow : Window
         if (previous == null) return;
         var oldQuests = (previous.Quests.Count > 0 ? previous.Quests : previous.Missions).ToDictionary(q => q.Id, q => q);
         var newlyReadyQuest = (current.Quests.Count > 0 ? current.Quests : current.Missions)
-            .FirstOrDefault(q => q.Ready && !q.Claimed && (!oldQuests.TryGetValue(q.Id, out var old) || old.Completed < old.Required));
+            .FirstOrDefault(q => q.Ready && !q.Claimed && (!oldQuests.TryGetValue(q.Id, out var old) || !old.Completed));
         if (newlyReadyQuest != null)
         {
             ShowToast(Localize($"Quest complete: {GetTitle(newlyReadyQuest)} (+{newlyReadyQuest.Reward.ToString(StringTable.LoadCachedString996())} coins)"));
@@ -134,7 +134,7 @@ public partial class MainWindow : Window
         }
         var oldAchievements = previous.Achievements.ToDictionary(a => a.Id, a => a);
         var newlyReadyAchievement = current.Achievements
-            .FirstOrDefault(a => a.Ready && !a.Claimed && (!oldAchievements.TryGetValue(a.Id, out var old) || old.Completed < old.Required));
+            .FirstOrDefault(a => a.Ready && !a.Claimed && (!oldAchievements.TryGetValue(a.Id, out var old) || !old.Completed));
         if (newlyReadyAchievement != null)
         {
             ShowToast(Localize("Achievement complete: " + GetOptionTitle(newlyReadyAchievement) + "."));

@@ -585,7 +585,7 @@ namespace Nordevio.Client
 
             internal int GetRequiredCoins(RecordItem tier)
             {
-                return tier.RequiredCoins;
+                return tier.CoinsRequired;
             }
 
             internal bool IsEquippedOfFirstType(CosmeticItem item)

@@ -108,7 +108,7 @@ public partial class MainWindow
         {
             await this.ApiClient.UnlinkRiotAsync(this.activityDetails, default);
             this.isRamAutoClean = false;
-            this.TunnelList = this.TunnelList.Where(account => account.Kind != LinkedAccountKind.Riot).ToList();
+            this.TunnelList = this.TunnelList.Where(DelegateCache2.Instance.IsProviderNotMatchB).ToList();
             AboutRiotHintText.Text = Localize(StringTable.RiotDisconnectedKey());
             this.UpdateSteamStatus();
             await this.LoadRewardsAsync(true);
@@ -211,7 +211,7 @@ public partial class MainWindow
         try
         {
             await this.ApiClient.UnlinkSteamAsync(this.activityDetails, default);
-            this.TunnelList = this.TunnelList.Where(account => account.Kind != LinkedAccountKind.Steam).ToList();
+            this.TunnelList = this.TunnelList.Where(DelegateCache2.Instance.IsProviderNotMatchD).ToList();
             this.UpdateSteamStatus();
             await this.LoadRewardsAsync(true);
         }
