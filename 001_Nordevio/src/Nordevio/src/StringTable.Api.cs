@@ -1,0 +1,265 @@
+namespace Resources
+{
+  partial class StringTable
+  {
+    public static string GetString6506()
+    {
+      return ("network.bound_connect_failed");
+    }
+
+    public static string Bvf()
+    {
+      return ("Content-Length");
+    }
+
+    public static string GetString6534()
+    {
+      return ("api/v1/applications");
+    }
+
+    public static string IdsSeparator()
+    {
+      return (",");
+    }
+
+    public static string GetString6535()
+    {
+      return ("api/v1/images/");
+    }
+
+    public static string GetString6536()
+    {
+      return ("?ids=");
+    }
+
+    public static string NamesToCheckValue()
+    {
+      return ("windows");
+    }
+
+    public static string GetString6537()
+    {
+      return ("api/v1/app/version?platform=");
+    }
+
+    public static string GetString6543()
+    {
+      return ("api/v1/game-requests");
+    }
+
+    public static string GetString6538()
+    {
+      return ("api/v1/blocklists");
+    }
+
+    public static string GetString6539()
+    {
+      return ("gzip");
+    }
+
+    public static string GetString6540()
+    {
+      return ("If-None-Match");
+    }
+
+    public static string GetString6541()
+    {
+      return ("api/v1/diagnostics/endpoints");
+    }
+
+    public static string GetString6542()
+    {
+      return ("api/v1/linked-accounts");
+    }
+
+    public static string KeyFileName()
+    {
+      return ("device.key");
+    }
+
+    public static string KeyEntropyText()
+    {
+      return ("Nordevio.RequestSigner.v1");
+    }
+
+    public static string KeyProtectionFailedMessage()
+    {
+      return ("The request signing key could not be protected for this Windows user.");
+    }
+
+    public static string SignerLogSource()
+    {
+      return ("security");
+    }
+
+    public static string KeyUnreadableEvent()
+    {
+      return ("signer.key_unreadable");
+    }
+
+    public static string KeyUnreadableDetail()
+    {
+      return ("stored signing key could not be decrypted; a new key will be created");
+    }
+
+    public static string KeyLoadFailedEvent()
+    {
+      return ("signer.key_load_failed");
+    }
+
+    public static string PathRoot()
+    {
+      return ("/");
+    }
+
+    public static string DeviceIdHeader()
+    {
+      return ("X-Nordevio-Device-Id");
+    }
+
+    public static string TimestampHeader()
+    {
+      return ("X-Nordevio-Timestamp");
+    }
+
+    public static string NonceHeader()
+    {
+      return ("X-Nordevio-Nonce");
+    }
+
+    public static string SignatureHeader()
+    {
+      return ("X-Nordevio-Signature");
+    }
+
+    public static string BlE()
+    {
+      return ("api/v1/lobbies?search=");
+    }
+
+    public static string Ble()
+    {
+      return ("api/v1/lobbies");
+    }
+
+    public static string BlF()
+    {
+      return ("api/v1/lobbies/find");
+    }
+
+    public static string Blf()
+    {
+      return ("lobbyId");
+    }
+
+    public static string BlG()
+    {
+      return ("api/v1/lobbies/create");
+    }
+
+    public static string Blg()
+    {
+      return ("api/v1/lobbies/edit");
+    }
+
+    public static string BlH()
+    {
+      return ("api/v1/lobbies/current");
+    }
+
+    public static string Blh()
+    {
+      return ("api/v1/lobbies/visibility");
+    }
+
+    public static string aSs()
+    {
+      return ("isPublic");
+    }
+
+    public static string BlI()
+    {
+      return ("api/v1/lobbies/lookup?id=");
+    }
+
+    public static string DnsCacheFileName()
+    {
+      return ("dns-cache.json");
+    }
+
+    public static string DnsLogCategory()
+    {
+      return ("dns");
+    }
+
+    public static string PersistedDnsLogEvent()
+    {
+      return ("dns.persisted_fallback");
+    }
+
+    public static string GetString6501()
+    {
+      return ("host=");
+    }
+
+    public static string PersistentDnsHost()
+    {
+      return ("nordevio.example");
+    }
+
+    public static string PersistentDnsHostSuffix()
+    {
+      return (".nordevio.example");
+    }
+
+    public static string GamesUrl()
+    {
+      return ("api/v1/games");
+    }
+
+    public static string AchievementsUrl()
+    {
+      return ("api/v1/achievements");
+    }
+
+    public static string IpInfoUrl()
+    {
+      return ("api/v1/network/ip");
+    }
+
+    public static string ConnectionTokenUrl()
+    {
+      return ("api/v1/connection-token");
+    }
+
+    public static string ServerDetailsUrl()
+    {
+      return ("api/v1/servers/");
+    }
+
+    public static string ExcludeServersQuery()
+    {
+      return ("?exclude=");
+    }
+
+    public static string NotificationsUrl()
+    {
+      return ("api/v1/notifications");
+    }
+
+    public static string ReferralInfoUrl()
+    {
+      return ("api/v1/referrals");
+    }
+
+    public static string AppSettingsUrl()
+    {
+      return ("api/v1/settings");
+    }
+
+    public static string ServerListUrl()
+    {
+      return ("api/v1/servers");
+    }
+  }
+}
