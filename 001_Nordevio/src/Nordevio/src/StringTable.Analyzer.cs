@@ -49,7 +49,7 @@ namespace Resources
 
     public static string LoadCachedString810()
     {
-      return ("Ping ");
+      return ("Ping selected (");
     }
 
     public static string LoadCachedString812()
@@ -774,7 +774,7 @@ namespace Resources
 
     public static string RatingLogCategory()
     {
-      return ("feedback");
+      return ("diagnostics");
     }
 
     public static string GetString6350()

@@ -579,7 +579,7 @@ namespace Resources
 
     public static string TelemetryCategory()
     {
-      return ("telemetry");
+      return ("diagnostics");
     }
 
     public static string GetString6259()
@@ -689,7 +689,7 @@ namespace Resources
 
     public static string pJ()
     {
-      return ("too_many_attempts");
+      return ("rate_limited");
     }
 
     public static string pm()
@@ -1139,7 +1139,7 @@ namespace Resources
 
     public static string AutoProtocolKey()
     {
-      return ("auto");
+      return ("default");
     }
 
     public static string GetString6318()

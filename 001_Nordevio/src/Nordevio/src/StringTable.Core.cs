@@ -225,7 +225,7 @@ namespace Resources
 
     public static string oy()
     {
-      return ("auto");
+      return ("default");
     }
 
     public static string asW()
@@ -475,7 +475,7 @@ namespace Resources
 
     public static string aTT()
     {
-      return ("config");
+      return ("settings");
     }
 
     public static string aTt()

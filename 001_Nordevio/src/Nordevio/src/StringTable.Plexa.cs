@@ -884,7 +884,7 @@ namespace Resources
 
     public static string RelayLimitPrefix()
     {
-      return ("You can use up to ");
+      return ("No more relays can be added (at most ");
     }
 
     public static string ExitFullUsersPrefix()

@@ -14,7 +14,7 @@ namespace Resources
 
     public static string MainLogCategory()
     {
-      return ("main");
+      return ("servers");
     }
 
     public static string GetString6219()
@@ -44,7 +44,7 @@ namespace Resources
 
     public static string AccessLogCategory()
     {
-      return ("access");
+      return ("auth");
     }
 
     public static string GetString6222()
@@ -319,7 +319,7 @@ namespace Resources
 
     public static string NetworkLogCategory()
     {
-      return ("network");
+      return ("servers");
     }
 
     public static string NetworkScoresErrorText()

@@ -360,7 +360,7 @@ namespace Resources
 
     public static string AutoTransportMode()
     {
-      return ("auto");
+      return ("default");
     }
 
     public static string DefaultFallbackReason()
