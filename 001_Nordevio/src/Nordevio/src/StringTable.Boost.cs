@@ -782,5 +782,85 @@ namespace Resources
     {
       return ("ThemeAccentHoverBrush");
     }
+
+    public static string TweakBackupUnreadableText()
+    {
+      return ("No readable PC boost backup was found, so nothing was restored.");
+    }
+
+    public static string DnsBackupFileName()
+    {
+      return ("dns-backup.json");
+    }
+
+    public static string TcpipInterfacesKeyPath()
+    {
+      return ("SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters\\Interfaces");
+    }
+
+    public static string NameServerValueName()
+    {
+      return ("NameServer");
+    }
+
+    public static string NetshFile()
+    {
+      return ("netsh.exe");
+    }
+
+    public static string DnsStaticArgumentsFormat()
+    {
+      return ("interface ipv4 set dnsservers name=\"{0}\" source=static address={1} register=primary validate=no");
+    }
+
+    public static string DnsAddArgumentsFormat()
+    {
+      return ("interface ipv4 add dnsservers name=\"{0}\" address={1} index={2} validate=no");
+    }
+
+    public static string DnsDhcpArgumentsFormat()
+    {
+      return ("interface ipv4 set dnsservers name=\"{0}\" source=dhcp");
+    }
+
+    public static string DnsApplyFailedEvent()
+    {
+      return ("dns.apply_failed");
+    }
+
+    public static string DnsRestoreFailedEvent()
+    {
+      return ("dns.restore_failed");
+    }
+
+    public static string Ipv6GuardFileName()
+    {
+      return ("ipv6-guard.json");
+    }
+
+    public static string Ipv6DisableScript()
+    {
+      return ("Get-NetAdapterBinding -ComponentID ms_tcpip6 | Where-Object Enabled | ForEach-Object { try { Disable-NetAdapterBinding -Name $_.Name -ComponentID ms_tcpip6 -ErrorAction Stop; $_.Name } catch { } }");
+    }
+
+    public static string Ipv6EnablePrefix()
+    {
+      return ("Enable-NetAdapterBinding -Name ");
+    }
+
+    public static string Ipv6EnableSuffix()
+    {
+      return (" -ComponentID ms_tcpip6 -ErrorAction Stop");
+    }
+
+    public static string EncodedCommandArguments()
+    {
+      return ("-NoProfile -NonInteractive -ExecutionPolicy Bypass -EncodedCommand ");
+    }
+
+    public static string Ipv6GuardFailedEvent()
+    {
+      return ("settings.ipv6_guard_failed");
+    }
   }
 }

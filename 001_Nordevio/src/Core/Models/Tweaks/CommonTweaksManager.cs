@@ -19,7 +19,7 @@ namespace App.Multimedia
     public static class TweakApplier
     {
         /// <summary>Snapshot of the pre-apply state, recorded the first time each value is touched.</summary>
-        private sealed class SettingsState
+        internal sealed class SettingsState
         {
             /// <summary>Original registry values; a null value means the value did not exist.</summary>
             public Dictionary<string, string?> Registry { get; set; } = new();
@@ -35,7 +35,7 @@ namespace App.Multimedia
         /// Recorded "original" value for one registry named value. <see cref="Value"/> is the
         /// stored value as text; MULTI_SZ lines are joined by newlines.
         /// </summary>
-        private sealed class RegistryValueEntry
+        internal sealed class RegistryValueEntry
         {
             public string? Value { get; set; }
             public RegistryValueKind Kind { get; set; }
@@ -55,7 +55,7 @@ namespace App.Multimedia
             StringTable.LegacyDataFolder(), StringTable.LoadString5272());
 
         /// <summary>Backup file in the current data folder; this is where the snapshot is written.</summary>
-        private static readonly string BackupPathNew = Path.Combine(
+        internal static readonly string BackupPathNew = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
             StringTable.TextAt624(), StringTable.LoadString5272());
 
@@ -64,6 +64,15 @@ namespace App.Multimedia
         /// is the default category, all other tweaks are switched off.
         /// </summary>
         public static async Task ApplyCategoryAsync(string category)
+        {
+            foreach (var (tweak, enable) in ChooseCategory(category))
+            {
+                await ApplyTweakAsync(tweak, enable);
+            }
+        }
+
+        /// <summary>Each tweak with whether <paramref name="category"/> switches it on.</summary>
+        internal static IEnumerable<(TweakId Tweak, bool Enable)> ChooseCategory(string category)
         {
             bool isDefault = string.Equals(category, StringTable.LoadString5269(), StringComparison.OrdinalIgnoreCase);
             TweakId[] defaultTweaks =
@@ -77,10 +86,7 @@ namespace App.Multimedia
                 TweakId.PerformancePlan,
                 TweakId.PowerScheme,
             };
-            foreach (var tweak in Enum.GetValues<TweakId>())
-            {
-                await ApplyTweakAsync(tweak, isDefault && defaultTweaks.Contains(tweak));
-            }
+            return Enum.GetValues<TweakId>().Select(tweak => (tweak, isDefault && defaultTweaks.Contains(tweak)));
         }
 
         /// <summary>Applies the default category.</summary>
@@ -95,7 +101,7 @@ namespace App.Multimedia
         /// </summary>
         public static async Task ApplyTweakAsync(TweakId tweak, bool enable)
         {
-            var backup = await LoadBackupAsync();
+            var backup = await LoadBackupAsync() ?? new SettingsState();
 
             switch (tweak)
             {
@@ -151,11 +157,11 @@ namespace App.Multimedia
 
         /// <summary>
         /// Puts every recorded registry value, service start type and the power scheme back,
-        /// then removes the backup files.
+        /// then removes the backup files. Without a readable backup nothing is restored and it throws.
         /// </summary>
         public static async Task RestoreDefaultsAsync()
         {
-            var backup = await LoadBackupAsync();
+            var backup = await LoadBackupAsync() ?? throw new InvalidOperationException(StringTable.TweakBackupUnreadableText());
 
             foreach (var entry in backup.Registry)
             {
@@ -174,6 +180,8 @@ namespace App.Multimedia
             if (!string.IsNullOrWhiteSpace(backup.PowerScheme))
             {
                 await RunProcessAsync(StringTable.PowerToolFile(), string.Concat(StringTable.SetActiveSchemePrefix(), backup.PowerScheme), true);
+                await RunProcessAsync(StringTable.PowerToolFile(), StringTable.PerformancePlanDisableArguments(), true);
+                await RunProcessAsync(StringTable.PowerToolFile(), StringTable.PerformancePlanFollowUpArguments(), true);
             }
 
             try { File.Delete(BackupPathNew); } catch { }
@@ -252,11 +260,15 @@ namespace App.Multimedia
             using var view = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64);
             using var subKey = view.OpenSubKey(keyPath);
             var data = subKey?.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
-            backup.Registry[key] = data != null
-                ? JsonSerializer.Serialize(new RegistryValueEntry(
-                    data is string[] multi ? string.Join(StringTable.TextAt9960(), multi) : Convert.ToString(data, CultureInfo.InvariantCulture),
-                    subKey!.GetValueKind(valueName)))
-                : null;
+            backup.Registry[key] = data != null ? RecordValue(data, subKey!.GetValueKind(valueName)) : null;
+        }
+
+        /// <summary>The recorded JSON entry of a value read from the registry.</summary>
+        internal static string RecordValue(object data, RegistryValueKind kind)
+        {
+            return JsonSerializer.Serialize(new RegistryValueEntry(
+                data is string[] multi ? string.Join(StringTable.TextAt9960(), multi) : Convert.ToString(data, CultureInfo.InvariantCulture),
+                kind));
         }
 
         /// <summary>"hive|keyPath|valueName" — the key under which a registry value is recorded.</summary>
@@ -284,9 +296,18 @@ namespace App.Multimedia
                 subKey.DeleteValue(parts[2], false);
                 return;
             }
+            var recorded = ReadRecorded(json);
+            if (recorded is null)
+                return;
+            subKey.SetValue(parts[2], recorded.Value.Data, recorded.Value.Kind);
+        }
+
+        /// <summary>The value and kind a recorded JSON entry writes back; null when it holds no entry.</summary>
+        internal static (object Data, RegistryValueKind Kind)? ReadRecorded(string json)
+        {
             var entry = JsonSerializer.Deserialize<RegistryValueEntry>(json);
             if (entry is null)
-                return;
+                return null;
             var data = entry.Kind switch
             {
                 RegistryValueKind.DWord when int.TryParse(entry.Value, out var number) => (object)number,
@@ -294,7 +315,7 @@ namespace App.Multimedia
                 RegistryValueKind.MultiString => (entry.Value ?? StringTable.EmptyTextAt9382()).Split('\n', StringSplitOptions.None),
                 _ => entry.Value ?? StringTable.EmptyTextAt9382(),
             };
-            subKey.SetValue(parts[2], data, entry.Kind);
+            return (data, entry.Kind);
         }
 
         /// <summary>Writes a value under the given hive via the Win32 registry API.</summary>
@@ -318,7 +339,7 @@ namespace App.Multimedia
         /// Runs a console tool without a window and returns its standard output, or null when
         /// the process could not be started.
         /// </summary>
-        private static async Task<string?> RunProcessAsync(string fileName, string arguments, bool ignoreExitCode)
+        internal static async Task<string?> RunProcessAsync(string fileName, string arguments, bool ignoreExitCode)
         {
             var startInfo = new ProcessStartInfo(fileName, arguments)
             {
@@ -339,24 +360,24 @@ namespace App.Multimedia
             return output;
         }
 
-        /// <summary>Reads the snapshot from the current file, else the older one; empty when neither can be read.</summary>
-        private static async Task<SettingsState> LoadBackupAsync()
+        /// <summary>Reads the snapshot from the current file, else the older one; null when neither can be read.</summary>
+        internal static async Task<SettingsState?> LoadBackupAsync()
         {
             try
             {
                 if (File.Exists(BackupPathNew))
-                    return JsonSerializer.Deserialize<SettingsState>(await File.ReadAllTextAsync(BackupPathNew)) ?? new SettingsState();
+                    return JsonSerializer.Deserialize<SettingsState>(await File.ReadAllTextAsync(BackupPathNew));
                 if (File.Exists(BackupPath))
-                    return JsonSerializer.Deserialize<SettingsState>(await File.ReadAllTextAsync(BackupPath)) ?? new SettingsState();
+                    return JsonSerializer.Deserialize<SettingsState>(await File.ReadAllTextAsync(BackupPath));
             }
             catch
             {
             }
-            return new SettingsState();
+            return null;
         }
 
         /// <summary>Writes the snapshot as indented JSON to the current backup file.</summary>
-        private static async Task SaveBackupAsync(SettingsState backup)
+        internal static async Task SaveBackupAsync(SettingsState backup)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(BackupPathNew)!);
             await File.WriteAllTextAsync(BackupPathNew, JsonSerializer.Serialize(backup, new JsonSerializerOptions { WriteIndented = true }));
