@@ -357,7 +357,7 @@ public partial class MainWindow : Window
     {
         if (!Localizer.IsPersian)
         {
-            return PersianTextConverter.B(text);
+            return PersianTextConverter.Convert(text);
         }
         return text;
     }
