@@ -292,7 +292,7 @@ public static class NetworkCheck
         {
             try
             {
-                var setup = await AuthService.A();
+                var setup = await AuthService.GenerateKeyPairAsync();
                 var consent = await client.Authenticate(serverMode, profile.Id, setup.PublicKey, false, null, default, null);
                 var result = await WireSockProbe.RunProbeAsync(setup, consent.Connection, profile);
                 probed = true;

@@ -120,7 +120,7 @@ namespace Nordevio.Client
             try
             {
                 FileLogger.LogWarning(StringTable.TextAt11475(), StringTable.BGk(), $"{StringTable.BGL()}{CurrentTitle}{StringTable.pG()}{server.Id}{StringTable.BCT()}{server.Code}", null);
-                var acc = await AuthService.A();
+                var acc = await AuthService.GenerateKeyPairAsync();
                 var reg = await ApiClient.A(activityDetails, server.Id, acc.PublicKey, true, null, default, StringTable.TextAt11475());
                 currentGameName = reg.SessionId;
                 if (appsInTunnelCount > 0)

@@ -326,7 +326,7 @@ namespace Nordevio.Client
             {
                 await SaveGate.WaitAsync();
                 semaphoreHeld = true;
-                KeyPair keys = await AuthService.GetKeyPairAsync();
+                KeyPair keys = await AuthService.GenerateKeyPairAsync();
                 SessionResponse session = await ApiClient.CreateSessionAsync(activityDetails, server.Id, keys.PublicKey, false, null, default(CancellationToken), null);
 
                 bool isUdpRouting = string.Equals(settings.RoutingProtocol, StringTable.TcpProtocolKey(), StringComparison.OrdinalIgnoreCase);
