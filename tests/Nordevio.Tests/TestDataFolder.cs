@@ -12,5 +12,6 @@ static class TestDataFolder
         var folder = Path.Combine(Path.GetTempPath(), "nordevio-tests-" + Environment.ProcessId);
         Directory.CreateDirectory(folder);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => { try { Directory.Delete(folder, true); } catch (IOException) { } };
     }
 }
