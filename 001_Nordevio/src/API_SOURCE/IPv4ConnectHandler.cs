@@ -345,7 +345,7 @@ public sealed partial class Ipv4FallbackHandler : HttpMessageHandler
 
             try
             {
-                socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.UnicastInterface,
+                socket.SetSocketOption(SocketOptionLevel.IP, (SocketOptionName)31,
                     IPAddress.HostToNetworkOrder(interfaceIndex));
 
                 await socket.ConnectAsync(new IPEndPoint(address, port), cancellationTokenSource.Token);

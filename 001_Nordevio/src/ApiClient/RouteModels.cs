@@ -71,3 +71,30 @@ public sealed record ConnectionState(
         : JitterMs <= 30 ? StringTable.TextAt13063()
         : StringTable.TextAt13059();
 }
+
+public sealed class PlexaConfig
+{
+    [JsonPropertyName("enabled")]
+    public bool Enabled { get; set; }
+
+    [JsonPropertyName("exits")]
+    public List<ExitNode> Exits { get; set; } = new();
+}
+
+public sealed class MultipathGrant
+{
+    [JsonPropertyName("sessionId")]
+    public long SessionId { get; set; }
+
+    [JsonPropertyName("key")]
+    public string Key { get; set; } = string.Empty;
+
+    [JsonPropertyName("encrypt")]
+    public bool Encrypt { get; set; }
+
+    [JsonPropertyName("maxPayload")]
+    public int MaxPayload { get; set; }
+
+    [JsonPropertyName("paths")]
+    public List<RoutePath> Paths { get; set; } = new();
+}

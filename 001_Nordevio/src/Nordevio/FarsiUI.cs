@@ -378,6 +378,46 @@ public sealed class HostRewriteHandler(HttpMessageHandler inner, params string[]
     private DateTime _blockedUntil = DateTime.MinValue;
     private int _failures;
 
+    protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+    {
+        bool blocked;
+        lock (_sync)
+            blocked = _hosts.Length > 0 && DateTime.UtcNow < _blockedUntil;
+        if (!blocked)
+        {
+            try
+            {
+                using var timeout = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                if (_hosts.Length > 0)
+                    timeout.CancelAfter(RequestTimeout);
+                var response = await base.SendAsync(request, timeout.Token);
+                lock (_sync)
+                    _failures = 0;
+                return response;
+            }
+            catch (Exception) when (_hosts.Length > 0 && !cancellationToken.IsCancellationRequested)
+            {
+                lock (_sync)
+                    if (++_failures >= 2)
+                        _blockedUntil = DateTime.UtcNow + Cooldown;
+            }
+        }
+        Exception? last = null;
+        foreach (var host in _hosts)
+        {
+            using var mirror = await CloneRequestAsync(request, new UriBuilder(request.RequestUri!) { Host = host }.Uri, cancellationToken);
+            try
+            {
+                return await base.SendAsync(mirror, cancellationToken);
+            }
+            catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+            {
+                last = ex;
+            }
+        }
+        throw last!;
+    }
+
     private static async Task<HttpRequestMessage> CloneRequestAsync(HttpRequestMessage request, Uri requestUri, CancellationToken cancellationToken)
     {
         var request2 = new HttpRequestMessage(request.Method, requestUri)

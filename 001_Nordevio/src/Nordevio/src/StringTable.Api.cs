@@ -261,5 +261,120 @@ namespace Resources
     {
       return ("api/v1/servers");
     }
+
+    public static string ApiBaseUrl()
+    {
+      return ("https://api.nordevio.example/");
+    }
+
+    public static string ApiUrlVariable()
+    {
+      return ("NORDEVIO_API_URL");
+    }
+
+    public static string ApiMirrorHosts()
+    {
+      return ("api2.nordevio.example");
+    }
+
+    public static string BearerScheme()
+    {
+      return ("Bearer");
+    }
+
+    public static string StatusPath()
+    {
+      return ("api/v1/status");
+    }
+
+    public static string LoginPath()
+    {
+      return ("api/v1/auth/login");
+    }
+
+    public static string RefreshPath()
+    {
+      return ("api/v1/auth/refresh");
+    }
+
+    public static string DevicesPath()
+    {
+      return ("api/v1/devices");
+    }
+
+    public static string AccessPath()
+    {
+      return ("api/v1/subscription/status");
+    }
+
+    public static string ConnectionSettingsPath()
+    {
+      return ("api/v1/connection/settings");
+    }
+
+    public static string DnsRegionPath()
+    {
+      return ("api/v1/dns/region");
+    }
+
+    public static string NetworkScoresPath()
+    {
+      return ("api/v1/network/scores?gameId=");
+    }
+
+    public static string NetworkScoresTokenQuery()
+    {
+      return ("&token=");
+    }
+
+    public static string SessionPath()
+    {
+      return ("api/v1/session");
+    }
+
+    public static string SessionHeartbeatPath()
+    {
+      return ("api/v1/session/heartbeat");
+    }
+
+    public static string SessionEndPath()
+    {
+      return ("api/v1/session/end");
+    }
+
+    public static string PlexaExitsPath()
+    {
+      return ("api/v1/plexa/exits");
+    }
+
+    public static string PlexaGrantPath()
+    {
+      return ("api/v1/plexa/grant");
+    }
+
+    public static string PlexaReportPath()
+    {
+      return ("api/v1/plexa/report");
+    }
+
+    public static string EventsPath()
+    {
+      return ("api/v1/events");
+    }
+
+    public static string TelemetryPath()
+    {
+      return ("api/v1/telemetry");
+    }
+
+    public static string ReportsPath()
+    {
+      return ("api/v1/reports");
+    }
+
+    public static string RatingPath()
+    {
+      return ("api/v1/reports/rating");
+    }
   }
 }

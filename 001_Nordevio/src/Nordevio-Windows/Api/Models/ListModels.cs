@@ -52,3 +52,9 @@ public sealed class LobbyResponse
     [JsonPropertyName("lobby")]
     public LobbyDetails Lobby { get; set; } = new();
 }
+
+public sealed class ServerList
+{
+    [JsonPropertyName("games")]
+    public List<RouteEntry> Games { get; set; } = new();
+}

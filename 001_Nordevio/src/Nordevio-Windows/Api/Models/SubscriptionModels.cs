@@ -19,6 +19,12 @@ public sealed class AccessStatus
     [JsonPropertyName("plan")]
     public PlanInfo? Plan { get; set; }
 
+    [JsonPropertyName("allowed")]
+    public bool Allowed { get; set; }
+
+    [JsonPropertyName("reason")]
+    public string? Reason { get; set; }
+
     [JsonIgnore]
     public bool CanUseVpn => Active || CanConnect == true;
 }

@@ -37,3 +37,12 @@ public sealed class ConnectionConfig
     [JsonPropertyName("serverPublicKey")]
     public string ServerPublicKey { get; set; } = string.Empty;
 }
+
+public sealed class SessionResponse
+{
+    [JsonPropertyName("sessionId")]
+    public string SessionId { get; set; } = string.Empty;
+
+    [JsonPropertyName("connection")]
+    public ConnectionConfig Connection { get; set; } = new();
+}

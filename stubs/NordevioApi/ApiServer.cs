@@ -1,0 +1,79 @@
+// Stand-in for the Nordevio API server: the routes ApiClient2 calls, each answered by Store from what it keeps in memory.
+using System.IO.Compression;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace NordevioApi;
+
+public static class ApiServer
+{
+    public static WebApplication Create(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(args);
+        builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        var app = builder.Build();
+        var store = new Store(app.Configuration);
+        Map(app, store);
+        return app;
+    }
+
+    static void Map(WebApplication app, Store s)
+    {
+        var api = app.MapGroup("/api/v1");
+        api.MapGet("/status", () => Results.Json(new { status = "ok" }));
+        api.MapGet("/app/version", () => Results.Json(s.Data["version"]));
+        api.MapPost("/auth/register", (Body b) => s.Register(b));
+        api.MapPost("/auth/login", (Body b) => s.Login(b));
+        api.MapPost("/auth/refresh", (Body b) => s.Refresh(b));
+        api.MapPost("/devices", (HttpContext c, Body b) => s.With(c, u => s.RegisterDevice(u, b)));
+        api.MapGet("/subscription/status", (HttpContext c) => s.With(c, s.Access));
+        api.MapGet("/connection/settings", (HttpContext c) => s.With(c, _ => Results.Json(new { trafficLimitMbps = s.Data["trafficLimitMbps"] })));
+        api.MapPost("/dns/region", (HttpContext c, Body b) => s.With(c, u => s.SetRegion(u, b)));
+        api.MapGet("/servers", (HttpContext c) => s.With(c, _ => Results.Json(new { games = s.Servers() })));
+        api.MapGet("/servers/{id}", (HttpContext c, string id) => s.With(c, _ => s.Servers().FirstOrDefault(x => (string?)x["id"] == id) is { } server ? Results.Json(server) : Store.Error(404, "server_not_found")));
+        api.MapGet("/network/scores", (HttpContext c, string gameId, string? token) => s.With(c, _ => s.Scores(gameId, token)));
+        api.MapGet("/network/ip", (HttpContext c) => s.With(c, _ => Results.Json(new { name = s.Data["isp"] })));
+        api.MapGet("/connection-token", (HttpContext c) => s.With(c, s.ConnectionToken));
+        api.MapGet("/games", (HttpContext c) => s.With(c, _ => Results.Json(new { games = s.Data["games"] })));
+        api.MapGet("/applications", (HttpContext c) => s.With(c, _ => Results.Json(new { applications = s.Data["applications"] })));
+        api.MapGet("/images/{category}", (HttpContext c, string category, string ids) => s.With(c, _ => s.Images(category, ids)));
+        api.MapGet("/notifications", (HttpContext c) => s.With(c, _ => Results.Json(new { notifications = s.Data["notifications"] })));
+        api.MapGet("/diagnostics/endpoints", (HttpContext c) => s.With(c, _ => Results.Json(new { endpoints = s.Data["endpoints"]!.AsArray().Select(n => new { name = (string?)n, hosts = new[] { s.EdgeHost }, hasLoss = false }) })));
+        api.MapGet("/blocklists", (HttpContext c) => s.With(c, _ => Blocklist(c, s)));
+        api.MapGet("/referrals", (HttpContext c) => s.With(c, s.Referrals));
+        api.MapGet("/settings", (HttpContext c) => s.With(c, _ => Results.Json(new { })));
+        api.MapPost("/session", (HttpContext c, Body b) => s.With(c, u => s.CreateSession(u, b)));
+        api.MapPost("/session/heartbeat", (HttpContext c, Body b) => s.With(c, u => s.Heartbeat(u, b)));
+        api.MapPost("/session/end", (HttpContext c, Body b) => s.With(c, u => s.EndSession(u, b)));
+        api.MapGet("/plexa/exits", (HttpContext c) => s.With(c, s.Exits));
+        api.MapPost("/plexa/grant", (HttpContext c, Body b) => s.With(c, u => s.Grant(u, b)));
+        api.MapPost("/plexa/report", (HttpContext c, JsonObject b) => s.With(c, u => s.PlexaReport(u, b)));
+        api.MapPost("/events", (HttpContext c, JsonObject b) => s.With(c, _ => string.IsNullOrEmpty((string?)b["event"]) ? Store.Error(400, "validation_failed") : Store.Ok()));
+        api.MapPost("/telemetry", (HttpContext c, JsonObject b) => s.With(c, _ => s.Telemetry(b)));
+        api.MapPost("/reports", (HttpContext c, JsonObject b) => s.With(c, u => s.Report(u, b)));
+        api.MapPost("/reports/rating", (HttpContext c, Body b) => s.With(c, u => s.Rate(u, b)));
+        app.MapPost("/admin/users/{username}/paid", (HttpContext c, string username, int? days) => s.SetPaid(c, username, days ?? 30));
+    }
+
+    static IResult Blocklist(HttpContext c, Store s)
+    {
+        var json = s.Data["blocklist"]!.ToJsonString();
+        var etag = $"\"{Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(json)))[..16]}\"";
+        c.Response.Headers.ETag = etag;
+        if (c.Request.Headers.IfNoneMatch == etag)
+            return Results.StatusCode(304);
+        if (!c.Request.Headers.AcceptEncoding.ToString().Contains("gzip"))
+            return Results.Text(json, "application/json");
+        using var buffer = new MemoryStream();
+        using (var gzip = new GZipStream(buffer, CompressionLevel.Fastest))
+            gzip.Write(System.Text.Encoding.UTF8.GetBytes(json));
+        c.Response.Headers.ContentEncoding = "gzip";
+        return Results.Bytes(buffer.ToArray(), "application/json");
+    }
+}
+
+public sealed record Body(
+    string? Username, string? Email, string? Password, string? ReferralCode, string? RefreshToken,
+    string? DeviceId, string? DeviceName, string? Mode, string? Region,
+    string? ServerId, string? PublicKey, bool ReplaceExisting, string? GameSlug, string? Kind, string? SessionId,
+    string? ExitId, List<string>? RelayIds, bool Probe, string? ReportId, int Rating);
