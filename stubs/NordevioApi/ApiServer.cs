@@ -52,6 +52,44 @@ public static class ApiServer
         api.MapPost("/telemetry", (HttpContext c, JsonObject b) => s.With(c, _ => s.Telemetry(b)));
         api.MapPost("/reports", (HttpContext c, JsonObject b) => s.With(c, u => s.Report(u, b)));
         api.MapPost("/reports/rating", (HttpContext c, Body b) => s.With(c, u => s.Rate(u, b)));
+        api.MapGet("/achievements", (HttpContext c) => s.With(c, s.Dashboard));
+        api.MapPost("/rewards/checkin", (HttpContext c) => s.With(c, s.Checkin));
+        api.MapPost("/rewards/daily/claim", (HttpContext c) => s.With(c, s.ClaimDaily));
+        api.MapPost("/rewards/claim", (HttpContext c) => s.With(c, s.ClaimAll));
+        api.MapPost("/rewards/quest/claim", (HttpContext c, JsonObject b) => s.With(c, u => s.ClaimQuest(u, b)));
+        api.MapPost("/rewards/achievement/claim", (HttpContext c, JsonObject b) => s.With(c, u => s.ClaimAchievement(u, b)));
+        api.MapPost("/rewards/cosmetic/claim", (HttpContext c, JsonObject b) => s.With(c, u => s.ClaimCosmetic(u, b)));
+        api.MapPost("/rewards/combo/claim", (HttpContext c) => s.With(c, s.ClaimCombo));
+        api.MapPost("/shop/purchase", (HttpContext c, JsonObject b) => s.With(c, u => s.Purchase(u, b)));
+        api.MapPost("/shop/chest/daily", (HttpContext c, JsonObject b) => s.With(c, u => s.DailyChest(u, b)));
+        api.MapPost("/shop/chest/weekly", (HttpContext c) => s.With(c, s.WeeklyChest));
+        api.MapPost("/inventory/equip", (HttpContext c, JsonObject b) => s.With(c, u => s.Equip(u, b)));
+        api.MapGet("/linked-accounts", (HttpContext c) => s.With(c, u => Results.Json(new { accounts = s.Accounts(u) })));
+        foreach (var (path, provider) in new[] { ("riot", "riot"), ("lol", "league_of_legends") })
+        {
+            api.MapPost($"/linked-accounts/{path}/start", (HttpContext c, JsonObject b) => s.With(c, u => s.StartLink(u, provider, b)));
+            api.MapPost($"/linked-accounts/{path}/verify", (HttpContext c) => s.With(c, u => s.VerifyLink(u, provider)));
+        }
+        api.MapPost("/linked-accounts/riot/unlink", (HttpContext c) => s.With(c, u => s.Unlink(u, "riot")));
+        api.MapGet("/linked-accounts/steam/link", (HttpContext c) => s.With(c, u => s.SteamLink(c, u)));
+        api.MapGet("/linked-accounts/steam/callback", (string state, [Microsoft.AspNetCore.Mvc.FromQuery(Name = "openid.claimed_id")] string claimedId) => s.SteamCallback(state, claimedId));
+        api.MapPost("/linked-accounts/steam/unlink", (HttpContext c) => s.With(c, u => s.Unlink(u, "steam")));
+        api.MapGet("/lobbies", (string? search) => s.SearchLobbies(search));
+        api.MapGet("/lobbies/lookup", (string id) => s.LookupLobby(id));
+        api.MapPost("/lobbies/create", (HttpContext c, JsonObject b) => s.With(c, u => s.CreateLobby(u, b)));
+        api.MapPost("/lobbies/join", (HttpContext c, JsonObject b) => s.With(c, u => s.JoinLobby(u, b)));
+        api.MapPost("/lobbies/find", (HttpContext c, JsonObject b) => s.With(c, _ => s.FindLobby(b)));
+        api.MapPost("/lobbies/edit", (HttpContext c, JsonObject b) => s.With(c, u => s.EditLobby(u, b)));
+        api.MapPost("/lobbies/current", (HttpContext c) => s.With(c, s.CurrentLobby));
+        api.MapPost("/lobbies/visibility", (HttpContext c, JsonObject b) => s.With(c, u => s.Visibility(u, b)));
+        api.MapPost("/lobbies/leave", (HttpContext c) => s.With(c, s.LeaveLobby));
+        api.MapGet("/lobbies/bans", (HttpContext c) => s.With(c, s.Bans));
+        api.MapPost("/lobbies/code", (HttpContext c) => s.With(c, s.NewLobbyCode));
+        foreach (var action in new[] { "kick", "ban", "transfer" })
+            api.MapPost("/lobbies/" + action, (HttpContext c, JsonObject b) => s.With(c, u => s.MemberAction(u, b, action)));
+        api.MapPost("/lobbies/unban", (HttpContext c, JsonObject b) => s.With(c, u => s.Unban(u, b)));
+        api.MapGet("/game-requests", (HttpContext c) => s.With(c, u => Results.Json(new { requests = u.Requests.Select(createdAt => new { createdAt }) })));
+        api.MapPost("/game-requests", (HttpContext c) => s.With(c, s.SubmitRequest));
         app.MapPost("/admin/users/{username}/paid", (HttpContext c, string username, int? days) => s.SetPaid(c, username, days ?? 30));
     }
 

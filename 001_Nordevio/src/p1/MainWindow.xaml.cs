@@ -250,7 +250,7 @@ public partial class MainWindow : Window
 		{
 			return;
 		}
-		await RunConnection((string session, CancellationToken token) => ApiClient.JoinLobbyAsync(session, code, token), true, false);
+		await RunConnection((string session, CancellationToken token) => ApiClient.JoinLobbyAsync(activityDetails, session, code, token), true, false);
 	}
 
 	private async void OnVlanCreateClick(object sender, RoutedEventArgs e)
@@ -262,6 +262,6 @@ public partial class MainWindow : Window
 		}
 		int capacity = (int)VlanCapacitySlider.Value;
 		bool isPublic = VlanPublicCheck.IsChecked == true;
-		await RunConnection((string session, CancellationToken token) => ApiClient.CreateLobbyAsync(session, server, capacity, isPublic, token), false, true);
+		await RunConnection((string session, CancellationToken token) => ApiClient.CreateLobbyAsync(activityDetails, session, server, capacity, isPublic, token), false, true);
 	}
 }

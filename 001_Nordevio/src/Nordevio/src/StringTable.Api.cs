@@ -376,5 +376,135 @@ namespace Resources
     {
       return ("api/v1/reports/rating");
     }
+
+    public static string CheckinPath()
+    {
+      return ("api/v1/rewards/checkin");
+    }
+
+    public static string QuestClaimPath()
+    {
+      return ("api/v1/rewards/quest/claim");
+    }
+
+    public static string ClaimAllPath()
+    {
+      return ("api/v1/rewards/claim");
+    }
+
+    public static string DailyClaimPath()
+    {
+      return ("api/v1/rewards/daily/claim");
+    }
+
+    public static string AchievementClaimPath()
+    {
+      return ("api/v1/rewards/achievement/claim");
+    }
+
+    public static string CosmeticClaimPath()
+    {
+      return ("api/v1/rewards/cosmetic/claim");
+    }
+
+    public static string ComboClaimPath()
+    {
+      return ("api/v1/rewards/combo/claim");
+    }
+
+    public static string ShopPurchasePath()
+    {
+      return ("api/v1/shop/purchase");
+    }
+
+    public static string DailyChestPath()
+    {
+      return ("api/v1/shop/chest/daily");
+    }
+
+    public static string WeeklyChestPath()
+    {
+      return ("api/v1/shop/chest/weekly");
+    }
+
+    public static string EquipPath()
+    {
+      return ("api/v1/inventory/equip");
+    }
+
+    public static string RiotStartPath()
+    {
+      return ("api/v1/linked-accounts/riot/start");
+    }
+
+    public static string RiotVerifyPath()
+    {
+      return ("api/v1/linked-accounts/riot/verify");
+    }
+
+    public static string RiotUnlinkPath()
+    {
+      return ("api/v1/linked-accounts/riot/unlink");
+    }
+
+    public static string LolStartPath()
+    {
+      return ("api/v1/linked-accounts/lol/start");
+    }
+
+    public static string LolVerifyPath()
+    {
+      return ("api/v1/linked-accounts/lol/verify");
+    }
+
+    public static string SteamLinkPath()
+    {
+      return ("api/v1/linked-accounts/steam/link");
+    }
+
+    public static string SteamUnlinkPath()
+    {
+      return ("api/v1/linked-accounts/steam/unlink");
+    }
+
+    public static string LobbyJoinPath()
+    {
+      return ("api/v1/lobbies/join");
+    }
+
+    public static string LobbyLeavePath()
+    {
+      return ("api/v1/lobbies/leave");
+    }
+
+    public static string LobbyBansPath()
+    {
+      return ("api/v1/lobbies/bans");
+    }
+
+    public static string LobbyCodePath()
+    {
+      return ("api/v1/lobbies/code");
+    }
+
+    public static string LobbyKickPath()
+    {
+      return ("api/v1/lobbies/kick");
+    }
+
+    public static string LobbyBanPath()
+    {
+      return ("api/v1/lobbies/ban");
+    }
+
+    public static string LobbyUnbanPath()
+    {
+      return ("api/v1/lobbies/unban");
+    }
+
+    public static string LobbyTransferPath()
+    {
+      return ("api/v1/lobbies/transfer");
+    }
   }
 }

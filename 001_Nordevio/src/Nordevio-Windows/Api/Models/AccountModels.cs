@@ -34,3 +34,21 @@ public sealed class WowCharacter
     [JsonPropertyName("profileUrl")]
     public string? ProfileUrl { get; set; }
 }
+
+public sealed class LinkChallenge
+{
+    [JsonPropertyName("displayName")]
+    public string DisplayName { get; set; } = string.Empty;
+
+    [JsonPropertyName("iconId")]
+    public int IconId { get; set; }
+
+    [JsonPropertyName("expiresAt")]
+    public DateTimeOffset? ExpiresAt { get; set; }
+}
+
+public sealed class SteamLink
+{
+    [JsonPropertyName("url")]
+    public string Url { get; set; } = string.Empty;
+}

@@ -10,6 +10,9 @@ public sealed class LobbyDetails
 {
     [JsonPropertyName("code")]
     public string Code { get; set; } = string.Empty;
+
+    [JsonPropertyName("members")]
+    public List<LobbyMember> Members { get; set; } = new();
 }
 
 public sealed class LobbyMember
@@ -31,4 +34,43 @@ public sealed class BanListEntry
 
     [JsonPropertyName("createdAt")]
     public DateTimeOffset CreatedAt { get; set; }
+}
+
+public sealed class BanList
+{
+    [JsonPropertyName("bans")]
+    public List<BanListEntry> Bans { get; set; } = new();
+}
+
+public sealed class ConnectResult
+{
+    [JsonPropertyName("config")]
+    public LobbyConnection Config { get; set; } = new();
+
+    [JsonPropertyName("lobby")]
+    public LobbyDetails Lobby { get; set; } = new();
+}
+
+public sealed class LobbyConnection
+{
+    [JsonPropertyName("endpointHost")]
+    public string EndpointHost { get; set; } = string.Empty;
+
+    [JsonPropertyName("endpointPort")]
+    public int EndpointPort { get; set; }
+
+    [JsonPropertyName("serverPublicKey")]
+    public string ServerPublicKey { get; set; } = string.Empty;
+
+    [JsonPropertyName("address")]
+    public string Address { get; set; } = string.Empty;
+
+    [JsonPropertyName("allowedIps")]
+    public string AllowedIps { get; set; } = string.Empty;
+
+    [JsonPropertyName("mtu")]
+    public int Mtu { get; set; }
+
+    [JsonPropertyName("persistentKeepalive")]
+    public int PersistentKeepalive { get; set; }
 }

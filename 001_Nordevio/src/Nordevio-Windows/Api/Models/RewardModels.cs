@@ -464,3 +464,12 @@ public sealed class GameOption
     [JsonPropertyName("label")]
     public string Label { get; set; } = string.Empty;
 }
+
+public sealed class ClaimResult
+{
+    [JsonPropertyName("coins")]
+    public int Coins { get; set; }
+
+    [JsonPropertyName("totalClaims")]
+    public int TotalClaims { get; set; }
+}

@@ -94,3 +94,7 @@ public sealed class Redemption
     [JsonPropertyName("shippingSubmitted")]
     public bool ShippingSubmitted { get; set; }
 }
+
+public sealed class PurchaseOptions
+{
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using App.Applications;
+using App.Models;
+using Resources;
+
+namespace ApiClient;
+
+public sealed partial class ApiClient2
+{
+  public Task<AccountsResult> GetLinkedAccountsAsync(string accessToken, CancellationToken ct) => GetNextApiAsync(accessToken, ct);
+
+  public Task<AccountsResult> GetAccountsAsync(string accessToken, CancellationToken ct) => GetNextApiAsync(accessToken, ct);
+
+  public Task<AccountsResult> k(string accessToken, CancellationToken ct) => GetNextApiAsync(accessToken, ct);
+
+  public Task<LinkChallenge> StartRiotLinkAsync(string accessToken, string riotId, CancellationToken ct) =>
+    SendRequest<LinkChallenge>(accessToken, StringTable.RiotStartPath(), new { riotId }, ct);
+
+  public Task VerifyRiotLinkAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.RiotVerifyPath(), new { }, ct);
+
+  public Task UnlinkRiotAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.RiotUnlinkPath(), new { }, ct);
+
+  public Task<LinkChallenge> StartLolLinkAsync(string accessToken, string riotId, string platform, CancellationToken ct) =>
+    SendRequest<LinkChallenge>(accessToken, StringTable.LolStartPath(), new { riotId, platform }, ct);
+
+  public Task VerifyLolLinkAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LolVerifyPath(), new { }, ct);
+
+  public Task<SteamLink> GetSteamLinkAsync(string accessToken, CancellationToken ct) => GetAsync<SteamLink>(StringTable.SteamLinkPath(), accessToken, ct);
+
+  public Task UnlinkSteamAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.SteamUnlinkPath(), new { }, ct);
+
+  public Task<List<LobbySummary>> GetLobbiesAsync(string accessToken, string? searchTerm, CancellationToken ct = default) => SearchLobbies(searchTerm, accessToken, ct);
+
+  public Task<LobbyDetails> h(string accessToken, CancellationToken ct) => ListLobbies(accessToken, ct);
+
+  public Task i(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LobbyLeavePath(), new { }, ct);
+
+  public async Task<List<BanListEntry>> j(string accessToken, CancellationToken ct = default) =>
+    (await GetAsync<BanList>(StringTable.LobbyBansPath(), accessToken, ct)).Bans;
+
+  public Task<LobbyDetails> J(string accessToken, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyCodePath(), null, ct);
+
+  public Task<LobbyDetails> D(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyKickPath(), memberId, ct);
+
+  public Task<LobbyDetails> d(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyBanPath(), memberId, ct);
+
+  public Task<LobbyDetails> c(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyTransferPath(), memberId, ct);
+
+  public Task E(string accessToken, string userId, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LobbyUnbanPath(), new { userId }, ct);
+
+  public Task<LobbyDetails> A(string accessToken, bool isPublic, CancellationToken ct) => SetLobbyVisibility(accessToken, isPublic, ct);
+
+  public Task<ConnectResult> A(string accessToken, string publicKey, string? code, string? lobbyId, CancellationToken ct) =>
+    SendRequest<ConnectResult>(accessToken, StringTable.LobbyJoinPath(), new { publicKey, code, lobbyId }, ct);
+
+  public Task<ConnectResult> A(string accessToken, string publicKey, string gameId, int capacity, bool isPublic, CancellationToken ct) =>
+    SendRequest<ConnectResult>(accessToken, StringTable.BlG(), new { lobbyId = gameId, publicKey, capacity, isPublic }, ct);
+
+  public Task<ConnectResult> JoinLobbyAsync(string accessToken, string publicKey, string code, CancellationToken ct) => A(accessToken, publicKey, code, null, ct);
+
+  public Task<ConnectResult> CreateLobbyAsync(string accessToken, string publicKey, GameInfo game, int capacity, bool isPublic, CancellationToken ct) =>
+    A(accessToken, publicKey, game.Id, capacity, isPublic, ct);
+
+  public Task<List<AccessRequest>> GetGameAppRequestsAsync(string accessToken, CancellationToken ct) => GetRequestsAsync(accessToken, ct);
+
+  private async Task<LobbyDetails> LobbyActionAsync(string accessToken, string path, string? memberId, CancellationToken ct) =>
+    (await SendRequest<LobbyResponse>(accessToken, path, new { memberId }, ct)).Lobby;
+}
+
+public static class GameValidationServerContract
+{
+  public static string RequestGameApp => new Uri(ApiClient2.BaseAddress, StringTable.GetString6543()).ToString();
+}
