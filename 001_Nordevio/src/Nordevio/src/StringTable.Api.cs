@@ -261,5 +261,250 @@ namespace Resources
     {
       return ("api/v1/servers");
     }
+
+    public static string ApiBaseUrl()
+    {
+      return ("https://api.nordevio.example/");
+    }
+
+    public static string ApiUrlVariable()
+    {
+      return ("NORDEVIO_API_URL");
+    }
+
+    public static string ApiMirrorHosts()
+    {
+      return ("api2.nordevio.example");
+    }
+
+    public static string BearerScheme()
+    {
+      return ("Bearer");
+    }
+
+    public static string StatusPath()
+    {
+      return ("api/v1/status");
+    }
+
+    public static string LoginPath()
+    {
+      return ("api/v1/auth/login");
+    }
+
+    public static string RefreshPath()
+    {
+      return ("api/v1/auth/refresh");
+    }
+
+    public static string DevicesPath()
+    {
+      return ("api/v1/devices");
+    }
+
+    public static string AccessPath()
+    {
+      return ("api/v1/subscription/status");
+    }
+
+    public static string ConnectionSettingsPath()
+    {
+      return ("api/v1/connection/settings");
+    }
+
+    public static string DnsRegionPath()
+    {
+      return ("api/v1/dns/region");
+    }
+
+    public static string NetworkScoresPath()
+    {
+      return ("api/v1/network/scores?gameId=");
+    }
+
+    public static string NetworkScoresTokenQuery()
+    {
+      return ("&token=");
+    }
+
+    public static string SessionPath()
+    {
+      return ("api/v1/session");
+    }
+
+    public static string SessionHeartbeatPath()
+    {
+      return ("api/v1/session/heartbeat");
+    }
+
+    public static string SessionEndPath()
+    {
+      return ("api/v1/session/end");
+    }
+
+    public static string PlexaExitsPath()
+    {
+      return ("api/v1/plexa/exits");
+    }
+
+    public static string PlexaGrantPath()
+    {
+      return ("api/v1/plexa/grant");
+    }
+
+    public static string PlexaReportPath()
+    {
+      return ("api/v1/plexa/report");
+    }
+
+    public static string EventsPath()
+    {
+      return ("api/v1/events");
+    }
+
+    public static string TelemetryPath()
+    {
+      return ("api/v1/telemetry");
+    }
+
+    public static string ReportsPath()
+    {
+      return ("api/v1/reports");
+    }
+
+    public static string RatingPath()
+    {
+      return ("api/v1/reports/rating");
+    }
+
+    public static string CheckinPath()
+    {
+      return ("api/v1/rewards/checkin");
+    }
+
+    public static string QuestClaimPath()
+    {
+      return ("api/v1/rewards/quest/claim");
+    }
+
+    public static string ClaimAllPath()
+    {
+      return ("api/v1/rewards/claim");
+    }
+
+    public static string DailyClaimPath()
+    {
+      return ("api/v1/rewards/daily/claim");
+    }
+
+    public static string AchievementClaimPath()
+    {
+      return ("api/v1/rewards/achievement/claim");
+    }
+
+    public static string CosmeticClaimPath()
+    {
+      return ("api/v1/rewards/cosmetic/claim");
+    }
+
+    public static string ComboClaimPath()
+    {
+      return ("api/v1/rewards/combo/claim");
+    }
+
+    public static string ShopPurchasePath()
+    {
+      return ("api/v1/shop/purchase");
+    }
+
+    public static string DailyChestPath()
+    {
+      return ("api/v1/shop/chest/daily");
+    }
+
+    public static string WeeklyChestPath()
+    {
+      return ("api/v1/shop/chest/weekly");
+    }
+
+    public static string EquipPath()
+    {
+      return ("api/v1/inventory/equip");
+    }
+
+    public static string RiotStartPath()
+    {
+      return ("api/v1/linked-accounts/riot/start");
+    }
+
+    public static string RiotVerifyPath()
+    {
+      return ("api/v1/linked-accounts/riot/verify");
+    }
+
+    public static string RiotUnlinkPath()
+    {
+      return ("api/v1/linked-accounts/riot/unlink");
+    }
+
+    public static string LolStartPath()
+    {
+      return ("api/v1/linked-accounts/lol/start");
+    }
+
+    public static string LolVerifyPath()
+    {
+      return ("api/v1/linked-accounts/lol/verify");
+    }
+
+    public static string SteamLinkPath()
+    {
+      return ("api/v1/linked-accounts/steam/link");
+    }
+
+    public static string SteamUnlinkPath()
+    {
+      return ("api/v1/linked-accounts/steam/unlink");
+    }
+
+    public static string LobbyJoinPath()
+    {
+      return ("api/v1/lobbies/join");
+    }
+
+    public static string LobbyLeavePath()
+    {
+      return ("api/v1/lobbies/leave");
+    }
+
+    public static string LobbyBansPath()
+    {
+      return ("api/v1/lobbies/bans");
+    }
+
+    public static string LobbyCodePath()
+    {
+      return ("api/v1/lobbies/code");
+    }
+
+    public static string LobbyKickPath()
+    {
+      return ("api/v1/lobbies/kick");
+    }
+
+    public static string LobbyBanPath()
+    {
+      return ("api/v1/lobbies/ban");
+    }
+
+    public static string LobbyUnbanPath()
+    {
+      return ("api/v1/lobbies/unban");
+    }
+
+    public static string LobbyTransferPath()
+    {
+      return ("api/v1/lobbies/transfer");
+    }
   }
 }
