@@ -151,7 +151,7 @@ namespace Nordevio.Client.Controls
             Refresh();
         }
 
-        private void OnLoaded(object? sender, RoutedEventArgs e) { if (TryFindResource(StringTable.TextAt13080()) is Style style && !RegionList.Resources.Contains(typeof(System.Windows.Forms.ScrollBar))) RegionList.Resources.Add(typeof(System.Windows.Forms.ScrollBar), style); UpdateVisualState(); }
+        private void OnLoaded(object? sender, RoutedEventArgs e) { if (TryFindResource(StringTable.TextAt13080()) is Style style && !RegionList.Resources.Contains(typeof(System.Windows.Controls.Primitives.ScrollBar))) RegionList.Resources.Add(typeof(System.Windows.Controls.Primitives.ScrollBar), style); UpdateVisualState(); }
         private bool MatchesAutoRegion(RouteEntry server) => string.Equals(GetCountryName(server), autoRegion, StringComparison.OrdinalIgnoreCase);
         internal static string FormatMinLatency(IEnumerable<RouteEntry> servers) { var min = servers.Where(s => s.HasDeepTestResult && s.LatencyMs.HasValue).Select(s => s.LatencyMs!.Value).DefaultIfEmpty(-1).Min(); return min < 0 ? string.Empty : min + StringTable.TextAt12666(); }
         internal static string FormatServerCount(int count) => Localizer.IsPersian ? count + StringTable.RQ() : count == 1 ? StringTable.Rp() : count + StringTable.RP();
