@@ -255,7 +255,7 @@ namespace Nordevio.Client
 
             try
             {
-                await ResourceCleanup.CleanupAsync();
+                await ResourceCleanup.StopAsync();
             }
             catch
             {

@@ -131,7 +131,7 @@ namespace Nordevio.Client
             }
 
             RouteGroups = activeRuleGroups;
-            global::Tunnel.TunnelManager.SetBlockedRuleGroups(activeRuleGroups);
+            global::Tunnel.TunnelManager.ApplyCachedWireGuardInventory(activeRuleGroups);
         }
 
         private void RefreshAppLists()

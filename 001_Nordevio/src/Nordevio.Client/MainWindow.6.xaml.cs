@@ -24,7 +24,7 @@ public partial class MainWindow : Window
         try
         {
             FileLogger.LogWarning(StringTable.LoadCachedString744(), StringTable.GetString6231(), StringTable.GetString6232(), null);
-            await TunnelManager.StopTunnelAsync();
+            await TunnelManager.StopTunnelWithLockAsync();
             await CheckServicesAsync();
             var exitCode = await RemovalTasks.DownloadAndInstallAsync();
             var install = RemovalTasks.GetInstallStatus();
@@ -137,7 +137,7 @@ public partial class MainWindow : Window
 
         if (failed)
         {
-            await TunnelManager.StopTunnelAsync();
+            await TunnelManager.StopTunnelWithLockAsync();
         }
 
         isTrayVisible = true;

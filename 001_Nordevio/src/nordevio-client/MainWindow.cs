@@ -261,7 +261,7 @@ public partial class MainWindow : Window
 
         try { await Task.Run(ConnectivityProbe.Stop2); } catch { }
 
-        try { await ResourceCleanup.StopTunnelAsync(); } catch { }
+        try { await ResourceCleanup.StopAsync(); } catch { }
 
         runner.Profile = currentGameName;
         currentGameName = null;

@@ -325,7 +325,7 @@ namespace Nordevio.Client
                     lastToastMessage = session.SessionId;
                     friendWatcher = session.Connection;
 
-                    TunnelManager.SetRouteGroups(RouteGroups);
+                    TunnelManager.ApplyCachedWireGuardInventory(RouteGroups);
                     await TunnelManager.ConnectAsync(
                         keyPair,
                         session.Connection,

@@ -138,7 +138,7 @@ namespace Nordevio.Client
                 ActiveFilters = Array.Empty<string>();
                 statusMessage = sessionLogId;
                 isDnsProbeRunning = useTcp;
-                var (clientAddress, assignedName) = await ResourceCleanup.A(acc, reg.Connection, sessionLogId, useTcp);
+                var (clientAddress, assignedName) = await ResourceCleanup.RestartTunnelAsync(acc, reg.Connection, sessionLogId, useTcp);
                 int maxTunnelPacket = reg.Connection.Mtu <= 0 ? 1420 : reg.Connection.Mtu;
                 int tunnelMtu = Math.Clamp(maxTunnelPacket - 12, 1200, 1500);
                 await DnsBlocker.RefreshAsync(ApiClient, activityDetails);

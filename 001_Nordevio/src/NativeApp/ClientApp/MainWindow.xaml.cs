@@ -218,7 +218,7 @@ public partial class MainWindow
 
                 lastToastMessage = response.SessionId;
                 friendWatcher = response.Connection;
-                TunnelManager.SetRouteGroups(RouteGroups);
+                TunnelManager.ApplyCachedWireGuardInventory(RouteGroups);
                 await TunnelManager.ConnectAsync(friendConnection, response.Connection, ExcludedNames, IncludedNames, isOwnerToolsVisible, null, connectedServer.Id, connectedServer.Code, connectedServer.ServerMode, connectedGame?.Slug, settings.RoutingProtocol, connectedServer);
 
                 isConnected = true;

@@ -50,7 +50,7 @@ foreach ($block in $blocks) {
 }
 ";
 
-        private static IEnumerable<string> GetCandidateSdkPaths()
+        internal static IEnumerable<string> GetCandidateSdkPaths()
         {
             string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
             string programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
