@@ -141,10 +141,10 @@ namespace Nordevio.Client
                 {
                     var server = dnsServers[index];
                     DnsUpdatedText.Text = $"Testing {server.Name}... {index + 1}/{serverCount}";
-                    var placeholder = new ProbeResult(server.Name, server.Host, server.Note, double.NaN, 0) { Rank = index + 1 };
+                    var placeholder = new ProbeResult(server.Name, server.Primary, server.Secondary, double.NaN, 0) { Rank = index + 1 };
                     ServiceEvents.Add(placeholder);
                     ((ItemsControl)DnsResultsList).ItemsSource = ServiceEvents.Select((result, i) => { result.Rank = i + 1; return result; }).ToList();
-                    var result = await DnsResolverFinder.ProbeServer(server.Name, server.Host, server.Note, default);
+                    var result = await DnsResolverFinder.ProbeServer(server.Name, server.Primary, server.Secondary, default);
                     ServiceEvents[ServiceEvents.Count - 1] = result;
                     RunDnsBenchmark();
                 }

@@ -142,6 +142,7 @@ text.Append(StringTable.AveragePrefix()).Append(ToPersianDigits(average.GetValue
 }
 return StringTable.LinePrefix() + text.ToString() + StringTable.LineSuffix();
 }
+private static ServerStats ToServerStats(EndpointStat endpoint) => new ServerStats { Label = endpoint.Label, Sent = endpoint.Sent, Received = endpoint.Received, LossPercent = endpoint.Sent > 0 ? (endpoint.Sent - endpoint.Received) * 100d / endpoint.Sent : 0d, AverageMs = endpoint.Received > 0 ? endpoint.TotalMs / endpoint.Received : null };
 private async Task ScanServersAsync(DiagnosticCheck check)
 {
 List<RouteEntry> servers = context.GetServers().ToList();
@@ -173,7 +174,7 @@ groups = new List<HostGroup>();
 }
 check.Detail = StringTable.ServerProbeText();
 check.Progress = 0.0;
-List<ServerStats> stats = await NetworkCheck.ProbeHostGroupsAsync(groups, (int done, IReadOnlyList<ServerStats> partial) => { check.Progress = done * 50.0 / 8.0; check.Detail = StringTable.ServerProgressPrefix() + FormatServers(partial); }, cancellation.Token);
+List<ServerStats> stats = (await NetworkCheck.ProbeHostGroupsAsync(groups, (int done, IReadOnlyList<EndpointStat> partial) => { check.Progress = done * 50.0 / 8.0; check.Detail = StringTable.ServerProgressPrefix() + FormatServers(partial.Select(ToServerStats).ToList()); }, cancellation.Token)).Select(ToServerStats).ToList();
 List<ServerStats> responding = stats.Where(static server => server.Received > 0).ToList();
 double maxLoss = responding.Count != 0 ? responding.Max(static server => server.LossPercent) : 0d;
 string summary = FormatServers(stats);
@@ -193,7 +194,9 @@ check.Progress = 50.0;
 check.Detail = summary + StringTable.RouteCheckText();
 try
 {
-outcome = await NetworkCheck.RouteServersAsync(context.Api, context.AccessToken, servers).WaitAsync(TimeSpan.FromSeconds(75.0), cancellation.Token);
+RouteProbeOutcome route = await NetworkCheck.RouteServersAsync(context.Api, context.AccessToken, servers).WaitAsync(TimeSpan.FromSeconds(75.0), cancellation.Token);
+outcome = route switch { RouteProbeOutcome.Reachable => ProbeOutcome.Reachable, RouteProbeOutcome.Unreachable => ProbeOutcome.Blocked, _ => null };
+if (route == RouteProbeOutcome.WireSockUnavailable) skipReason = StringTable.InstallationWarningReason();
 }catch(TimeoutException)
 {
 FileLogger.LogWarning(StringTable.LoadCachedString761(), StringTable.RouteTimeoutLog(), null, null);

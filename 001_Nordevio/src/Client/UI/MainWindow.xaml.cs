@@ -125,7 +125,7 @@ private void BeginConnectionSession(RouteEntry server)
     connectedSince = DateTime.UtcNow;
     if (!isDownloadMode)
     {
-        TrafficMonitor.Restart(null);
+        TrafficMonitor.Start(null);
     }
     isStreakSaved = false;
     ReferralExpiry = DateTime.MinValue;

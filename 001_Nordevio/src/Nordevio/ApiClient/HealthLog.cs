@@ -236,7 +236,7 @@ public static class HealthLog
 
     private static string Num(double value) => value.ToString("0.###", CultureInfo.InvariantCulture);
     private static string NullableNum(long? value) => value?.ToString(CultureInfo.InvariantCulture) ?? string.Empty;
-    private static string Text(string? value) => new((value ?? string.Empty).Where(c => char.IsLetterOrDigit(c) || c is '-' or '_').Take(64).ToArray());
+    private static string Text(string? value) => new((value ?? string.Empty).Where(c => char.IsLetterOrDigit(c) || c is '-' or '_' or ' ').Take(64).ToArray());
 
     private static void Prune(DateTimeOffset now)
     {

@@ -94,7 +94,7 @@ internal static class HostResolver {
         }
     }
 
-    private static byte[] Query(string host, ushort id) {
+    internal static byte[] Query(string host, ushort id) {
         var packet = new List<byte> { (byte)(id >> 8), (byte)id, 0x01, 0x00, 0, 1, 0, 0, 0, 0, 0, 0 };
         foreach (var label in host.TrimEnd('.').Split('.')) {
             var value = Encoding.ASCII.GetBytes(label);
@@ -105,7 +105,7 @@ internal static class HostResolver {
         return [.. packet];
     }
 
-    private static IPAddress[]? ParseA(byte[] packet, int length, ushort id) {
+    internal static IPAddress[]? ParseA(byte[] packet, int length, ushort id) {
         if ((packet[0] << 8 | packet[1]) != id || (packet[2] & 0x80) == 0) return null;
         if ((packet[3] & 0x0f) != 0) return [];
         int questions = packet[4] << 8 | packet[5], answers = packet[6] << 8 | packet[7], offset = 12;

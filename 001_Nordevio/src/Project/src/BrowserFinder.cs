@@ -222,7 +222,7 @@ public static class BrowserFinder
         if (IndexReady) return indexDirs;
         lock (indexLock)
             if (indexBuildTask == null || indexBuildTask.IsCompleted)
-                indexBuildTask = Task.Run(BuildIndex);
+                indexBuildTask = Task.Run(() => BuildIndex());
         if (indexDirs != null)
             return indexDirs;
         try { indexBuildTask.Wait(TimeSpan.FromSeconds(3), ct); }
@@ -231,13 +231,13 @@ public static class BrowserFinder
         return indexDirs;
     }
 
-    private static void BuildIndex()
+    internal static void BuildIndex(string? steamRoot = null)
     {
         try
         {
             var sw = Stopwatch.StartNew();
             var result = new List<BrowserCandidate>();
-            foreach (string root in RegistrySearchRoots())
+            foreach (string root in RegistrySearchRoots(steamRoot))
             {
                 if (sw.Elapsed > IndexBuildBudget) break;
                 var exeDirs = SearchRegisteredExes(root, CancellationToken.None);
@@ -337,9 +337,9 @@ public static class BrowserFinder
         return paths;
     }
 
-    private static IEnumerable<string> RegistrySearchRoots()
+    private static IEnumerable<string> RegistrySearchRoots(string? steamRoot)
     {
-        foreach (string library in SteamLibraryDirs())
+        foreach (string library in SteamLibraryDirs(steamRoot))
         {
             string common = Path.Combine(library, StringTable.aXf(), StringTable.rs());
             IEnumerable<string> games;
@@ -350,14 +350,13 @@ public static class BrowserFinder
         foreach (var root in InstallRoots()) yield return root;
     }
 
-    private static IEnumerable<string> SteamLibraryDirs()
+    private static IEnumerable<string> SteamLibraryDirs(string? root)
     {
         var list = new List<string>();
-        string? root = null;
         try
         {
             using var key = Registry.CurrentUser.OpenSubKey(StringTable.aXe());
-            root = (key?.GetValue(StringTable.aXF()) as string)?.Replace('/', '\\');
+            root ??= (key?.GetValue(StringTable.aXF()) as string)?.Replace('/', '\\');
         }
         catch { }
         if (string.IsNullOrEmpty(root) || !Directory.Exists(root)) return list;

@@ -7,9 +7,9 @@ namespace App.Multimedia
     /// </summary>
     public sealed record class ProbeResult(string Name, string Primary, string Secondary, double AverageMs, int Successes)
     {
-        public int Rank { get; init; }
+        public int Rank { get; set; }
 
-        public bool IsFastest { get; init; }
+        public bool IsFastest { get; set; }
 
         public string AddressDisplay => Primary + StringTable.TextAt12545() + Secondary;
 

@@ -495,7 +495,7 @@ namespace Nordevio.Client
 
             internal ProbeResult WithRank(ProbeResult result, int index)
             {
-                var ranked = result.Clone();
+                var ranked = result with { };
                 ranked.Rank = index + 1;
                 ranked.IsFastest = false;
                 return ranked;

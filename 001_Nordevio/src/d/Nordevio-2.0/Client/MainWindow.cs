@@ -191,11 +191,11 @@ namespace Nordevio.Client
 
                 if (!isDownloadMode && TrafficMonitor.IsActive)
                 {
-                    TrafficMonitor.Add(new LatencyRecord(DateTimeOffset.UtcNow, updater.TunnelPing, directPing, DateTime.UtcNow < ReferralExpiry, gatewayPing));
+                    TrafficMonitor.AddConnectionSample(new LatencyRecord(DateTimeOffset.UtcNow, updater.TunnelPing, directPing, DateTime.UtcNow < ReferralExpiry, gatewayPing));
                 }
                 if (!isDownloadMode && TrafficMonitor.IsActive && updater.TunnelPing.HasValue && updater.Ping > 0d)
                 {
-                    TrafficMonitor.Add(new ProbeRecord(DateTimeOffset.UtcNow, updater.Ping, updater.Jitter2, updater.Loss2, true));
+                    TrafficMonitor.AddLatencySample(new ProbeRecord(DateTimeOffset.UtcNow, updater.Ping, updater.Jitter2, updater.Loss2, true));
                 }
                 if (!context.UseFallback)
                 {
@@ -241,7 +241,7 @@ namespace Nordevio.Client
                         bestStreak = counters;
                         if (counters.PhysicalAdapterFound && !isDownloadMode)
                         {
-                            TrafficMonitor.Add(counters.GatewayRttMs);
+                            TrafficMonitor.AddRttSample(counters.GatewayRttMs);
                         }
                     }
                     if (counters != null && counters.PhysicalAdapterFound)
