@@ -186,7 +186,7 @@ namespace Nordevio.Client
                 try
                 {
                     int mode = target.TargetKey.StartsWith(StringTable.dn(), StringComparison.OrdinalIgnoreCase) ? 1 : 0;
-                    flag2 = await global::App.Multimedia.TunnelManager.ConnectAsync(this.ApiClient, this.activityDetails, this.settings, readOnlyList, target.ExitId, default(CancellationToken), target.RelayIds, target.TargetKey, mode, target.TargetName);
+                    flag2 = await global::Tunnel.TunnelManager.ConnectAsync(this.ApiClient, this.activityDetails, this.settings, readOnlyList, target.ExitId, default(CancellationToken), target.RelayIds, target.TargetKey, mode, target.TargetName);
                 }
                 catch (Exception ex)
                 {

@@ -20,7 +20,7 @@ using Resources;
 
 namespace Tunnel;
 
-public static class TunnelManager
+public static partial class TunnelManager
 {
     private const string ProbeHelperFileName = "NordevioProbeHelper.exe";
     private const long UdpFailureMemoryMs = 600000L;
