@@ -177,7 +177,7 @@ internal sealed class DnsCacheMonitor : IDisposable
 
     public bool TryMatchResponse(byte[] packet)
     {
-        if (!UdpDnsPacket.TryParseUdpReply(packet, out ushort txid, out ushort remotePortNbo, out IPAddress source)
+        if (!UdpDnsPacket.TryParseUdpReply(packet, out ushort remotePortNbo, out ushort txid, out IPAddress source)
             || !source.Equals(ResolverAddress))
             return false;
         if (!_inflight.TryRemove((txid, remotePortNbo), out var query)) return false;

@@ -42,7 +42,7 @@ internal sealed class WinDivertInterceptor : IDriver, IDisposable
     [DllImport(Dll, SetLastError = true)]
     private static extern bool WinDivertHelperCalcChecksums(byte[] buf, uint len, ref WinDivertAddress addr, ulong flags);
 
-    public string Name => Localizer.t("L_NET_MODE_AUTO");
+    public string Name => ApiClient.Localizer.Translate("Auto");
     public long Captured => Interlocked.Read(ref _captured);
     public long Reinjected => Interlocked.Read(ref _reinjected);
     public long Injected => Interlocked.Read(ref _injected);
