@@ -120,7 +120,7 @@ namespace Nordevio.Client
             try
             {
                 FileLogger.LogWarning(StringTable.TextAt11475(), StringTable.BGk(), $"{StringTable.BGL()}{CurrentTitle}{StringTable.pG()}{server.Id}{StringTable.BCT()}{server.Code}", null);
-                var acc = await AuthService.A();
+                var acc = await AuthService.GenerateKeyPairAsync();
                 var reg = await ApiClient.A(activityDetails, server.Id, acc.PublicKey, true, null, default, StringTable.TextAt11475());
                 currentGameName = reg.SessionId;
                 if (appsInTunnelCount > 0)
@@ -138,7 +138,7 @@ namespace Nordevio.Client
                 ActiveFilters = Array.Empty<string>();
                 statusMessage = sessionLogId;
                 isDnsProbeRunning = useTcp;
-                var (clientAddress, assignedName) = await ResourceCleanup.A(acc, reg.Connection, sessionLogId, useTcp);
+                var (clientAddress, assignedName) = await ResourceCleanup.RestartTunnelAsync(acc, reg.Connection, sessionLogId, useTcp);
                 int maxTunnelPacket = reg.Connection.Mtu <= 0 ? 1420 : reg.Connection.Mtu;
                 int tunnelMtu = Math.Clamp(maxTunnelPacket - 12, 1200, 1500);
                 await DnsBlocker.RefreshAsync(ApiClient, activityDetails);
