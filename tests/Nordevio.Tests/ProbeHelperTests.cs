@@ -8,11 +8,11 @@ namespace Nordevio.Tests;
 
 public class ProbeHelperTests
 {
-    static Process StartHelper()
+    internal static Process StartHelper(params string[] args)
     {
         var dll = Path.Combine(AppContext.BaseDirectory, "NordevioProbeHelper.dll");
         var host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet";
-        var info = new ProcessStartInfo(host, $"\"{dll}\"")
+        var info = new ProcessStartInfo(host, $"\"{dll}\" " + string.Join(" ", args))
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,

@@ -1,6 +1,10 @@
+using System.Buffers.Binary;
+using System.IO.MemoryMappedFiles;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Text;
+using Nordevio.ProbeHelper;
 using Tunnel;
 using Xunit;
 
@@ -50,5 +54,136 @@ public class RelayTests
         Assert.Equal(3, receiver.PayloadsAccepted);
         Assert.Equal(4, receiver.PacketsDropped);
         Assert.Equal(0, receiver.PacketsForeign);
+    }
+
+    static (TcpListener Listener, List<int> Peers) StartEcho()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var peers = new List<int>();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                var client = await listener.AcceptTcpClientAsync();
+                lock (peers) peers.Add(((IPEndPoint)client.Client.RemoteEndPoint!).Port);
+                _ = client.GetStream().CopyToAsync(client.GetStream());
+            }
+        });
+        return (listener, peers);
+    }
+
+    static async Task<string> ReadAsync(Stream stream, int max = 4096)
+    {
+        var buffer = new byte[max];
+        int n = await stream.ReadAsync(buffer).AsTask().WaitAsync(TimeSpan.FromSeconds(10));
+        return Encoding.ASCII.GetString(buffer, 0, n);
+    }
+
+    [Fact]
+    public async Task Relay_carries_a_connection_to_the_port_its_nat_entry_names_and_drops_one_without_entry()
+    {
+        var (upstream, peers) = StartEcho();
+        using var table = MemoryMappedFile.CreateNew(null, 65536 * 2);
+        using var nat = table.CreateViewAccessor();
+        var relay = new RelayProxy(nat);
+        relay.Start();
+        try
+        {
+            using var app = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            app.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+            nat.Write(((IPEndPoint)app.LocalEndPoint!).Port * 2L, (ushort)((IPEndPoint)upstream.LocalEndpoint).Port);
+            await app.ConnectAsync(IPAddress.Loopback, relay.Port);
+            using var stream = new NetworkStream(app);
+            await stream.WriteAsync(Encoding.ASCII.GetBytes("ping"));
+            Assert.Equal("ping", await ReadAsync(stream));
+            Assert.InRange(Assert.Single(peers), RelayProxy.PortPoolStart, RelayProxy.PortPoolEnd);
+
+            using var stray = new TcpClient();
+            await stray.ConnectAsync(IPAddress.Loopback, relay.Port);
+            Assert.Equal("", await ReadAsync(stray.GetStream()));
+            Assert.Single(peers);
+        }
+        finally
+        {
+            relay.Stop();
+            upstream.Stop();
+        }
+    }
+
+    [Fact]
+    public async Task Site_proxy_serves_its_pac_carries_a_listed_domain_and_refuses_another()
+    {
+        var (upstream, _) = StartEcho();
+        int echoPort = ((IPEndPoint)upstream.LocalEndpoint).Port;
+        using var helper = ProbeHelperTests.StartHelper("--site", "localhost");
+        try
+        {
+            var line = await helper.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.StartsWith("PORT ", line);
+            int port = int.Parse(line![5..]);
+
+            async Task<(NetworkStream Stream, string Reply)> AskAsync(string request)
+            {
+                var client = new TcpClient();
+                await client.ConnectAsync(IPAddress.Loopback, port);
+                var stream = client.GetStream();
+                await stream.WriteAsync(Encoding.ASCII.GetBytes(request));
+                return (stream, await ReadAsync(stream));
+            }
+
+            var (_, pac) = await AskAsync("GET /nordevio.pac HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+            Assert.StartsWith("HTTP/1.1 200", pac);
+            Assert.Contains("\"localhost\"", pac);
+            Assert.Contains($"return \"PROXY 127.0.0.1:{port}; DIRECT\"", pac);
+            Assert.Contains($"return \"{PacServer.FallbackRoute()}\"", pac);
+
+            var (tunnel, established) = await AskAsync($"CONNECT localhost:{echoPort} HTTP/1.1\r\n\r\n");
+            Assert.StartsWith("HTTP/1.1 200", established);
+            await tunnel.WriteAsync(Encoding.ASCII.GetBytes("through"));
+            Assert.Equal("through", await ReadAsync(tunnel));
+
+            var (_, refused) = await AskAsync($"CONNECT 127.0.0.1:{echoPort} HTTP/1.1\r\n\r\n");
+            Assert.StartsWith("HTTP/1.1 403", refused);
+        }
+        finally
+        {
+            helper.Kill();
+            upstream.Stop();
+        }
+    }
+
+    [Fact]
+    public async Task Tunnel_relay_carries_a_datagram_over_framed_tcp_and_back()
+    {
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        _ = Task.Run(async () =>
+        {
+            using var tcp = await server.AcceptTcpClientAsync();
+            var stream = tcp.GetStream();
+            var head = new byte[2];
+            while (true)
+            {
+                await stream.ReadExactlyAsync(head);
+                var frame = new byte[2 + BinaryPrimitives.ReadUInt16BigEndian(head)];
+                head.CopyTo(frame, 0);
+                await stream.ReadExactlyAsync(frame.AsMemory(2));
+                if (frame.Length > 2) await stream.WriteAsync(frame);
+            }
+        });
+        var local = TunnelRelay.StartRelay("relay-test", (IPEndPoint)server.LocalEndpoint);
+        try
+        {
+            using var game = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            await game.SendAsync(Encoding.ASCII.GetBytes("datagram"), local!);
+            var back = await game.ReceiveAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal("datagram", Encoding.ASCII.GetString(back.Buffer));
+        }
+        finally
+        {
+            TunnelRelay.Stop();
+            server.Stop();
+        }
     }
 }

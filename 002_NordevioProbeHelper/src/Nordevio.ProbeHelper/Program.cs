@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.MemoryMappedFiles;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -14,6 +15,8 @@ namespace Nordevio.ProbeHelper;
 /// Вспомогательный процесс клиента. Без аргументов: цикл проб — по строке
 /// «host:port» на stdin, UDP-эхо с nonce, одна строка ответа на stdout
 /// («OK &lt;ms&gt;» или «FAIL &lt;причина&gt;»). Конец stdin завершает процесс.
+/// «--relay &lt;имя таблицы NAT&gt;» (NatRelay) и «--site домен...» (ProxyController): поднимают RelayProxy или SiteProxy,
+/// пишут одну строку «PORT n» и работают, пока клиент не завершит процесс.
 /// </summary>
 internal static class Program
 {
@@ -21,6 +24,25 @@ internal static class Program
 
     private static async Task<int> Main(string[] args)
     {
+        if (args.Length > 0 && args[0] is "--relay" or "--site")
+        {
+            int port;
+            if (args[0] == "--relay")
+            {
+                var relay = new RelayProxy(MemoryMappedFile.OpenExisting(args[1]).CreateViewAccessor());
+                relay.Start();
+                port = relay.Port;
+            }
+            else
+            {
+                var site = new SiteProxy(args.Skip(1));
+                site.Start();
+                port = site.Port;
+            }
+            Console.Out.WriteLine("PORT " + port);
+            Console.Out.Flush();
+            await Task.Delay(Timeout.Infinite);
+        }
         using var input = new StreamReader(Console.OpenStandardInput(), Encoding.ASCII);
         using var output = new StreamWriter(Console.OpenStandardOutput(), Encoding.ASCII) { AutoFlush = true };
         string? line;
