@@ -123,16 +123,16 @@ public class RelayTests
             Assert.StartsWith("PORT ", line);
             int port = int.Parse(line![5..]);
 
-            async Task<(NetworkStream Stream, string Reply)> AskAsync(string request)
+            async Task<(NetworkStream Stream, string Reply)> AskAsync(string request, bool toEnd = false)
             {
                 var client = new TcpClient();
                 await client.ConnectAsync(IPAddress.Loopback, port);
                 var stream = client.GetStream();
                 await stream.WriteAsync(Encoding.ASCII.GetBytes(request));
-                return (stream, await ReadAsync(stream));
+                return (stream, toEnd ? await new StreamReader(stream).ReadToEndAsync() : await ReadAsync(stream));
             }
 
-            var (_, pac) = await AskAsync("GET /nordevio.pac HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+            var (_, pac) = await AskAsync("GET /nordevio.pac HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n", true);
             Assert.StartsWith("HTTP/1.1 200", pac);
             Assert.Contains("\"localhost\"", pac);
             Assert.Contains($"return \"PROXY 127.0.0.1:{port}; DIRECT\"", pac);

@@ -61,7 +61,7 @@ public sealed partial class ApiClient2
     }
   }
 
-  private async Task<(BlockerSettings? result, string? etag)> GetUpdatesAsync(
+  internal async Task<(BlockerSettings? result, string? etag)> GetUpdatesAsync(
     string? path,
     string? etag,
     CancellationToken cancellationToken)

@@ -17,6 +17,8 @@ public sealed class AccountsResult
 
 public sealed class BlockerSettings
 {
+    [JsonPropertyName("domains")]
+    public List<string> Domains { get; set; } = new();
 }
 
 public sealed class ConnectionTokenResponse
