@@ -6,6 +6,7 @@ using System.Windows;
 using ApiClient;
 using App.Multimedia;
 using Resources;
+using Tunnel;
 
 namespace Nordevio.Client
 {
@@ -59,6 +60,8 @@ namespace Nordevio.Client
             }
         }
 
+        private bool isGraphVisible;
+
         private async void UpdateRichPresence()
         {
             if (!discordConnected || isGraphVisible) return;
@@ -68,7 +71,7 @@ namespace Nordevio.Client
             {
                 if (settings.DiscordStatus && discordConnected)
                 {
-                    double? latency = await ProbePingAsync();
+                    double? latency = await GetLowestPingAsync();
                     if (latency.HasValue) PresenceClient.UpdateProgressAsync(latency.Value);
                 }
 
@@ -120,7 +123,7 @@ namespace Nordevio.Client
                     }
 
                     if (settings.AutoReconnect)
-                        await RefreshStateAsync();
+                        await RestartSessionAsync();
                     else
                         await CheckServicesAsync();
                 }

@@ -15,25 +15,6 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
-        private async void LogoutButton_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                await SessionClient.LogoutAsync();
-            }
-            catch
-            {
-            }
-
-            SessionClient.SetAccountToken(null);
-            settings.LoginToken = null;
-            settings.LoggedInUsername = null;
-            settings.SubscriptionExpiresUtc = null;
-            settings.SubscriptionActive = false;
-            settings.SubscriptionTrialActive = false;
-            StatusText.Text = StringTable.BR();
-        }
-
         private void RefreshWireSockStatus()
         {
             global::Tunnel.SdkStatus status = global::Tunnel.RemovalTasks.GetInstallStatus();
@@ -63,25 +44,14 @@ namespace Nordevio.Client
             WireSockStatusDetailText.Text = StringTable.oW();
             WireSockStatusDot.Fill = global::ApiModels.ThemeBrushes.Warning;
 
-            Dispatcher.BeginInvoke(new Action(CheckSdkInstallation));
+            Dispatcher.BeginInvoke(new Action(RefreshWireSockStatus));
         }
 
-        private async void ReinstallWireSockButton_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                StatusText.Text = StringTable.oY();
+        private bool isRewardsLoaded;
 
-                var installResult = await global::Tunnel.RemovalTasks.DownloadAndInstallAsync();
-                StatusText.Text = installResult.Message;
-            }
-            catch (Exception x)
-            {
-                StatusText.Text = FormatExceptionChain(x);
-            }
+        private System.Windows.Forms.NotifyIcon? trayIcon;
 
-            RefreshWireSockStatus();
-        }
+        private TextBlock StatusText => ConnectStageText;
 
         private void ApplySettingsToUi()
         {
@@ -222,15 +192,9 @@ namespace Nordevio.Client
             }
         }
 
-        private async void SettingsCheckBox_Changed(object sender, RoutedEventArgs e)
+        private void SettingsCheckBox_Changed(object sender, RoutedEventArgs e)
         {
-            if (isRewardsLoaded)
-            {
-                return;
-            }
-
-            SaveSettingsFromUi();
-            await RefreshSubscriptionAsync();
+            OnSettingsChanged();
         }
 
         private static double ClampPacketLossPercent(double value)
@@ -267,7 +231,7 @@ namespace Nordevio.Client
             settings.AutoSwitchLossPercent = ClampPacketLossPercent(value);
             AutoSwitchLossTextBox.Text = settings.AutoSwitchLossPercent.ToString(StringTable.TextAt12665(), CultureInfo.InvariantCulture);
             SaveSettingsFromUi();
-            await RefreshSubscriptionAsync();
+            await SaveSettingsAsync();
         }
 
         private async void AutoSwitchModeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -278,7 +242,7 @@ namespace Nordevio.Client
             }
 
             SaveSettingsFromUi();
-            await RefreshSubscriptionAsync();
+            await SaveSettingsAsync();
         }
 
         private void UpdateTunnelMethodHint()
@@ -323,7 +287,7 @@ namespace Nordevio.Client
 
             SaveSettingsFromUi();
             UpdateTunnelMethodHint();
-            await RefreshSubscriptionAsync();
+            await SaveSettingsAsync();
         }
 
         private async void RoutingProtocolComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -334,16 +298,13 @@ namespace Nordevio.Client
             }
 
             SaveSettingsFromUi();
-            await RefreshSubscriptionAsync();
+            await SaveSettingsAsync();
         }
 
-        private async void RestoreDefaultsButton_Click(object sender, RoutedEventArgs e)
+        private void RestoreDefaultsButton_Click(object sender, RoutedEventArgs e)
         {
-            settings = new AppSettings();
-            ThemePalette.AccentHex = settings.AccentColor;
+            ResetSettingsButton_Click(sender, e);
             ApplyAccentColor(settings.AccentColor);
-            ApplySettingsToUi();
-            await RefreshSubscriptionAsync();
         }
 
         private async void AccentColorButton_Click(object sender, RoutedEventArgs e)
@@ -354,9 +315,8 @@ namespace Nordevio.Client
             }
 
             settings.AccentColor = hex;
-            ThemePalette.AccentHex = hex;
             ApplyAccentColor(hex);
-            await RefreshSubscriptionAsync();
+            await SaveSettingsAsync();
         }
 
         private void ApplyAccentColor(string hex)
@@ -430,6 +390,11 @@ namespace Nordevio.Client
 
             trayIcon.Visible = true;
             Hide();
+        }
+
+        private void OnRefreshTick(object? sender, EventArgs e)
+        {
+            RestoreWindow();
         }
 
         private void RestoreWindow()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -89,6 +90,31 @@ namespace Nordevio.Client
             await this.RefreshServersAsync();
         }
 
+        private async Task RefreshServersAsync()
+        {
+            await this.RefreshAccessStatusAsync();
+            await this.RefreshReferralInfoAsync();
+        }
+
+        private void RefreshAllowList()
+        {
+            this.RamAllowListBox.ItemsSource = this.settings.RamCleanerAllowList.ToList();
+        }
+
+        private void RefreshRamUsage()
+        {
+            Microsoft.VisualBasic.Devices.ComputerInfo memory = new Microsoft.VisualBasic.Devices.ComputerInfo();
+            double totalGb = memory.TotalPhysicalMemory / 1073741824.0;
+            double usedGb = totalGb - memory.AvailablePhysicalMemory / 1073741824.0;
+            double percent = totalGb > 0 ? Math.Clamp(usedGb / totalGb * 100.0, 0.0, 99.99) : 0.0;
+            double angle = percent * 3.6 * Math.PI / 180.0;
+            this.RamUsageArc.Data = System.Windows.Media.Geometry.Parse(string.Format(CultureInfo.InvariantCulture, "M60,0 A60,60 0 {0} 1 {1:0.##},{2:0.##}", percent > 50 ? 1 : 0, 60 + 60 * Math.Sin(angle), 60 - 60 * Math.Cos(angle)));
+            this.RamUsageProgress.Value = percent;
+            this.RamUsagePercentText.Text = percent.ToString("0", CultureInfo.InvariantCulture) + "%";
+            this.RamUsageText.Text = usedGb.ToString("0.0", CultureInfo.InvariantCulture) + " GB";
+            this.RamTotalText.Text = totalGb.ToString("0.0", CultureInfo.InvariantCulture) + " GB";
+        }
+
         private async Task ConfirmSaveProfilesAsync()
         {
             this.LastLoginTime = DateTime.UtcNow;
@@ -100,7 +126,7 @@ namespace Nordevio.Client
             }
         }
 
-        private async void OnAddAllowListFileClick(object sender, RoutedEventArgs e)
+        private async void RamAddAllowAppButton_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = StringTable.BHN();
@@ -121,7 +147,7 @@ namespace Nordevio.Client
             }
         }
 
-        private async void OnRamCleanClick(object sender, RoutedEventArgs e)
+        private async void RamCleanButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -136,7 +162,7 @@ namespace Nordevio.Client
             }
         }
 
-        private async void OnRemoveAllowListItemClick(object sender, RoutedEventArgs e)
+        private async void RamRemoveAllowAppButton_Click(object sender, RoutedEventArgs e)
         {
             string? selected = this.RamAllowListBox.SelectedItem as string;
             bool flag = selected is null;
@@ -171,7 +197,7 @@ namespace Nordevio.Client
             {
                 this.isClosingToTray = false;
             }
-            await this.RefreshStateAsync();
+            await this.RestartSessionAsync();
         }
 
         private async Task RefreshDeviceAsync(SavedSelection target)

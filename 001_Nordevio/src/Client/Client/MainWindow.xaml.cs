@@ -125,7 +125,7 @@ public partial class MainWindow : Window
         }
         RefreshVlanLobbyList();
     }
-    private async void ReinstallWireSockClick(object sender, RoutedEventArgs e)
+    private async void ReinstallWireSockButton_Click(object sender, RoutedEventArgs e)
     {
         try
         {

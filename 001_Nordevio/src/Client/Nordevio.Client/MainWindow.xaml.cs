@@ -377,7 +377,7 @@ namespace Nordevio.Client
 
                     if (settings.AutoReconnect)
                     {
-                        await RefreshStateAsync();
+                        await RestartSessionAsync();
                     }
                     else
                     {

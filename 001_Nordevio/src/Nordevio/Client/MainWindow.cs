@@ -10,6 +10,7 @@ using ApiClient;
 using ApiModels;
 using App.Multimedia;
 using Resources;
+using Tunnel;
 
 namespace Nordevio.Client;
 

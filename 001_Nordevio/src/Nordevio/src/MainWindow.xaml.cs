@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Threading;
 using ApiClient;
 using ApiModels;
@@ -20,7 +21,7 @@ using Forms = System.Windows.Forms;
 namespace Nordevio.Client;
 public partial class MainWindow : Window
 {
-    private async void HandlePcBoostToggle(object? sender, RoutedEventArgs e)
+    private async void PcTweakToggle_Changed(object? sender, RoutedEventArgs e)
     {
         if (isRewardsLoaded) return;
         if (sender is not CheckBox checkBox) return;
@@ -46,15 +47,15 @@ public partial class MainWindow : Window
             await TweakApplier.ApplyTweakAsync(bindings.Tweak, isChecked);
             bindings.Apply(isChecked);
             await SettingsStore.SaveAsync(settings);
-            PcBoostStatusText.Text = "PingBoost룳 is updated.";
+            PcBoostStatusText.Text = "PC Boost is updated.";
         }
         catch (Exception ex)
         {
-            MessageBoxHelper.Show(ex.Message, "PingurPingBoostPingBoostPingBoostPingBoostPingBoost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
+            MessageBoxHelper.Show(ex.Message, "PC Boost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
         }
     }
 
-    private async void HandleApplyRecommendedPcBoostClick(object sender, RoutedEventArgs e)
+    private async void PcHighPreset_Click(object sender, RoutedEventArgs e)
     {
         try
         {
@@ -75,17 +76,94 @@ public partial class MainWindow : Window
         }
         catch (Exception ex)
         {
-            MessageBoxHelper.Show(ex.Message, "PingurPingBoostPingBoostPingBoostPingBoostPingBoost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
+            MessageBoxHelper.Show(ex.Message, "PC Boost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
         }
     }
 
-    private async void HandleSwitchToLowPowerModeClick(object sender, RoutedEventArgs e)
+    private async void PcDefaultPreset_Click(object sender, RoutedEventArgs e)
     {
-        await TweakApplier.RestoreDefaultsAsync();
-        ResetOptimizationSettings();
-        ApplySettingsToUi();
-        await SettingsStore.SaveAsync(settings);
-        PcBoostStatusText.Text = "Low Power mode applied.";
+        try
+        {
+            await TweakApplier.RestoreDefaultsAsync();
+            ResetOptimizationSettings();
+            ApplySettingsToUi();
+            await SettingsStore.SaveAsync(settings);
+            PcBoostStatusText.Text = "Low Power mode applied.";
+        }
+        catch (Exception ex)
+        {
+            MessageBoxHelper.Show(ex.Message, "PC Boost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
+        }
+    }
+
+    private void SetReduceInputLag(bool value) => settings.ReduceInputLag = value;
+    private void SetReduceKeyboardInputTime(bool value) => settings.ReduceKeyboardInputTime = value;
+    private void SetDisablePerformanceCounters(bool value) => settings.DisablePerformanceCounters = value;
+    private void SetMaximumGamePerformance(bool value) => settings.MaximumGamePerformance = value;
+    private void SetMinimumBackgroundPriority(bool value) => settings.MinimumBackgroundPriority = value;
+    private void SetDisableNetworkPowerSaving(bool value) => settings.DisableNetworkPowerSaving = value;
+    private void SetDisableGameBarRecording(bool value) => settings.DisableGameBarRecording = value;
+    private void SetKeepAllCoresActive(bool value) => settings.KeepAllCoresActive = value;
+    private void SetDisableNtfsLastAccess(bool value) => settings.DisableNtfsLastAccess = value;
+    private void SetDisableSysMain(bool value) => settings.DisableSysMain = value;
+    private void SetDisableWindowsSearch(bool value) => settings.DisableWindowsSearch = value;
+    private void SetUltimatePerformanceMode(bool value) => settings.UltimatePerformanceMode = value;
+
+    private void ResetOptimizationSettings()
+    {
+        settings.PcBoostRecommendedEnabled = false;
+        settings.ReduceInputLag = settings.ReduceKeyboardInputTime = settings.DisablePerformanceCounters = settings.MaximumGamePerformance = false;
+        settings.MinimumBackgroundPriority = settings.DisableNetworkPowerSaving = settings.DisableGameBarRecording = settings.KeepAllCoresActive = false;
+        settings.DisableNtfsLastAccess = settings.DisableSysMain = settings.DisableWindowsSearch = settings.UltimatePerformanceMode = false;
+    }
+
+    private void ShowPcBoostPanel(FrameworkElement panel)
+    {
+        PcSystemPanel.Visibility = panel == PcSystemPanel ? Visibility.Visible : Visibility.Collapsed;
+        PcRamPanel.Visibility = panel == PcRamPanel ? Visibility.Visible : Visibility.Collapsed;
+        PcDnsPanel.Visibility = panel == PcDnsPanel ? Visibility.Visible : Visibility.Collapsed;
+    }
+
+    private void PcSystemTabButton_Click(object sender, RoutedEventArgs e)
+    {
+        ShowPcBoostPanel(PcSystemPanel);
+    }
+
+    private void PcRamTabButton_Click(object sender, RoutedEventArgs e)
+    {
+        ShowPcBoostPanel(PcRamPanel);
+        RefreshRamUsage();
+        RefreshAllowList();
+    }
+
+    private void PcDnsTabButton_Click(object sender, RoutedEventArgs e)
+    {
+        ShowPcBoostPanel(PcDnsPanel);
+        RefreshDnsCurrent();
+    }
+
+    private void DnsBenchmarkButton_Click(object sender, RoutedEventArgs e)
+    {
+        UpdateDnsServersAsync();
+    }
+
+    private async void DnsResetButton_Click(object sender, RoutedEventArgs e)
+    {
+        try
+        {
+            await DnsStatus.ResetAsync();
+            RefreshDnsCurrent();
+        }
+        catch (Exception ex)
+        {
+            MessageBoxHelper.Show(ex.Message, StringTable.ErrorTitle(), MessageBoxButton.OK, MessageBoxImage.Error, null);
+        }
+    }
+
+    private void DnsResultsList_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
+    {
+        PcBoostPage.ScrollToVerticalOffset(PcBoostPage.VerticalOffset - e.Delta);
+        e.Handled = true;
     }
 
     private async Task<RouteEntry?> FindAutoSwitchTargetAsync(RouteEntry current)
@@ -131,7 +209,7 @@ public partial class MainWindow : Window
         double? best = null;
         if (names.Count == 0)
         {
-            foreach (TunnelManager.PathSample sample in await GetPathSamplesAsync(null))
+            foreach (TunnelManager.PathSample sample in await ProbePathsAsync(null))
             {
                 if (sample.Ms.HasValue && (!best.HasValue || sample.Ms < best))
                 {
@@ -142,7 +220,7 @@ public partial class MainWindow : Window
         }
         foreach (string name in names)
         {
-            foreach (TunnelManager.PathSample sample in await GetPathSamplesAsync(name))
+            foreach (TunnelManager.PathSample sample in await ProbePathsAsync(name))
             {
                 if (sample.Ms.HasValue && (!best.HasValue || sample.Ms < best))
                 {

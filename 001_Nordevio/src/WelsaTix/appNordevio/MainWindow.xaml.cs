@@ -44,7 +44,7 @@ public partial class MainWindow : Window
         FileLogger.LogWarning(StringTable.asv(), StringTable.Bfh(), null, null);
         ReloadProfileAsync(true);
         RefreshWireSockStatus();
-        await RefreshSubscriptionAsync();
+        await SaveSettingsAsync();
         await RefreshStatisticsAsync();
         FileLogger.LogWarning(StringTable.asv(), StringTable.BfI(), null, null);
         AuthShell.Visibility = Visibility.Collapsed;
@@ -139,27 +139,6 @@ public partial class MainWindow : Window
         }
 
         await RunStartupAsync();
-    }
-
-    private async void AutoSwitchLossTextBox_LostFocus(object sender, RoutedEventArgs e)
-    {
-        if (isRewardsLoaded)
-        {
-            return;
-        }
-
-        var lossPercent = ClampPacketLossPercent(
-            double.TryParse(AutoSwitchLossTextBox.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var parsed)
-                ? parsed
-                : settings.AutoSwitchLossPercent);
-        AutoSwitchLossTextBox.Text = lossPercent.ToString(StringTable.TextAt12665(), CultureInfo.InvariantCulture);
-        if (Math.Abs(lossPercent - settings.AutoSwitchLossPercent) < 0.01)
-        {
-            return;
-        }
-
-        settings.AutoSwitchLossPercent = lossPercent;
-        await SettingsStore.SaveAsync(settings);
     }
 
     private async void ConnectedDisconnectButton_Click(object sender, RoutedEventArgs e)

@@ -243,7 +243,7 @@ public partial class MainWindow : Window
         PcTweakToggle_Changed(sender, e);
     }
 
-    private async void AutoRamCleanCheckBox_Changed(object sender, RoutedEventArgs e)
+    private async void PcBoostSettings_Changed(object sender, RoutedEventArgs e)
     {
         if (isRewardsLoaded)
         {
