@@ -263,6 +263,36 @@ namespace Nordevio.Client
         private DateTime LastCheckTime = DateTime.MinValue;
         private readonly Queue<DateTime> RequestTimestamps = new();
         private readonly Dictionary<string, DateTime> CooldownByKey = new();
+        private AuthResponse? vlanApi;
+        private bool isElevated;
+        private bool isFirstRun;
+        private bool isVlanOwner;
+        private bool settingsLoaded;
+        private string? shopCategory;
+        private UserProfile? rewardsApi;
+        private string? networkLabel;
+        private bool isConnected;
+        private bool isConnectButtonActive;
+        private int connectProgress;
+        private bool dashboardPending;
+        private bool isQuestsLoaded;
+        private bool isBalanceLoaded;
+        private bool isBanListOpen;
+        private bool isCoinsRefreshing;
+        private bool isSubmitting;
+        private bool isSearchResultsVisible;
+        private bool isShopOpen;
+        private bool isVlanBusy;
+        private bool isVlanConnected;
+        private bool isLobbyBusy;
+        private bool isMonitoringPaused;
+        private bool isChartReady;
+        private bool isRiotLinked;
+        private DispatcherTimer? reconnectTimer;
+        private ServerItem? currentResult;
+        private LobbyConnection? activeDownload;
+        private string? _discordUsername => rewardsApi?.Username;
+        private string EffectiveDisplayName => rewardsApi?.Username ?? string.Empty;
 
         public MainWindow(AuthResponse? authResponse = null, bool elevated = false, bool firstRun = false)
         {
