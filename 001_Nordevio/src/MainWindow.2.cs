@@ -276,34 +276,5 @@ namespace Nordevio.Client
             VlanBrowsePanel.Visibility = Visibility.Visible;
             VlanCodeBox.Text = string.Empty;
         }
-
-        private async Task SignOutAsync()
-        {
-            NotificationTimer.Stop();
-            GameRequestTimer.Stop();
-            VlanPollTimer.Stop();
-            SessionStore.DeleteSessionFiles();
-            activityDetails = null;
-            shopCategory = null;
-            rewardsApi = null;
-            isAppRequestOpen = false;
-            VlanSessionState = new AccessStatus();
-            UpdateSubscriptionPanel();
-            UpdateContinueButton();
-
-            try
-            {
-                await TunnelManager.StopTunnelWithLockAsync();
-            }
-            catch
-            {
-            }
-
-            isConnected = false;
-            DashboardShell.Visibility = Visibility.Collapsed;
-            AuthShell.Visibility = Visibility.Visible;
-            LoginPasswordBox.Password = string.Empty;
-            LoginMessage.Text = localizer.SignedOutMessage;
-        }
     }
 }

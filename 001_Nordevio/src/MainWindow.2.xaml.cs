@@ -17,7 +17,7 @@ namespace Nordevio.Client
     {
         private async void HomeShowServersButton_Click(object sender, RoutedEventArgs e)
         {
-            await InitializeProfileAsync();
+            await RefreshAccessStatusAsync();
 
             if (this.isAppRequestOpen && this.VlanSessionState.CanUseVpn)
             {
@@ -50,7 +50,7 @@ namespace Nordevio.Client
                 this.ServerPageSelectedAppsList.ItemsSource = selectedApps;
                 this.ServerPageSelectedAppsCountText.Text = $"{StringTable.TextAt13056()}{selectedApps.Count}{StringTable.TextAt13058()}";
                 this.ServerAutoTestStatusText.Text = "Testing all servers for best connection...";
-                await ScanForGamesAsync(false);
+                await RefreshServerListAsync(false);
                 this.ServerAutoTestStatusText.Text = "Best connection selected";
             }
         }
@@ -203,7 +203,7 @@ namespace Nordevio.Client
                     return;
                 }
 
-                await ReloadProfileAsync(true);
+                await LoadCachedCatalogAsync(true);
                 if (!await RefreshDnsSelectionAsync(true))
                 {
                     return;

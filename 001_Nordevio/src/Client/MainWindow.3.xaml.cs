@@ -76,7 +76,7 @@ namespace Nordevio.Client
                 if (!discordConnected || nodes.Count == 0) return;
 
                 TunnelManager.PathSample? best = nodes.Where(sample => sample.Ms.HasValue).OrderBy(sample => sample.Ms!.Value).FirstOrDefault();
-                A(best, nodes);
+                ShowMultipathStats(best, nodes);
             }
             finally
             {

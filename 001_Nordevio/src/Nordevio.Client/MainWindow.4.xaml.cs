@@ -24,6 +24,75 @@ namespace Nordevio.Client;
 
 public partial class MainWindow : Window
 {
+    private struct ChartLayout
+    {
+        public double Offset;
+        public double Width;
+        public double Height;
+        public List<(double Up, double Down)> Points;
+    }
+
+    private sealed record ConnectionReport(string Title, IReadOnlyList<(string Label, string Value)> Stats, IReadOnlyList<(double, double)> Samples);
+
+    private static string FormatDuration(TimeSpan duration)
+    {
+        return $"{(int)duration.TotalHours:00}:{duration.Minutes:00}:{duration.Seconds:00}";
+    }
+
+    private static string FormatReport(ConnectionReport report)
+    {
+        return string.Join(Environment.NewLine, report.Stats.Select(stat => $"{stat.Label}: {stat.Value}").Prepend(report.Title));
+    }
+
+    private static (Border, TextBlock) CreateStatCard(string label, string value, Brush color = null)
+    {
+        var valueText = CreateText(value, 16, true, color);
+        var panel = new StackPanel();
+        panel.Children.Add(CreateSectionLabel(label));
+        panel.Children.Add(valueText);
+        return (CreateCard(panel, 12), valueText);
+    }
+
+    private static UIElement CreateImageIcon(int size)
+    {
+        var path = System.IO.Path.Combine(AppContext.BaseDirectory, StringTable.Oo(), StringTable.Pj(), StringTable.PK());
+        if (!iconCache.TryGetValue(size, out var icon) && System.IO.File.Exists(path))
+        {
+            icon = new System.Windows.Media.Imaging.BitmapImage();
+            icon.BeginInit();
+            icon.UriSource = new Uri(path);
+            icon.DecodePixelWidth = size;
+            icon.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            icon.EndInit();
+            icon.Freeze();
+            iconCache[size] = icon;
+        }
+        return new Image { Source = icon, Width = size, Height = size };
+    }
+
+    private bool IsTourSeen(string key)
+    {
+        return settings.PlexaToursSeen.Contains(key, StringComparer.OrdinalIgnoreCase);
+    }
+
+    private void StartTour(string key)
+    {
+        if (!groupsByKey.ContainsKey(key))
+        {
+            return;
+        }
+
+        BuildChannel = key;
+        isChartReady = true;
+        if (!IsTourSeen(key))
+        {
+            settings.PlexaToursSeen.Add(key);
+            _ = SaveSettingsAsync();
+        }
+
+        HighlightStep(0, 1);
+    }
+
     private sealed class EntryFilter
     {
         public string ExpectedId;
@@ -135,7 +204,7 @@ public partial class MainWindow : Window
                 return;
             }
             layout.Height = Math.Max(125000, layout.Points.Max(item => item.Item1));
-            StatusLabel.Text = StringTable.BFi() + FormatMegabitsPerSecond(layout.Height);
+            StatusLabel.Text = StringTable.BFi() + FormatBitsPerSecond(layout.Height);
 
             var uploadPointsLocal = new PointCollection();
             var downloadPointsLocal = new PointCollection();
@@ -194,10 +263,10 @@ public partial class MainWindow : Window
             }
 
             UptimeText.Text = FormatDuration(DateTime.UtcNow - session.startedUtc);
-            UploadText2.Text = FormatMegabitsPerSecond(session.peakDownRate);
-            DownloadText2.Text = FormatMegabitsPerSecond(session.peakUpRate);
-            PingText2.Text = FormatBytes(session.lastDownBytes);
-            JitterText.Text = FormatBytes(session.lastUpBytes);
+            UploadText2.Text = FormatBitsPerSecond(session.peakDownRate);
+            DownloadText2.Text = FormatBitsPerSecond(session.peakUpRate);
+            PingText2.Text = FormatByteCount(session.lastDownBytes);
+            JitterText.Text = FormatByteCount(session.lastUpBytes);
             LossText.Text = session.totalBytes.ToString(CultureInfo.InvariantCulture);
 
             double? lastPing;
@@ -219,7 +288,7 @@ public partial class MainWindow : Window
             {
                 if (session.appStats.TryGetValue(key, out var traffic))
                 {
-                    label.Text = StringTable.eB() + FormatBytes(traffic.baseDown) + StringTable.eb() + FormatBytes(traffic.baseUp);
+                    label.Text = StringTable.eB() + FormatByteCount(traffic.baseDown) + StringTable.eb() + FormatByteCount(traffic.baseUp);
                 }
             }
 
@@ -417,7 +486,7 @@ public partial class MainWindow : Window
 
         internal void OnRefreshMenu()
         {
-            Owner.RunStartupAsync();
+            Owner.ConfirmAndExitAsync();
         }
     }
 
@@ -554,7 +623,7 @@ public partial class MainWindow : Window
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvE(), null, null);
             var response = await Owner.ApiClient.A(Name6, Mode, default);
             FileLogger.LogWarning(StringTable.asv(), StringTable.Bve(), null, null);
-            await Owner.ApplyLaunchOptionsAsync(response, true);
+            await Owner.ApplyAuthenticatedSessionAsync(response, true);
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvF(), null, null);
         }
     }
@@ -679,7 +748,7 @@ public partial class MainWindow : Window
 
         internal bool MatchesLocation(RouteEntry route)
         {
-            return string.Equals(a(route), Owner.vlanLobbyName, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(GetServerFilterCountry(route), Owner.vlanLobbyName, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -695,7 +764,7 @@ public partial class MainWindow : Window
 
         internal bool MatchesLocationName(RouteEntry route)
         {
-            return string.Equals(a(route), Text, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(GetServerFilterCountry(route), Text, StringComparison.OrdinalIgnoreCase);
         }
     }
 

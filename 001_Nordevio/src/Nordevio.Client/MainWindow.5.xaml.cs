@@ -38,7 +38,7 @@ namespace Nordevio.Client
                     .Where(static server => server.IsSelected)
                     .Select(static server => server.Id)
                     .ToHashSet(StringComparer.OrdinalIgnoreCase);
-                var serverBootstrapTask = ServerSnapshot.Count == 0 && !isBanListOpen ? SaveSettingsAsync3() : Task.CompletedTask;
+                var serverBootstrapTask = ServerSnapshot.Count == 0 && !isBanListOpen ? RefreshServerListAsync(true) : Task.CompletedTask;
                 var gamesDiskTask = FetchCachedAsync<List<GameInfo>>(StringTable.TextAt20420(), FetchServerDetailsAsync);
                 var serversDiskTask = FetchCachedAsync<List<Application2>>(StringTable.AppsCacheKey(), FetchRelayListAsync);
                 var cachedServers = await serversDiskTask.ConfigureAwait(true);
@@ -74,7 +74,7 @@ namespace Nordevio.Client
                     }
                 }
                 try { await serverBootstrapTask.ConfigureAwait(true); } catch { }
-                StartupAsync();
+                SubmitRouteLists();
                 if (!cachedGames.Success || !cachedServers.Success)
                 {
                     FileLogger.LogError(StringTable.MainLogCategory(), StringTable.CatalogLoadFailedText(), $"{StringTable.GamesStatusLabel()}{(cachedGames.Success ? StringTable.SuccessStatusText() : cachedGames.FailureKind) }{StringTable.ServersStatusLabel()}{(cachedServers.Success ? StringTable.SuccessStatusText() : cachedServers.FailureKind) }", null);
@@ -104,7 +104,7 @@ namespace Nordevio.Client
             if (game == null || string.IsNullOrWhiteSpace(activityDetails)) return;
             try
             {
-                await ApplyConnectionStateAsync(false).ConfigureAwait(true);
+                await RefreshConnectionTokenAsync(false).ConfigureAwait(true);
                 var result = await ApiClient.GetNetworkScoresAsync(activityDetails, game.Id, referralCode, default).ConfigureAwait(true);
                 networkLabel = string.IsNullOrWhiteSpace(result.Isp?.Name) ? null : result.Isp.Name;
                 var serverScores = result.Servers.ToDictionary(static score => score.ServerId, StringComparer.OrdinalIgnoreCase);
@@ -189,6 +189,51 @@ namespace Nordevio.Client
             finally { isSubmitting = false; }
         }
 
+        private sealed record OperationResult<T>(bool Success, T? Value, string FailureKind);
+
+        private async Task<OperationResult<T>> FetchCachedAsync<T>(string key, Func<string, Task<T>> fetch) where T : class
+        {
+            var path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), StringTable.TextAt624(), "cache", key + ".json");
+            T value;
+            try
+            {
+                value = await fetch(activityDetails!).ConfigureAwait(true);
+            }
+            catch (Exception ex)
+            {
+                try
+                {
+                    if (System.IO.File.Exists(path) && System.Text.Json.JsonSerializer.Deserialize<T>(await System.IO.File.ReadAllBytesAsync(path).ConfigureAwait(true), ApiClient2.JsonOptions) is { } cached)
+                        return new(true, cached, string.Empty);
+                }
+                catch (Exception)
+                {
+                }
+                return new(false, null, ex.GetType().Name);
+            }
+            try
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path)!);
+                await System.IO.File.WriteAllBytesAsync(path, System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(value, ApiClient2.JsonOptions)).ConfigureAwait(true);
+            }
+            catch (Exception ex) when (ex is System.IO.IOException or UnauthorizedAccessException)
+            {
+            }
+            return new(true, value, string.Empty);
+        }
+
+        private bool IsLastAutoShownNotification(Notification notification)
+        {
+            return string.Equals(notification.Id, settings.LastAutoShownNotificationId, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private void AddNotification(string title, string body)
+        {
+            NotificationList.Insert(0, new Notification { Id = Guid.NewGuid().ToString("N"), Title = title, Body = body, PublishedAt = DateTimeOffset.UtcNow });
+            NotificationEmptyText.Visibility = Visibility.Collapsed;
+            NotificationUnreadDot.Visibility = Visibility.Visible;
+        }
+
         private async Task RefreshServerUsersAsync()
         {
             if (string.IsNullOrWhiteSpace(activityDetails) || ServerSnapshot.Count == 0)
@@ -220,7 +265,7 @@ namespace Nordevio.Client
             {
                 FileLogger.LogEventInformation(StringTable.MainLogCategory(), StringTable.ServerUsersErrorText(), ex, null, null);
             }
-            if (unauthorized && await ValidateSessionAsync().ConfigureAwait(true) && !string.IsNullOrWhiteSpace(activityDetails))
+            if (unauthorized && await RefreshSessionAsync().ConfigureAwait(true) && !string.IsNullOrWhiteSpace(activityDetails))
                 try
                 {
                     var serverStates = (await ApiClient.GetServersAsync(activityDetails, default).ConfigureAwait(true))

@@ -63,7 +63,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async Task StartSessionAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
+    private async Task ReportConnectTelemetryAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
     {
         if (string.IsNullOrWhiteSpace(activityDetails))
         {

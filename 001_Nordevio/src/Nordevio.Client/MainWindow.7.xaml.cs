@@ -211,7 +211,7 @@ public partial class MainWindow : Window
         await LoadRewardsAsync(false);
     }
 
-    private async void OnSelectRewards(object? sender, EventArgs e)
+    private async void RewardsNavButton_Click(object? sender, EventArgs e)
     {
         ShowOnlyPage(RewardsPage);
         SelectNavButton(RewardsNavButton);

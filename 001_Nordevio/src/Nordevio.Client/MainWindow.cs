@@ -55,7 +55,7 @@ namespace Nordevio.Client
             {
                 return;
             }
-            if (await this.ValidateSessionAsync() && !string.IsNullOrWhiteSpace(this.activityDetails))
+            if (await this.RefreshSessionAsync() && !string.IsNullOrWhiteSpace(this.activityDetails))
             {
                 try
                 {

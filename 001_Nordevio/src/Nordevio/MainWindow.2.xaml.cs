@@ -15,25 +15,6 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
-        private async void LogoutButton_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                await SessionClient.LogoutAsync();
-            }
-            catch
-            {
-            }
-
-            SessionClient.SetAccountToken(null);
-            settings.LoginToken = null;
-            settings.LoggedInUsername = null;
-            settings.SubscriptionExpiresUtc = null;
-            settings.SubscriptionActive = false;
-            settings.SubscriptionTrialActive = false;
-            StatusText.Text = StringTable.BR();
-        }
-
         private void RefreshWireSockStatus()
         {
             global::Tunnel.SdkStatus status = global::Tunnel.RemovalTasks.GetInstallStatus();
@@ -455,7 +436,7 @@ namespace Nordevio.Client
                 return;
             }
 
-            RunStartupAsync();
+            ConfirmAndExitAsync();
         }
 
         private bool ServerTestsRunning

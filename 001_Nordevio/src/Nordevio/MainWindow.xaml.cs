@@ -113,16 +113,6 @@ public partial class MainWindow
         return "Connection looks good. Keep these numbers handy for your next adjustments.";
     }
 
-    private async void ChangeServerButton_Click(object sender, RoutedEventArgs e)
-    {
-        if (isConnected)
-        {
-            Disconnect();
-        }
-
-        await OpenServerSelectionAsync();
-    }
-
     private void SetConnectProgress(int percent, string stage, int stepIndex)
     {
         percent = Math.Clamp(percent, 0, 100);
@@ -211,116 +201,6 @@ public partial class MainWindow
         ConnectProgressArc.Data = geometry;
     }
 
-    private async Task LoadStateAsync()
-    {
-        SetConnectProgress(8, LookupLocalized("connect.stage.prepare"), 0);
-
-        var sw = Stopwatch.StartNew();
-
-        var validator = RunConnectionValidatorAsync();
-
-        while (!validator.IsCompleted)
-        {
-            var baseline = RunStabilityBaselinePing(priority: false);
-            double target;
-            if (baseline < 0)
-            {
-                target = Math.Min(92, 24 + sw.Elapsed.TotalMilliseconds / 52.0);
-            }
-            else
-            {
-                target = Math.Min(92, 24 + sw.Elapsed.TotalMilliseconds / 52.0 + Math.Max(0, 50 - baseline) / 14.0);
-            }
-            if (target > connectProgress)
-            {
-                connectProgress = (int)target;
-                SetProgressArc(target);
-                if (isConnectButtonActive)
-                {
-                    ConnectProgressText.Text = $"{(int)Math.Round(target)}%";
-                    ConnectStageText.Text = target < 40 ? "Checking the server" : "Confirming...";
-                }
-            }
-            await Task.Delay(220, CancellationToken.None);
-        }
-
-        var validation = await validator;
-        if (validation.DataLossCount >= 2)
-        {
-            AddNotification(
-                "Too much loss",
-                new GameValidationClient.DataLossError().Message);
-            await SetErrorUiAsync(
-                "Too much loss",
-                "Lost 2+ game network attempts. I shut things back down.");
-            return;
-        }
-
-        var validatedServerSummary = string.Empty;
-        if (validation.Status == ValidationStatus.Timeout || validation.Status == ValidationStatus.Error)
-        {
-            if (_lastServerPing <= 0 && _selectedServer is not null)
-            {
-                validatedServerSummary = await ValidateEachServerAndPickBestAsync(CancellationToken.None);
-                validation = await ValidateConnectionAsync(out _, CancellationToken.None);
-            }
-        }
-
-        var allowFallbackConnect = validation.Status is ValidationStatus.AuthError or ValidationStatus.Timeout or ValidationStatus.Error;
-        if (!validation.Success && !allowFallbackConnect)
-        {
-            AddNotification("Validation failed", validation.Details);
-            await SetErrorUiAsync("Server check failed", string.IsNullOrWhiteSpace(validatedServerSummary) ? validation.Details : validatedServerSummary);
-            return;
-        }
-
-        _awaitFirewallVerify = validation.Status == ValidationStatus.AuthError;
-        if (_awaitFirewallVerify)
-        {
-            _firewallVerifyDrop = 0;
-        }
-
-        if (validation.Status == ValidationStatus.Timeout || validation.Status == ValidationStatus.Error)
-        {
-            StatusText.Text = "Verification timed out - proceeding as a best-effort connection.";
-        }
-
-        SetConnectProgress(88, LookupLocalized("connect.stage.going"), 2);
-        _gameValidationStatus = GameValidationStatus.Pending;
-
-        var firewallToggleTask = ApplyFirewallAutomationAsync();
-        await Task.WhenAll(firewallToggleTask);
-
-        var minimumElapsed = sw.Elapsed;
-        if (minimumElapsed < TimeSpan.FromMilliseconds(2200))
-        {
-            await Task.Delay(TimeSpan.FromMilliseconds(2200) - minimumElapsed, CancellationToken.None);
-        }
-
-        SetConnectProgress(100, LookupLocalized("connect.stage.done"), 3);
-        await Task.Delay(260, CancellationToken.None);
-        await EnterConnectedUiAsync();
-
-        ApplyLoginThemeEffects();
-        SeedAccelHistory(validation.AvgLatencyMs.HasValue && validation.AvgLatencyMs.Value > 0 ? (int)validation.AvgLatencyMs.Value : (_lastServerPing > 0 ? _lastServerPing : 50));
-        InitializeConnectedGraph();
-
-        _ = Task.Run(SampleConnectedQualityAsync);
-
-        var notifyMs = validation.AvgLatencyMs.HasValue && validation.AvgLatencyMs.Value > 0
-            ? (int)validation.AvgLatencyMs.Value
-            : (_lastServerPing > 0 ? _lastServerPing : (int?)null);
-        if (notifyMs.HasValue)
-        {
-            AddNotification("Connected", LookupLocalized("notify.connected.body", notifyMs.Value, validation.Details));
-        }
-        else
-        {
-            AddNotification("Connected", validation.Details);
-        }
-
-    }
-
     private void ShowAboutDialog(object sender, RoutedEventArgs e)
     {
         try
@@ -345,26 +225,23 @@ public partial class MainWindow
 
     private async void ContinueToServerButton_Click(object sender, RoutedEventArgs e)
     {
-        await OpenServerSelectionAsync();
+        HomeShowServersButton_Click(sender, e);
     }
 
-    private async void ServerPageRemoveAppButton_Click(object sender, RoutedEventArgs e)
+    private void ServerPageRemoveAppButton_Click(object sender, RoutedEventArgs e)
     {
-        if (_selectedServer is null || sender is not Button b) return;
-        if (b.DataContext is not AppEntry entry) return;
+        if ((sender as Button)?.Tag is not App.Applications.Application2 app) return;
 
-        var merged = _selectedServer.Routes
-            .Select(r => new ServerRoute { Type = r.Type, Value = r.Value })
-            .ToList();
-        var before = merged.Count;
-        merged = merged.Where(r => !IsSameRoute(r, entry.Type, entry.Value)).ToList();
-        if (merged.Count == before) return;
-
-        _selectedServer.Routes = merged;
-
-        await ServerProfileStore.UpsertAsync(_selectedServer);
-        await ReloadServersFromStoreAsync();
-        BuildServerRouteOptionsUi();
+        app.IsSelected = false;
+        settings.AutoAddedAppIds.RemoveAll(id => string.Equals(id, app.Id, StringComparison.OrdinalIgnoreCase));
+        foreach (var name in LogLines.Where(name => app.Processes.Contains(name, StringComparer.OrdinalIgnoreCase)).ToList())
+            LogLines.Remove(name);
+        var selectedApps = AppEntries.Where(entry => entry.IsSelected).ToList();
+        ServerPageSelectedAppsList.ItemsSource = selectedApps;
+        ServerPageSelectedAppsCountText.Text = $"{StringTable.TextAt13056()}{selectedApps.Count}{StringTable.TextAt13058()}";
+        AppsListBox.Items.Refresh();
+        DownloadAppsListBox.Items.Refresh();
+        UpdateAppCounts();
     }
 
     private void ManageAppsButton_Click(object sender, RoutedEventArgs e)
@@ -645,7 +522,7 @@ public partial class MainWindow
 
         if (NotificationCenterPanel.Visibility == Visibility.Visible)
         {
-            await EnsureFreshTokenForCenterAsync();
+            await RefreshSessionAsync();
             await RefreshNotificationsAsync();
         }
     }
@@ -676,7 +553,7 @@ public partial class MainWindow
         }
         else
         {
-            ImmersiveDialog.Show(
+            MessageBoxHelper.ShowTitled(
                 Loc.T("account.custom.title"),
                 $"{Loc.T("account.username")}: {_discordUsername ?? Loc.T("account.empty")}\n{Loc.T("account.status")}: {Loc.T("connected.verify.status", 200)}",
                 this);
@@ -694,7 +571,7 @@ public partial class MainWindow
             {
                 settings.SiteRoutingEnabled = false;
                 isMonitoringPaused = true;
-                _ = Task.Run(() => RefreshGamesAsync());
+                _ = Task.Run(SaveSettingsAsync);
             }
         }
 
@@ -733,7 +610,7 @@ public partial class MainWindow
         SelectNavButton(HomeNavButton);
         if (!isConnected)
         {
-            ReloadGamesAsync(false);
+            LoadCachedCatalogAsync(false);
         }
     }
 
@@ -753,6 +630,32 @@ public partial class MainWindow
     {
         IsFirstRun = true;
         ApplySidebarLayout();
+    }
+
+    private void ApplySidebarLayout()
+    {
+        SidebarColumn.Width = GridLength.Auto;
+        SidebarUserDetailsGrid.Visibility = IsFirstRun ? Visibility.Collapsed : Visibility.Visible;
+        AnimateSidebarWidth(IsFirstRun ? 72 : 220);
+    }
+
+    private async Task DisconnectIfNeededAsync()
+    {
+        if (!isConnected)
+        {
+            return;
+        }
+
+        isClosingToTray = true;
+        await RunDiagnosisAsync(false);
+        ResetConnectedState();
+        await global::Tunnel.TunnelManager.StopTunnelWithLockAsync();
+        await CheckServicesAsync();
+        await PresenceClient.ClearPresenceAsync();
+        isConnected = false;
+        isDownloadMode = false;
+        isConnectButtonActive = false;
+        UpdateConnectButton();
     }
 
     private void AnimateSidebarWidth(double width)

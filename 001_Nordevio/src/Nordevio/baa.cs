@@ -32,6 +32,8 @@ namespace ApiClient
         public bool AutoMtuLegacyMigrationApplied { get; set; }
         public bool AutoAddLinkedApps { get; set; } = true;
         public bool DiscordStatus { get; set; } = true;
+        public string DiscordApplicationId { get; set; } = string.Empty;
+        public string DiscordLargeImageKey { get; set; } = Resources.StringTable.ns();
         public bool BasicAnalytics { get; set; } = true;
         public bool AutoRamCleanOnConnect { get; set; }
         public List<string> RamCleanerAllowList { get; set; } = new();

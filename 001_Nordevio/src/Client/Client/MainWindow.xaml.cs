@@ -5,9 +5,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
 using ApiModels;
 using ApiClient;
 using App.Applications;
+using App.Multimedia;
 using Resources;
 using Tunnel;
 
@@ -33,7 +36,7 @@ public partial class MainWindow : Window
             server => server.Id,
             server => (server.LatencyMs, server.JitterMs, server.PacketLossPercent),
             StringComparer.OrdinalIgnoreCase);
-        var result = await TryLoadAsync<List<RouteEntry>>(StringTable.EngineListKey(), FetchEngineListAsync);
+        var result = await FetchCachedAsync<List<RouteEntry>>(StringTable.EngineListKey(), FetchEngineListAsync);
         if (!result.Success || result.Value == null) return;
 
         ImageCache.RestoreFromCache(StringTable.EngineListKey(), result.Value);
@@ -56,7 +59,7 @@ public partial class MainWindow : Window
 
         if (isSilent) return;
         await SaveReportAsync();
-        StartupAsync();
+        SubmitRouteLists();
     }
     private async Task RefreshAccessStatusAsync()
     {
@@ -97,6 +100,32 @@ public partial class MainWindow : Window
         UpdateSubscriptionPanel();
         UpdateContinueButton();
     }
+    private Task<AccessStatus> LoadSubscriptionAsync()
+    {
+        return ApiClient.GetAccessAsync(activityDetails!, default);
+    }
+
+    private async Task RefreshDataAsync()
+    {
+        if (!await RefreshSessionAsync())
+        {
+            LogoutButton_Click(this, new RoutedEventArgs());
+            return;
+        }
+
+        try
+        {
+            VlanSessionState = await LoadSubscriptionAsync();
+            isAppRequestOpen = true;
+        }
+        catch (Exception)
+        {
+        }
+
+        UpdateSubscriptionPanel();
+        UpdateContinueButton();
+    }
+
     private async Task RefreshStatsAsync()
     {
         if (!isConnected || string.IsNullOrWhiteSpace(activityDetails)) return;
@@ -125,6 +154,44 @@ public partial class MainWindow : Window
         }
         RefreshVlanLobbyList();
     }
+    private void RefreshVlanLobbyList()
+    {
+        VlanLobbyList.Children.Clear();
+        VlanLobbyCountText.Text = ConfigEntries.Count.ToString();
+        VlanLobbyEmptyText.Visibility = ConfigEntries.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+        foreach (var lobby in ConfigEntries)
+        {
+            var grid = new Grid { Height = 48.0 };
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.0, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            var text = new StackPanel { VerticalAlignment = VerticalAlignment.Center };
+            text.Children.Add(new TextBlock { Text = DownloadSnapshot.FirstOrDefault(game => game.Id == lobby.GameId)?.Name ?? lobby.GameId, FontWeight = FontWeights.SemiBold, Foreground = Brushes.White });
+            text.Children.Add(new TextBlock { Text = $"{lobby.Owner} · {lobby.Members}/{lobby.Capacity}", FontSize = 10.5, Foreground = ThemeBrushes.Muted });
+            grid.Children.Add(text);
+            var join = new Button { Content = Localizer.TranslateText("Join"), Tag = lobby.Id, IsEnabled = lobby.Members < lobby.Capacity, VerticalAlignment = VerticalAlignment.Center };
+            join.Click += OnJoinClick;
+            Grid.SetColumn(join, 1);
+            grid.Children.Add(join);
+            VlanLobbyList.Children.Add(new Border { BorderBrush = ThemeBrushes.Border, BorderThickness = new Thickness(0.0, 1.0, 0.0, 0.0), Child = grid });
+        }
+    }
+
+    private async Task<SessionReport?> RunDiagnosisAsync(bool awaitUpload)
+    {
+        var report = TrafficMonitor.BuildReport();
+        await EndActiveSessionAsync();
+        if (report != null)
+        {
+            var upload = SubmitReportAsync(report);
+            if (awaitUpload)
+            {
+                await upload;
+            }
+        }
+
+        return report;
+    }
+
     private async void ReinstallWireSockClick(object sender, RoutedEventArgs e)
     {
         try

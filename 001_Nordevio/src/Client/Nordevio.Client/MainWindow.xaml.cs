@@ -44,7 +44,7 @@ namespace Nordevio.Client
                 }
                 catch (ApiException ex) when (ex.StatusCode == 401 && !string.IsNullOrWhiteSpace(shopCategory))
                 {
-                    if (!await ValidateSessionAsync()) return;
+                    if (!await RefreshSessionAsync()) return;
                     if (string.IsNullOrWhiteSpace(activityDetails)) return;
                     await ApiClient.ClaimReward(activityDetails, default);
                 }

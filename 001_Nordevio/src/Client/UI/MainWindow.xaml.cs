@@ -175,6 +175,10 @@ private void BeginConnectionSession(RouteEntry server)
     RefreshGraphs();
     toastCancelSource = new CancellationTokenSource();
     _ = ConnectAsync(server, toastCancelSource.Token);
+    if (settings.DiscordStatus)
+    {
+        _ = new DiscordPresenceUpdater { Owner = this, Route = server, Group = GameComboBox.SelectedItem as GameInfo, Settings = settings }.UpdatePresenceAsync();
+    }
 }
 
 private void ResetConnectedState()

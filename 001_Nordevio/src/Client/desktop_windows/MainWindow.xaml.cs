@@ -218,7 +218,7 @@ namespace Nordevio.Client
             {
                 try
                 {
-                    if (await ValidateSessionAsync() && !string.IsNullOrWhiteSpace(activityDetails))
+                    if (await RefreshSessionAsync() && !string.IsNullOrWhiteSpace(activityDetails))
                         await ApiClient.B(activityDetails, sessionId, null, default);
                 }
                 catch (Exception retryEx)

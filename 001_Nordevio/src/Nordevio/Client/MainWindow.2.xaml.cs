@@ -161,21 +161,6 @@ namespace Nordevio.Client
             return RequestTimestamps.Count < 3;
         }
 
-        private static async Task RunButtonActionAsync(Button button, Func<Task> action, TextBlock statusText)
-        {
-            button.IsEnabled = false;
-            try
-            {
-                await action();
-            }
-            catch (Exception ex)
-            {
-                statusText.Text = StringTable.Rk() + ex.Message;
-                statusText.Foreground = ThemeBrushes.Danger;
-            }
-            button.IsEnabled = true;
-        }
-
         private static string LocalizeLabel(string label)
         {
             if (label == StringTable.ph())

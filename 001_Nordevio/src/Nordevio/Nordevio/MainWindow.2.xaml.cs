@@ -13,6 +13,8 @@ public partial class MainWindow : Window
 {
     private sealed partial record ProcessGroup;
 
+    private sealed partial record ProcessGroup(string Name, string Kind, BitmapImage? Icon, List<string> Processes);
+
     private sealed class TrafficRow
     {
         public string Name { get; init; } = string.Empty;
@@ -41,19 +43,19 @@ public partial class MainWindow : Window
 
     private async void StartRouting()
     {
-        await SetRoutingAsync(true);
+        await RefreshNotificationsAsync(true);
     }
 
     private async void RefreshProfile()
     {
-        await InitializeProfileAsync();
-        await UpdateStatsAsync();
-        ReloadProfileAsync(false);
+        await RefreshAccessStatusAsync();
+        await RefreshStatisticsAsync();
+        LoadCachedCatalogAsync(false);
     }
 
     private async void StartConnectionPolling()
     {
-        await PollConnectionAsync();
+        await PollConnectionHealthAsync();
     }
 
     private async Task SaveSettingsAsync()

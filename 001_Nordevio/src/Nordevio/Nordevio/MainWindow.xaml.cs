@@ -113,6 +113,23 @@ namespace Nordevio.Client
             }
         }
 
+        private void BuildBusySteps(string stage, bool isReconnect)
+        {
+            string[] keys = { "access", "session", StringTable.Fk() };
+            string[] texts = { "Checking access", isReconnect ? "Reconnecting to the lobby" : "Opening the lobby session", "Starting the LAN tunnel" };
+            var current = Array.IndexOf(keys, stage);
+            VlanBusySteps.Children.Clear();
+            for (var i = 0; i < keys.Length; i++)
+            {
+                VlanBusySteps.Children.Add(new TextBlock
+                {
+                    Text = (i < current ? "✓ " : i == current ? "● " : "○ ") + Localizer.TranslateText(texts[i]),
+                    Foreground = i <= current ? ThemeBrushes.Text : ThemeBrushes.Muted,
+                    Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
+                });
+            }
+        }
+
         private void OnCopyAddressClick(object? sender, RoutedEventArgs e)
         {
             if (queuedRequest == null || activeDownload == null || !(sender is FrameworkElement element) || !(element.Tag is string tag))
@@ -215,7 +232,7 @@ namespace Nordevio.Client
         private readonly Queue<DateTime> RecentClickTimes = new();
         private string[] ExcludedNames = Array.Empty<string>();
         private string[] IncludedNames = Array.Empty<string>();
-        private readonly List<ProbeResult> ServiceEvents = new();
+        private readonly List<global::App.Multimedia.ProbeResult> ServiceEvents = new();
         private readonly Dictionary<string, ProbeResult2> ServiceStatusByKey = new(StringComparer.OrdinalIgnoreCase);
         private string UpdateUrl = StringTable.DefaultUpdateUrl();
         private readonly DispatcherTimer StatusTickTimer = new()
@@ -306,7 +323,7 @@ namespace Nordevio.Client
             PersianTextFixer.HookWindow(this);
             FileLogger.LogWarning(StringTable.LogSource(), StringTable.WindowCreatedMessage(), null, null);
             RpcHooks.EventCallback = TrackAnalyticsEventAsync;
-            StatusTickTimer.Tick += OnWindowLoaded2;
+            StatusTickTimer.Tick += StatusTickTimer_Tick;
             if (vlanApi != null)
             {
                 AuthShell.Visibility = Visibility.Collapsed;
@@ -341,15 +358,29 @@ namespace Nordevio.Client
             NotificationTimer.Tick += OnServerRefreshTick;
             GameRequestTimer.Tick += OnSidebarUpdated;
             VlanPollTimer.Tick += OnDisplayUpdated;
-            base.Loaded += OnWindowLoadedAsync;
+            base.Loaded += MainWindow_Loaded;
             base.Closing += HandleWindowClosing;
-            base.Closed += OnStateChangedAsync;
+            base.Closed += MainWindow_Closed;
             ImageCache.StartCleanup();
             ImageCache.BatchApplied += UpdateConnectedGameImages;
             AppDomain.CurrentDomain.ProcessExit += OnWindowClosed;
             Task.Run(DnsStatus.InitializeAsync);
-            TunnelManager.TunnelProcessExited += OnTunnelProcessExited;
+            TunnelManager.TunnelProcessExited += OnTunnelExited;
             CreateTrayIcon();
+        }
+
+        private void ApplyLanguage()
+        {
+            LanguageButton.Content = Localizer.IsPersian ? "English" : "فارسی";
+            ApplyLayoutDirection();
+            ApplyLayoutDirection2();
+        }
+
+        private async void OnLanguageClick(object sender, RoutedEventArgs e)
+        {
+            settings.Language = Localizer.IsPersian ? StringTable.TextAt10919() : StringTable.TextAt10917();
+            Localizer.ChangeLanguage(settings.Language);
+            await SettingsStore.SaveAsync(settings);
         }
 
         private void AuthSwitchToRegister_Click(object sender, RoutedEventArgs e)

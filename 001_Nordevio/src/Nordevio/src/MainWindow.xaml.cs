@@ -200,7 +200,7 @@ public partial class MainWindow : Window
                 {
                     retry = true;
                 }
-                if (retry && await ValidateSessionAsync() && !string.IsNullOrWhiteSpace(activityDetails))
+                if (retry && await RefreshSessionAsync() && !string.IsNullOrWhiteSpace(activityDetails))
                 {
                     await ApiClient.ReportSessionAsync(activityDetails, sessionPort.Value, slug, default);
                 }

@@ -42,7 +42,7 @@ namespace Nordevio.Client
                 Style = (Style)FindResource(completed && !claimed ? StringTable.LoadCachedString992() : StringTable.LoadCachedString991()),
                 VerticalAlignment = VerticalAlignment.Center
             };
-            actionButton.Click += OnRewardClaimClick;
+            actionButton.Click += OnEventRewardClaim;
 
             var text = new StackPanel
             {
@@ -90,7 +90,7 @@ namespace Nordevio.Client
 
             var providerSuffix = string.IsNullOrWhiteSpace(item.Provider) || item.Provider.Equals(StringTable.ns(), StringComparison.OrdinalIgnoreCase)
                 ? string.Empty
-                : StringTable.LoadCachedString1035() + Localize(StringTable.ol() + ResolveProviderName(item.Provider));
+                : StringTable.LoadCachedString1035() + Localize(StringTable.ol() + GetProviderLabel(GetProviderKey(item) ?? item.Provider));
             text.Children.Add(new TextBlock
             {
                 Text = Localize(StringTable.ky()
@@ -194,7 +194,7 @@ namespace Nordevio.Client
         {
             ShowOnlyPage(AboutPage);
             SelectNavButton(AboutNavButton);
-            LoadAboutAsync();
+            RefreshAccounts();
         }
 
         private void DownloadNavButton_Click(object sender, RoutedEventArgs e)
@@ -202,6 +202,26 @@ namespace Nordevio.Client
             ShowOnlyPage(DownloadPage);
             SelectNavButton(DownloadNavButton);
             ReconnectAsync();
+        }
+
+        private void OnConnectClick(object sender, RoutedEventArgs e)
+        {
+            ShowOnlyPage(ConsoleRoutePage);
+            SelectNavButton(ConsoleNavButton);
+            PopulateServerList();
+        }
+
+        private async void NetworkAnalyzerNavButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowOnlyPage(NetworkAnalyzerPage);
+            SelectNavButton(NetworkAnalyzerNavButton);
+            await LoadAnalyzerToolInfoAsync();
+        }
+
+        private void PcBoostNavButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowOnlyPage(PcBoostPage);
+            SelectNavButton(PcBoostNavButton);
         }
 
         private void OpenExternalUrl_Click(object sender, RoutedEventArgs e)

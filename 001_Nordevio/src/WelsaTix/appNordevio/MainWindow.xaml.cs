@@ -40,9 +40,9 @@ public partial class MainWindow : Window
         ProfileEmailText.Text = response.User.Email;
         ProfileDeviceText.Text = machineName;
 
-        await InitializeProfileAsync();
+        await RefreshAccessStatusAsync();
         FileLogger.LogWarning(StringTable.asv(), StringTable.Bfh(), null, null);
-        ReloadProfileAsync(true);
+        LoadCachedCatalogAsync(true);
         RefreshWireSockStatus();
         await RefreshSubscriptionAsync();
         await RefreshStatisticsAsync();
@@ -51,12 +51,18 @@ public partial class MainWindow : Window
         DashboardShell.Visibility = Visibility.Visible;
         ShowOnlyPage(HomePage);
         SelectNavButton(HomeNavButton);
-        await RefreshAsync2();
-        await SetRoutingAsync(true);
+        await LoadStartupDataAsync();
+        await RefreshNotificationsAsync(true);
         NotificationTimer.Start();
         GameRequestTimer.Start();
         VlanPollTimer.Start();
+        isQuestsLoaded = true;
         ScheduleDiagnosticsCheck();
+    }
+
+    private async Task RefreshStatisticsAsync()
+    {
+        await Task.WhenAll(SaveReportAsync(), LoadAccountsAsync(), RefreshConnectionTokenAsync(true));
     }
 
     private async Task RefreshConnectionTokenAsync(bool forceRefresh)
@@ -106,7 +112,7 @@ public partial class MainWindow : Window
         ServerPage.Visibility = Visibility.Visible;
         UpdateConnectButton();
         SelectNavButton(HomeNavButton);
-        await ScanForGamesAsync(false);
+        await RefreshServerListAsync(false);
     }
 
     private async Task RefreshLobbyStatusAsync()
@@ -130,7 +136,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void CloseButton_Click(object sender, RoutedEventArgs e)
+    private async void CloseWindowButton_Click(object sender, RoutedEventArgs e)
     {
         if (settings.MinimizeToTray)
         {
@@ -138,7 +144,7 @@ public partial class MainWindow : Window
             return;
         }
 
-        await RunStartupAsync();
+        await ConfirmAndExitAsync();
     }
 
     private async void AutoSwitchLossTextBox_LostFocus(object sender, RoutedEventArgs e)
@@ -166,7 +172,7 @@ public partial class MainWindow : Window
     {
         if (isPaused)
         {
-            await DisconnectAsync();
+            await ShutdownRoutingAsync();
             return;
         }
 

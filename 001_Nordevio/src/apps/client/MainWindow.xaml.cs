@@ -205,7 +205,7 @@ public partial class MainWindow : Window
 
             if (failed)
             {
-                await ReloadProfileAsync(true);
+                await LoadCachedCatalogAsync(true);
                 await ApiClient.SetRegionAsync(activityDetails, DefaultRegion, selectedRegion, default);
             }
 

@@ -98,7 +98,7 @@ public partial class MainWindow : Window
             .Select(app => app.Id)
             .ToHashSet(StringComparer.OrdinalIgnoreCase);
 
-        OperationResult<List<Application2>> result = await LoadWithCacheAsync<List<Application2>>(StringTable.aSY(), FetchPeerListAsync);
+        OperationResult<List<Application2>> result = await FetchCachedAsync<List<Application2>>(StringTable.aSY(), FetchPeerListAsync);
         if (!result.Success || result.Value == null)
         {
             return;
@@ -121,7 +121,7 @@ public partial class MainWindow : Window
         UpdatePinnedApps();
         RefreshAppList();
         FileLogger.LogWarning(StringTable.og(), StringTable.BHU(), $"{StringTable.aVX()}{AppEntries.Count}", null);
-        StartupAsync();
+        SubmitRouteLists();
     }
 
     private async Task LoadStartupDataAsync()
@@ -134,8 +134,8 @@ public partial class MainWindow : Window
         isBalanceLoaded = true;
         try
         {
-            Task adaptersTask = MonitorAdaptersAsync();
-            Task gamesTask = ScanForGamesAsync(false);
+            Task adaptersTask = LoadAnalyzerToolInfoAsync();
+            Task gamesTask = RefreshServerListAsync(false);
             await Task.WhenAll(adaptersTask, gamesTask);
         }
         catch (Exception ex)

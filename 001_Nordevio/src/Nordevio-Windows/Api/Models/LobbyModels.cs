@@ -4,6 +4,20 @@ namespace App.Models;
 
 public sealed class LobbySummary
 {
+    [JsonPropertyName("id")]
+    public string Id { get; set; } = string.Empty;
+
+    [JsonPropertyName("gameId")]
+    public string GameId { get; set; } = string.Empty;
+
+    [JsonPropertyName("owner")]
+    public string Owner { get; set; } = string.Empty;
+
+    [JsonPropertyName("members")]
+    public int Members { get; set; }
+
+    [JsonPropertyName("capacity")]
+    public int Capacity { get; set; }
 }
 
 public sealed class LobbyDetails

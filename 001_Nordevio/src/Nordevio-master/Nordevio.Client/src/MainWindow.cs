@@ -22,6 +22,10 @@ namespace Nordevio.Client
     {
         private sealed partial class DelegateCache2
         {
+            internal static readonly DelegateCache2 Instance = new();
+            internal static Func<ServerEndpoint, string>? AppItemText3;
+            internal static Func<RecordItem, bool>? CachedTierUnlockedPredicate;
+
             internal int GetSortOrder(RouteEntry route)
             {
                 return route.SortOrder;
@@ -495,10 +499,7 @@ namespace Nordevio.Client
 
             internal ProbeResult WithRank(ProbeResult result, int index)
             {
-                var ranked = result.Clone();
-                ranked.Rank = index + 1;
-                ranked.IsFastest = false;
-                return ranked;
+                return result with { Rank = index + 1, IsFastest = false };
             }
 
             internal bool IsUnlocked(Achievement achievement)
@@ -761,7 +762,7 @@ namespace Nordevio.Client
                 try
                 {
                     using var timeout = new CancellationTokenSource(TimeSpan.FromMilliseconds(1600));
-                    return await MainWindow.MeasureLossAsync(route, timeout.Token);
+                    return await MainWindow.MeasurePingAsync(route, timeout.Token);
                 }
                 catch
                 {
@@ -945,7 +946,7 @@ namespace Nordevio.Client
 
             internal Task<bool> ConnectAsync()
             {
-                return Owner.AutoSwitchServerAsync(Route, ForceRefresh);
+                return Owner.SwitchToServerAsync(Route, ForceRefresh);
             }
         }
 

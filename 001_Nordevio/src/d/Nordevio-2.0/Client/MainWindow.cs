@@ -61,7 +61,7 @@ namespace Nordevio.Client
                     using (CancellationTokenSource timeout = CancellationTokenSource.CreateLinkedTokenSource(token))
                     {
                         timeout.CancelAfter(TimeSpan.FromMilliseconds(1700d));
-                        directPing = await MeasureLossAsync(server, timeout.Token);
+                        directPing = await MeasurePingAsync(server, timeout.Token);
                     }
                 }
                 catch (OperationCanceledException)
@@ -128,7 +128,7 @@ namespace Nordevio.Client
                         DateTime utcNow = DateTime.UtcNow;
                         double secondsConnected = connectedSince.HasValue ? (utcNow - connectedSince.GetValueOrDefault()).TotalSeconds : -1d;
                         TunnelManager.LogTunnelStatus(StringTable.GetString6313(), failureCount, secondsConnected);
-                        StartSessionAsync(server, secondsConnected, directPing, gatewayPing, failureCount);
+                        ReportConnectTelemetryAsync(server, secondsConnected, directPing, gatewayPing, failureCount);
                         DateTime now = DateTime.UtcNow;
                         while (RecentClickTimes.Count > 0 && now - RecentClickTimes.Peek() > TimeSpan.FromMinutes(5d))
                         {

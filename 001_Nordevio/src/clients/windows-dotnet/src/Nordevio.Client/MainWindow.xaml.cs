@@ -44,7 +44,7 @@ public partial class MainWindow : Window
             return;
         }
 
-        await A(LoginButton, async () =>
+        await RunButtonActionAsync(LoginButton, async () =>
         {
             AuthResponse auth;
             try
@@ -56,8 +56,7 @@ public partial class MainWindow : Window
                 FileLogger.LogWarning(StringTable.bubd(), StringTable.bfwem(), ex.GetType().Name, null);
                 auth = await ApiClient.lj(username, password);
             }
-            CompleteLogin();
-            await oqu();
+            await ApplyAuthenticatedSessionAsync(auth, true);
         }, LoginMessage);
     }
 
@@ -91,10 +90,11 @@ public partial class MainWindow : Window
         activityDetails = null;
         shopCategory = null;
         rewardsApi = null;
+        isQuestsLoaded = false;
         isConnected = false;
         isDownloadMode = false;
         LoginPasswordBox.Password = string.Empty;
-        LoginMessage.Text = string.Empty;
+        LoginMessage.Text = localizer.SignedOutMessage;
         DashboardShell.Visibility = Visibility.Collapsed;
         AuthShell.Visibility = Visibility.Visible;
     }
@@ -102,7 +102,7 @@ public partial class MainWindow : Window
     private async void MainWindow_Closed(object sender, EventArgs e)
     {
         isClosingToTray = true;
-        TunnelManager.TunnelProcessExited -= A;
+        TunnelManager.TunnelProcessExited -= OnTunnelExited;
         if (trayIcon is not null)
         {
             trayIcon.Visible = false;
@@ -188,7 +188,7 @@ public partial class MainWindow : Window
                 };
                 shopCategory = auth.RefreshToken;
                 await SessionStore.SaveSessionAsync(auth.RefreshToken, auth.User);
-                await ApplyLaunchOptionsAsync(auth, false);
+                await ApplyAuthenticatedSessionAsync(auth, false);
                 ApiStatusText.Text = StringTable.ahn();
             }
             catch (ApiException ex) when (ex.StatusCode == 401)
@@ -214,7 +214,7 @@ public partial class MainWindow : Window
         StatusTickTimer.Stop();
         try
         {
-            await StartSamplingAsync();
+            await PerformPingAsync();
         }
         finally
         {
@@ -226,16 +226,57 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void NotificationsButton_Click(object sender, RoutedEventArgs e)
+    public async Task StartSessionAsync()
     {
-        var show = NotificationCenterPanel.Visibility != Visibility.Visible;
-        NotificationCenterPanel.Visibility = show
-            ? Visibility.Visible
-            : Visibility.Collapsed;
-        if (show)
+        if (!settingsLoaded)
         {
-            await SetRoutingAsync(false);
+            settingsLoaded = true;
+            settings = await SettingsStore.LoadAsync();
+            ApplyAccentColor(settings.AccentColor);
+            ApplySettingsToUi();
         }
+
+        await LoadCachedCatalogAsync();
+    }
+
+    public async Task StopSessionAsync()
+    {
+        if (vlanApi is null || isVlanOwner)
+        {
+            return;
+        }
+
+        isVlanOwner = true;
+        try
+        {
+            await ApplyAuthenticatedSessionAsync(vlanApi, false);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogEventInformation(StringTable.asv(), "auth.session_restore_failed", ex, null, null);
+            DashboardShell.Visibility = Visibility.Collapsed;
+            AuthShell.Visibility = Visibility.Visible;
+        }
+    }
+
+    private async void HandleWindowClosed(object? sender, EventArgs e)
+    {
+        await SendHeartbeatAsync();
+    }
+
+    private async void OnServerRefreshTick(object? sender, EventArgs e)
+    {
+        await RefreshNotificationsAsync(true);
+    }
+
+    private async void OnSidebarUpdated(object? sender, EventArgs e)
+    {
+        await ReloadGameAppRequestsAsync();
+    }
+
+    private async void OnDisplayUpdated(object? sender, EventArgs e)
+    {
+        await RefreshLobbyStatusAsync();
     }
 
     private async void PcTweakToggle_Click(object sender, RoutedEventArgs e)
