@@ -42,6 +42,23 @@ public class LocalizationTests
     }
 
     [Fact]
+    public void Account_card_texts_follow_the_language()
+    {
+        try
+        {
+            Localizer.SetLanguage("en");
+            Assert.Equal("Connected (status 200)", Nordevio.Client.Loc.T("connected.verify.status", 200));
+            Localizer.SetLanguage("fa");
+            Assert.Equal("متصل (وضعیت 200)", Nordevio.Client.Loc.T("connected.verify.status", 200));
+            Assert.Equal("حساب کاربری", Nordevio.Client.Loc.T("account.custom.title"));
+        }
+        finally
+        {
+            Localizer.SetLanguage("en");
+        }
+    }
+
+    [Fact]
     public void Program_Persian_texts_read_in_English_while_English_is_on()
     {
         Assert.True(PersianTextConverter.IsConvertible(StringTable.Oi()));

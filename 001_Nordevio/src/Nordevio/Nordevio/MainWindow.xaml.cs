@@ -333,6 +333,7 @@ namespace Nordevio.Client
             base.Loaded += OnRefreshClicked;
             DiagnosticsTimer.Tick += HandleWindowClosed;
             ClockTimer.Tick += OnConnectedStatusUpdate;
+            HealthCheckTimer.Tick += Timer_Tick;
             ClockTimer.Start();
             SidebarUserCard.ToolTip = new ToolTip
             {
