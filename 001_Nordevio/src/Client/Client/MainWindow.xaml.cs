@@ -192,7 +192,7 @@ public partial class MainWindow : Window
         return report;
     }
 
-    private async void ReinstallWireSockClick(object sender, RoutedEventArgs e)
+    private async void ReinstallWireSockButton_Click(object sender, RoutedEventArgs e)
     {
         try
         {

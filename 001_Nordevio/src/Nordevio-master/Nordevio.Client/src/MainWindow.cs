@@ -499,7 +499,10 @@ namespace Nordevio.Client
 
             internal ProbeResult WithRank(ProbeResult result, int index)
             {
-                return result with { Rank = index + 1, IsFastest = false };
+                var ranked = result with { };
+                ranked.Rank = index + 1;
+                ranked.IsFastest = false;
+                return ranked;
             }
 
             internal bool IsUnlocked(Achievement achievement)
