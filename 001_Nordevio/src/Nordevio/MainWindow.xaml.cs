@@ -230,7 +230,7 @@ public partial class MainWindow
 
     private void ServerPageRemoveAppButton_Click(object sender, RoutedEventArgs e)
     {
-        if ((sender as Button)?.Tag is not App.Applications.Application2 app) return;
+        if ((sender as Button)?.Tag is not global::App.Applications.Application2 app) return;
 
         app.IsSelected = false;
         settings.AutoAddedAppIds.RemoveAll(id => string.Equals(id, app.Id, StringComparison.OrdinalIgnoreCase));
