@@ -10,6 +10,8 @@ namespace Nordevio.Client
 {
     public partial class MainWindow
     {
+        private GameInfo? pcBoostCatalog;
+
         private void ShowGameHomePanel()
         {
             AnalyzerGameLibraryModal.Visibility = Visibility.Collapsed;

@@ -13,6 +13,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using ApiModels;
 using Microsoft.Win32;
+using Resources;
 
 namespace Nordevio.Client
 {
@@ -336,6 +337,145 @@ namespace Nordevio.Client
 			};
 			lines.AddRange(lobbyHostSession.Checks);
 			File.WriteAllLines(dialog.FileName, lines);
+		}
+
+		private string analyzerHost1Tag = StringTable.TextAt12303();
+
+		private struct ChartLayout2
+		{
+			public double Minimum;
+			public double Maximum;
+			public double Span;
+			public int Count;
+		}
+
+		private static PointCollection BuildPolyline(double[] values, ref ChartLayout2 layout)
+		{
+			var points = new PointCollection();
+			for (int i = 0; i < values.Length; i++)
+			{
+				if (double.IsFinite(values[i]))
+				{
+					double x = 40 + (layout.Count <= 1 ? 0 : i * layout.Minimum / (layout.Count - 1));
+					points.Add(new Point(x, 12 + layout.Maximum - Math.Min(values[i], layout.Span) / layout.Span * layout.Maximum));
+				}
+			}
+			return points;
+		}
+
+		private void ShowAnalyzerTab(string tab)
+		{
+			foreach (var (key, button, panel) in new (string, Button, FrameworkElement)[]
+			{
+				("realtime", AnalyzerRealtimeTabButton, AnalyzerRealtimePanel),
+				("scanner", AnalyzerScannerTabButton, AnalyzerScannerPanel),
+				("games", AnalyzerGamesTabButton, AnalyzerGamesPanel),
+				(StringTable.LoadCachedString759(), AnalyzerToolsTabButton, AnalyzerToolsPanel)
+			})
+			{
+				panel.Visibility = key == tab ? Visibility.Visible : Visibility.Collapsed;
+				button.Foreground = key == tab ? ThemeBrushes.Text : ThemeBrushes.Muted;
+			}
+		}
+
+		private void AnalyzerRealtimeTabButton_Click(object sender, RoutedEventArgs e)
+		{
+			ShowAnalyzerTab("realtime");
+		}
+
+		private void AnalyzerScannerTabButton_Click(object sender, RoutedEventArgs e)
+		{
+			ShowAnalyzerTab("scanner");
+		}
+
+		private void AnalyzerGamesTabButton_Click(object sender, RoutedEventArgs e)
+		{
+			ShowAnalyzerTab("games");
+			ShowGameHomePanel();
+		}
+
+		private void AnalyzerTargetButton_Click(object sender, RoutedEventArgs e)
+		{
+			bool gateway = sender == AnalyzerTargetGatewayButton;
+			RegionLabel = gateway ? StringTable.TextAt12303() : StringTable.RegionLabelText();
+			if (analyzerHost1Tag == StringTable.TextAt12303())
+			{
+				string address = Probe.GetActiveNetwork().Gateway;
+				AddressLabel = address == StringTable.TextAt7069() ? StringTable.TextAt11468() : address;
+			}
+			else
+			{
+				AddressLabel = analyzerHost1Tag;
+			}
+
+			AnalyzerTargetInternetButton.Foreground = gateway ? ThemeBrushes.Muted : ThemeBrushes.Text;
+			AnalyzerTargetGatewayButton.Foreground = gateway ? ThemeBrushes.Text : ThemeBrushes.Muted;
+			AnalyzerLegendCloudflareText.Text = gateway ? StringTable.LoadCachedString770() : PortLabel;
+			AnalyzerLegendGoogleText.Text = DnsLabel;
+			AnalyzerLegendGoogleButton.Visibility = gateway ? Visibility.Collapsed : Visibility.Visible;
+			LatencySamples.Clear();
+			JitterSamples.Clear();
+			LossSamples.Clear();
+			ThroughputSamples.Clear();
+			EventTimestamps.Clear();
+			lobbyMemberCount = 0;
+			RedrawChart();
+		}
+
+		private void AnalyzerSettingsButton_Click(object sender, RoutedEventArgs e)
+		{
+			AnalyzerSettingsOverlay.Visibility = Visibility.Visible;
+		}
+
+		private void AnalyzerSettingsCloseButton_Click(object sender, RoutedEventArgs e)
+		{
+			AnalyzerSettingsOverlay.Visibility = Visibility.Collapsed;
+		}
+
+		private void AnalyzerWindowCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (AnalyzerWindowCombo.SelectedItem is ComboBoxItem item && int.TryParse(item.Tag?.ToString(), out int seconds))
+			{
+				ReconnectDelaySeconds = seconds;
+				RedrawChart();
+			}
+		}
+
+		private void AnalyzerRealtimeToggleButton_Click(object sender, RoutedEventArgs e)
+		{
+			isLobbyBusy = !isLobbyBusy;
+			AnalyzerRealtimeOffPanel.Visibility = isLobbyBusy ? Visibility.Collapsed : Visibility.Visible;
+			AnalyzerRealtimeOnPanel.Visibility = isLobbyBusy ? Visibility.Visible : Visibility.Collapsed;
+			if (!isLobbyBusy)
+			{
+				StatusTickTimer.Stop();
+				return;
+			}
+
+			StatusTickTimer.Interval = TimeSpan.FromSeconds(RetryLimit);
+			StatusTickTimer.Start();
+		}
+
+		private void AnalyzerLegendButton_Click(object sender, RoutedEventArgs e)
+		{
+			if (sender == AnalyzerLegendGoogleButton)
+				ShowGameRequests = !ShowGameRequests;
+			else
+				ShowNotifications = !ShowNotifications;
+			AnalyzerLegendCloudflareButton.Opacity = ShowNotifications ? 1 : .45;
+			AnalyzerLegendGoogleButton.Opacity = ShowGameRequests ? 1 : .45;
+			RedrawChart();
+		}
+
+		private void AnalyzerMetricLegendButton_Click(object sender, RoutedEventArgs e)
+		{
+			if (sender == AnalyzerLossLegendButton)
+				AutoReconnect = !AutoReconnect;
+			else
+				AutoConnect = !AutoConnect;
+			AnalyzerUptimeLegendButton.Opacity = AutoConnect ? 1 : .45;
+			AnalyzerLossLegendButton.Opacity = AutoReconnect ? 1 : .45;
+			RedrawChart();
 		}
 	}
 }

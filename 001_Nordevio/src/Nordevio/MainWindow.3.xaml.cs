@@ -96,7 +96,7 @@ namespace Nordevio.Client
             bool flag = MessageBoxHelper.ShowConfirm(StringTable.BHH(), StringTable.BHh() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHI() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHi() + MainWindow.DecorateText(StringTable.BfF()) + StringTable.BHJ() + MainWindow.DecorateText(StringTable.PO()) + StringTable.BHj() + MainWindow.DecorateText(StringTable.Pp()) + StringTable.BHK() + MainWindow.DecorateText(StringTable.BHk()) + StringTable.BHL() + MainWindow.DecorateText(StringTable.BHl()) + StringTable.BHM(), StringTable.BHm(), StringTable.aaG(), MessageBoxImage.Warning, null) == MessageBoxResult.Yes;
             if (flag)
             {
-                await this.SaveProfilesAsync();
+                await this.SaveSettingsAsync();
             }
         }
 

@@ -15,7 +15,10 @@ namespace Nordevio.Client;
 
 public partial class MainWindow
 {
-    private async void AnalyzeScanner_Click(object sender, RoutedEventArgs e)
+    private CancellationTokenSource? lobbyCancelSource;
+    private ScanResult? lobbyHostSession;
+
+    private async Task RunNetworkDiagnosticsAsync()
     {
         if (this.lobbyCancelSource is not null)
         {
@@ -66,7 +69,7 @@ public partial class MainWindow
         }
     }
 
-    private async void RunAnalyzerTool_Click(object sender, RoutedEventArgs e)
+    private async void AnalyzerToolStartButton_Click(object sender, RoutedEventArgs e)
     {
         string toolKey = this.AnalyzerTcpPingRadio.IsChecked == true
             ? StringTable.LoadCachedString934()
@@ -102,11 +105,49 @@ public partial class MainWindow
         }
     }
 
-    private async void ConnectButton_Click(object sender, RoutedEventArgs e)
+    private void ShowErrorMessage(string toolKey)
+    {
+        this.AnalyzerToolStateText.Text = "Running " + toolKey.ToUpperInvariant() + "...";
+        this.AnalyzerToolStateText.Foreground = ThemeBrushes.Muted;
+    }
+
+    private void ShowToolResult(ProbeResult2 result)
+    {
+        string target = result.TcpPort > 0 ? result.Target + ":" + result.TcpPort : result.Target;
+        this.AnalyzerToolStateText.Text = result.Tool.ToUpperInvariant() + " " + target + " - " + (result.Success ? "done" : "failed") +
+            " in " + result.Duration.TotalSeconds.ToString(StringTable.OneDecimalFormat()) + " s (" + result.StartedAt.ToLocalTime().ToString(StringTable.LoadCachedString783()) + ")" +
+            StringTable.DetailSeparator() + result.Output;
+        this.AnalyzerToolStateText.Foreground = result.Success ? ThemeBrushes.Text : ThemeBrushes.Danger;
+    }
+
+    private void ShowResultFor(string toolKey)
+    {
+        if (this.ServiceStatusByKey.TryGetValue(toolKey, out ProbeResult2? result))
+        {
+            this.ShowToolResult(result);
+            return;
+        }
+
+        this.AnalyzerToolStateText.Text = "Enter a target and press Start.";
+        this.AnalyzerToolStateText.Foreground = ThemeBrushes.Muted;
+    }
+
+    private void AnalyzerToolMode_Checked(object sender, RoutedEventArgs e)
+    {
+        this.UpdateUrl = sender == this.AnalyzerTcpPingRadio
+            ? StringTable.LoadCachedString934()
+            : sender == this.AnalyzerPingRadio
+                ? StringTable.PingToolKey()
+                : StringTable.TraceToolKey();
+        this.AnalyzerTcpPortBorder.Visibility = sender == this.AnalyzerTcpPingRadio ? Visibility.Visible : Visibility.Collapsed;
+        this.ShowResultFor(this.UpdateUrl);
+    }
+
+    private async void AnalyzerToolsTabButton_Click(object sender, RoutedEventArgs e)
     {
         this.ShowAnalyzerTab(StringTable.LoadCachedString759());
         this.ShowResultFor(this.UpdateUrl);
-        await this.RefreshAsync();
+        await this.LoadAnalyzerToolInfoAsync();
     }
 
     private async Task RunConnectStepAsync(int target, string stage, int steps, int duration)
@@ -146,7 +187,7 @@ public partial class MainWindow
                 null,
                 MessageBoxImage.Warning,
                 null);
-            await this.SaveProfilesAsync();
+            await this.SaveSettingsAsync();
         }
     }
 

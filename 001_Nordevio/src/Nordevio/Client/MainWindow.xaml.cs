@@ -11,6 +11,7 @@ using Resources;
 namespace Nordevio.Client;
 public partial class MainWindow : Window
 {
+private bool isPcBoostApplied;
 private void ShowGame(GameInfo game)
 {
 PendingRequests = GetRegionsForGame(game);
@@ -113,6 +114,36 @@ var checkedCount = FilterCheckBoxes.Count(box=>box.IsChecked==true);
 AnalyzerGamePingButton.IsEnabled = checkedCount>0;
 AnalyzerGamePingButton.Content = checkedCount<=0?StringTable.TextAt10512() : $"{StringTable.LoadCachedString810()}{checkedCount}{StringTable.TextAt13058()}";
 }
+private async void AnalyzerGamePingButton_Click(object sender,RoutedEventArgs e)
+{
+var endpoints = FilterCheckBoxes.Where(DelegateCache2.Instance.IsCheckBoxCheckedThird).Select(DelegateCache2.Instance.GetCheckBoxTagRegion).Where(DelegateCache2.Instance.HasRegionValue).SelectMany(DelegateCache2.Instance.GetRegionEndpoints).ToList();
+if (endpoints.Count == 0)
+{
+return;
+}
+AnalyzerGamePingButton.IsEnabled = false;
+AnalyzerGamePingButton.Content = "Pinging...";
+try
+{
+var results = await System.Threading.Tasks.Task.WhenAll(endpoints.Select(DelegateCache2.Instance.PingEndpointAsync));
+AnalyzerGameResultsPanel.Children.Clear();
+foreach (var region in results.GroupBy(DelegateCache2.Instance.GetResultRegion).OrderBy(group=>group.Min(DelegateCache2.Instance.GetAverageOrMax)))
+{
+var best = region.OrderBy(DelegateCache2.Instance.GetAverageOrMaxAlt).First();
+AnalyzerGameResultsPanel.Children.Add(BuildInfoCard(region.Key, best.Stats.AverageMs is long ms ? $"{best.Endpoint.Name}: {ms}{StringTable.TextAt12666()}, {best.Stats.PacketLossPercent.ToString(StringTable.OneDecimalFormat())}{StringTable.TextAt12669()} loss" : StringTable.TextAt17060()));
+}
+AnalyzerGameEmptyResultText.Text = "No region answered.";
+AnalyzerGameEmptyResultCard.Visibility = results.Any(DelegateCache2.Instance.HasAverageMs) ? Visibility.Collapsed : Visibility.Visible;
+AnalyzerLastGameImage.Source = pcBoostCatalog?.IconImage;
+AnalyzerLastGameNameText.Text = pcBoostCatalog?.Name;
+AnalyzerGameLastRunText.Text = "Last run " + DateTime.Now.ToString(StringTable.LoadCachedString783());
+ShowGameHomePanel();
+}
+finally
+{
+UpdatePingButton(sender, e);
+}
+}
 private System.Windows.Controls.Border BuildInfoCard(string title,string body)
 {
 var panel = new System.Windows.Controls.StackPanel();
@@ -140,7 +171,7 @@ Child=panel
 }
 private static List<AnalyzerCheckBox> GetRegionsForGame(GameInfo game)
 {
-var regions = (game.PingTargets ?? new List<ServerInfo>()).Where(target=>!string.IsNullOrWhiteSpace(target.Address)).Select(target=>new ServerEndpoint(System.IO.Path.GetFileNameWithoutExtension(target.Address),target.Address,HostCatalog.ResolveHost(target.Address),HostCatalog.ResolveProvider(target.Address),target.Port.Port)).GroupBy(endpoint=>endpoint.Region,StringComparer.OrdinalIgnoreCase).Select(group=>new AnalyzerCheckBox(group.Key,group.ToList())).OrderBy(region=>region.Name,StringComparer.OrdinalIgnoreCase).ToList();
+var regions = (game.PingTargets ?? new List<ServerInfo>()).Where(DelegateCache2.Instance.HasHost).Select(DelegateCache2.Instance.BuildEndpointFromHost).GroupBy(DelegateCache2.Instance.GetRegion,StringComparer.OrdinalIgnoreCase).Select(DelegateCache2.Instance.BuildRegionGroup).OrderBy(DelegateCache2.Instance.GetRegionName,StringComparer.OrdinalIgnoreCase).ToList();
 if (regions.Count>0)
 {
 return regions;

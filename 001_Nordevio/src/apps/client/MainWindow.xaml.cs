@@ -14,6 +14,8 @@ using Resources;
 namespace Nordevio.Client;
 public partial class MainWindow : Window
 {
+    private int lobbyMemberCount;
+
     /// <summary>
     /// Probes the active route, updates analyzer metrics and chart, and keeps a rolling result log.
     /// </summary>
@@ -37,7 +39,7 @@ public partial class MainWindow : Window
             }
             else
             {
-                activeTarget = _selectedTarget;
+                activeTarget = AddressLabel;
                 activeName = PortLabel;
                 secondaryTarget = MtuLabel;
                 secondaryName = DnsLabel;
@@ -187,7 +189,7 @@ public partial class MainWindow : Window
             return false;
         if (DefaultRegion == StringTable.TextAt13021() && string.IsNullOrWhiteSpace(selectedRegion))
         {
-            ShowStatusMessage(Localizer.TranslateText(StringTable.RegionRequiredKey()), true);
+            ShowDnsDetail(Localizer.TranslateText(StringTable.RegionRequiredKey()), true);
             return false;
         }
 
@@ -210,18 +212,18 @@ public partial class MainWindow : Window
             }
 
             if (!silent)
-                ShowStatusMessage(Localizer.TranslateText(StringTable.RegionSavedKey()), false);
+                ShowDnsDetail(Localizer.TranslateText(StringTable.RegionSavedKey()), false);
             return true;
         }
         catch (Exception ex)
         {
             FileLogger.LogWarning(StringTable.TextAt12310(), StringTable.GetString6345(), ex.GetType().Name, null);
-            ShowStatusMessage(Localizer.TranslateText(StringTable.RegionSaveFailedKey()), true);
+            ShowDnsDetail(Localizer.TranslateText(StringTable.RegionSaveFailedKey()), true);
             return false;
         }
     }
 
-    private async void OnSaveLogClick(object sender, RoutedEventArgs e)
+    private async void SaveLogsButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new SaveFileDialog
         {
@@ -248,6 +250,13 @@ public partial class MainWindow : Window
             FileLogger.LogEventInformation(StringTable.TextAt10921(), StringTable.GetString6348(), ex, null, null);
             MessageBoxHelper.Show(StringTable.LogSaveErrorText(), StringTable.SaveLogCaption(), MessageBoxButton.OK, MessageBoxImage.Error, null);
         }
+    }
+
+    private sealed class AppSelectionClosure
+    {
+        public Application2 Target;
+
+        internal bool Matches(string id) => string.Equals(id, Target.Id, StringComparison.OrdinalIgnoreCase);
     }
 
     private async void OnRemoveAppClick(object sender, RoutedEventArgs e)
