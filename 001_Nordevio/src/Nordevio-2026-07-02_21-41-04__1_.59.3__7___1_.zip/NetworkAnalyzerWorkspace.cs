@@ -398,16 +398,7 @@ namespace Nordevio.Client
 		{
 			bool gateway = sender == AnalyzerTargetGatewayButton;
 			RegionLabel = gateway ? StringTable.TextAt12303() : StringTable.RegionLabelText();
-			if (analyzerHost1Tag == StringTable.TextAt12303())
-			{
-				string address = Probe.GetActiveNetwork().Gateway;
-				AddressLabel = address == StringTable.TextAt7069() ? StringTable.TextAt11468() : address;
-			}
-			else
-			{
-				AddressLabel = analyzerHost1Tag;
-			}
-
+			AddressLabel = analyzerHost1Tag;
 			AnalyzerTargetInternetButton.Foreground = gateway ? ThemeBrushes.Muted : ThemeBrushes.Text;
 			AnalyzerTargetGatewayButton.Foreground = gateway ? ThemeBrushes.Text : ThemeBrushes.Muted;
 			AnalyzerLegendCloudflareText.Text = gateway ? StringTable.LoadCachedString770() : PortLabel;
