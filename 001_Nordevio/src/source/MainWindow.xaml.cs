@@ -134,6 +134,8 @@ public partial class MainWindow
 
     private void AnalyzerToolMode_Checked(object sender, RoutedEventArgs e)
     {
+        if (this.AnalyzerTcpPortBorder is null)
+            return;
         this.UpdateUrl = sender == this.AnalyzerTcpPingRadio
             ? StringTable.LoadCachedString934()
             : sender == this.AnalyzerPingRadio
