@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,6 +17,11 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private bool detailTextLocked;
+        private ProbeResult? fastestServer;
+        private bool isPopoutOpen;
+        private string? selectedRegion;
+
         private async void HomeShowServersButton_Click(object sender, RoutedEventArgs e)
         {
             await RefreshAccessStatusAsync();
@@ -73,7 +80,7 @@ namespace Nordevio.Client
 
             try
             {
-                await TunnelManager.StopAllAsync(this.ApiClient, this.activityDetails, true);
+                await global::Tunnel.TunnelManager.StopAllAsync(this.ApiClient, this.activityDetails, true);
             }
             catch (Exception ex) { FileLogger.LogError("start_and_ready_games", "start_and_ready_games_failed", ex.GetType().Name, null); }
             try { ProxyController.RestoreAndStop(); } catch { }
@@ -174,7 +181,7 @@ namespace Nordevio.Client
             }
         }
 
-        private async void DnsPowerButton_Click(object? sender, RoutedEventArgs? e)
+        private async void OnPowerButtonClickAsync(object? sender, RoutedEventArgs? e)
         {
             if (this.detailTextLocked)
             {
@@ -191,7 +198,7 @@ namespace Nordevio.Client
                     return;
                 }
 
-                Ping(Localizer.TranslateText("Using optimized DNS..."), false);
+                ShowDnsDetail(Localizer.TranslateText("Using optimized DNS..."), false);
                 if (!this.isPopoutOpen)
                 {
                     await InitializeDiscoveryAsync();
@@ -199,19 +206,19 @@ namespace Nordevio.Client
 
                 if (this.RecentNames.Count == 0)
                 {
-                    Ping(Localizer.TranslateText("No DNS server is selected yet."), true);
+                    ShowDnsDetail(Localizer.TranslateText("No DNS server is selected yet."), true);
                     return;
                 }
 
                 await LoadCachedCatalogAsync(true);
-                if (!await RefreshDnsSelectionAsync(true))
+                if (!await SaveRegionAsync(true))
                 {
                     return;
                 }
 
                 if (!await DnsStatus.ApplyAsync(this.RecentNames))
                 {
-                    Ping(Localizer.TranslateText("The selected DNS could not be applied."), true);
+                    ShowDnsDetail(Localizer.TranslateText("The selected DNS could not be applied."), true);
                 }
             }
             finally
@@ -228,11 +235,11 @@ namespace Nordevio.Client
             {
                 this.selectedRegion = tag;
                 UpdateDnsStatus();
-                await RefreshDnsSelectionAsync(false);
+                await SaveRegionAsync(false);
             }
         }
 
-        private async void DnsRegionGroup_Click(object sender, RoutedEventArgs e)
+        private async void DnsRouteCard_Click(object sender, RoutedEventArgs e)
         {
             if (sender is FrameworkElement element && element.Tag is string tag)
             {
@@ -245,8 +252,81 @@ namespace Nordevio.Client
                 UpdateDnsStatus();
                 if (tag != StringTable.TextAt13021())
                 {
-                    await RefreshDnsSelectionAsync(false);
+                    await SaveRegionAsync(false);
                 }
+            }
+        }
+
+        private async Task InitializeDiscoveryAsync()
+        {
+            var relays = ServerSnapshot.Where(server => DelegateCache2.Instance.IsOnlineNotMaintenance(server) && IPAddress.TryParse(server.EntryHost, out _))
+                .OrderBy(DelegateCache2.Instance.GetSortKey).ToList();
+            SessionList = relays.Select(server => new global::App.Models.ServerRegion { Id = server.Id, Region = server.ExitCountryCode, Name = server.Name }).ToList();
+            RecentNames = relays.Select(server => server.EntryHost).Distinct().Take(2).ToList();
+            isPopoutOpen = RecentNames.Count > 0;
+            if (!string.IsNullOrWhiteSpace(activityDetails))
+            {
+                try
+                {
+                    DnsIpText.Text = (await ApiClient.GetIpInfoAsync(activityDetails))?.Name ?? string.Empty;
+                }
+                catch (Exception ex)
+                {
+                    FileLogger.LogWarning(StringTable.DnsLogCategory(), "dns.ip_info_failed", ex.GetType().Name, null);
+                }
+            }
+
+            UpdateDnsStatus();
+        }
+
+        private void RefreshDnsCurrent()
+        {
+            var servers = Probe.GetActiveNetwork().DnsServers.Split(StringTable.TextAt20504());
+            var current = ServiceEvents.FirstOrDefault(result => result.Primary == servers[0]);
+            DnsServer1Text.Text = servers[0];
+            DnsServer2Text.Text = servers.ElementAtOrDefault(1) ?? StringTable.TextAt7069();
+            DnsCurrentNameText.Text = current?.Name ?? StringTable.ajc();
+            DnsCurrentAddressText.Text = string.Join(StringTable.TextAt12545(), servers);
+            DnsCurrentRankText.Text = current == null ? StringTable.TextAt7069() : "#" + current.Rank;
+            DnsCurrentLatencyText.Text = current?.LatencyDisplay ?? StringTable.TextAt7069();
+        }
+
+        private void RunDnsBenchmark()
+        {
+            var ranked = ServiceEvents.OrderBy(result => double.IsNaN(result.AverageMs) ? double.PositiveInfinity : result.AverageMs)
+                .ThenByDescending(result => result.Successes).ToList();
+            for (var index = 0; index < ranked.Count; index++)
+            {
+                ranked[index].Rank = index + 1;
+                ranked[index].IsFastest = index == 0 && double.IsFinite(ranked[index].AverageMs);
+            }
+
+            fastestServer = ranked.FirstOrDefault(result => result.IsFastest);
+            DnsResultsList.ItemsSource = ranked;
+        }
+
+        private static string[] ReadRunningGameProcessNames(string gameId, List<string> processNames)
+        {
+            var running = Process.GetProcesses().Select(process =>
+            {
+                try
+                {
+                    return process.ProcessName;
+                }
+                catch
+                {
+                    return string.Empty;
+                }
+            }).ToHashSet(StringComparer.OrdinalIgnoreCase);
+            return processNames.Where(name => running.Contains(System.IO.Path.GetFileNameWithoutExtension(name))).ToArray();
+        }
+
+        private void ShowConnectionSummary()
+        {
+            if (bandwidthHistory is { } session)
+            {
+                var megabytes = session.appStats.Values.Sum(traffic => traffic.baseDown + traffic.baseUp) / 1048576d;
+                ShowToast($"{Localizer.TranslateText("Session")}{StringTable.TextAt13138()}{DateTime.UtcNow - session.startedUtc:hh\\:mm\\:ss}{StringTable.ConnectedRouteSeparator()}{megabytes:0.0} MB");
             }
         }
     }

@@ -2,6 +2,7 @@ using ApiClient;
 using App.Applications;
 using App.Multimedia;
 using Resources;
+using Tunnel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +23,10 @@ using Orientation = System.Windows.Controls.Orientation;
 namespace Nordevio.Client;
 public partial class MainWindow : Window
 {
+    private bool changeHandlerAttached;
+    private bool isTimerRunning;
+    private DispatcherTimer? graphTimer;
+
     private void OnWindowLoaded(object sender, RoutedEventArgs eventArgs)
     {
         ShowOnlyPage(DnsPage);
@@ -59,6 +64,7 @@ public partial class MainWindow : Window
             : (Brush)FindResource(StringTable.TextAt12851());
         DnsPowerButton.Background = applied ? activeBrush : (Brush)FindResource(StringTable.TextAt8511());
         SetDnsPulseActive(applied);
+        RefreshDnsCurrent();
         if (!detailTextLocked && !ReferenceEquals(DnsDetailText.Foreground, (Brush)FindResource(StringTable.TextAt7477())))
         {
             DnsDetailText.Text = Localizer.TranslateText(applied ? StringTable.TextAt12920() : StringTable.TextAt12867());
@@ -144,7 +150,7 @@ public partial class MainWindow : Window
                 ? (Brush)FindResource(StringTable.TextAt9224())
                 : (Brush)FindResource(StringTable.TextAt8546());
             chip.Child = content;
-            chip.MouseLeftButtonUp += OnDnsRelayChipClick;
+            chip.MouseLeftButtonUp += DnsRegionOption_Click;
             DnsRelayList.Children.Add(chip);
         }
     }
@@ -310,13 +316,13 @@ public partial class MainWindow : Window
         }
 
         UpdateOverlayVisibility();
-        _ = Task.Run(() => StartBackgroundWorkAsync());
+        _ = Task.Run(() => SaveSettingsAsync());
     }
 
     private void MarkEngineChoiceSeen()
     {
         settings.EngineChoiceSeen = true;
-        _ = Task.Run(() => RunStartupSequenceAsync());
+        _ = Task.Run(() => SaveSettingsAsync());
     }
 
     private bool IsDiscordEngineSelected()
@@ -387,5 +393,11 @@ public partial class MainWindow : Window
         catch
         {
         }
+    }
+
+    private async void OnWindowActivated(object? sender, EventArgs e)
+    {
+        List<TunnelManager.PathSample> samples = await ProbePathsAsync(null);
+        ShowMultipathStats(samples.Where(sample => sample.Reachable).OrderBy(sample => sample.ControlLatencyMs ?? int.MaxValue).FirstOrDefault(), samples);
     }
 }

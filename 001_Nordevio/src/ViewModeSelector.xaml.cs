@@ -10,12 +10,27 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Nordevio.Client.Controls;
 using Tunnel;
 
 namespace Nordevio.Client;
 
 public partial class MainWindow
 {
+    private double averageLatency;
+    private CancellationTokenSource? connectCancelSource;
+    private bool isGameRunning;
+    private bool isRelayActive;
+    private bool isRouteStable;
+    private DateTime lastTickTime;
+    private long previousBytesDown;
+    private long previousBytesUp;
+    private CancellationTokenSource? refreshCancelSource;
+    private int retryCount;
+    private long sampleCounter;
+    private long totalDownloadBytes;
+    private long totalUploadBytes;
+
     private async void RetryWithFreeAddress()
     {
         var adapter = activeTunnel ?? NetworkScanner.GetBestInterface();
@@ -23,7 +38,7 @@ public partial class MainWindow
             return;
 
         lastErrorMessage = await NetworkScanner.FindFreeAddressAsync(adapter, lastErrorMessage);
-        await StartConnectionAsync();
+        await RefreshLanAsync();
     }
 
     private async Task PollConnectionHealthAsync()
@@ -72,7 +87,7 @@ public partial class MainWindow
                     && (!isGameRunning && hasStaleMarker || handshakeTooOld))
                 {
                     failureCount++;
-                    ReconnectAsync3();
+                    ReconnectAsync();
                     return;
                 }
             }
@@ -91,7 +106,7 @@ public partial class MainWindow
             {
                 FileLogger.LogError(StringTable.TextAt11475(), StringTable.TcpFallbackLogMessage(),
                     $"{StringTable.FailedProbesPrefix()}{retryCount}", null);
-                RefreshServerStatusAsync();
+                RestartTunnelConnectionAsync();
             }
             else if (retryCount == threshold)
             {
@@ -176,7 +191,7 @@ public partial class MainWindow
 
                 try
                 {
-                    await StartAsync();
+                    await ShutdownRoutingAsync();
                 }
                 catch
                 {
@@ -207,10 +222,10 @@ public partial class MainWindow
         if (BlockIfBusy() || string.IsNullOrWhiteSpace(activityDetails))
             return;
 
-        var servers = ConsolePicker.FilterServers(GetFilteredServers().Where(IsNotUnderMaintenance))
-            .OrderBy(SelectSortOrderKey)
-            .ThenBy(SelectEndpointOrderKey)
-            .ThenBy(SelectServerNameKey, StringComparer.OrdinalIgnoreCase)
+        var servers = ConsolePicker.ApplyFilter(GetFilteredServers().Where(DelegateCache2.Instance.IsOnlineNotMaintenance))
+            .OrderBy(DelegateCache2.Instance.GetSortKey)
+            .ThenBy(DelegateCache2.Instance.GetEndpointKey)
+            .ThenBy(DelegateCache2.Instance.GetServerName, StringComparer.OrdinalIgnoreCase)
             .ToList();
         if (servers.Count == 0)
             return;
@@ -235,9 +250,9 @@ public partial class MainWindow
                 return;
 
             var best = servers
-                .Where(HasDeepTestResult2)
-                .OrderBy(SelectRouteScore)
-                .ThenBy(SelectServerNameLabel, StringComparer.OrdinalIgnoreCase)
+                .Where(DelegateCache2.Instance.HasDeepTestFlag)
+                .OrderBy(DelegateCache2.Instance.GetRouteScore)
+                .ThenBy(DelegateCache2.Instance.GetServerNameText, StringComparer.OrdinalIgnoreCase)
                 .FirstOrDefault();
             if (best != null)
             {
@@ -269,6 +284,66 @@ public partial class MainWindow
 
         ConsoleServersListBox.SelectedItem = server;
         await ConnectToServerAsync(server, button);
+        PopulateServerList();
+    }
+
+    private bool NeedsTcpFallback() => !isDnsProbeRunning && !string.IsNullOrWhiteSpace(routeWatcher?.TcpEndpoint);
+
+    private async void RunAutoReconnectAsync()
+    {
+        if (settings.AutoReconnect && failureCount < 2)
+        {
+            failureCount++;
+            await ReconnectAsync();
+        }
+        else
+        {
+            await HandleRouteLostAsync();
+        }
+    }
+
+    private bool BlockIfBusy()
+    {
+        if (!isPaused && !isConnecting && !isConnected && queuedRequest == null)
+            return false;
+
+        MessageBoxHelper.Show(StringTable.TestWhileConnectedText(), StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information, null);
+        return true;
+    }
+
+    private IEnumerable<RouteEntry> GetFilteredServers()
+    {
+        var country = ConsoleServerCountryFilterComboBox.SelectedIndex > 0 ? ConsoleServerCountryFilterComboBox.SelectedItem as string : null;
+        return ServerSnapshot.Where(DelegateCache2.Instance.IsNotServerMode)
+            .Where(server => country == null || string.Equals(ServerPicker.GetCountryName(server), country, StringComparison.OrdinalIgnoreCase));
+    }
+
+    private void PopulateServerList()
+    {
+        if (ConsoleServerCountryFilterComboBox.Items.Count <= 1)
+        {
+            ConsoleServerCountryFilterComboBox.ItemsSource = ServerSnapshot.Where(DelegateCache2.Instance.IsNotServerMode)
+                .Select(ServerPicker.GetCountryName).Distinct(StringComparer.OrdinalIgnoreCase).Order().Prepend(StringTable.TextAt12414()).ToList();
+        }
+
+        var selectedId = (ConsoleServersListBox.SelectedItem as RouteEntry)?.Id;
+        var servers = GetFilteredServers().ToList();
+        ConsolePicker.SetServers(servers);
+        ServerItems.Clear();
+        foreach (var server in ConsolePicker.ApplyFilter(servers).OrderBy(DelegateCache2.Instance.GetSortKey).ThenBy(DelegateCache2.Instance.GetServerName, StringComparer.OrdinalIgnoreCase))
+            ServerItems.Add(server);
+
+        ConsoleServersListBox.ItemsSource = ServerItems;
+        ConsoleServersListBox.SelectedItem = ServerItems.FirstOrDefault(server => server.Id == selectedId);
+    }
+
+    private void OnRetryClickAsync(object sender, RoutedEventArgs e)
+    {
+        TestAllServers();
+    }
+
+    private void OnCountryFilterChanged(object sender, SelectionChangedEventArgs e)
+    {
         PopulateServerList();
     }
 }

@@ -18,11 +18,22 @@ using App.Applications;
 using App.Models;
 using App.Multimedia;
 using Resources;
+using Tunnel;
 
 namespace Nordevio.Client;
 
 public partial class MainWindow : Window
 {
+	private bool isHotspotMode;
+
+	private bool isSubscribed;
+
+	private string? lastErrorMessage;
+
+	private GameInfo? serverCatalog;
+
+	private GameInfo? selectedRegions;
+
 	private async Task<bool> ConnectGameAsync(GameInfo profile, IEnumerable<string> extraProcesses)
 	{
 		bool result;
@@ -77,14 +88,14 @@ public partial class MainWindow : Window
 						isDownloadMode = false;
 						isClosingToTray = false;
 						SetConnectProgress(65, StringTable.ConnectRoutesText(), 3);
-						List<TunnelManager.PathSample> samples = await MeasureRoutesAsync((string)null);
+						List<TunnelManager.PathSample> samples = await ProbePathsAsync((string)null);
 						TunnelManager.PathSample best = samples.Where((TunnelManager.PathSample n) => n.Reachable).OrderBy((TunnelManager.PathSample n) => n.ControlLatencyMs ?? int.MaxValue).FirstOrDefault();
-						RouteEntry route = CreateRouteEntry(best, samples.Count);
+						RouteEntry route = CreateMultipathRoute(best, samples.Count);
 						SetConnectionStatus(StringTable.TextAt12791(), ThemePalette.SuccessHex, StringTable.ConnectedExitPrefix() + TunnelManager.LastExitName + StringTable.ConnectedRouteSeparator() + samples.Count + StringTable.TextAt9417());
 						VirtualAdapterText.Text = string.Empty;
 						SetConnectProgress(100, StringTable.ConnectDoneText(), 4);
 						ShowConnectedPage(profile, route);
-						ShowRouteSamples(best, samples);
+						ShowMultipathStats(best, samples);
 						UpdateSidebarStatusDot();
 						StartRefreshTimer();
 						FileLogger.LogWarning(StringTable.TextAt13032(), StringTable.ConnectedLogText(), StringTable.GetString6441() + TunnelManager.ActiveDriver + StringTable.RouteCountSeparator() + samples.Count, (string)null);
@@ -141,7 +152,7 @@ public partial class MainWindow : Window
 			IReadOnlyList<string> dhcpClients = await NetworkScanner.FindNeighborsAsync(hotspot);
 			ActiveFilters = dhcpClients;
 			UpdateConnectedApps();
-			ConsoleHotspotStatusText.Text = StringTable.GetString6443() + hotspot.Ip + StringTable.LoadString5320();
+			ConsoleHotspotStatusText.Text = StringTable.GetString6443() + hotspot.LocalAddress + StringTable.LoadString5320();
 			if (dhcpClients.Count == 0)
 			{
 				ConsoleDeviceDot.Fill = ThemeBrushes.Warning;
@@ -234,16 +245,16 @@ public partial class MainWindow : Window
 		}
 	}
 
-	private async void OnVlanBanButtonClickAsync(object sender, RoutedEventArgs e)
+	private async void OnDiagnosticsLoadedAsync(object sender, RoutedEventArgs e)
 	{
 		VlanBrowsePanel.Visibility = Visibility.Collapsed;
 		VlanLobbyPanel.Visibility = Visibility.Collapsed;
 		VlanBanPanel.Visibility = Visibility.Visible;
 		VlanBanSearchBox.Text = string.Empty;
-		await RefreshVlanStateAsync();
+		await LoadBanEntriesAsync();
 	}
 
-	private async void OnVlanJoinClick(object sender, RoutedEventArgs e)
+	private async void ConnectToLobby(object sender, RoutedEventArgs e)
 	{
 		string code = VlanCodeBox.Text.Trim().ToUpperInvariant();
 		if (code.Length == 0)
@@ -253,7 +264,7 @@ public partial class MainWindow : Window
 		await RunConnection((string session, CancellationToken token) => ApiClient.JoinLobbyAsync(activityDetails, session, code, token), true, false);
 	}
 
-	private async void OnVlanCreateClick(object sender, RoutedEventArgs e)
+	private async void CreateLobby(object sender, RoutedEventArgs e)
 	{
 		var server = serverCatalog;
 		if (server == null)
@@ -263,5 +274,69 @@ public partial class MainWindow : Window
 		int capacity = (int)VlanCapacitySlider.Value;
 		bool isPublic = VlanPublicCheck.IsChecked == true;
 		await RunConnection((string session, CancellationToken token) => ApiClient.CreateLobbyAsync(activityDetails, session, server, capacity, isPublic, token), false, true);
+	}
+
+	private void NotifyConnected(string game, string exit, long? latencyMs)
+	{
+		ShowToast(Localizer.TranslateText(StringTable.TextAt12791()) + StringTable.TextAt13138() + game + StringTable.ConnectedRouteSeparator() + exit + (latencyMs.HasValue ? StringTable.ConnectedRouteSeparator() + latencyMs + StringTable.TextAt12666() : string.Empty));
+	}
+
+	private void UpdateConnectedApps()
+	{
+		DownloadConnectedAppsList.ItemsSource = ActiveFilters;
+	}
+
+	private bool IsAddressInSubnet(string address, AdapterInfo2 adapter)
+	{
+		return System.Net.IPAddress.TryParse(address, out var ip) && NetworkScanner.IsInSubnet(ip, adapter.Ip, adapter.Mask);
+	}
+
+	private async void OnHotspotModeClick(object sender, RoutedEventArgs e)
+	{
+		if (isPaused || isConnecting)
+		{
+			return;
+		}
+		CurrentTitle = StringTable.DefaultTitle();
+		isTunnelHealthy = false;
+		ConsoleHotspotSteps.Visibility = Visibility.Visible;
+		ConsoleLanSteps.Visibility = Visibility.Collapsed;
+		ConsoleMethodHotspotButton.Foreground = ThemeBrushes.Text;
+		ConsoleMethodLanButton.Foreground = ThemeBrushes.Muted;
+		await RefreshHotspotAsync();
+	}
+
+	private async void OnLanModeClick(object sender, RoutedEventArgs e)
+	{
+		if (isPaused || isConnecting)
+		{
+			return;
+		}
+		CurrentTitle = "lan";
+		isTunnelHealthy = true;
+		ConsoleHotspotSteps.Visibility = Visibility.Collapsed;
+		ConsoleLanSteps.Visibility = Visibility.Visible;
+		ConsoleMethodHotspotButton.Foreground = ThemeBrushes.Muted;
+		ConsoleMethodLanButton.Foreground = ThemeBrushes.Text;
+		await RefreshLanAsync();
+	}
+
+	private async void OnSetupClickAsync(object sender, RoutedEventArgs e)
+	{
+		await RefreshLanAsync();
+	}
+
+	private void OnCopyLanValueClick(object sender, RoutedEventArgs e)
+	{
+		if ((sender as FrameworkElement)?.Tag is string value && value.Length > 0)
+		{
+			try
+			{
+				Clipboard.SetText(value);
+			}
+			catch
+			{
+			}
+		}
 	}
 }

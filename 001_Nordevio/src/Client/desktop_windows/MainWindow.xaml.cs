@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,12 +18,29 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private string? activityDetails;
+        private AdapterInfo2? activeTunnel;
+        private AdapterInfo? activeVpn;
+        private int appsInTunnelCount;
+        private string? currentGameName;
+        private int failureCount;
+        private bool isConnecting;
+        private bool isDnsProbeRunning;
+        private bool isNotified;
+        private bool isPaused;
+        private bool isSessionStarted;
+        private bool isTunnelHealthy;
+        private KeyPair? routeConnection;
+        private ConnectionConfig? routeWatcher;
+        private RouteEntry? serverSelection;
+        private string? statusMessage;
+
         private async Task ReconnectAsync()
         {
             FileLogger.LogError(StringTable.TextAt11475(), StringTable.BGJ(), $"{StringTable.BfV()}{failureCount}", null);
             SetStatus(StringTable.aLB(), ThemeBrushes.Warning);
             isSessionStarted = true;
-            await StartAsync();
+            await ShutdownRoutingAsync();
             await Task.Delay(1500);
             OnStartClickAsync(ConsoleConnectButton, new RoutedEventArgs());
         }
@@ -43,7 +62,7 @@ namespace Nordevio.Client
                 ConsoleConnectButton.Content = StringTable.akl();
                 try
                 {
-                    await StartAsync();
+                    await ShutdownRoutingAsync();
                 }
                 finally
                 {
@@ -66,7 +85,7 @@ namespace Nordevio.Client
             RouteEntry? server;
             if (ConsolePicker.IsAutoMode && !isReconnect)
             {
-                server = await RunServerChecksAsync(ConsolePicker.B(GetFilteredServers().Where(x => x.AbilityEnabled)).ToList(), SetConsoleButtonText, ResetConsoleButton);
+                server = await RunServerChecksAsync(ConsolePicker.ApplyFilter(GetFilteredServers().Where(x => x.IsAvailable)).ToList(), SetConsoleButtonText, ResetConsoleButton);
                 if (isVlanBannerVisible) return;
                 if (server != null) ConsoleServersListBox.SelectedItem = ServerItems.FirstOrDefault(x => x.Id == server.Id);
             }
@@ -158,7 +177,7 @@ namespace Nordevio.Client
             catch (Exception ex)
             {
                 FileLogger.LogEventInformation(StringTable.TextAt11475(), StringTable.BGp(), ex, StringTable.BGL() + CurrentTitle + StringTable.BCT() + server.Code, null);
-                try { await StartAsync(); } catch { }
+                try { await ShutdownRoutingAsync(); } catch { }
                 if (sessionLogId != null) SessionLogger.AbandonSession(sessionLogId, StringTable.BGQ());
                 MessageBoxHelper.Show(StringTable.BGq() + ex.Message, StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Warning, null);
             }
@@ -177,7 +196,7 @@ namespace Nordevio.Client
             DownloadConnectedDisconnectButton.IsEnabled = false;
             try
             {
-                await StartAsync();
+                await ShutdownRoutingAsync();
             }
             finally
             {
@@ -195,7 +214,7 @@ namespace Nordevio.Client
             isConnecting = true;
             try
             {
-                await StartAsync();
+                await ShutdownRoutingAsync();
             }
             finally
             {
@@ -214,7 +233,7 @@ namespace Nordevio.Client
             {
                 await ApiClient.B(activityDetails, sessionId, null, default);
             }
-            catch (ApiException ex) when (ex.StatusCode == 401 && !string.IsNullOrWhiteSpace(ckh))
+            catch (ApiException ex) when (ex.StatusCode == 401 && !string.IsNullOrWhiteSpace(shopCategory))
             {
                 try
                 {
@@ -229,6 +248,158 @@ namespace Nordevio.Client
             catch (Exception ex)
             {
                 FileLogger.LogError(StringTable.TextAt11475(), StringTable.BGT(), StringTable.TextAt12339() + ex.GetType().Name, null);
+            }
+        }
+
+        private void SetStatus(string text, Brush tone)
+        {
+            ConsoleStatusText.Text = text;
+            ConsoleStatusDot.Fill = tone;
+        }
+
+        private void UpdateConnectButtonState()
+        {
+            ConsoleConnectButton.Content = isPaused ? StringTable.dW() : StringTable.TextAt12800();
+            ConsoleConnectButton.Background = isPaused ? ThemeBrushes.Danger : ThemeBrushes.Accent;
+            ConsoleTestAllServersButton.IsEnabled = !isPaused && !isConnecting;
+            if (!isPaused)
+            {
+                SetStatus(StringTable.aMI(), ThemeBrushes.Muted);
+            }
+        }
+
+        private void ShowConnectedServer(RouteEntry server)
+        {
+            retryCount = 0;
+            isGameRunning = false;
+            sampleCounter = 0L;
+            averageLatency = 0d;
+            PendingFlags.Clear();
+            CpuSamples.Clear();
+            MemorySamples.Clear();
+            NetworkSamples.Clear();
+            DownloadConnectedServerFlagImage.Source = server.ServerImage;
+            DownloadConnectedServerNameText.Text = server.Name;
+            DownloadConnectedServerRegionText.Text = server.ExitDisplayText;
+            DownloadConnectedPingText.Text = server.LatencyText;
+            DownloadConnectedLossText.Text = server.LossText;
+            DownloadConnectedJitterText.Text = server.JitterText;
+            DownloadConnectedQualityText.Text = server.RouteQualityText;
+            DownloadConnectedAppsTitleText.Text = ConsoleSetupTitleText.Text;
+            UpdateConnectedApps();
+            isAutoTestRunning = true;
+            ShowOnlyPage(DownloadConnectedPage);
+            SetStatus(StringTable.TextAt12791(), ThemeBrushes.Success);
+        }
+
+        private bool TryWarnIfInLobby()
+        {
+            if (queuedRequest == null)
+            {
+                return false;
+            }
+
+            MessageBoxHelper.Show(Localizer.TranslateText("Leave the LAN lobby first."), StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information, null);
+            return true;
+        }
+
+        private async Task<(bool, string?)> ProbeConnectionAsync(string sessionId, string adapterName, IPAddress address, int mtu)
+        {
+            SessionLogger.WriteInfo(sessionId, StringTable.TextAt11475(), "probe", $"adapter={adapterName} local={address} mtu={mtu}");
+            for (int attempt = 0; attempt < 5; attempt++)
+            {
+                using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(3));
+                if (await ConnectivityProbe.PollStatsAsync(timeout.Token) is long latency)
+                {
+                    ConnectivityProbe.RecordProbeResult(true, latency);
+                    return (true, null);
+                }
+
+                await Task.Delay(1000);
+            }
+
+            return (false, StringTable.ahm() + StringTable.TextAt7070() + ResourceCleanup.GetTunnelStatusText());
+        }
+
+        private void StartTunnel(RouteEntry server, ConnectionConfig config, string sessionKey, string name, IPAddress address)
+        {
+            if (connectCancelSource == null)
+            {
+                ConnectionPollTimer.Tick += async (_, _) =>
+                {
+                    if (!isPaused)
+                    {
+                        ConnectionPollTimer.Stop();
+                    }
+                    else if (!isRouteStable)
+                    {
+                        await PollConnectionHealthAsync();
+                        if (!isTunnelHealthy)
+                        {
+                            await RefreshHotspotAsync();
+                        }
+                    }
+                };
+            }
+
+            connectCancelSource?.Cancel();
+            var cancel = connectCancelSource = new CancellationTokenSource();
+            lastTickTime = DateTime.UtcNow;
+            var consoleAdapter = isTunnelHealthy ? activeTunnel?.Name : activeVpn?.AdapterName;
+            SessionLogger.WriteInfo(sessionKey, StringTable.TextAt11475(), "route", $"code={server.Code} adapter={consoleAdapter} tunnel={name} local={address} viaTcp={isDnsProbeRunning} endpoint={(isDnsProbeRunning ? config.TcpEndpoint : config.Endpoint)}");
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    foreach (var adapter in new[] { consoleAdapter, name }.OfType<string>())
+                    {
+                        await TweakApplier.RunProcessAsync(StringTable.NetshFile(), $"interface ipv4 set interface \"{adapter}\" forwarding=enabled store=active", false);
+                    }
+
+                    await ConnectivityProbe.ProbeMtuAsync(sessionKey, "start", cancel.Token);
+                    await ConnectivityProbe.RunStunBindingAsync(sessionKey, "start", cancel.Token);
+                }
+                catch (Exception ex) when (ex is not OperationCanceledException)
+                {
+                    SessionLogger.WriteServerInfo(sessionKey, StringTable.TextAt11475(), "route_failed", ex.GetType().Name + ": " + ex.Message);
+                }
+                catch (OperationCanceledException)
+                {
+                }
+            });
+            ConnectionPollTimer.Start();
+        }
+
+        private void OnSetupOptionClick(object sender, RoutedEventArgs e)
+        {
+            ConsoleSetupTitleText.Text = (sender as FrameworkElement)?.Tag as string ?? string.Empty;
+            ConsolePickerView.Visibility = Visibility.Collapsed;
+            ConsoleSetupView.Visibility = Visibility.Visible;
+            if (isTunnelHealthy)
+            {
+                OnLanModeClick(sender, e);
+            }
+            else
+            {
+                OnHotspotModeClick(sender, e);
+            }
+        }
+
+        private void OnSetupBackClick(object sender, RoutedEventArgs e)
+        {
+            ConsoleSetupView.Visibility = Visibility.Collapsed;
+            ConsolePickerView.Visibility = Visibility.Visible;
+        }
+
+        private void OnOpenHelpClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Process.Start(new ProcessStartInfo("ms-settings:network-mobilehotspot") { UseShellExecute = true });
+            }
+            catch (Exception ex)
+            {
+                FileLogger.LogWarning(StringTable.TextAt11475(), "console.hotspot_settings_failed", ex.GetType().Name, null);
             }
         }
     }

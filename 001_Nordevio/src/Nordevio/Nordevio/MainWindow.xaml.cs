@@ -101,7 +101,7 @@ namespace Nordevio.Client
                     VerticalAlignment = VerticalAlignment.Center,
                     Style = (Style)VlanPage.FindResource(StringTable.BanButtonStyleKey())
                 };
-                button.Click += new RoutedEventHandler(this.OnVlanBanButtonClickAsync);
+                button.Click += new RoutedEventHandler(this.OnRemoveBanClick);
                 Grid.SetColumn(button, 1);
                 grid.Children.Add(button);
                 VlanBanList.Children.Add(new Border

@@ -27,6 +27,18 @@ public sealed class LobbyDetails
 
     [JsonPropertyName("members")]
     public List<LobbyMember> Members { get; set; } = new();
+
+    [JsonPropertyName("ownerId")]
+    public string OwnerId { get; set; } = string.Empty;
+
+    [JsonPropertyName("gameId")]
+    public string GameId { get; set; } = string.Empty;
+
+    [JsonPropertyName("capacity")]
+    public int Capacity { get; set; }
+
+    [JsonPropertyName("isPublic")]
+    public bool IsPublic { get; set; }
 }
 
 public sealed class LobbyMember

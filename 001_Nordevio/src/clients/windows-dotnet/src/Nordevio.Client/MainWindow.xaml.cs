@@ -112,7 +112,7 @@ public partial class MainWindow : Window
 
         try
         {
-            await StartAsync();
+            await ShutdownRoutingAsync();
         }
         catch
         {
