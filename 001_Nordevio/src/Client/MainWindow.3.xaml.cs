@@ -72,7 +72,7 @@ namespace Nordevio.Client
                     if (latency.HasValue) PresenceClient.UpdateProgressAsync(latency.Value);
                 }
 
-                List<TunnelManager.PathSample> nodes = await B((string?)null);
+                List<TunnelManager.PathSample> nodes = await ProbePathsAsync((string?)null);
                 if (!discordConnected || nodes.Count == 0) return;
 
                 TunnelManager.PathSample? best = nodes.Where(sample => sample.Ms.HasValue).OrderBy(sample => sample.Ms!.Value).FirstOrDefault();
@@ -116,7 +116,7 @@ namespace Nordevio.Client
 
                     if (settings.AutoSwitchEnabled)
                     {
-                        if (await b(StringTable.pF(), false)) return;
+                        if (await AutoSwitchServerAsync(false, StringTable.pF())) return;
                     }
 
                     if (settings.AutoReconnect)

@@ -164,7 +164,7 @@ public partial class MainWindow : Window
             };
 
             engineWindow.ShowDialog();
-            this.ApplySelectedEngine(engineWindow.SelectedEngine);
+            this.ApplyEngineChoice(engineWindow.SelectedEngine);
         }
         catch (Exception ex)
         {
@@ -316,9 +316,9 @@ public partial class MainWindow : Window
             Name = entry.Value.label,
             Kind = entry.Value.hasBaseline ? StringTable.RO() : StringTable.dx(),
             IconImage = this.FindItemByKey(entry.Key)?.Icon as BitmapImage,
-            DownloadText = this.FormatByteCount(entry.Value.baseDown),
-            UploadText = this.FormatByteCount(entry.Value.baseUp),
-            TotalText = this.FormatByteCount(entry.Value.baseUp + entry.Value.baseDown)
+            DownloadText = FormatByteCount(entry.Value.baseDown),
+            UploadText = FormatByteCount(entry.Value.baseUp),
+            TotalText = FormatByteCount(entry.Value.baseUp + entry.Value.baseDown)
         };
     }
 
@@ -329,22 +329,22 @@ public partial class MainWindow : Window
 
     private void ResetGameFilter()
     {
-        this.ConnectAsync(false);
+        this.StopVpnAsync(false);
     }
 
     private void ApplyGameFilter()
     {
-        this.ConnectAsync(true);
+        this.StopVpnAsync(true);
     }
 
     private void ResetAppFilter()
     {
-        this.ConnectAsync(false);
+        this.StopVpnAsync(false);
     }
 
     private void ApplyAppFilter()
     {
-        this.ConnectAsync(true);
+        this.StopVpnAsync(true);
     }
 
     private void OnPeriodicRefresh(object sender, EventArgs e)
@@ -484,5 +484,93 @@ public partial class MainWindow : Window
     private Task<List<RouteEntry>> FetchEngineListAsync(string id)
     {
         return ApiClient.GetNotifications(id, default);
+    }
+
+    private bool isAutoLoginEnabled;
+
+    private sealed record ChartSeriesStyle(string Label, string Title, string Body, string Key);
+
+    private sealed record GuideSection(string Title, string Subtitle, bool AutoStart, ChartSeriesStyle[] Steps);
+
+    private struct CalloutHost
+    {
+        public Canvas Canvas;
+    }
+
+    private struct DialogContentHolder
+    {
+        public StackPanel Panel;
+    }
+
+    private struct ChartLayout
+    {
+        public double Offset;
+        public double Width;
+        public double Height;
+        public List<(double Up, double Down)> Points;
+    }
+
+    private static Brush CreateBrush(byte red, byte green, byte blue)
+    {
+        var brush = new SolidColorBrush(Color.FromRgb(red, green, blue));
+        brush.Freeze();
+        return brush;
+    }
+
+    private static Brush CreateScrimBrush()
+    {
+        var brush = new SolidColorBrush(Color.FromArgb(176, 2, 6, 23));
+        brush.Freeze();
+        return brush;
+    }
+
+    private static ChartSeriesStyle CreateTour(string label, string title, string body, string key) => new(label, title, body, key);
+
+    internal static int? ParseLeadingNumber(string name)
+    {
+        Match match = Regex.Match(name ?? string.Empty, @"\d+");
+        return match.Success && int.TryParse(match.Value, out int number) ? number : null;
+    }
+
+    private static string NormalizeText(string name) => Regex.Replace(Regex.Replace(name ?? string.Empty, @"[\d#_\-]+", " "), @"\s+", " ").Trim();
+
+    private void RefreshServers() => HandleOverlayAction();
+
+    private void OnUptimeTick()
+    {
+        if (SolvotecOnConnectedPage && bandwidthHistory is { } session)
+        {
+            ConnectedUptimeText.Text = FormatDuration(DateTime.UtcNow - session.startedUtc);
+        }
+    }
+
+    private void OnMonitorTick()
+    {
+        TrafficSession session = bandwidthHistory;
+        if (!discordConnected || session == null)
+        {
+            return;
+        }
+
+        SampleTrafficTotals();
+        if (!session.isWarm)
+        {
+            session.isWarm = true;
+            _ = ResolveAppsAsync(session, GetPlexaKeys());
+        }
+        if (!session.isConnected && DateTime.UtcNow - LastRefreshTime >= TimeSpan.FromMinutes(1))
+        {
+            LastRefreshTime = DateTime.UtcNow;
+            session.isConnected = true;
+            _ = SaveTrafficHistoryAsync(session);
+        }
+        if (SolvotecOnConnectedPage)
+        {
+            RefreshConnectedView();
+            if (TrafficStatusOverlay.Visibility == Visibility.Visible)
+            {
+                UpdateTrafficList();
+            }
+        }
     }
 }

@@ -17,6 +17,44 @@ public partial class MainWindow
 {
     private sealed partial class ExitPageContext
     {
+
+        public MainWindow Owner;
+        public SavedSelection? LastExit;
+        public ServerItem Target;
+        public CancellationToken CancelToken;
+        public ComboBox comboBox;
+        public Border previewBorder;
+        public StackPanel RowsHost;
+        public TextBlock SummaryText;
+        public TextBlock StatusText;
+        public Dictionary<string, ConnectionState> RelayStats;
+        public List<(ComboBox, TextBlock, StackPanel, Border)> Rows;
+        public bool IsRefreshing;
+        public bool isLoaded;
+        public Action ReconnectAction;
+
+        internal ExitNode GetSelectedExit() => (ExitNode)((ComboBoxItem)comboBox.SelectedItem).Tag;
+
+        internal bool IsSelectedExit(ExitNode exit) => exit.Id == LastExit?.ExitId;
+
+        internal void ShowPreview()
+        {
+            ExitNode exit = GetSelectedExit();
+            var preview = new StackPanel { Orientation = Orientation.Horizontal };
+            preview.Children.Add(Owner.CreateRoomRow(exit.Id, exit.Name, exit.Country, 36, 15));
+            if (MainWindow.CreateCapacityBadge(exit, false) is FrameworkElement capacity)
+            {
+                capacity.Margin = new Thickness(14, 0, 0, 0);
+                preview.Children.Add(capacity);
+            }
+            previewBorder.Child = preview;
+        }
+
+        internal void OnComboSelectionChanged(object sender, SelectionChangedEventArgs e) => ShowPreview();
+
+        internal void OnEntryChanged() => Owner.BuildServerPanel(Target);
+
+        internal void OnDetailsRequested() => Owner.ShowCountryPicker(Target);
         internal void RefreshRowsDisplay()
         {
             int? fastestIndex = Enumerable.Select(Rows, (row, index) => (index, MainWindow.GetSelectedComboTag(row.Item1)))

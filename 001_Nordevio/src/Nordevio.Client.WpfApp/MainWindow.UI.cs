@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -576,6 +577,458 @@ public partial class MainWindow
             if (found.Length != 0)
                 return processes.Concat(found).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
             return processes;
+        }
+    
+
+        private ContentControl contentHost;
+        private Grid contentHost2;
+        private Grid connectedPageGrid;
+        private Grid setupGrid;
+        private DispatcherTimer pingTimer;
+        private CancellationTokenSource loadCts;
+        private Action onCompleted;
+        private bool isBusy;
+        private bool isTrayHidden;
+        private ConnectionReport pendingView;
+        private Style defaultButtonStyle;
+        private Style accentButtonStyle;
+        private Dictionary<string, ServerItem> itemsByKey;
+
+        private void EnsureOverlay()
+        {
+            setupGrid = new Grid { Visibility = Visibility.Collapsed };
+            setupGrid.SizeChanged += OnChartSizeChanged;
+            Panel.SetZIndex(setupGrid, 10);
+            connectedPageGrid.Children.Add(setupGrid);
+        }
+
+        private void OnPollTimerTick(object sender, EventArgs e)
+        {
+            if (!IsDiscordEngineSelected())
+            {
+                return;
+            }
+            if (discordConnected)
+            {
+                OnPeriodicRefresh(sender, e);
+            }
+            if (!settings.PlexaPaused)
+            {
+                _ = WatchTrafficAsync();
+            }
+        }
+
+        private void RebuildView()
+        {
+            ResetLoadToken();
+            PrimaryToken = StringTable.TextAt13120();
+            isBusy = discordConnected;
+            isTrayHidden = settings.PlexaPaused;
+            collectionViews.Clear();
+            StackPanel panel = CreateContentPanel();
+            Button pause = CreatePauseButton();
+            Grid header = CreateHeader(
+                settings.PlexaPaused ? StringTable.PausedTitle() : discordConnected ? StringTable.ConnectedTargetsTitle() : StringTable.TargetsTitle(),
+                settings.PlexaPaused ? StringTable.PausedSubtitle() : StringTable.TargetsSubtitle(),
+                null,
+                null,
+                pause);
+            AddTourHelpButton(header, StringTable.TextAt13120());
+            RegisterAnchor(StringTable.TextAt20439(), pause);
+            panel.Children.Add(header);
+
+            List<SavedSelection> saved = TargetStore.GetAll();
+            var routesRow = new Grid();
+            routesRow.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            routesRow.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            var routesText = new StackPanel { VerticalAlignment = VerticalAlignment.Center };
+            routesText.Children.Add(CreateText(StringTable.TextAt20131(), 14.5, true, null, false));
+            routesText.Children.Add(CreateText($"{saved.Count(IsTargetConnected)}{StringTable.CountSeparator()}{saved.Count}", 12, false, ThemeBrushes.Muted, false));
+            routesRow.Children.Add(routesText);
+            var routesButtons = new StackPanel { Orientation = Orientation.Horizontal };
+            TrafficSession session = bandwidthHistory;
+            if (session != null)
+                routesButtons.Children.Add(CreateButton(StringTable.Re(), StringTable.TextAt20746(), () => ShowResult(session.ToReport(DateTime.UtcNow)), SecondaryBrush, false, 0, 40));
+            routesButtons.Children.Add(CreateButton(StringTable.BrowseButtonLabel(), StringTable.GetString6362(), ShowTargetsPage, PrimaryBrush, true, 0, 40));
+            Grid.SetColumn(routesButtons, 1);
+            routesRow.Children.Add(routesButtons);
+            Border routesCard = CreateCard(routesRow, 16);
+            RegisterAnchor(StringTable.TextAt20433(), routesCard);
+            panel.Children.Add(routesCard);
+
+            var search = new TextBox
+            {
+                Text = SearchText,
+                Height = 40,
+                FontSize = 13,
+                Padding = new Thickness(12, 0, 12, 0),
+                VerticalContentAlignment = VerticalAlignment.Center,
+                Margin = new Thickness(0, 18, 0, 0),
+                Tag = Localizer.TranslateText(StringTable.TextAt20379())
+            };
+            search.TextChanged += (_, _) =>
+            {
+                SearchText = search.Text;
+                RefreshCollectionViews();
+            };
+            RegisterAnchor(StringTable.TextAt20429(), search);
+            panel.Children.Add(search);
+            AddHubSection(panel, StringTable.TextAt20374(), StringTable.TextAt20420(), GetProgramItems());
+            AddHubSection(panel, StringTable.TextAt20394(), StringTable.TextAt20425(), GetAppItems());
+            ShowContent(panel);
+            QueueTour(StringTable.TextAt13120(), panel);
+        }
+
+        private void AddHubSection(StackPanel panel, string title, string anchorKey, List<ServerItem> items)
+        {
+            var tiles = new List<Border>();
+            foreach (ServerItem item in items.OrderBy(entry => TargetStore.Get(entry.Key) == null).ThenBy(entry => entry.Name, StringComparer.OrdinalIgnoreCase))
+            {
+                SavedSelection saved = TargetStore.Get(item.Key);
+                Border tile = CreateAppTile(item.Name, saved == null ? null : ServerRecordsByName.ContainsKey(item.Key) ? StringTable.TextAt12791() : saved.ExitName, 210, item.Icon);
+                SetSelected(tile, saved != null);
+                tile.DataContext = item;
+                tile.MouseLeftButtonUp += (_, _) => BuildServerPanel(item);
+                tiles.Add(tile);
+            }
+            var view = new ListCollectionView(tiles) { Filter = MatchesHubSearch };
+            collectionViews.Add(view);
+            var section = new StackPanel { Margin = new Thickness(0, 18, 0, 0) };
+            TextBlock label = CreateSectionLabel(title);
+            label.Margin = new Thickness(0, 0, 0, 10);
+            section.Children.Add(label);
+            section.Children.Add(new ItemsControl
+            {
+                ItemsSource = view,
+                ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)))
+            });
+            RegisterAnchor(anchorKey, section);
+            panel.Children.Add(section);
+        }
+
+        private bool MatchesHubSearch(object tile)
+        {
+            return string.IsNullOrWhiteSpace(SearchText)
+                || tile is FrameworkElement { DataContext: ServerItem item } && item.Name.Contains(SearchText.Trim(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        private void ShowResult(ConnectionReport report)
+        {
+            if (report == null)
+            {
+                return;
+            }
+            if (connectedPageGrid == null || connectedPageGrid.Visibility != Visibility.Visible)
+            {
+                pendingView = report;
+                return;
+            }
+
+            ResetLoadToken();
+            var details = new DetailsContext { Owner = this, Snapshot = report, Grid = new UniformGrid { Columns = 4 } };
+            StackPanel panel = CreateContentPanel();
+            Button help = CreateIconButton("?", StringTable.QM(), details.ShowInfoPage, 38, null);
+            Button copy = CreateButton(StringTable.RI(), null, details.CopyStatsToClipboard, SecondaryBrush, false, 0, 38);
+            Grid header = CreateHeader(StringTable.Re(), string.Join(StringTable.TextAt20504(), report.Targets), RebuildView, null, copy, help);
+            RegisterAnchor(StringTable.eA(), copy);
+            RegisterAnchor(StringTable.TextAt20445(), help);
+            panel.Children.Add(header);
+
+            details.AddStatRow("Duration", FormatDuration(report.Duration));
+            details.AddStatRow("Downloaded", FormatBytes(report.DownloadBytes));
+            details.AddStatRow("Uploaded", FormatBytes(report.UploadBytes));
+            details.AddStatRow("Peak download", FormatMegabitsPerSecond(report.PeakDownRate));
+            details.AddStatRow("Average ping", FormatOptionalNumber(report.AveragePingMs), ThemeBrushes.AccentBright);
+            details.AddStatRow("Best / worst ping", $"{FormatOptionalNumber(report.MinPingMs)} / {FormatOptionalNumber(report.MaxPingMs)}");
+            details.AddStatRow("Jitter", FormatOptionalNumber(report.AverageJitterMs));
+            details.AddStatRow("Loss", report.AverageLossPercent is double loss ? loss.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669() : StringTable.TextAt12313());
+            Border quality = CreateCard(details.Grid, 12);
+            RegisterAnchor(StringTable.EV(), quality);
+            panel.Children.Add(quality);
+
+            var canvas = new Canvas { Height = 160, ClipToBounds = true };
+            var chart = new LatencyChartUpdater
+            {
+                SampleSource = details.GetSampleList,
+                ChartCanvas = canvas,
+                ChartHeight = 160,
+                MaxPoints = 120,
+                EmptyLabel = CreateText(StringTable.TrafficEmptyText(), 12, false, ThemeBrushes.Muted, false),
+                Line = new Polyline { Stroke = ThemeBrushes.AccentBright, StrokeThickness = 2 },
+                AverageLine = new Polyline { Stroke = SecondaryBrush, StrokeThickness = 1.5 },
+                Area = new Polygon { Fill = WithAlpha(ThemeBrushes.AccentBright, 40) },
+                StatusLabel = CreateText(string.Empty, 11.5, false, ThemeBrushes.Muted, false)
+            };
+            canvas.Children.Add(chart.Area);
+            canvas.Children.Add(chart.Line);
+            canvas.Children.Add(chart.AverageLine);
+            canvas.Children.Add(chart.EmptyLabel);
+            canvas.SizeChanged += chart.OnChartSizeChanged;
+            var chartPanel = new StackPanel();
+            chartPanel.Children.Add(chart.StatusLabel);
+            chartPanel.Children.Add(canvas);
+            Border graph = CreateCard(chartPanel, 16);
+            graph.Margin = new Thickness(0, 14, 0, 0);
+            RegisterAnchor(StringTable.Ez(), graph);
+            panel.Children.Add(graph);
+            ShowContent(panel);
+        }
+
+        private void RegisterAnchor(string key, FrameworkElement element)
+        {
+            ElementsByKey[key] = element;
+        }
+
+        private void AddTourHelpButton(Grid header, string key)
+        {
+            Button help = CreateIconButton("?", StringTable.QM(), new DeferredConnect { Owner = this, ServerKey = key }.ConnectByKey, 38, null);
+            AppendToPanel(header, help);
+            RegisterAnchor(StringTable.TextAt20445(), help);
+        }
+
+        private void QueueTour(string key, FrameworkElement page)
+        {
+            reconnectTimer?.Stop();
+            if (!groupsByKey.TryGetValue(key, out GuideSection section) || !section.AutoStart || IsTourSeen(key))
+            {
+                return;
+            }
+            reconnectTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(600) };
+            reconnectTimer.Tick += new ReconnectCheckHandler { Owner = this, ServerKey = key, Element = page }.OnRetryTimerTick;
+            reconnectTimer.Start();
+        }
+
+        private static void AppendToPanel(Grid header, UIElement element)
+        {
+            header.Children.OfType<StackPanel>().Last().Children.Add(element);
+        }
+
+        private Button CreateButton(string text, string icon, Action onClick, Brush accent, bool primary, double width, double height)
+        {
+            var button = new Button
+            {
+                Content = CreateIconLabel(text, icon, primary ? Brushes.White : ThemeBrushes.Text, primary ? Brushes.White : accent),
+                Height = height,
+                MinWidth = width,
+                Padding = new Thickness(16, 0, 16, 0),
+                Margin = new Thickness(0, 0, 10, 0),
+                Style = primary ? PxPrimaryStyle : PxSecondaryStyle
+            };
+            if (primary)
+                button.Background = accent;
+            else
+                button.BorderBrush = WithAlpha(accent, 136);
+            button.Click += (_, _) => onClick?.Invoke();
+            return button;
+        }
+
+        private static UIElement CreateIconLabel(string text, string icon, Brush foreground, Brush iconBrush)
+        {
+            var row = new StackPanel { Orientation = Orientation.Horizontal };
+            if (!string.IsNullOrWhiteSpace(icon))
+            {
+                FrameworkElement glyph = CreateIcon(icon, iconBrush, 16);
+                glyph.Margin = new Thickness(0, 0, 8, 0);
+                row.Children.Add(glyph);
+            }
+            TextBlock label = CreateText(text, 13, true, foreground, false);
+            label.VerticalAlignment = VerticalAlignment.Center;
+            row.Children.Add(label);
+            return row;
+        }
+
+        private static FrameworkElement CreateIcon(string data, Brush brush, double size)
+        {
+            var canvas = new Canvas { Width = 24, Height = 24 };
+            canvas.Children.Add(new System.Windows.Shapes.Path
+            {
+                Data = Geometry.Parse(data),
+                Stroke = brush,
+                StrokeThickness = 1.8,
+                StrokeStartLineCap = PenLineCap.Round,
+                StrokeEndLineCap = PenLineCap.Round,
+                StrokeLineJoin = PenLineJoin.Round
+            });
+            return new Viewbox { Width = size, Height = size, Child = canvas, VerticalAlignment = VerticalAlignment.Center };
+        }
+
+        private static Color GetColor(Brush brush)
+        {
+            return brush is SolidColorBrush solid ? solid.Color : Colors.Gray;
+        }
+
+        private static Brush WithAlpha(Brush brush, byte alpha)
+        {
+            Color color = GetColor(brush);
+            var result = new SolidColorBrush(Color.FromArgb(alpha, color.R, color.G, color.B));
+            result.Freeze();
+            return result;
+        }
+
+        private static FrameworkElement CenterElement(UIElement element)
+        {
+            return new Grid
+            {
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
+                Children = { element }
+            };
+        }
+
+        private static FrameworkElement CenterVertically(FrameworkElement element)
+        {
+            element.VerticalAlignment = VerticalAlignment.Center;
+            return element;
+        }
+
+        private static Grid CreateIconSlot()
+        {
+            return new Grid { Width = 18, Height = 18, Margin = new Thickness(0, 0, 10, 0), VerticalAlignment = VerticalAlignment.Center };
+        }
+
+        private static void SetStatusIcon(Grid slot, int state)
+        {
+            slot.Children.Clear();
+            slot.Children.Add(state switch
+            {
+                2 => CreateIcon(StringTable.TextAt21581(), ThemeBrushes.Success, 18),
+                1 => CreateIcon(StringTable.TextAt21291(), ThemeBrushes.AccentBright, 18),
+                _ => new Ellipse { Width = 8, Height = 8, Fill = ThemeBrushes.Muted }
+            });
+        }
+
+        private static UIElement CreateStatRow(double? ms, double jitterMs, double loss, string quality)
+        {
+            var row = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
+            TextBlock ping = CreateText(FormatOptionalNumber(ms), 13, true, StatusBrush(quality), false);
+            ping.VerticalAlignment = VerticalAlignment.Center;
+            row.Children.Add(ping);
+            TextBlock extra = CreateText($"  ±{jitterMs.ToString(StringTable.TextAt7241())}{StringTable.TextAt12666()}  {(loss * 100).ToString(StringTable.TextAt7241())}{StringTable.TextAt12669()}  ", 11.5, ThemeBrushes.Muted);
+            row.Children.Add(extra);
+            row.Children.Add(CreateTagChip(quality, StatusBrush(quality)));
+            return row;
+        }
+
+        private FrameworkElement CreateAvatar(string title, string caption, int? number, double size)
+        {
+            return new Border
+            {
+                Width = size,
+                Height = size,
+                CornerRadius = new CornerRadius(size / 2),
+                Background = WithAlpha(PrimaryBrush, 40),
+                BorderBrush = PrimaryBrush,
+                BorderThickness = new Thickness(1),
+                ToolTip = number.HasValue ? $"{caption} {number}" : caption,
+                VerticalAlignment = VerticalAlignment.Center,
+                Child = CenterElement(CreateText(number?.ToString() ?? title.Substring(0, 1), size * 0.4, true, PrimaryBrush, false))
+            };
+        }
+
+        private UIElement CreateEntryRow(string relayName, double size, double fontSize)
+        {
+            var row = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
+            FrameworkElement badge = string.Equals(relayName, StringTable.AutoRelayKey(), StringComparison.OrdinalIgnoreCase)
+                ? CreateIcon(StringTable.TextAt20746(), SecondaryBrush, size * 0.7)
+                : CreateAvatar(StringTable.RelayAvatarTitle(), StringTable.RelayAvatarCaption(), ParseLeadingNumber(relayName), size);
+            badge.Margin = new Thickness(0, 0, 8, 0);
+            row.Children.Add(badge);
+            TextBlock name = CreateText(relayName, fontSize, true, null, false);
+            name.VerticalAlignment = VerticalAlignment.Center;
+            row.Children.Add(name);
+            return row;
+        }
+
+        private UIElement CreateRoomRow(string exitId, string exitName, string country, double size, double fontSize)
+        {
+            ConnectionsByKey.TryGetValue(exitId ?? string.Empty, out ExitNode exit);
+            ImageSource flag = GetServerImage(country ?? exit?.Country, exit?.CountryCode);
+            var row = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
+            FrameworkElement badge = flag == null
+                ? CreateIcon(StringTable.TextAt17305(), ThemeBrushes.Success, size * 0.7)
+                : new Image { Source = flag, Width = size, Height = size * 0.7, Stretch = Stretch.Uniform };
+            badge.Margin = new Thickness(0, 0, 8, 0);
+            row.Children.Add(badge);
+            TextBlock name = CreateText(exitName, fontSize, true, null, false);
+            name.VerticalAlignment = VerticalAlignment.Center;
+            row.Children.Add(name);
+            return row;
+        }
+
+        private static UIElement CreateCapacityBadge(ExitNode exit, bool compact)
+        {
+            if (exit == null || exit.MaxUsers <= 0)
+            {
+                return null;
+            }
+            Brush tone = exit.Full ? ThemeBrushes.Danger : exit.CurrentUsers * 5 >= exit.MaxUsers * 4 ? ThemeBrushes.Warning : ThemeBrushes.Muted;
+            return CreateTagChip(compact ? exit.CurrentUsers.ToString() : $"{exit.CurrentUsers}{StringTable.Fh()}{exit.MaxUsers}", tone);
+        }
+
+        private Border CreateActionCard(string title, string description, string buttonText, string icon, Brush accent, Action onClick, bool primary)
+        {
+            var panel = new StackPanel();
+            panel.Children.Add(CreateText(title, 15, true, null, true));
+            TextBlock text = CreateText(description, 12, false, ThemeBrushes.Muted, true);
+            text.Margin = new Thickness(0, 4, 0, 14);
+            panel.Children.Add(text);
+            Button button = CreateButton(buttonText, icon, onClick, accent, primary, 0, 42);
+            button.HorizontalAlignment = HorizontalAlignment.Left;
+            panel.Children.Add(button);
+            Border card = CreateCard(panel, 20);
+            card.BorderBrush = WithAlpha(accent, 102);
+            return card;
+        }
+
+        private sealed partial class DelegateCache2
+        {
+            internal bool HasProcesses(GameInfo game) => game.Processes is { Count: > 0 };
+
+            internal ServerItem CreateServerItem(GameInfo game) => new ServerItem(TargetStore.MakeKey(game.Id), game.Name, false, game.Processes, game.IconImage);
+
+            internal bool HasSelectedProcesses(Application2 app) => app.Processes.Count > 0;
+
+            internal ServerItem CreateSelectedItem(Application2 app) => new ServerItem(TargetStore.MakeAltKey(app.Id), app.Name, true, app.Processes, app.IconImage);
+
+            internal string SelectRelayLabel(RelayInfo relay) => relay.Name;
+
+            internal int ParseCountryNumber(ExitNode exit) => ParseLeadingNumber(exit.Name) ?? 0;
+
+            internal string SelectCountryName(ExitNode exit) => exit.Name;
+
+            internal bool IsNotFullCountry(ExitNode exit) => !exit.Full;
+
+            internal bool IsFullCountry(ExitNode exit) => exit.Full;
+
+            internal bool IsNotFull(ExitNode exit) => !exit.Full;
+
+            internal bool IsFull(ExitNode exit) => exit.Full;
+
+            internal int CountRelayEntries(ExitNode exit) => exit.Relays.Count + (exit.AllowDirect ? 1 : 0);
+
+            internal bool HasLatencyValue(ConnectionState state) => state.Ms.HasValue;
+
+            internal bool HasLatencyMeasure(ConnectionState state) => state.Ms.HasValue;
+
+            internal bool HasLatencyFlag(ConnectionState state) => state.Ms.HasValue;
+
+            internal string SelectTargetName(SavedSelection target) => target.TargetName;
+
+            internal string SelectTargetLabel(SavedSelection target) => target.TargetName;
+
+            internal string SelectExitLabel(SavedSelection target) => target.ExitName;
+
+            internal string PassThroughString(string value) => value;
+
+            internal long SumTraffic(KeyValuePair<string, AppTraffic> entry) => entry.Value.baseDown + entry.Value.baseUp;
+
+            internal IEnumerable<string> SelectSiteDomains(Application2 app) => app.SiteDomains;
+
+            internal IEnumerable<string> SelectSiteDomainsOfServer(GameInfo game) => Array.Empty<string>();
+
+            internal void NoOp()
+            {
+            }
         }
     }
 }

@@ -336,7 +336,7 @@ public partial class MainWindow
 
         foreach (var row in rows)
         {
-            var locations = await LoadPathSamplesAsync(row.profile.TargetKey);
+            var locations = await ProbePathsAsync(row.profile.TargetKey);
             if (!ReferenceEquals(contentHost?.Content, container) || locations.Count == 0) continue;
             row.serverShortLocations.Children.Clear();
             foreach (var l in locations.OrderBy(x => x.Ms))
@@ -349,5 +349,18 @@ public partial class MainWindow
         ShowOnlyPage(ProfilePage);
         SelectNavButton(ProfileNavButton);
         await RefreshServersAsync();
+    }
+
+    private Button CreatePauseButton()
+    {
+        bool paused = settings.PlexaPaused;
+        return CreateButton(
+            paused ? "Resume" : StringTable.Qs(),
+            paused ? StringTable.GetString6361() : StringTable.TextAt20148(),
+            () => _ = SetPlexaPausedAsync(!settings.PlexaPaused),
+            paused ? ThemeBrushes.Success : ThemeBrushes.Warning,
+            false,
+            0,
+            40);
     }
 }

@@ -41,7 +41,7 @@ public partial class MainWindow : Window
             finder.Children.Add(textPanel);
             var optimize = CreateButton(StringTable.TextAt20506(),
                                         StringTable.TextAt20518(),
-                                        () => ConfirmRemove(server, existing),
+                                        () => new ExitPageContext { Owner = this, Target = server, LastExit = existing }.ConfirmRemove(),
                                         ThemeBrushes.Danger,
                                         false,
                                         120,
@@ -74,14 +74,14 @@ public partial class MainWindow : Window
                                            StringTable.TextAt20731(),
                                            StringTable.TextAt20746(),
                                            SecondaryBrush,
-                                           () => ShowDetails(server, existing),
+                                           () => ShowCountryPicker(server),
                                            true);
         var profileCard = CreateActionCard(StringTable.TextAt20897(),
                                            StringTable.TextAt20913(),
                                            StringTable.TextAt20971(),
                                            StringTable.TextAt20986(),
                                            PrimaryBrush,
-                                           () => ApplyProfile(server, existing),
+                                           () => ShowExitPage(existing, server),
                                            false);
         Grid.SetColumn(profileCard, 2);
         actions.Children.Add(detailsCard);
@@ -196,7 +196,7 @@ public partial class MainWindow : Window
         var step2 = CreateHeader(
             StringTable.TextAt21177(),
             server.Name,
-            () => OnFirstSelected(server),
+            () => ShowCountryPicker(server),
             server.Icon,
             Array.Empty<UIElement>());
         AddTourHelpButton(step2, StringTable.TextAt21195());
@@ -210,7 +210,7 @@ public partial class MainWindow : Window
             empty.Children.Add(note);
             var back = CreateButton(StringTable.TextAt21281(),
                                     StringTable.TextAt21291(),
-                                    () => OnSecondSelected(server),
+                                    () => _ = RefreshAsync(server, null),
                                     dangerBrush,
                                     true,
                                     150,
@@ -249,14 +249,14 @@ public partial class MainWindow : Window
         {
             actionDock.Children.Add(CreateButton(StringTable.TextAt21566(),
                                                  StringTable.TextAt21581(),
-                                                 () => SelectPair(server, first, second),
+                                                 () => SaveTarget(server, new[] { first, second }, true),
                                                  ThemeBrushes.Success,
                                                  true,
                                                  180,
                                                  42));
             actionDock.Children.Add(CreateButton(StringTable.TextAt21630(),
                                                  StringTable.TextAt20746(),
-                                                 () => SelectFirst(server, first),
+                                                 () => SaveTarget(server, new[] { first }, true),
                                                  SecondaryBrush,
                                                  false,
                                                  170,
@@ -266,7 +266,7 @@ public partial class MainWindow : Window
         {
             actionDock.Children.Add(CreateButton(StringTable.TextAt21647(),
                                                  StringTable.TextAt21581(),
-                                                 () => SelectOnly(server, first),
+                                                 () => SaveTarget(server, new[] { first }, true),
                                                  ThemeBrushes.Success,
                                                  true,
                                                  170,
@@ -290,7 +290,7 @@ public partial class MainWindow : Window
                                            true,
                                            200,
                                            42);
-        RoutedEventHandler onUnchecked = (_, _) => OnCheckChanged(checkedRoutes, launchAllButton);
+        RoutedEventHandler onUnchecked = (_, _) => UpdateApplyState(checkedRoutes, launchAllButton);
         foreach (var group in measured.GroupBy(route => route.ExitId).OrderBy(ExitGroupLatency))
         {
             var exitFirst = group.First();
@@ -412,5 +412,44 @@ public partial class MainWindow : Window
             Margin = new Thickness(0, 0, 8, 6),
             Child = panel
         };
+    }
+
+    private static bool MatchesExitCountry(RouteEntry entry, string country, string countryCode)
+    {
+        return !string.IsNullOrWhiteSpace(country) && string.Equals(entry.ExitCountry?.Trim(), country.Trim(), StringComparison.OrdinalIgnoreCase)
+            || !string.IsNullOrWhiteSpace(countryCode) && string.Equals(entry.Code, countryCode, StringComparison.OrdinalIgnoreCase);
+    }
+
+    private static bool HasLatencyResult(ConnectionState route) => route.Ms.HasValue;
+
+    private static bool IsSameExitOtherRelay(ConnectionState route, ConnectionState best) => route.ExitId == best.ExitId && route.RelayId != best.RelayId;
+
+    private static double ExitGroupLatency(IGrouping<string, ConnectionState> group) => group.Min(route => route.Ms ?? double.MaxValue);
+
+    private void OnClearClick(CheckBox box, ConnectionState route, List<(CheckBox Box, ConnectionState Route)> routes, Button apply)
+    {
+        foreach (var (other, otherRoute) in routes)
+        {
+            if (other != box && other.IsChecked == true && otherRoute.ExitId != route.ExitId)
+                other.IsChecked = false;
+        }
+        if (routes.Count(entry => entry.Box.IsChecked == true) > 3)
+        {
+            box.IsChecked = false;
+            MessageBoxHelper.Show(StringTable.RelayLimitPrefix() + 3 + StringTable.LoadString5320(), StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+        UpdateApplyState(routes, apply);
+    }
+
+    private static void UpdateApplyState(List<(CheckBox Box, ConnectionState Route)> routes, Button apply)
+    {
+        apply.IsEnabled = routes.Any(entry => entry.Box.IsChecked == true);
+    }
+
+    private void OnApplyClick(ServerItem server, List<(CheckBox Box, ConnectionState Route)> routes)
+    {
+        List<ConnectionState> chosen = routes.Where(entry => entry.Box.IsChecked == true).Select(entry => entry.Route).ToList();
+        if (chosen.Count > 0)
+            SaveTarget(server, chosen, false);
     }
 }

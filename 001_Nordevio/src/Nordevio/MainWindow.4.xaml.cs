@@ -152,4 +152,47 @@ public partial class MainWindow : Window
         panel.Children.Add(card);
         QueueTour(StringTable.TextAt21105(), panel);
     }
+
+    private sealed class CategoryContext
+    {
+        public MainWindow owner;
+        public ServerItem entry;
+        public string selectedGroup;
+        public List<(Border, string)> groupBorders;
+
+        internal void Refresh2() => owner.BuildServerPanel(entry);
+
+        internal (string, int, ImageSource) BuildGroup(IGrouping<string, ExitNode> group)
+        {
+            ExitNode first = group.First();
+            return (group.Key, group.Count(), owner.GetServerImage(first.Country, first.CountryCode));
+        }
+
+        internal void OnGroupClick(object sender, MouseButtonEventArgs e) => SelectGroup(null);
+
+        internal void SelectGroup(string groupKey)
+        {
+            selectedGroup = groupKey;
+            foreach (var (border, key) in groupBorders)
+                SetSelected(border, key == groupKey);
+        }
+
+        internal void ApplyGroup() => _ = owner.RefreshAsync(entry, selectedGroup);
+    }
+
+    private sealed class GroupMatcher
+    {
+        public CategoryContext dir;
+        public string groupKey;
+
+        internal bool IsInGroup(ExitNode exit) => GetCountryLabel(exit) == groupKey;
+    }
+
+    private sealed class GroupClickHandler
+    {
+        public GroupMatcher matcher;
+        public string groupKey;
+
+        internal void OnClick(object sender, MouseButtonEventArgs e) => matcher.dir.SelectGroup(groupKey);
+    }
 }

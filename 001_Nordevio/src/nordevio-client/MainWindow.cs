@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
 using ApiClient;
 using ApiModels;
 using App.Models;
@@ -148,7 +152,7 @@ public partial class MainWindow : Window
             SetStatusText(Localize(StringTable.uv()));
             if (AboutSteamStatusText != null)
                 AboutSteamStatusText.Text = Localize(StringTable.oJ());
-            RefreshRiotStatusAsync();
+            PollLinkedAccountAsync();
         }
         catch (Exception ex)
         {
@@ -287,7 +291,7 @@ public partial class MainWindow : Window
     {
         if (ServerRecordsByName.Count <= 1)
         {
-            await StopAllRoutesAsync(false);
+            await StopVpnAsync(false);
             return;
         }
 
@@ -309,5 +313,162 @@ public partial class MainWindow : Window
         ShowSummaryStatus();
         RefreshCollectionViews();
         await InitializeAsync();
+    }
+
+    private bool discordConnected;
+    private TrafficSession bandwidthHistory;
+    private bool isBanListLoaded;
+    private bool isLobbyVisible;
+    private bool isCatalogLoaded;
+    private bool isWatchingTraffic;
+
+    private async Task WatchTrafficAsync()
+    {
+        if (isWatchingTraffic || settings.PlexaPaused || !IsDiscordEngineSelected() || string.IsNullOrWhiteSpace(activityDetails))
+            return;
+
+        isWatchingTraffic = true;
+        try
+        {
+            var running = await Task.Run(GetRunningProcessNames);
+            foreach (var target in TargetStore.GetAll())
+            {
+                bool live = FindItemByKey(target.TargetKey) is { } item
+                    && ResolveProcesses(item).Any(name => running.Contains(Path.GetFileNameWithoutExtension(name)));
+                bool routed = ServerRecordsByName.TryGetValue(target.TargetKey, out var current);
+                if (routed && !live)
+                {
+                    await RemoveRouteAsync(target.TargetKey);
+                }
+                else if (routed && (current.ExitId != target.ExitId || !current.RelayIds.SequenceEqual(target.RelayIds)))
+                {
+                    ServerRecordsByName[target.TargetKey] = target;
+                    await RefreshDeviceAsync(target);
+                }
+                else if (!routed && live && (!LastSeenByKey.TryGetValue(target.TargetKey, out var retryAt) || retryAt <= DateTime.UtcNow))
+                {
+                    await ConnectDeviceAsync(target);
+                }
+            }
+
+            foreach (string key in ServerRecordsByName.Keys.Where(key => TargetStore.Get(key) == null).ToList())
+                await RemoveRouteAsync(key);
+        }
+        finally
+        {
+            isWatchingTraffic = false;
+        }
+    }
+
+    private void StartTrafficMonitoring()
+    {
+        if (bandwidthHistory == null || ServerRecordsByName.Count <= 1)
+        {
+            bandwidthHistory = new TrafficSession(DateTime.UtcNow);
+            TrafficSnapshotsByKey.Clear();
+            LastRefreshTime = DateTime.UtcNow;
+        }
+        ClockTimer.Tick -= OnReconnectRequested;
+        ClockTimer.Tick += OnReconnectRequested;
+    }
+
+    private void SampleTrafficTotals()
+    {
+        var session = bandwidthHistory;
+        if (session == null)
+            return;
+
+        var now = DateTime.UtcNow;
+        foreach (string key in GetPlexaKeys())
+        {
+            if (TunnelManager.GetRouteTraffic(key) is not (long down, long up))
+                continue;
+
+            var (lastDown, lastUp, lastAt) = TrafficSnapshotsByKey.TryGetValue(key, out var last) && last.Item1 <= down && last.Item2 <= up ? last : (0L, 0L, now);
+            TrafficSnapshotsByKey[key] = (down, up, now);
+            string label = ServerRecordsByName.TryGetValue(key, out var target) ? target.TargetName : ConnectedGameNameText.Text;
+            session.AddTraffic(key, label, !key.StartsWith(StringTable.dn(), StringComparison.OrdinalIgnoreCase), down - lastDown, up - lastUp, (now - lastAt).TotalSeconds);
+        }
+        session.CompleteSample();
+    }
+
+    private List<string> GetPlexaKeys() => ServerRecordsByName.Count > 0 ? ServerRecordsByName.Keys.ToList() : new List<string> { StringTable.dX() };
+
+    private async Task InitializeAsync()
+    {
+        HandleOverlayAction();
+        if (SolvotecOnConnectedPage)
+            RefreshConnectedView();
+        if (bandwidthHistory is { isWarm: false } session)
+        {
+            session.isWarm = true;
+            await ResolveAppsAsync(session, GetPlexaKeys());
+        }
+    }
+
+    private bool TryWarnBeforeCreate()
+    {
+        if (!isConnected && !isPaused && !discordConnected)
+            return false;
+
+        MessageBoxHelper.Show("Disconnect the game tunnel and console routing before using a LAN lobby.", StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information, null);
+        return true;
+    }
+
+    private void SetBusyState(bool busy)
+    {
+        isCatalogLoaded = busy;
+        VlanConnectButton.IsEnabled = !busy;
+        VlanCreateButton.IsEnabled = !busy;
+    }
+
+    private void ShowBusyOverlay(bool isJoin)
+    {
+        isRiotLinked = isJoin;
+        VlanBusyTitle.Text = isJoin ? "Joining the lobby…" : "Creating your lobby…";
+        VlanBusySteps.Children.Clear();
+        VlanBusyOverlay.Visibility = Visibility.Visible;
+        VlanSpinRotate.BeginAnimation(RotateTransform.AngleProperty, new DoubleAnimation(0, 360, TimeSpan.FromSeconds(1)) { RepeatBehavior = RepeatBehavior.Forever });
+    }
+
+    private void HideBusyOverlay()
+    {
+        VlanBusyOverlay.Visibility = Visibility.Collapsed;
+        VlanSpinRotate.BeginAnimation(RotateTransform.AngleProperty, null);
+    }
+
+    private void ShowErrorOnUiThread(string stage)
+    {
+        Dispatcher.BeginInvoke(new Action(new ErrorDispatcher { Owner = this, Key2 = stage }.ReloadCurrent));
+    }
+
+    private void OnLobbyJoined(LobbyDetails lobby, LobbyConnection config)
+    {
+        queuedRequest = lobby;
+        activeDownload = config;
+        VlanBrowsePanel.Visibility = Visibility.Collapsed;
+        UpdateVlanPanelVisibility(this, new RoutedEventArgs());
+        RenderLobbyDetails();
+    }
+
+    private void StopUptimeTracking() => UpdateUptimeText();
+
+    private sealed class ConnectAndReportRunner
+    {
+        public MainWindow Window;
+        public string Profile;
+        public string ServerId;
+
+        internal async Task RunAsync()
+        {
+            try
+            {
+                await Window.ApiClient.EndSessionAsync(ServerId, Profile, default);
+            }
+            catch (Exception ex)
+            {
+                FileLogger.LogError(StringTable.TextAt11475(), "console.session_end_failed", ex.GetType().Name, null);
+            }
+        }
     }
 }

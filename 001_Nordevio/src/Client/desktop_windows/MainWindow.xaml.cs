@@ -66,7 +66,7 @@ namespace Nordevio.Client
             RouteEntry? server;
             if (ConsolePicker.IsAutoMode && !isReconnect)
             {
-                server = await RunServerChecksAsync(ConsolePicker.B(GetFilteredServers().Where(x => x.AbilityEnabled)).ToList(), SetConsoleButtonText, ResetConsoleButton);
+                server = await RunServerChecksAsync(ConsolePicker.FilterAuto(GetFilteredServers().Where(x => x.AbilityEnabled)).ToList(), SetConsoleButtonText, ResetConsoleButton);
                 if (isVlanBannerVisible) return;
                 if (server != null) ConsoleServersListBox.SelectedItem = ServerItems.FirstOrDefault(x => x.Id == server.Id);
             }

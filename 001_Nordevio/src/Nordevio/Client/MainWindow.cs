@@ -10,6 +10,7 @@ using ApiClient;
 using ApiModels;
 using App.Multimedia;
 using Resources;
+using Tunnel;
 
 namespace Nordevio.Client;
 
@@ -169,6 +170,75 @@ public partial class MainWindow
         catch
         {
             return new List<TunnelManager.PathSample>();
+        }
+    }
+
+    private sealed class ProgressDialogHandler
+    {
+        public MainWindow owner;
+        public ServerItem entry;
+        public string groupKey;
+        public CancellationToken cancelToken;
+        public CancellationTokenSource cancellation;
+        public CancellationToken loadToken;
+        public ProgressBar progressBar;
+        public TextBlock statusText;
+        public StackPanel resultPanel;
+        public Button applyButton;
+        public Button cancelButton;
+        public List<ConnectionState> results;
+
+        internal void CancelAndClose()
+        {
+            cancellation.Cancel();
+            owner.ShowCountryPicker(entry);
+        }
+
+        internal void OnCancelRequested() => cancellation.Cancel();
+
+        internal void OnApply(object sender, RoutedEventArgs e)
+        {
+            if (!results.Any(state => state.Ms.HasValue))
+                return;
+            cancellation.Cancel();
+            owner.BuildRelayList(entry, results.ToList(), groupKey);
+        }
+
+        internal void OnClose(object sender, RoutedEventArgs e) => _ = owner.RefreshAsync(entry, groupKey);
+
+        internal bool MatchesGroup(ExitNode exit) => GetCountryLabel(exit) == groupKey;
+    }
+
+    private sealed class FirstPanelInfo
+    {
+        public ProgressDialogHandler dialog;
+        public List<ExitNode> exits;
+        public string host;
+        public int completedCount;
+        public object resultLock;
+        public SemaphoreSlim throttle;
+
+        internal async Task LoadAsync(ExitNode exit)
+        {
+            await throttle.WaitAsync(dialog.loadToken);
+            try
+            {
+                List<ConnectionState> states = await RouteSelector.ProbeRelayAsync(dialog.owner.ApiClient, dialog.owner.activityDetails, exit, 8, host, dialog.loadToken);
+                lock (resultLock)
+                {
+                    dialog.results.AddRange(states);
+                    completedCount++;
+                }
+                dialog.progressBar.Value = completedCount * 100d / exits.Count;
+                ConnectionState best = RouteSelector.OrderByQuality(states).FirstOrDefault(state => state.Ms.HasValue);
+                if (best != null)
+                    dialog.resultPanel.Children.Add(dialog.owner.CreateExitRow(best, null, true));
+                dialog.applyButton.IsEnabled = dialog.results.Any(state => state.Ms.HasValue);
+            }
+            finally
+            {
+                throttle.Release();
+            }
         }
     }
 }

@@ -80,6 +80,6 @@ public partial class MainWindow : Window
 
     private async void StartConnect()
     {
-        await ConnectAsync();
+        await StopVpnAsync(false);
     }
 }

@@ -155,7 +155,7 @@ public partial class MainWindow : Window
 
     private async Task LoadDashboardAsync()
     {
-        await ConnectAsync(true);
+        await StopVpnAsync(true);
         ShowHomeAndRefresh();
     }
 

@@ -294,4 +294,41 @@ public partial class MainWindow
         RefreshGraphs();
         SelectNavButton(HomeNavButton);
     }
+
+    private void SetStatusDetails(string? routeHealth, string? internetHealth, string? tunnelHealth)
+    {
+        foreach (var (text, value) in new[] { (ConnectedGameRouteHealthText, routeHealth), (ConnectedInternetHealthText, internetHealth), (ConnectedTunnelHealthText, tunnelHealth) })
+        {
+            text.Text = value ?? string.Empty;
+            text.Visibility = value == null ? Visibility.Collapsed : Visibility.Visible;
+        }
+    }
+
+    private async void ReloadAsync()
+    {
+        await WatchTrafficAsync();
+        if (discordConnected && bandwidthHistory != null)
+            ShowConnectedPage();
+        else
+            ShowHomeAndRefresh();
+    }
+
+    private void RefreshConnectedView()
+    {
+        var session = bandwidthHistory;
+        if (session is null) return;
+        var targets = ServerRecordsByName.Values.ToList();
+        if (targets.Count > 0)
+        {
+            ConnectedGameNameText.Text = string.Join(StringTable.TextAt20504(), targets.Select(DelegateCache2.Instance.SelectTargetLabel));
+            ConnectedGameImage.Source = FindItemByKey(targets[0].TargetKey)?.Icon;
+            ConnectedServerNameText.Text = string.Join(StringTable.TextAt20504(), targets.Select(DelegateCache2.Instance.SelectExitLabel).Distinct());
+        }
+        var (down, up) = session.samples.Count > 0 ? session.samples[^1] : (0d, 0d);
+        ConnectedDownloadText.Text = FormatMegabitsPerSecond(down);
+        ConnectedUploadText.Text = FormatMegabitsPerSecond(up);
+        ConnectedTotalDownloadText.Text = FormatBytes(session.lastDownBytes);
+        ConnectedTotalUploadText.Text = FormatBytes(session.lastUpBytes);
+        ConnectedUptimeText.Text = FormatDuration(DateTime.UtcNow - session.startedUtc);
+    }
 }

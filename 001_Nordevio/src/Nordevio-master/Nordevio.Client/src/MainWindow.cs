@@ -42,7 +42,7 @@ namespace Nordevio.Client
                 return !string.Equals(route.ServerMode, StringTable.gV(), StringComparison.OrdinalIgnoreCase);
             }
 
-            internal int BuildRegionGroup(IGrouping<string, RouteEntry> group)
+            internal int BuildRegionGroup(IGrouping<string, ExitNode> group)
             {
                 return group.Key == StringTable.TextAt21115() ? 1 : 0;
             }

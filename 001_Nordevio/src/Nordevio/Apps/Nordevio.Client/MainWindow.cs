@@ -16,6 +16,7 @@ using System.Security.Cryptography;
 using ApiClient;
 using App.Multimedia;
 using Resources;
+using Tunnel;
 
 namespace Nordevio.Client
 {
@@ -30,7 +31,7 @@ namespace Nordevio.Client
                     // ────────────────────────────────────────────────
                     // مرحله ۱ — دریافت اکزیت‌ها
                     // ────────────────────────────────────────────────
-                    var paths = await B(key == StringTable.dX() ? null : key);
+                    var paths = await ProbePathsAsync(key == StringTable.dX() ? null : key);
                     if (paths.Count == 0)
                         continue;
                 
@@ -131,7 +132,7 @@ namespace Nordevio.Client
                 var hosts = processes.ToList();                                 // لیست پایه
 
                 found = await System.Threading.Tasks.Task.Run(
-                    () => FindRunningProcesses(host, hosts, cancellation.Token), cancellation.Token);
+                    () => BrowserFinder.FindInstallPaths(host, hosts, cancellation.Token), cancellation.Token);
             }
             catch (Exception e)
             {
@@ -189,7 +190,7 @@ namespace Nordevio.Client
 
             if (paused)
             {
-                await b(false);
+                await StopVpnAsync(false);
                 if (contentHost2 == null || contentHost2.Visibility != Visibility.Visible)
                     HandleOverlayAction();
             }
@@ -199,6 +200,29 @@ namespace Nordevio.Client
                 await WatchTrafficAsync();
                 HandleOverlayAction();
             }
+        }
+    
+
+        private void UpdateQualityTexts(double pingMs, double lossPercent, double jitterMs, int reachablePaths, int pathCount, string? exitName, double? hostPingMs)
+        {
+            ConnectedPingText.Text = $"{Math.Round(pingMs)}{StringTable.TextAt12666()}";
+            ConnectedJitterText.Text = jitterMs.ToString(StringTable.TextAt7241()) + StringTable.TextAt12666();
+            ConnectedLossText.Text = lossPercent.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669();
+            ConnectedQualityText.Text = pingMs <= 70d ? StringTable.TextAt13071() : pingMs <= 90d ? StringTable.TextAt13067() : pingMs <= 130d ? StringTable.TextAt13063() : StringTable.TextAt13059();
+            ConnectedTransportText.Text = $"{StringTable.TextAt13049()}{reachablePaths}{StringTable.Fh()}{pathCount}{StringTable.TextAt13056()}{TunnelManager.ActiveDriver}{StringTable.TextAt13058()}";
+            if (!string.IsNullOrWhiteSpace(exitName))
+                ConnectedServerRegionText.Text = exitName;
+            ConnectedTunnelPingText.Text = hostPingMs is double hostMs ? $"{Math.Round(hostMs)}{StringTable.TextAt12666()}" : StringTable.TextAt12313();
+        }
+
+        private void HandleOverlayAction()
+        {
+            if (connectedPageGrid == null || connectedPageGrid.Visibility != Visibility.Visible)
+                return;
+            if (PrimaryToken == StringTable.TextAt20433())
+                ShowTargetsPage();
+            else if (PrimaryToken == StringTable.TextAt13120())
+                RebuildView();
         }
     }
 }

@@ -75,7 +75,7 @@ public partial class MainWindow : Window
         {
             if (discordConnected)
             {
-                await b(false);
+                await StopVpnAsync(false);
             }
 
             await RunDiagnosisAsync(false);
