@@ -17,7 +17,6 @@ public partial class MainWindow
 {
     private sealed partial class ExitPageContext
     {
-
         public MainWindow Owner;
         public SavedSelection? LastExit;
         public ServerItem Target;
@@ -55,6 +54,7 @@ public partial class MainWindow
         internal void OnEntryChanged() => Owner.BuildServerPanel(Target);
 
         internal void OnDetailsRequested() => Owner.ShowCountryPicker(Target);
+
         internal void RefreshRowsDisplay()
         {
             int? fastestIndex = Enumerable.Select(Rows, (row, index) => (index, MainWindow.GetSelectedComboTag(row.Item1)))
