@@ -30,27 +30,17 @@ public class PlexaTests
     }
 
     [Fact]
-    public void The_report_averages_the_path_measurements_and_leaves_them_out_when_none_came()
+    public void The_session_keeps_the_last_600_samples()
     {
         var session = new TrafficSession(Start);
-        session.AddTraffic("game:1", "Game One", true, 100, 50, 1);
-        session.CompleteSample();
-        Assert.Null(session.ToReport(Start.AddMinutes(1)).AveragePingMs);
+        for (int second = 0; second <= 600; second++)
+        {
+            session.AddTraffic("game:1", "Game One", true, second, 0, 1);
+            session.CompleteSample();
+        }
 
-        session.peakPing = 90;
-        session.totalPing = 6;
-        session.minPing = 2;
-        session.sampleCount = 2;
-        session.minimumPing = 40;
-        session.maxPing = 50;
-        var report = session.ToReport(Start.AddMinutes(5));
-
-        Assert.Equal(TimeSpan.FromMinutes(5), report.Duration);
-        Assert.Equal(45, report.AveragePingMs);
-        Assert.Equal(3, report.AverageJitterMs);
-        Assert.Equal(1, report.AverageLossPercent);
-        Assert.Equal(40, report.MinPingMs);
-        Assert.Equal(new[] { "Game One" }, report.Targets);
-        Assert.Equal(100, report.DownloadBytes);
+        Assert.Equal(600, session.samples.Count);
+        Assert.Equal((1d, 0d), session.samples[0]);
+        Assert.Equal((600d, 0d), session.samples[^1]);
     }
 }

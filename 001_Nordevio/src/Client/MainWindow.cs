@@ -564,6 +564,7 @@ public partial class MainWindow : Window
             session.isConnected = true;
             _ = SaveTrafficHistoryAsync(session);
         }
+        onCompleted?.Invoke();
         if (SolvotecOnConnectedPage)
         {
             RefreshConnectedView();

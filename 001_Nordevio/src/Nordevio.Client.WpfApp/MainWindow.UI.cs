@@ -589,7 +589,7 @@ public partial class MainWindow
         private Action onCompleted;
         private bool isBusy;
         private bool isTrayHidden;
-        private ConnectionReport pendingView;
+        private ServerItem? pendingView;
         private Style defaultButtonStyle;
         private Style accentButtonStyle;
         private Dictionary<string, ServerItem> itemsByKey;
@@ -646,9 +646,8 @@ public partial class MainWindow
             routesText.Children.Add(CreateText($"{saved.Count(IsTargetConnected)}{StringTable.CountSeparator()}{saved.Count}", 12, false, ThemeBrushes.Muted, false));
             routesRow.Children.Add(routesText);
             var routesButtons = new StackPanel { Orientation = Orientation.Horizontal };
-            TrafficSession session = bandwidthHistory;
-            if (session != null)
-                routesButtons.Children.Add(CreateButton(StringTable.Re(), StringTable.TextAt20746(), () => ShowResult(session.ToReport(DateTime.UtcNow)), SecondaryBrush, false, 0, 40));
+            if (discordConnected && bandwidthHistory != null)
+                routesButtons.Children.Add(CreateButton(StringTable.Re(), StringTable.TextAt20746(), () => ShowResult(null), SecondaryBrush, false, 0, 40));
             routesButtons.Children.Add(CreateButton(StringTable.BrowseButtonLabel(), StringTable.GetString6362(), ShowTargetsPage, PrimaryBrush, true, 0, 40));
             Grid.SetColumn(routesButtons, 1);
             routesRow.Children.Add(routesButtons);
@@ -712,44 +711,78 @@ public partial class MainWindow
                 || tile is FrameworkElement { DataContext: ServerItem item } && item.Name.Contains(SearchText.Trim(), StringComparison.OrdinalIgnoreCase);
         }
 
-        private void ShowResult(ConnectionReport report)
+        private void ShowResult(ServerItem? item)
         {
-            if (report == null)
-            {
-                return;
-            }
             if (connectedPageGrid == null || connectedPageGrid.Visibility != Visibility.Visible)
             {
-                pendingView = report;
+                pendingView = item;
+                return;
+            }
+            TrafficSession session = bandwidthHistory;
+            if (session == null || !discordConnected)
+            {
+                RebuildView();
                 return;
             }
 
             ResetLoadToken();
-            var details = new DetailsContext { Owner = this, Snapshot = report, Grid = new UniformGrid { Columns = 4 } };
+            PrimaryToken = StringTable.ec();
+            currentResult = item;
+            string title = item?.Name ?? StringTable.Re();
+            var stats = new UniformGrid { Columns = 4 };
+            var shown = new List<(string Label, TextBlock Value)>();
+            TextBlock AddStat(string label)
+            {
+                var (card, value) = CreateStatCard(label, StringTable.TextAt12313());
+                card.Margin = new Thickness(0, 0, 10, 10);
+                stats.Children.Add(card);
+                shown.Add((label, value));
+                return value;
+            }
+            var live = new ResultPanelContext
+            {
+                Window = this,
+                UptimeText = AddStat("Uptime"),
+                UploadText2 = AddStat("Peak download"),
+                DownloadText2 = AddStat("Peak upload"),
+                PingText2 = AddStat("Downloaded"),
+                JitterText = AddStat("Uploaded"),
+                LossText = AddStat("Total bytes"),
+                ScoreText = AddStat("Ping"),
+                QualityText = AddStat("Loss"),
+                ServerTextBlocks = new Dictionary<string, TextBlock>(StringComparer.OrdinalIgnoreCase)
+            };
+            var details = new DetailsContext { Owner = this, Grid = stats };
+
             StackPanel panel = CreateContentPanel();
             Button help = CreateIconButton("?", StringTable.QM(), details.ShowInfoPage, 38, null);
             Button copy = CreateButton(StringTable.RI(), null, details.CopyStatsToClipboard, SecondaryBrush, false, 0, 38);
-            Grid header = CreateHeader(StringTable.Re(), string.Join(StringTable.TextAt20504(), report.Targets), RebuildView, null, copy, help);
+            panel.Children.Add(CreateHeader(title, string.Join(StringTable.TextAt20504(), ServerRecordsByName.Values.Select(DelegateCache2.Instance.SelectTargetLabel)), RebuildView, item?.Icon, copy, help));
             RegisterAnchor(StringTable.eA(), copy);
             RegisterAnchor(StringTable.TextAt20445(), help);
-            panel.Children.Add(header);
 
-            details.AddStatRow("Duration", FormatDuration(report.Duration));
-            details.AddStatRow("Downloaded", FormatBytes(report.DownloadBytes));
-            details.AddStatRow("Uploaded", FormatBytes(report.UploadBytes));
-            details.AddStatRow("Peak download", FormatMegabitsPerSecond(report.PeakDownRate));
-            details.AddStatRow("Average ping", FormatOptionalNumber(report.AveragePingMs), ThemeBrushes.AccentBright);
-            details.AddStatRow("Best / worst ping", $"{FormatOptionalNumber(report.MinPingMs)} / {FormatOptionalNumber(report.MaxPingMs)}");
-            details.AddStatRow("Jitter", FormatOptionalNumber(report.AverageJitterMs));
-            details.AddStatRow("Loss", report.AverageLossPercent is double loss ? loss.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669() : StringTable.TextAt12313());
-            Border quality = CreateCard(details.Grid, 12);
-            RegisterAnchor(StringTable.EV(), quality);
-            panel.Children.Add(quality);
+            var quality = new StackPanel();
+            quality.Children.Add(stats);
+            foreach (SavedSelection target in ServerRecordsByName.Values.OrderByDescending(target => target.TargetKey == item?.Key))
+            {
+                var row = new Grid { Margin = new Thickness(0, 0, 0, 8) };
+                row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                row.Children.Add(CreateText(target.TargetName + StringTable.TextAt9444() + target.ExitName, 13, true, null, false));
+                TextBlock traffic = CreateText(StringTable.TextAt12313(), 12, ThemeBrushes.Muted);
+                Grid.SetColumn(traffic, 1);
+                row.Children.Add(traffic);
+                live.ServerTextBlocks[target.TargetKey] = traffic;
+                quality.Children.Add(row);
+            }
+            Border qualityCard = CreateCard(quality, 16);
+            RegisterAnchor(StringTable.EV(), qualityCard);
+            panel.Children.Add(qualityCard);
 
             var canvas = new Canvas { Height = 160, ClipToBounds = true };
             var chart = new LatencyChartUpdater
             {
-                SampleSource = details.GetSampleList,
+                SampleSource = live.GetLatencySamples,
                 ChartCanvas = canvas,
                 ChartHeight = 160,
                 MaxPoints = 120,
@@ -764,6 +797,7 @@ public partial class MainWindow
             canvas.Children.Add(chart.AverageLine);
             canvas.Children.Add(chart.EmptyLabel);
             canvas.SizeChanged += chart.OnChartSizeChanged;
+            live.OnUpdated = chart.RedrawChart;
             var chartPanel = new StackPanel();
             chartPanel.Children.Add(chart.StatusLabel);
             chartPanel.Children.Add(canvas);
@@ -771,7 +805,14 @@ public partial class MainWindow
             graph.Margin = new Thickness(0, 14, 0, 0);
             RegisterAnchor(StringTable.Ez(), graph);
             panel.Children.Add(graph);
+
+            onCompleted = () =>
+            {
+                live.UpdateStatusTexts();
+                details.Snapshot = new ConnectionReport(title, shown.Select(stat => (stat.Label, stat.Value.Text)).ToList(), session.samples);
+            };
             ShowContent(panel);
+            onCompleted();
         }
 
         private void RegisterAnchor(string key, FrameworkElement element)

@@ -223,6 +223,8 @@ namespace Nordevio.Client
                 ShowTargetsPage();
             else if (PrimaryToken == StringTable.TextAt13120())
                 RebuildView();
+            else if (PrimaryToken == StringTable.ec())
+                ShowResult(currentResult);
         }
     }
 }

@@ -69,31 +69,5 @@ internal sealed class TrafficSession
         lastUpBytes = appStats.Values.Sum(traffic => traffic.baseUp);
         totalBytes = lastDownBytes + lastUpBytes;
     }
-
-    public ConnectionReport ToReport(DateTime endedUtc)
-    {
-        lock (this)
-        {
-            double? Average(double sum) => sampleCount == 0 ? null : sum / sampleCount;
-            return new ConnectionReport(startedUtc, endedUtc - startedUtc, samples, lastDownBytes, lastUpBytes, peakDownRate, peakUpRate,
-                Average(peakPing), Average(totalPing), Average(minPing), sampleCount == 0 ? null : minimumPing, sampleCount == 0 ? null : maxPing,
-                appStats.Values.Select(traffic => traffic.label).ToList());
-        }
-    }
 }
 
-/// <summary>A Plexa session as the connection details page shows and copies it.</summary>
-internal sealed record ConnectionReport(
-    DateTime StartedUtc,
-    TimeSpan Duration,
-    IReadOnlyList<(double Down, double Up)> Samples,
-    long DownloadBytes,
-    long UploadBytes,
-    double PeakDownRate,
-    double PeakUpRate,
-    double? AveragePingMs,
-    double? AverageJitterMs,
-    double? AverageLossPercent,
-    double? MinPingMs,
-    double? MaxPingMs,
-    IReadOnlyList<string> Targets);
