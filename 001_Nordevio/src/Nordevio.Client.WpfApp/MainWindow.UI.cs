@@ -596,7 +596,7 @@ public partial class MainWindow
 
         private void EnsureOverlay()
         {
-            setupGrid = new Grid { Visibility = Visibility.Collapsed };
+            setupGrid = new Grid { Visibility = Visibility.Hidden };
             setupGrid.SizeChanged += OnChartSizeChanged;
             Panel.SetZIndex(setupGrid, 10);
             connectedPageGrid.Children.Add(setupGrid);
