@@ -420,7 +420,7 @@ namespace Nordevio.Client
                 return;
             }
 
-            RunStartupAsync();
+            ConfirmAndExitAsync();
         }
 
         private bool ServerTestsRunning

@@ -113,6 +113,23 @@ namespace Nordevio.Client
             }
         }
 
+        private void BuildBusySteps(string stage, bool isReconnect)
+        {
+            string[] keys = { "access", "session", StringTable.Fk() };
+            string[] texts = { "Checking access", isReconnect ? "Reconnecting to the lobby" : "Opening the lobby session", "Starting the LAN tunnel" };
+            var current = Array.IndexOf(keys, stage);
+            VlanBusySteps.Children.Clear();
+            for (var i = 0; i < keys.Length; i++)
+            {
+                VlanBusySteps.Children.Add(new TextBlock
+                {
+                    Text = (i < current ? "✓ " : i == current ? "● " : "○ ") + Localizer.TranslateText(texts[i]),
+                    Foreground = i <= current ? ThemeBrushes.Text : ThemeBrushes.Muted,
+                    Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
+                });
+            }
+        }
+
         private void OnCopyAddressClick(object? sender, RoutedEventArgs e)
         {
             if (queuedRequest == null || activeDownload == null || !(sender is FrameworkElement element) || !(element.Tag is string tag))
@@ -215,7 +232,7 @@ namespace Nordevio.Client
         private readonly Queue<DateTime> RecentClickTimes = new();
         private string[] ExcludedNames = Array.Empty<string>();
         private string[] IncludedNames = Array.Empty<string>();
-        private readonly List<ProbeResult> ServiceEvents = new();
+        private readonly List<global::App.Multimedia.ProbeResult> ServiceEvents = new();
         private readonly Dictionary<string, ProbeResult2> ServiceStatusByKey = new(StringComparer.OrdinalIgnoreCase);
         private string UpdateUrl = StringTable.DefaultUpdateUrl();
         private readonly DispatcherTimer StatusTickTimer = new()
@@ -263,6 +280,36 @@ namespace Nordevio.Client
         private DateTime LastCheckTime = DateTime.MinValue;
         private readonly Queue<DateTime> RequestTimestamps = new();
         private readonly Dictionary<string, DateTime> CooldownByKey = new();
+        private AuthResponse? vlanApi;
+        private bool isElevated;
+        private bool isFirstRun;
+        private bool isVlanOwner;
+        private bool settingsLoaded;
+        private string? shopCategory;
+        private UserProfile? rewardsApi;
+        private string? networkLabel;
+        private bool isConnected;
+        private bool isConnectButtonActive;
+        private int connectProgress;
+        private bool dashboardPending;
+        private bool isQuestsLoaded;
+        private bool isBalanceLoaded;
+        private bool isBanListOpen;
+        private bool isCoinsRefreshing;
+        private bool isSubmitting;
+        private bool isSearchResultsVisible;
+        private bool isShopOpen;
+        private bool isVlanBusy;
+        private bool isVlanConnected;
+        private bool isLobbyBusy;
+        private bool isMonitoringPaused;
+        private bool isChartReady;
+        private bool isRiotLinked;
+        private DispatcherTimer? reconnectTimer;
+        private ServerItem? currentResult;
+        private LobbyConnection? activeDownload;
+        private string? _discordUsername => rewardsApi?.Username;
+        private string EffectiveDisplayName => rewardsApi?.Username ?? string.Empty;
 
         public MainWindow(AuthResponse? authResponse = null, bool elevated = false, bool firstRun = false)
         {
@@ -276,7 +323,7 @@ namespace Nordevio.Client
             PersianTextFixer.HookWindow(this);
             FileLogger.LogWarning(StringTable.LogSource(), StringTable.WindowCreatedMessage(), null, null);
             RpcHooks.EventCallback = TrackAnalyticsEventAsync;
-            StatusTickTimer.Tick += OnWindowLoaded2;
+            StatusTickTimer.Tick += StatusTickTimer_Tick;
             if (vlanApi != null)
             {
                 AuthShell.Visibility = Visibility.Collapsed;
@@ -286,6 +333,7 @@ namespace Nordevio.Client
             base.Loaded += OnRefreshClicked;
             DiagnosticsTimer.Tick += HandleWindowClosed;
             ClockTimer.Tick += OnConnectedStatusUpdate;
+            HealthCheckTimer.Tick += Timer_Tick;
             ClockTimer.Start();
             SidebarUserCard.ToolTip = new ToolTip
             {
@@ -311,15 +359,29 @@ namespace Nordevio.Client
             NotificationTimer.Tick += OnServerRefreshTick;
             GameRequestTimer.Tick += OnSidebarUpdated;
             VlanPollTimer.Tick += OnDisplayUpdated;
-            base.Loaded += OnWindowLoadedAsync;
+            base.Loaded += MainWindow_Loaded;
             base.Closing += HandleWindowClosing;
-            base.Closed += OnStateChangedAsync;
+            base.Closed += MainWindow_Closed;
             ImageCache.StartCleanup();
             ImageCache.BatchApplied += UpdateConnectedGameImages;
             AppDomain.CurrentDomain.ProcessExit += OnWindowClosed;
             Task.Run(DnsStatus.InitializeAsync);
-            TunnelManager.TunnelProcessExited += OnTunnelProcessExited;
+            TunnelManager.TunnelProcessExited += OnTunnelExited;
             CreateTrayIcon();
+        }
+
+        private void ApplyLanguage()
+        {
+            LanguageButton.Content = Localizer.IsPersian ? "English" : "فارسی";
+            ApplyLayoutDirection();
+            ApplyLayoutDirection2();
+        }
+
+        private async void OnLanguageClick(object sender, RoutedEventArgs e)
+        {
+            settings.Language = Localizer.IsPersian ? StringTable.TextAt10919() : StringTable.TextAt10917();
+            Localizer.ChangeLanguage(settings.Language);
+            await SettingsStore.SaveAsync(settings);
         }
 
         private void AuthSwitchToRegister_Click(object sender, RoutedEventArgs e)
