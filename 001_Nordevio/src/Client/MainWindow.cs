@@ -502,14 +502,6 @@ public partial class MainWindow : Window
         public StackPanel Panel;
     }
 
-    private struct ChartLayout
-    {
-        public double Offset;
-        public double Width;
-        public double Height;
-        public List<(double Up, double Down)> Points;
-    }
-
     private static Brush CreateBrush(byte red, byte green, byte blue)
     {
         var brush = new SolidColorBrush(Color.FromRgb(red, green, blue));

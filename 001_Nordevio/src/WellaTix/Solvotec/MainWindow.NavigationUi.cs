@@ -325,10 +325,10 @@ public partial class MainWindow
             ConnectedServerNameText.Text = string.Join(StringTable.TextAt20504(), targets.Select(DelegateCache2.Instance.SelectExitLabel).Distinct());
         }
         var (down, up) = session.samples.Count > 0 ? session.samples[^1] : (0d, 0d);
-        ConnectedDownloadText.Text = FormatMegabitsPerSecond(down);
-        ConnectedUploadText.Text = FormatMegabitsPerSecond(up);
-        ConnectedTotalDownloadText.Text = FormatBytes(session.lastDownBytes);
-        ConnectedTotalUploadText.Text = FormatBytes(session.lastUpBytes);
+        ConnectedDownloadText.Text = FormatBitsPerSecond(down);
+        ConnectedUploadText.Text = FormatBitsPerSecond(up);
+        ConnectedTotalDownloadText.Text = FormatByteCount(session.lastDownBytes);
+        ConnectedTotalUploadText.Text = FormatByteCount(session.lastUpBytes);
         ConnectedUptimeText.Text = FormatDuration(DateTime.UtcNow - session.startedUtc);
     }
 }
