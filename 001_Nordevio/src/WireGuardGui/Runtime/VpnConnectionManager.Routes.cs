@@ -39,7 +39,14 @@ public static partial class TunnelManager
         public bool Ok => Ms.HasValue;
     }
 
-    private sealed record PlexaRoute(uint SessionId, string ExitName, MultiPathSocket Socket, WinDivertInterceptor Driver, IReadOnlyList<IPEndPoint> Endpoints, IReadOnlyList<string> PathNames);
+    private sealed record PlexaRoute(uint SessionId, string ExitName, MultiPathSocket Socket, WinDivertInterceptor Driver, IReadOnlyList<IPEndPoint> Endpoints, IReadOnlyList<string> PathNames, RouteTraffic Traffic);
+
+    /// <summary>Payload bytes a route carried back to its apps and out from them.</summary>
+    private sealed class RouteTraffic
+    {
+        public long Received;
+        public long Sent;
+    }
 
     public static string ResolveTunnelMethod(AppSettings settings) => EndpointSelector.SelectMethod(settings.TunnelMethod);
 
@@ -84,10 +91,11 @@ public static partial class TunnelManager
                 EndpointSelector.PulseEnabled ? TimeSpan.FromSeconds(15) : null, grant.Encrypt, grant.MaxPayload);
             socket.Start();
             driver = new WinDivertInterceptor(Path.Combine(AppContext.BaseDirectory, "WinDivert.dll"));
-            Capture(socket, driver, new ProcessPortFilter(processes), endpoints.Select(e => e.Address).ToList(), mode == 1);
+            var traffic = new RouteTraffic();
+            Capture(socket, driver, new ProcessPortFilter(processes), endpoints.Select(e => e.Address).ToList(), mode == 1, traffic);
 
             StopRoute(key);
-            _routes[key] = new PlexaRoute((uint)grant.SessionId, exit.Name, socket, driver, endpoints, names);
+            _routes[key] = new PlexaRoute((uint)grant.SessionId, exit.Name, socket, driver, endpoints, names, traffic);
             LastExitName = exit.Name;
             LastPathNames = names;
             FileLogger.LogWarning(StringTable.LoadCachedString744(), "route_connected", $"target={key} name={targetName} exit={exit.Id} paths={names.Count} method={method} apps={processes.Count}", null);
@@ -168,6 +176,8 @@ public static partial class TunnelManager
 
     public static IReadOnlyList<IPEndPoint> GetEndpoints(string targetKey) => _routes.TryGetValue(targetKey, out var route) ? route.Endpoints : Array.Empty<IPEndPoint>();
 
+    public static (long Received, long Sent)? GetRouteTraffic(string targetKey) => _routes.TryGetValue(targetKey, out var route) ? (Interlocked.Read(ref route.Traffic.Received), Interlocked.Read(ref route.Traffic.Sent)) : null;
+
     public static uint? GetSessionId(string targetKey) => _routes.TryGetValue(targetKey, out var route) ? route.SessionId : null;
 
     private static async Task<ExitNode?> PickExitAsync(ApiClient2 api, string token, IReadOnlyList<ExitNode> exits, string method, CancellationToken cancellationToken)
@@ -177,13 +187,13 @@ public static partial class TunnelManager
         return best != null ? exits.First(e => e.Id == best.ExitId) : null;
     }
 
-    private static void Capture(MultiPathSocket socket, WinDivertInterceptor driver, ProcessPortFilter processes, IReadOnlyCollection<IPAddress> relays, bool wholePackets)
+    private static void Capture(MultiPathSocket socket, WinDivertInterceptor driver, ProcessPortFilter processes, IReadOnlyCollection<IPAddress> relays, bool wholePackets, RouteTraffic traffic)
     {
         if (wholePackets)
         {
-            socket.IpReceived += (packet, _) => driver.InjectPacket(packet);
+            socket.IpReceived += (packet, _) => { Interlocked.Add(ref traffic.Received, packet.Length); driver.InjectPacket(packet); };
             driver.Start(_ => false, socket.LocalPorts, relays,
-                packet => processes.IsTargetPort(packet.SrcPort, packet.Protocol == 6) && socket.SendData(packet.Packet));
+                packet => processes.IsTargetPort(packet.SrcPort, packet.Protocol == 6) && socket.SendData(packet.Packet) && Interlocked.Add(ref traffic.Sent, packet.Packet.Length) > 0);
             return;
         }
 
@@ -193,6 +203,7 @@ public static partial class TunnelManager
         {
             if (flows.TryGetValue((remote, remotePort), out var local))
             {
+                Interlocked.Add(ref traffic.Received, payload.Length);
                 driver.InjectResponse(remote, remotePort, local.Item1, local.Item2, payload);
             }
         };
@@ -205,6 +216,7 @@ public static partial class TunnelManager
 
             flows[(packet.DstIp, packet.DstPort)] = (packet.SrcIp, packet.SrcPort);
             socket.SendIp(packet.DstIp, packet.DstPort, packet.Payload);
+            Interlocked.Add(ref traffic.Sent, packet.Payload.Length);
             return true;
         }, socket.LocalPorts, relays);
     }
