@@ -85,7 +85,7 @@ namespace Nordevio.Client
             RouteEntry? server;
             if (ConsolePicker.IsAutoMode && !isReconnect)
             {
-                server = await RunServerChecksAsync(ConsolePicker.ApplyFilter(GetFilteredServers().Where(x => x.IsAvailable)).ToList(), SetConsoleButtonText, ResetConsoleButton);
+                server = await RunServerChecksAsync(ConsolePicker.FilterAuto(GetFilteredServers().Where(x => x.IsAvailable)).ToList(), SetConsoleButtonText, ResetConsoleButton);
                 if (isVlanBannerVisible) return;
                 if (server != null) ConsoleServersListBox.SelectedItem = ServerItems.FirstOrDefault(x => x.Id == server.Id);
             }
