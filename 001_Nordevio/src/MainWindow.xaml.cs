@@ -12,6 +12,10 @@ namespace Nordevio.Client;
 public partial class MainWindow : Window
 {
     #region Rewards And Quests
+    private DispatcherTimer clockTimer2;
+    private DispatcherTimer dnsTimer;
+    private DispatcherTimer pcBoostTimer;
+
     private void SetStatusText(string text)
     {
         if (FindName(StringTable.LoadCachedString986()) is System.Windows.Controls.TextBlock primary)
@@ -29,10 +33,10 @@ public partial class MainWindow : Window
     {
         if (clockTimer2 != null) return;
         clockTimer2 = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
-        clockTimer2.Tick += OnStartupComplete;
+        clockTimer2.Tick += (_, _) => UpdateResetCountdown();
         clockTimer2.Start();
         dnsTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(30) };
-        dnsTimer.Tick += OnSelectionChangedAsync;
+        dnsTimer.Tick += (_, _) => TimerTickAsync();
         dnsTimer.Start();
     }
 
@@ -70,6 +74,13 @@ public partial class MainWindow : Window
         if (summary == null || RewardsResetCountdownText == null) return;
         var localNow = DateTimeOffset.UtcNow + ElapsedTime;
         RewardsResetCountdownText.Text = Localize("Daily reset: " + FormatElapsedSince(summary.Clock.NextDailyResetAt, localNow) + "    Weekly reset: " + FormatElapsedSince(summary.Clock.NextWeeklyResetAt, localNow));
+    }
+
+    private static string FormatElapsedSince(DateTimeOffset resetAt, DateTimeOffset now)
+    {
+        var left = resetAt - now;
+        if (left <= TimeSpan.Zero) return "0m";
+        return left.TotalDays >= 1 ? $"{(int)left.TotalDays}d {left.Hours}h" : left.TotalHours >= 1 ? $"{(int)left.TotalHours}h {left.Minutes}m" : $"{Math.Max(1, left.Minutes)}m";
     }
 
     private void ShowDailyCombo(DailyComboState combo)
@@ -219,7 +230,7 @@ public partial class MainWindow : Window
                     FlowDirection = RtlFlow,
                     Style = (Style)FindResource("AccentButtonStyle")
                 };
-                claimButton.Click += OnRewardsButtonClick;
+                claimButton.Click += HandleDailyChestPurchaseAsync;
                 RewardsSeasonTiersPanel.Children.Add(claimButton);
                 continue;
             }

@@ -60,6 +60,7 @@ public static class ApiServer
         api.MapPost("/rewards/achievement/claim", (HttpContext c, JsonObject b) => s.With(c, u => s.ClaimAchievement(u, b)));
         api.MapPost("/rewards/cosmetic/claim", (HttpContext c, JsonObject b) => s.With(c, u => s.ClaimCosmetic(u, b)));
         api.MapPost("/rewards/combo/claim", (HttpContext c) => s.With(c, s.ClaimCombo));
+        api.MapPost("/rewards/focus-game", (HttpContext c, JsonObject b) => s.With(c, u => s.SetFocusGame(u, b)));
         api.MapPost("/shop/purchase", (HttpContext c, JsonObject b) => s.With(c, u => s.Purchase(u, b)));
         api.MapPost("/shop/chest/daily", (HttpContext c, JsonObject b) => s.With(c, u => s.DailyChest(u, b)));
         api.MapPost("/shop/chest/weekly", (HttpContext c) => s.With(c, s.WeeklyChest));
@@ -70,7 +71,10 @@ public static class ApiServer
             api.MapPost($"/linked-accounts/{path}/start", (HttpContext c, JsonObject b) => s.With(c, u => s.StartLink(u, provider, b)));
             api.MapPost($"/linked-accounts/{path}/verify", (HttpContext c) => s.With(c, u => s.VerifyLink(u, provider)));
         }
-        api.MapPost("/linked-accounts/riot/unlink", (HttpContext c) => s.With(c, u => s.Unlink(u, "riot")));
+        api.MapPost("/linked-accounts/riot/unlink", (HttpContext c) => s.With(c, u => s.Unlink(u, "riot", "league_of_legends")));
+        api.MapPost("/linked-accounts/wow/start", (HttpContext c, JsonObject b) => s.With(c, u => s.StartWowLink(u, b)));
+        api.MapPost("/linked-accounts/wow/verify", (HttpContext c) => s.With(c, s.VerifyWowLink));
+        api.MapPost("/linked-accounts/wow/refresh", (HttpContext c, JsonObject b) => s.With(c, u => s.RefreshWow(u, b)));
         api.MapGet("/linked-accounts/steam/link", (HttpContext c) => s.With(c, u => s.SteamLink(c, u)));
         api.MapGet("/linked-accounts/steam/callback", (string state, [Microsoft.AspNetCore.Mvc.FromQuery(Name = "openid.claimed_id")] string claimedId) => s.SteamCallback(state, claimedId));
         api.MapPost("/linked-accounts/steam/unlink", (HttpContext c) => s.With(c, u => s.Unlink(u, "steam")));

@@ -20,6 +20,10 @@ public sealed partial class Store
         public readonly List<(string Provider, string ExternalId, string DisplayName)> Links = new();
         public readonly Dictionary<string, (string RiotId, DateTimeOffset Expires)> Challenges = new();
         public readonly List<DateTimeOffset> Requests = new();
+        public readonly List<(string Region, string Realm, string Name)> Wow = new();
+        public (string Region, string Realm, string Name, DateTimeOffset Expires)? WowChallenge;
+        public string? FocusGame;
+        public DateTimeOffset FocusChangedAt;
     }
 
     sealed class Lobby
@@ -95,8 +99,23 @@ public sealed partial class Store
         activity = u.Ledger,
         transactions = u.Ledger,
         redemptions = u.Redemptions,
-        gameAccounts = Accounts(u)
+        gameAccounts = Accounts(u),
+        wowCharacters = u.Wow.Select(WowCharacter),
+        focusGame = new { options = Data["focusGames"], canChange = CanChangeFocus(u), reason = CanChangeFocus(u) ? null : "cooldown" }
     });
+
+    static bool CanChangeFocus(User u) => u.FocusChangedAt < DateTimeOffset.UtcNow.AddDays(-7);
+
+    public IResult SetFocusGame(User u, JsonObject b)
+    {
+        var key = (string?)b["gameKey"];
+        if (key is not null && !Data["focusGames"]!.AsArray().Any(g => (string?)g!["key"] == key))
+            return Error(404, "game_not_found");
+        if (!CanChangeFocus(u))
+            return Error(409, "cooldown");
+        (u.FocusGame, u.FocusChangedAt) = (key, DateTimeOffset.UtcNow);
+        return Ok();
+    }
 
     int DailyDone(User u) => Quests(u).Count(x => (string?)x.Quest["period"] == "daily" && x.Progress >= (int)x.Quest["target"]!);
 
@@ -251,7 +270,39 @@ public sealed partial class Store
         return Ok();
     }
 
-    public IResult Unlink(User u, string provider) => u.Links.RemoveAll(l => l.Provider == provider) > 0 ? Ok() : Error(404, "account_not_found");
+    public IResult Unlink(User u, params string[] providers) => u.Links.RemoveAll(l => providers.Contains(l.Provider)) > 0 ? Ok() : Error(404, "account_not_found");
+
+    static object WowCharacter((string Region, string Realm, string Name) c) => new
+    {
+        id = $"{c.Region}/{c.Realm}/{c.Name}".ToLowerInvariant(), displayName = $"{c.Name}-{c.Realm}", profileUrl = $"https://raider.io/characters/{c.Region}/{c.Realm}/{c.Name}"
+    };
+
+    public IResult StartWowLink(User u, JsonObject b)
+    {
+        var (region, realm, name) = (((string?)b["region"])?.ToLowerInvariant(), ((string?)b["realm"])?.Trim(), ((string?)b["name"])?.Trim());
+        if (!Data["wowRegions"]!.AsArray().Any(r => (string?)r == region))
+            return Error(400, "invalid_region");
+        if (string.IsNullOrEmpty(realm) || string.IsNullOrEmpty(name))
+            return Error(400, "invalid_character");
+        if (u.Wow.Any(c => c.Region == region && c.Realm.Equals(realm, StringComparison.OrdinalIgnoreCase) && c.Name.Equals(name, StringComparison.OrdinalIgnoreCase)))
+            return Error(409, "character_already_saved");
+        if (u.Wow.Count >= 5)
+            return Error(409, "character_limit_reached");
+        u.WowChallenge = (region!, realm, name, DateTimeOffset.UtcNow.AddMinutes(10));
+        return Results.Json(WowCharacter((region!, realm, name)));
+    }
+
+    public IResult VerifyWowLink(User u)
+    {
+        if (u.WowChallenge is not { } challenge || challenge.Expires < DateTimeOffset.UtcNow)
+            return Error(410, "wow_challenge_expired");
+        u.WowChallenge = null;
+        u.Wow.Add((challenge.Region, challenge.Realm, challenge.Name));
+        return Results.Json(WowCharacter((challenge.Region, challenge.Realm, challenge.Name)));
+    }
+
+    public IResult RefreshWow(User u, JsonObject b) =>
+        u.Wow.FirstOrDefault(c => $"{c.Name}-{c.Realm}" == (string?)b["name"]) is { Name: not null } c ? Results.Json(WowCharacter(c)) : Error(404, "account_not_found");
 
     public IResult SteamLink(HttpContext c, User u)
     {

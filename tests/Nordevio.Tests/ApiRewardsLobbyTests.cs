@@ -85,4 +85,36 @@ public class ApiRewardsLobbyTests
         var requests = await api.GetGameAppRequestsAsync(auth.AccessToken, default);
         Assert.True(Assert.Single(requests).CreatedAt > DateTimeOffset.UtcNow.AddMinutes(-1));
     }
+
+    [Fact]
+    public async Task Wow_character_is_started_verified_refreshed_and_listed()
+    {
+        var api = await ApiStandIn.ClientAsync();
+        var (_, _, auth) = await ApiStandIn.RegisterAsync();
+
+        var refused = await Assert.ThrowsAsync<ApiException>(() => api.StartWowLinkAsync(auth.AccessToken, "mars", "Draenor", "Thrall", default));
+        Assert.Equal("invalid_region", refused.ErrorCode);
+        var started = await api.StartWowLinkAsync(auth.AccessToken, "eu", "Draenor", "Thrall", default);
+        Assert.StartsWith("https://raider.io/characters/", started.ProfileUrl);
+        var saved = await api.VerifyWowLinkAsync(auth.AccessToken, default);
+        Assert.Equal(started.DisplayName, (await api.RefreshWowCharacterAsync(auth.AccessToken, saved.DisplayName, default)).DisplayName);
+
+        Assert.Equal(saved.Id, Assert.Single((await api.GetVoucher(auth.AccessToken))!.WowCharacters!).Id);
+        var stale = await Assert.ThrowsAsync<ApiException>(() => api.VerifyWowLinkAsync(auth.AccessToken, default));
+        Assert.Equal("wow_challenge_expired", stale.ErrorCode);
+    }
+
+    [Fact]
+    public async Task Main_game_is_chosen_then_locked_until_the_cooldown_ends()
+    {
+        var api = await ApiStandIn.ClientAsync();
+        var (_, _, auth) = await ApiStandIn.RegisterAsync();
+        Assert.True((await api.GetVoucher(auth.AccessToken))!.FocusGame!.CanChange);
+
+        await api.SetFocusGameAsync(auth.AccessToken, "lol");
+        var focus = (await api.GetVoucher(auth.AccessToken))!.FocusGame!;
+        Assert.False(focus.CanChange);
+        Assert.Equal("cooldown", focus.Reason);
+        await Assert.ThrowsAsync<ApiException>(() => api.SetFocusGameAsync(auth.AccessToken, "cs2"));
+    }
 }

@@ -27,6 +27,8 @@ public sealed partial class ApiClient2
 
   public Task<ClaimResult> PlayDailyComboAsync(string accessToken, CancellationToken ct = default) => SendRequest<ClaimResult>(accessToken, StringTable.ComboClaimPath(), new { }, ct);
 
+  public Task SetFocusGameAsync(string accessToken, string? gameKey, CancellationToken ct = default) => SendRequest<JsonElement>(accessToken, StringTable.FocusGamePath(), new { gameKey }, ct);
+
   public Task<Redemption> PurchaseCatalogItemAsync(string accessToken, string itemId, string? recipientUsername, PurchaseOptions? options, CancellationToken ct = default) =>
     SendRequest<Redemption>(accessToken, StringTable.ShopPurchasePath(), new { itemId, recipientUsername, options }, ct);
 

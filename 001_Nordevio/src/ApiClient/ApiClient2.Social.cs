@@ -33,6 +33,14 @@ public sealed partial class ApiClient2
 
   public Task UnlinkSteamAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.SteamUnlinkPath(), new { }, ct);
 
+  public Task<WowCharacter> StartWowLinkAsync(string accessToken, string region, string realm, string name, CancellationToken ct) =>
+    SendRequest<WowCharacter>(accessToken, StringTable.WowStartPath(), new { region, realm, name }, ct);
+
+  public Task<WowCharacter> VerifyWowLinkAsync(string accessToken, CancellationToken ct) => SendRequest<WowCharacter>(accessToken, StringTable.WowVerifyPath(), new { }, ct);
+
+  public Task<WowCharacter> RefreshWowCharacterAsync(string accessToken, string name, CancellationToken ct) =>
+    SendRequest<WowCharacter>(accessToken, StringTable.WowRefreshPath(), new { name }, ct);
+
   public Task<List<LobbySummary>> GetLobbiesAsync(string accessToken, string? searchTerm, CancellationToken ct = default) => SearchLobbies(searchTerm, accessToken, ct);
 
   public Task<LobbyDetails> h(string accessToken, CancellationToken ct) => ListLobbies(accessToken, ct);

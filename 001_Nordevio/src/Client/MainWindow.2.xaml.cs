@@ -17,6 +17,16 @@ namespace Nordevio.Client;
 
 public partial class MainWindow
 {
+    private const string LolIconUrl = "https://raw.communitydragon.org/latest/plugins/rcp-be-lol-game-data/global/default/v1/profile-icons/{0}.jpg";
+    private bool isPcBoostRunning;
+    private bool isSettingsLoaded;
+    private bool isDnsTesting;
+    private string selectedLolPlatform;
+    private string themeName;
+    private CancellationToken shutdownToken;
+    private AccountLinks accountLinks => new(this);
+    private WowChallenge wowChallenge => new(this);
+
     private void ApplyLayoutDirection2()
     {
         Resources[StringTable.FlowDirectionResourceKey()] = RtlFlow;
@@ -268,7 +278,7 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		{
 			return;
 		}
-		LinkedAccount account = TunnelList.FirstOrDefault(IsProviderMatchC);
+		LinkedAccount account = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsProviderMatchC);
 		bool linked = account != null;
 		AboutLolStatusText.Text = linked ? (string.IsNullOrWhiteSpace(account.DisplayName) ? StringTable.LolDefaultAccountName() : account.DisplayName) : (isDnsUpdated ? StringTable.LolChallengeActiveText() : StringTable.LolNotLinkedText());
 		AboutLolDisconnectButton.Visibility = linked ? Visibility.Visible : Visibility.Collapsed;
@@ -662,11 +672,6 @@ private void UpdateWowStatus()
 			Margin = margin
 		};
 	}
-	private async void AboutSteamDisconnectButton_Click(object sender, RoutedEventArgs e)
-	{
-		await Task.Run(() => accountLinks.DisconnectSteam("Steam disconnect requested by user"));
-		UpdateSteamStatus();
-	}
 	private void UpdateSteamStatus()
 	{
 		UpdateRiotStatusDisplay();
@@ -676,7 +681,7 @@ private void UpdateWowStatus()
 		{
 			return;
 		}
-		if (TunnelList.FirstOrDefault(IsProviderMatchD) is { } obj)
+		if (TunnelList.FirstOrDefault(DelegateCache2.Instance.IsProviderMatchD) is { } obj)
 		{
 			AboutSteamStatusText.Text = (string.IsNullOrWhiteSpace(obj.DisplayName) ? Localize(StringTable.SteamDefaultAccountName()) : obj.DisplayName);
 			AboutSteamLinkButtonText.Text = Localize(StringTable.SteamRelinkText());
@@ -692,6 +697,129 @@ private void UpdateWowStatus()
 			if (AboutSteamDisconnectButton != null)
 			{
 				AboutSteamDisconnectButton.Visibility = Visibility.Collapsed;
+			}
+		}
+	}
+
+	private async Task<bool> RefreshLinkedAccountsAsync(bool reloadRewards, CancellationToken cancellationToken)
+	{
+		if (string.IsNullOrWhiteSpace(activityDetails))
+		{
+			return false;
+		}
+		try
+		{
+			TunnelList = (await ApiClient.GetLinkedAccountsAsync(activityDetails, cancellationToken)).Accounts;
+		}
+		catch (Exception ex)
+		{
+			FileLogger.LogEventInformation(StringTable.LogCategory(), "account.refresh_failed", ex, null, null);
+			return false;
+		}
+		UpdateSteamStatus();
+		if (reloadRewards)
+		{
+			await LoadRewardsAsync(true);
+		}
+		return true;
+	}
+
+	private async Task<BitmapImage> LoadIconAsync(int iconId)
+	{
+		if (iconCache.TryGetValue(iconId, out BitmapImage cached))
+		{
+			return cached;
+		}
+		string path = BuildIconFilePath(iconId);
+		try
+		{
+			bool isCached = path != null && File.Exists(path);
+			byte[] data = isCached ? await File.ReadAllBytesAsync(path) : await httpClient.GetByteArrayAsync(string.Format(LolIconUrl, iconId));
+			BitmapImage bitmap = CreateFrozenBitmap(data);
+			if (bitmap != null)
+			{
+				iconCache[iconId] = bitmap;
+				if (!isCached && path != null)
+				{
+					await File.WriteAllBytesAsync(path, data);
+				}
+			}
+			return bitmap;
+		}
+		catch (Exception ex)
+		{
+			FileLogger.LogEventInformation(StringTable.LogCategory(), "account.lol_icon_failed", ex, null, null);
+			return null;
+		}
+	}
+
+	private async Task RefreshWowCharacterAsync(string name, CancellationToken cancellationToken)
+	{
+		try
+		{
+			WowCharacter character = await ApiClient.RefreshWowCharacterAsync(activityDetails, name, cancellationToken);
+			ClickContext context = new ClickContext { Target = character };
+			LinkRecords = LinkRecords.Where(context.IsNotTarget).Append(character).ToList();
+		}
+		catch (ApiException ex)
+		{
+			AboutWowHintText.Text = LocalizeWowMessage(ex.ErrorCode);
+		}
+		catch (Exception ex)
+		{
+			FileLogger.LogEventInformation(StringTable.WowLogSource(), "account.wow_refresh_failed", ex, null, null);
+		}
+		UpdateWowStatus();
+	}
+
+	private sealed class AccountLinks(MainWindow owner)
+	{
+		public void DisconnectRiot(string reason)
+		{
+			FileLogger.LogInformation(StringTable.LogCategory(), "account.riot_disconnect", reason);
+			owner.ApiClient.UnlinkRiotAsync(owner.activityDetails, default).GetAwaiter().GetResult();
+		}
+	}
+
+	private sealed class WowChallenge(MainWindow owner)
+	{
+		public async Task StartAsync(CancellationToken cancellationToken)
+		{
+			string region = (owner.AboutWowRegionBox.SelectedItem as ComboBoxItem)?.Tag as string ?? "eu";
+			WowCharacter character = await CallAsync(() => owner.ApiClient.StartWowLinkAsync(owner.activityDetails, region, owner.AboutWowRealmBox.Text.Trim(), owner.AboutWowNameBox.Text.Trim(), cancellationToken));
+			if (character != null)
+			{
+				owner.isSettingsLoaded = true;
+				owner.themeName = character.ProfileUrl;
+				owner.AboutWowHintText.Text = character.DisplayName;
+			}
+		}
+
+		public async Task VerifyAsync(CancellationToken cancellationToken)
+		{
+			WowCharacter character = await CallAsync(() => owner.ApiClient.VerifyWowLinkAsync(owner.activityDetails, cancellationToken));
+			if (character != null)
+			{
+				owner.isSettingsLoaded = false;
+				owner.LinkRecords = owner.LinkRecords.Append(character).ToList();
+				owner.AboutWowHintText.Text = string.Empty;
+			}
+		}
+
+		private async Task<WowCharacter> CallAsync(Func<Task<WowCharacter>> call)
+		{
+			try
+			{
+				return await call();
+			}
+			catch (ApiException ex)
+			{
+				if (ex.ErrorCode == StringTable.WowErrorKey3())
+				{
+					owner.isSettingsLoaded = false;
+				}
+				owner.AboutWowHintText.Text = LocalizeWowMessage(ex.ErrorCode);
+				return null;
 			}
 		}
 	}

@@ -438,5 +438,51 @@ namespace Nordevio.Client
 
             return card;
         }
+
+        private Border CreateAchievementCard(Achievement achievement)
+        {
+            var ready = achievement.Ready && !achievement.Claimed;
+            var claimButton = new Button
+            {
+                Tag = achievement,
+                Content = achievement.Claimed ? Localize(StringTable.LoadCachedString998()) : ready ? Localize(StringTable.oL()) : Localize(StringTable.ok()),
+                IsEnabled = ready,
+                Style = (Style)FindResource(ready ? StringTable.LoadCachedString992() : StringTable.LoadCachedString991())
+            };
+            claimButton.Click += OnAchievementClaim;
+            return AddCardButton(CreateLabeledRow(GetOptionTitle(achievement), GetOptionDescription(achievement), ClassifyCategory(StringTable.md())), claimButton);
+        }
+
+        private Border AddCardButton(Border card, Button button)
+        {
+            button.MinWidth = 112;
+            button.Height = 36;
+            button.Margin = new Thickness(12, 0, 0, 0);
+            button.FontFamily = (FontFamily)FindResource(StringTable.TextAt7317());
+            button.FontSize = 10.5;
+            button.FlowDirection = RtlFlow;
+            var row = (Grid)card.Child;
+            row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            Grid.SetColumn(button, 2);
+            row.Children.Add(button);
+            return card;
+        }
+
+        private Border BuildOfferCard(Campaign campaign)
+        {
+            return CreateLabeledRow(PickText(campaign.TitleEn, campaign.Title), Localize("Ends in " + FormatElapsedSince(campaign.EndsAt, DateTimeOffset.UtcNow + ElapsedTime)), campaign.EndsAt.ToLocalTime().ToString(StringTable.Na()));
+        }
+
+        private void RenderRewardHighlights(AchievementSet dashboard)
+        {
+            RewardsCommunityPanel.Children.Clear();
+            var tiles = new WrapPanel { FlowDirection = RtlFlow };
+            foreach (var badge in dashboard.Badges)
+            {
+                tiles.Children.Add(CreateBadgeTile(badge));
+            }
+            RewardsCommunityPanel.Children.Add(tiles);
+            RewardsCommunityContainer.Visibility = dashboard.Badges.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
     }
 }

@@ -221,7 +221,7 @@ public partial class MainWindow : Window
         }
         else
         {
-            actionButton.Click += OnDisconnectClickAsync;
+            actionButton.Click += AboutSteamLinkButton_Click;
         }
 
         var row = new Grid { FlowDirection = FlowDirection.LeftToRight };
@@ -373,12 +373,12 @@ public partial class MainWindow : Window
 
     private static string GetTitle(Quest quest)
     {
-        return PickText(quest.TitleEn, ResolveStatusText(quest.Key, quest.Title));
+        return PickText(quest.TitleEn, TrimOrDefaultTitle(quest.Key, quest.Title));
     }
 
     private static string GetDescription(Quest quest)
     {
-        return PickText(quest.DescriptionEn, ResolveItemLabel(quest.Key, quest.Description));
+        return PickText(quest.DescriptionEn, TrimOrDefaultCaption(quest.Key, quest.Description));
     }
 
     private static string GetOptionTitle(Achievement achievement)
@@ -391,6 +391,16 @@ public partial class MainWindow : Window
         return PickText(achievement.DescriptionEn, TrimOrDefaultCaption(achievement.Key, achievement.Description));
     }
 
+    private static string TrimOrDefaultTitle(string key, string title)
+    {
+        return string.IsNullOrWhiteSpace(title) ? (key ?? string.Empty).Replace('_', ' ').Replace('-', ' ').Trim() : title.Trim();
+    }
+
+    private static string TrimOrDefaultCaption(string key, string caption)
+    {
+        return string.IsNullOrWhiteSpace(caption) ? string.Empty : caption.Trim();
+    }
+
     private static FlowDirection RtlFlow
     {
         get
@@ -400,6 +410,89 @@ public partial class MainWindow : Window
                 return FlowDirection.LeftToRight;
             }
             return FlowDirection.RightToLeft;
+        }
+    }
+
+    private async Task SetFocusGameAsync(string gameKey)
+    {
+        try
+        {
+            await ApiClient.SetFocusGameAsync(activityDetails, gameKey);
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogEventInformation(StringTable.og(), "rewards.focus_game_failed", ex, null, null);
+            SetStatusText(Localize(StringTable.OB()));
+        }
+        await LoadRewardsAsync(true);
+    }
+
+    private sealed class AccountFilter
+    {
+        public string Provider2;
+
+        internal bool Matches(LinkedAccount account)
+        {
+            return string.Equals(account.Provider, Provider2, StringComparison.OrdinalIgnoreCase);
+        }
+    }
+
+    private sealed class OptionsCardContext
+    {
+        public FocusGame Selection;
+        public MainWindow Owner;
+        public FontFamily ButtonFont;
+        public Button ActiveButton;
+        public string ActiveLabel;
+        public System.Windows.Threading.DispatcherTimer Timer;
+
+        internal Button CreateButton(string label, string key)
+        {
+            var button = new Button
+            {
+                Content = label,
+                Tag = key,
+                IsEnabled = Selection.CanChange,
+                MinWidth = 88,
+                Height = 32,
+                Margin = new Thickness(0, 0, 8, 8),
+                FontFamily = ButtonFont,
+                FontSize = 10.5,
+                Style = (Style)Owner.FindResource(StringTable.LoadCachedString991())
+            };
+            button.Click += OnOptionClick;
+            return button;
+        }
+
+        private async void OnOptionClick(object sender, RoutedEventArgs e)
+        {
+            var button = (Button)sender;
+            bool confirmed = ReferenceEquals(ActiveButton, button);
+            ResetActive();
+            if (!confirmed)
+            {
+                ActiveButton = button;
+                ActiveLabel = button.Content as string;
+                button.Content = Localize("Click again to confirm");
+                Timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(4) };
+                Timer.Tick += (_, _) => ResetActive();
+                Timer.Start();
+                return;
+            }
+            button.IsEnabled = false;
+            await Owner.SetFocusGameAsync(button.Tag as string);
+        }
+
+        private void ResetActive()
+        {
+            Timer?.Stop();
+            if (ActiveButton != null)
+            {
+                ActiveButton.Content = ActiveLabel;
+            }
+            ActiveButton = null;
+            ActiveLabel = string.Empty;
+            Timer = null;
         }
     }
 }

@@ -22,7 +22,6 @@ using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
-using NoiseAlgorithm = System.Windows.Media.Effects.NoiseAlgorithm;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using PixelFormats = System.Windows.Media.PixelFormats;
 using Point = System.Windows.Point;
@@ -70,7 +69,7 @@ public partial class MainWindow : Window
         await LoadRewardsAsync(false);
     }
 
-    private async void OnDailyClaim(object sender, RoutedEventArgs e)
+    private async void RewardsDailyClaimButton_Click(object sender, RoutedEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(activityDetails))
         {
@@ -118,7 +117,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void OnRewardsClaimAll(object sender, RoutedEventArgs e)
+    private async void RewardsClaimAllButton_Click(object sender, RoutedEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(activityDetails))
         {
@@ -166,7 +165,7 @@ public partial class MainWindow : Window
         await LoadRewardsAsync(false);
     }
 
-    private async void OnDailyCombo(object sender, RoutedEventArgs e)
+    private async void RewardsDailyComboButton_Click(object sender, RoutedEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(activityDetails))
         {

@@ -163,7 +163,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void HandleShopCategoryChangedAsync(object? sender, EventArgs e)
+    private async void RewardsShopCategoryCombo_SelectionChanged(object? sender, EventArgs e)
     {
         if (RewardsShopPage != null &&
             RewardsShopPage.Visibility == Visibility.Visible &&

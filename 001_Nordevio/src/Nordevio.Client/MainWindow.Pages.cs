@@ -343,11 +343,4 @@ public partial class MainWindow
                 row.serverShortLocations.Children.Add(CreateLatencyBadge(l.Name, l.Ms, true));
         }
     }
-
-    private async void ShowProfilePage()
-    {
-        ShowOnlyPage(ProfilePage);
-        SelectNavButton(ProfileNavButton);
-        await RefreshServersAsync();
-    }
 }

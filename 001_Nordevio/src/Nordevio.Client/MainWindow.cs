@@ -25,6 +25,8 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private ReferralInfo appRequests;
+
         private async Task RefreshReferralInfoAsync()
         {
             string accessToken = this.activityDetails;

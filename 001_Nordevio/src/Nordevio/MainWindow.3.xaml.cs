@@ -82,7 +82,7 @@ namespace Nordevio.Client
             }
         }
 
-        private async void OnProfileNavClick(object sender, RoutedEventArgs e)
+        private async void ProfileNavButton_Click(object sender, RoutedEventArgs e)
         {
             this.ShowOnlyPage(this.ProfilePage);
             this.SelectNavButton(this.ProfileNavButton);

@@ -434,7 +434,7 @@ public partial class MainWindow
         return distinct.Take(20).ToArray();
     }
 
-    private async void RequestGameAppButton_Click(object sender, RoutedEventArgs e)
+    private async Task SubmitGameAppRequestAsync()
     {
         var typeTag = (GameAppRequestTypeCombo.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Tag?.ToString() ?? "auto";
         var inputName = GameAppRequestNameTextBox.Text.Trim();
@@ -483,10 +483,10 @@ public partial class MainWindow
         RequestGameAppButton.IsEnabled = false;
         try
         {
-            var client = PingEngine.HttpClient ?? new HttpClient { Timeout = TimeSpan.FromSeconds(8) };
-            var req = new HttpRequestMessage(HttpMethod.Post, GameValidationServerContract.RequestGameApp);
+            var client = httpClient ?? new HttpClient { Timeout = TimeSpan.FromSeconds(8) };
+            var req = new HttpRequestMessage(HttpMethod.Post, GameValidationServerContract.RequestGameApp) { Content = JsonContent.Create(new { type = typeTag, names = apps }) };
 
-            var token = await AuthHandoffTokenStore.ReadTokenAsync();
+            var token = activityDetails;
             if (!string.IsNullOrWhiteSpace(token))
             {
                 req.Headers.TryAddWithoutValidation("Authorization", $"Bearer {token}");
@@ -545,20 +545,6 @@ public partial class MainWindow
     private async void RefreshGameAppRequestsButton_Click(object sender, RoutedEventArgs e)
     {
         await ReloadGameAppRequestsAsync();
-    }
-
-    private async Task ReloadGameAppRequestsAsync()
-    {
-        try
-        {
-            var queue = await GameAppRequestStore.ReadAsync();
-            GameAppRequestOverlay.Visibility = queue.Requests.Count > 0
-                ? Visibility.Visible
-                : Visibility.Collapsed;
-        }
-        catch
-        {
-        }
     }
 
     private void GameAppRequestNameTextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -629,12 +615,12 @@ public partial class MainWindow
         if (!await PendingUninstallGuard.ConfirmAsync(this, "process requests", emptyOk: false))
             return;
 
-        if (isConnected || ProcessListenerService.IsRunning)
+        if (isConnected || Tunnel.TunnelManager.IsRunning)
         {
             await DisconnectIfNeededAsync();
         }
 
-        RequestGameAppButton_Click(sender, e);
+        await SubmitGameAppRequestAsync();
     }
 
     private async void NotificationsButton_Click(object sender, RoutedEventArgs e)

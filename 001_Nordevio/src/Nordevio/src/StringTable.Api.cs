@@ -412,6 +412,11 @@ namespace Resources
       return ("api/v1/rewards/combo/claim");
     }
 
+    public static string FocusGamePath()
+    {
+      return ("api/v1/rewards/focus-game");
+    }
+
     public static string ShopPurchasePath()
     {
       return ("api/v1/shop/purchase");
@@ -465,6 +470,21 @@ namespace Resources
     public static string SteamUnlinkPath()
     {
       return ("api/v1/linked-accounts/steam/unlink");
+    }
+
+    public static string WowStartPath()
+    {
+      return ("api/v1/linked-accounts/wow/start");
+    }
+
+    public static string WowVerifyPath()
+    {
+      return ("api/v1/linked-accounts/wow/verify");
+    }
+
+    public static string WowRefreshPath()
+    {
+      return ("api/v1/linked-accounts/wow/refresh");
     }
 
     public static string LobbyJoinPath()

@@ -224,6 +224,14 @@ namespace Nordevio.Client
             }
         }
 
+        private async void OnSecondaryActionClick2(object sender, RoutedEventArgs e)
+        {
+            if ((sender as Button)?.Tag is CosmeticItem cosmetic)
+            {
+                await EquipItemAsync(cosmetic.Key);
+            }
+        }
+
         private static string GetTypeLabel(string type) => (type ?? string.Empty).ToLowerInvariant() switch
         {
             "theme" => Localize("???"),

@@ -20,7 +20,10 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
-        private async Task RefreshRewardsAsync(bool forceReload)
+        private bool isRamCleanRunning;
+        private AchievementSet? currentSnapshot;
+
+        private async Task LoadRewardsAsync(bool forceReload)
         {
             if (string.IsNullOrWhiteSpace(this.activityDetails) || this.RewardsBalanceText is null || this.isRamCleanRunning)
             {

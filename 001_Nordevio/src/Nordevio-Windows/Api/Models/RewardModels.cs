@@ -73,6 +73,9 @@ public sealed class AchievementSet
 
     [JsonPropertyName("focusGame")]
     public FocusGame? FocusGame { get; set; }
+
+    [JsonPropertyName("badges")]
+    public List<BadgeRecord> Badges { get; set; } = new();
 }
 
 public sealed class RewardClock
@@ -362,6 +365,12 @@ public sealed class CampaignGroups
 
 public sealed class Campaign
 {
+    [JsonPropertyName("title")]
+    public string Title { get; set; } = string.Empty;
+
+    [JsonPropertyName("titleEn")]
+    public string TitleEn { get; set; } = string.Empty;
+
     [JsonPropertyName("endsAt")]
     public DateTimeOffset EndsAt { get; set; }
 }

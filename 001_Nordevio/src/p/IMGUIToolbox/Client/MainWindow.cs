@@ -9,7 +9,10 @@ namespace Nordevio.Client;
 
 public partial class MainWindow
 {
-    private async void OnLolStartClick(object sender, RoutedEventArgs e)
+    private bool isDnsUpdated;
+    private bool isRamAutoClean;
+
+    private async Task StartLolChallengeAsync(CancellationToken cancellationToken)
     {
         string detail = null!;
         var token = this.activityDetails;
@@ -27,7 +30,7 @@ public partial class MainWindow
         AboutLolStartButton.IsEnabled = false;
         try
         {
-            var status = await this.ApiClient.StartLolLinkAsync(token, detail, this.GetSelectedPlatform(), default);
+            var status = await this.ApiClient.StartLolLinkAsync(token, detail, this.GetSelectedPlatform(), cancellationToken);
             this.isDnsUpdated = true;
             var image = await LoadIconAsync(status.IconId);
             this.AboutLolIconFill.Background = image is { }
@@ -54,7 +57,7 @@ public partial class MainWindow
         }
     }
 
-    private async void OnLolVerifyClick(object sender, RoutedEventArgs e)
+    private async Task VerifyLolChallengeAsync(CancellationToken cancellationToken)
     {
         if (string.IsNullOrWhiteSpace(this.activityDetails))
         {
@@ -64,9 +67,9 @@ public partial class MainWindow
         AboutLolVerifyButton.IsEnabled = false;
         try
         {
-            await this.ApiClient.VerifyLolLinkAsync(this.activityDetails, default);
+            await this.ApiClient.VerifyLolLinkAsync(this.activityDetails, cancellationToken);
             this.isDnsUpdated = false;
-            var accounts = await this.ApiClient.GetLinkedAccountsAsync(this.activityDetails, default);
+            var accounts = await this.ApiClient.GetLinkedAccountsAsync(this.activityDetails, cancellationToken);
             this.TunnelList = accounts.Accounts;
             this.SetHintText(StringTable.LolVerifiedText());
             await this.LoadRewardsAsync(true);
@@ -92,7 +95,7 @@ public partial class MainWindow
         }
     }
 
-    private async void OnRiotDisconnectClick(object sender, RoutedEventArgs e)
+    private async void AboutRiotDisconnectButton_Click(object sender, RoutedEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(this.activityDetails))
         {
@@ -124,7 +127,7 @@ public partial class MainWindow
         }
     }
 
-    private async void OnRiotStartClick(object sender, RoutedEventArgs e)
+    private async void AboutRiotStartButton_Click(object sender, RoutedEventArgs e)
     {
         string token = this.activityDetails;
         if (string.IsNullOrWhiteSpace(token)) return;
@@ -158,7 +161,7 @@ public partial class MainWindow
         }
     }
 
-    private async void OnRiotVerifyClick(object sender, RoutedEventArgs e)
+    private async void AboutRiotVerifyButton_Click(object sender, RoutedEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(this.activityDetails))
         {
@@ -196,7 +199,7 @@ public partial class MainWindow
         }
     }
 
-    private async void OnSteamDisconnectClick(object sender, RoutedEventArgs e)
+    private async void AboutSteamDisconnectButton_Click(object sender, RoutedEventArgs e)
     {
         if (string.IsNullOrWhiteSpace(this.activityDetails))
         {
@@ -226,12 +229,18 @@ public partial class MainWindow
         }
     }
 
+    private async void AboutSteamLinkButton_Click(object sender, RoutedEventArgs e)
+    {
+        await this.OpenSteamLinkAsync();
+        await this.PollLinkedAccountAsync();
+    }
+
     private async void OnLoad(object sender, RoutedEventArgs e)
     {
         await this.LoadAccountsAsync();
     }
 
-    private async void OnVersionClick(object sender, RoutedEventArgs e)
+    private async void AboutVersionButton_Click(object sender, RoutedEventArgs e)
     {
         object content = AboutVersionButton.Content;
         AboutVersionButton.IsEnabled = false;
