@@ -24,7 +24,7 @@ public partial class MainWindow : Window
         try
         {
             FileLogger.LogWarning(StringTable.LoadCachedString744(), StringTable.GetString6231(), StringTable.GetString6232(), null);
-            await TunnelManager.StopTunnelAsync();
+            await TunnelManager.StopTunnelWithLockAsync();
             await CheckServicesAsync();
             var exitCode = await RemovalTasks.DownloadAndInstallAsync();
             var install = RemovalTasks.GetInstallStatus();
@@ -63,7 +63,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async Task StartSessionAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
+    private async Task ReportConnectTelemetryAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
     {
         if (string.IsNullOrWhiteSpace(activityDetails))
         {
@@ -137,7 +137,7 @@ public partial class MainWindow : Window
 
         if (failed)
         {
-            await TunnelManager.StopTunnelAsync();
+            await TunnelManager.StopTunnelWithLockAsync();
         }
 
         isTrayVisible = true;

@@ -44,7 +44,7 @@ namespace Nordevio.Client
                 }
                 catch (ApiException ex) when (ex.StatusCode == 401 && !string.IsNullOrWhiteSpace(shopCategory))
                 {
-                    if (!await ValidateSessionAsync()) return;
+                    if (!await RefreshSessionAsync()) return;
                     if (string.IsNullOrWhiteSpace(activityDetails)) return;
                     await ApiClient.ClaimReward(activityDetails, default);
                 }
@@ -325,7 +325,7 @@ namespace Nordevio.Client
                     lastToastMessage = session.SessionId;
                     friendWatcher = session.Connection;
 
-                    TunnelManager.SetRouteGroups(RouteGroups);
+                    TunnelManager.ApplyCachedWireGuardInventory(RouteGroups);
                     await TunnelManager.ConnectAsync(
                         keyPair,
                         session.Connection,
@@ -377,7 +377,7 @@ namespace Nordevio.Client
 
                     if (settings.AutoReconnect)
                     {
-                        await RefreshStateAsync();
+                        await RestartSessionAsync();
                     }
                     else
                     {

@@ -61,7 +61,7 @@ namespace Nordevio.Client
                     using (CancellationTokenSource timeout = CancellationTokenSource.CreateLinkedTokenSource(token))
                     {
                         timeout.CancelAfter(TimeSpan.FromMilliseconds(1700d));
-                        directPing = await MeasureLossAsync(server, timeout.Token);
+                        directPing = await MeasurePingAsync(server, timeout.Token);
                     }
                 }
                 catch (OperationCanceledException)
@@ -128,7 +128,7 @@ namespace Nordevio.Client
                         DateTime utcNow = DateTime.UtcNow;
                         double secondsConnected = connectedSince.HasValue ? (utcNow - connectedSince.GetValueOrDefault()).TotalSeconds : -1d;
                         TunnelManager.LogTunnelStatus(StringTable.GetString6313(), failureCount, secondsConnected);
-                        StartSessionAsync(server, secondsConnected, directPing, gatewayPing, failureCount);
+                        ReportConnectTelemetryAsync(server, secondsConnected, directPing, gatewayPing, failureCount);
                         DateTime now = DateTime.UtcNow;
                         while (RecentClickTimes.Count > 0 && now - RecentClickTimes.Peek() > TimeSpan.FromMinutes(5d))
                         {
@@ -191,11 +191,11 @@ namespace Nordevio.Client
 
                 if (!isDownloadMode && TrafficMonitor.IsActive)
                 {
-                    TrafficMonitor.Add(new LatencyRecord(DateTimeOffset.UtcNow, updater.TunnelPing, directPing, DateTime.UtcNow < ReferralExpiry, gatewayPing));
+                    TrafficMonitor.AddConnectionSample(new LatencyRecord(DateTimeOffset.UtcNow, updater.TunnelPing, directPing, DateTime.UtcNow < ReferralExpiry, gatewayPing));
                 }
                 if (!isDownloadMode && TrafficMonitor.IsActive && updater.TunnelPing.HasValue && updater.Ping > 0d)
                 {
-                    TrafficMonitor.Add(new ProbeRecord(DateTimeOffset.UtcNow, updater.Ping, updater.Jitter2, updater.Loss2, true));
+                    TrafficMonitor.AddLatencySample(new ProbeRecord(DateTimeOffset.UtcNow, updater.Ping, updater.Jitter2, updater.Loss2, true));
                 }
                 if (!context.UseFallback)
                 {
@@ -241,7 +241,7 @@ namespace Nordevio.Client
                         bestStreak = counters;
                         if (counters.PhysicalAdapterFound && !isDownloadMode)
                         {
-                            TrafficMonitor.Add(counters.GatewayRttMs);
+                            TrafficMonitor.AddRttSample(counters.GatewayRttMs);
                         }
                     }
                     if (counters != null && counters.PhysicalAdapterFound)
