@@ -232,7 +232,6 @@ public partial class MainWindow
     private async void AboutSteamLinkButton_Click(object sender, RoutedEventArgs e)
     {
         await this.OpenSteamLinkAsync();
-        await this.PollLinkedAccountAsync();
     }
 
     private async void OnLoad(object sender, RoutedEventArgs e)
