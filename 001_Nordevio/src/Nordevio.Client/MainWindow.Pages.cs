@@ -344,13 +344,6 @@ public partial class MainWindow
         }
     }
 
-    private async void ShowProfilePage()
-    {
-        ShowOnlyPage(ProfilePage);
-        SelectNavButton(ProfileNavButton);
-        await RefreshServersAsync();
-    }
-
     private Button CreatePauseButton()
     {
         bool paused = settings.PlexaPaused;
