@@ -15,9 +15,14 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private CancellationTokenSource? reportCancelSource;
+        private RouteEntry? coinSession;
+        private string? sessionId;
+        private readonly WindowTexts localizer = new();
+
         private async void ApplyCategoryDnsButton_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is not Button button || button.Tag is not ProbeResult category)
+            if (sender is not Button button || button.Tag is not global::App.Multimedia.ProbeResult category)
             {
                 return;
             }
@@ -42,7 +47,7 @@ namespace Nordevio.Client
             }
         }
 
-        private async void CategoryServerListBox_ConnectClick(object sender, RoutedEventArgs e)
+        private async void DownloadConnectButton_Click(object sender, RoutedEventArgs e)
         {
             if (BeginButtonAction(sender as Button))
             {
@@ -66,7 +71,7 @@ namespace Nordevio.Client
                 var button = sender as Button;
                 var originalContent = button?.Content;
                 profile = await RunServerChecksAsync(
-                    DownloadPicker.FilterByBandwidthType(ServerSnapshot.Where(server => server.IsAvailable)).ToList(),
+                    DownloadPicker.ApplyFilter(ServerSnapshot.Where(server => server.IsAvailable)).ToList(),
                     status => { if (button != null) button.Content = status; },
                     () => { if (button != null) button.Content = originalContent; });
                 if (isVlanBannerVisible)
@@ -95,7 +100,7 @@ namespace Nordevio.Client
             ConnectButton_Click(sender, e);
         }
 
-        private async void TestDownloadServersButton_Click(object sender, RoutedEventArgs e)
+        private async void DownloadTestAllServersButton_Click(object sender, RoutedEventArgs e)
         {
             if (reportCancelSource != null)
             {
@@ -115,7 +120,7 @@ namespace Nordevio.Client
                 return;
             }
 
-            var sharedServers = DownloadPicker.FilterForSpeedTest(ServerSnapshot.Where(server => server.IsOnline && !server.IsMaintenance))
+            var sharedServers = DownloadPicker.ApplyFilter(ServerSnapshot.Where(server => server.IsAvailable && !server.IsMaintenance))
                 .OrderBy(server => server.SortOrder)
                 .ThenBy(server => server.EndpointOrder)
                 .ThenBy(server => server.Name, StringComparer.OrdinalIgnoreCase)
@@ -163,8 +168,8 @@ namespace Nordevio.Client
                 if (!cancellationSource.IsCancellationRequested)
                 {
                     var fastest = sharedServers
-                        .Where(server => server.LastLatencyMs.HasValue)
-                        .OrderBy(server => server.LastLatencyMs!.Value)
+                        .Where(server => server.LatencyMs.HasValue)
+                        .OrderBy(server => server.LatencyMs!.Value)
                         .ThenBy(server => server.Name, StringComparer.OrdinalIgnoreCase)
                         .FirstOrDefault();
 
@@ -245,6 +250,11 @@ namespace Nordevio.Client
             }
         }
 
+        private void StopLobbyPolling()
+        {
+            ConnectionPollTimer.Stop();
+        }
+
         private async Task LeaveLobbyAsync(bool refreshLobbies)
         {
             StopLobbyPolling();
@@ -304,6 +314,35 @@ namespace Nordevio.Client
             AuthShell.Visibility = Visibility.Visible;
             LoginPasswordBox.Password = string.Empty;
             LoginMessage.Text = localizer.SignedOutMessage;
+        }
+
+        private sealed class WindowTexts
+        {
+            public string CategorySetupPrefix => "Setting up ";
+            public string CategorySetupSuffix => "…";
+            public string CategorySetupDone => " DNS set at ";
+            public string DownloadNoFreeServersMessage => "Select at least one app to boost its downloads.";
+            public string DownloadServerSelectRegionMessage => StringTable.aqO();
+            public string DownloadSingleTestBeforeConnectMessage => StringTable.TestServerWhileConnectedText();
+            public string DownloadTestBeforeConnectMessage => StringTable.TestWhileConnectedText();
+            public string DownloadTestAllServersButton => StringTable.TestAllServersText();
+            public string DownloadTestCancelTag => StringTable.TestRunningTag();
+            public string DownloadTestServersCancelled => StringTable.TestStoppingText();
+            public string DownloadTestServersCountPrefix => StringTable.TestingCountPrefix();
+            public string DownloadTestServerPrefix => StringTable.TestingPrefix();
+            public string DownloadTestServerCounterSeparator => StringTable.CountSeparator();
+            public string DownloadTestServerCounterSuffix => StringTable.TestingSuffix();
+            public string EmergencyDisconnectButton => "Emergency disconnect";
+            public string EmergencyDisconnectInProgress => "Disconnecting…";
+            public string EmergencyDisconnectStatus => StringTable.aBC();
+            public string EmergencyDisconnectDetail => "Every tunnel and relay was stopped.";
+            public string EmergencyDisconnectCompletedMessage => "Every tunnel and relay was stopped and the network settings were put back.";
+            public string EmergencyDisconnectFailedEvent => "tunnel.emergency_disconnect_failed";
+            public string EmergencyDisconnectFailedPrefix => "Emergency disconnect failed: ";
+            public string TunnelRunningPrefix => "running=";
+            public string VirtualAdapterStoppedText => "Stopped";
+            public string LobbyLeftReason => "lobby_left";
+            public string SignedOutMessage => StringTable.BR();
         }
     }
 }

@@ -27,7 +27,7 @@ public sealed partial class ApiClient2
     }
   }
 
-  private async Task<List<ImagePayload>> GetImagesAsync(
+  internal async Task<List<ImagePayload>> GetImagesAsync(
     IEnumerable<string> ids,
     string category,
     string apiKey,

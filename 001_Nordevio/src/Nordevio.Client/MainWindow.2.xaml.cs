@@ -13,6 +13,8 @@ namespace Nordevio.Client
 {
     public partial class MainWindow
     {
+        private bool isAllSelected;
+
         private void CopySessionReportButton_Click(object sender, RoutedEventArgs e)
         {
             if (lastReport is null)
@@ -198,7 +200,7 @@ namespace Nordevio.Client
             var sorted = filtered
                 .OrderBy(option => option.IsAvailable ? 0 : 1)
                 .ThenBy(option => option.LatencyMs ?? int.MaxValue)
-                .ThenBy(option => option.Score ?? int.MaxValue)
+                .ThenBy(option => option.RouteScore)
                 .ThenBy(option => option.Name, StringComparer.OrdinalIgnoreCase)
                 .ToList();
 
@@ -266,7 +268,7 @@ namespace Nordevio.Client
 
             var bestRouteCandidate = ServerSnapshot
                 .Where(server => server.IsAvailable)
-                .OrderBy(server => server.ProbeLatencyMs ?? 10000d)
+                .OrderBy(server => server.LatencyMs ?? 10000L)
                 .ThenBy(server => server.Name, StringComparer.OrdinalIgnoreCase)
                 .FirstOrDefault();
             if (bestRouteCandidate is not null)
@@ -349,7 +351,7 @@ namespace Nordevio.Client
             var searchText = PendingCredential.Trim();
             if (searchText.Length > 0)
             {
-                return servers.Where(server => MatchesRegionalSearch(server, searchText));
+                return servers.Where(new LocationTextFilter { Text = searchText, Owner = this }.MatchesSearchText);
             }
 
             if (vlanLobbyName is not null)
@@ -383,18 +385,18 @@ namespace Nordevio.Client
                     .ThenBy(group => group.Key, StringComparer.OrdinalIgnoreCase)
                     .ToList();
 
-                RegionItems.Clear();
+                ServerRegions.Clear();
                 if (ShowAdvanced)
                 {
                     if (searchText.Length == 0 || "All Locations".Contains(searchText, StringComparison.OrdinalIgnoreCase))
                     {
                         var activeServers = GetActiveServers().ToList();
-                        RegionItems.Add(new ServerRegion
+                        ServerRegions.Add(new global::Tunnel.ServerListItem
                         {
                             Key = string.Empty,
                             Title = string.Concat(global::ApiClient.Localizer.TranslateText("All Locations"), " (", global::ApiClient.Localizer.TranslateText("Best Route"), ")"),
-                            Subtitle = FormatPlayerCount(activeServers.Count),
-                            PingText = LowestPingLabel(activeServers)
+                            Subtitle = Controls.ServerPicker.FormatServerCount(activeServers.Count),
+                            PingText = Controls.ServerPicker.FormatMinLatency(activeServers)
                         });
                     }
                 }
@@ -403,12 +405,12 @@ namespace Nordevio.Client
                 {
                     if (searchText.Length <= 0 || group.Key.Contains(searchText, StringComparison.OrdinalIgnoreCase))
                     {
-                        RegionItems.Add(new ServerRegion
+                        ServerRegions.Add(new global::Tunnel.ServerListItem
                         {
                             Key = group.Key,
                             Title = global::ApiClient.Localizer.TranslateText(group.Key),
-                            Subtitle = FormatPlayerCount(group.Count()),
-                            PingText = LowestPingLabel(group),
+                            Subtitle = Controls.ServerPicker.FormatServerCount(group.Count()),
+                            PingText = Controls.ServerPicker.FormatMinLatency(group),
                             Flag = group.FirstOrDefault(),
                             ChevronVisibility = ShowAdvanced ? Visibility.Collapsed : Visibility.Visible
                         });
@@ -416,13 +418,18 @@ namespace Nordevio.Client
                 }
 
                 ServerRegionListBox.SelectedItem = ShowAdvanced
-                    ? RegionItems.FirstOrDefault(MatchesSearchKey)
+                    ? ServerRegions.FirstOrDefault(MatchesSearchKey)
                     : null;
             }
             finally
             {
                 isVlanRefreshing = false;
             }
+        }
+
+        private bool MatchesSearchKey(global::Tunnel.ServerListItem region)
+        {
+            return string.Equals(region.Key, PendingUsername, StringComparison.OrdinalIgnoreCase);
         }
 
         private void ApplyLayoutDirection()

@@ -18,6 +18,38 @@ namespace Nordevio.Client;
 
 public partial class MainWindow : Window
 {
+    private bool isVlanBannerVisible;
+    private bool isVlanTimerRunning;
+    private bool isConsoleLocked;
+    private bool isLanguageChanged;
+
+    private async Task CheckServicesAsync()
+    {
+        try
+        {
+            if (!TunnelManager.IsRunning)
+            {
+                await TunnelManager.DisconnectAsync();
+            }
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogEventInformation(StringTable.LoadCachedString744(), "tunnel.cleanup_failed", ex, null, null);
+        }
+    }
+
+    private async void ForceDisconnectButton_Click(object sender, RoutedEventArgs e)
+    {
+        isLanguageChanged = true;
+        isClosingToTray = true;
+        await TunnelManager.ShutdownWithTimeoutAsync(4);
+        await CheckServicesAsync();
+        isConnected = false;
+        ShowOnlyPage(isDownloadMode ? DownloadPage : ServerPage);
+        isDownloadMode = false;
+        UpdateConnectButton();
+    }
+
     private async Task InstallTunnelAsync()
     {
         ConnectButton.IsEnabled = false;
@@ -108,7 +140,7 @@ public partial class MainWindow : Window
         {
             if (discordConnected)
             {
-                await SetDiscordPresenceAsync(false);
+                await StopVpnAsync(false);
             }
 
             if (isConnected)
@@ -163,6 +195,28 @@ public partial class MainWindow : Window
         }
 
         return best;
+    }
+
+    private bool PassesFilter(RouteEntry server)
+    {
+        var regionKey = GetSelectedRegionKey();
+        return (string.Equals(CachedVersion, "Filter Any Location", StringComparison.OrdinalIgnoreCase) || GetServerFilterCountry(server).Equals(CachedVersion, StringComparison.OrdinalIgnoreCase))
+            && (regionKey.Length == 0 || GetServerFilterCountry(server).Equals(regionKey, StringComparison.OrdinalIgnoreCase));
+    }
+
+    private void SetConnectButtonText(string text)
+    {
+        if (!isConsoleLocked)
+        {
+            ConnectButton.IsEnabled = true;
+            ConnectButton.Content = text;
+        }
+    }
+
+    private void ResetConnectButton()
+    {
+        ConnectButton.IsEnabled = true;
+        UpdateConnectButton();
     }
 
     private async Task<RouteEntry> RunServerChecksAsync(List<RouteEntry> servers, Action<string> log, Action onDone)

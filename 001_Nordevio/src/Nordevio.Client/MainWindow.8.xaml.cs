@@ -199,7 +199,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void HandleFriendListToggleAsync(object? sender, RoutedEventArgs e)
+    private async void RiotFriendListCheckBox_Changed(object? sender, RoutedEventArgs e)
     {
         if (isAnalyzerTargetSet || sender is not CheckBox checkBox)
             return;

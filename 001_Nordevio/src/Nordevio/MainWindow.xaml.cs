@@ -113,16 +113,6 @@ public partial class MainWindow
         return "Connection looks good. Keep these numbers handy for your next adjustments.";
     }
 
-    private async void ChangeServerButton_Click(object sender, RoutedEventArgs e)
-    {
-        if (isConnected)
-        {
-            Disconnect();
-        }
-
-        await OpenServerSelectionAsync();
-    }
-
     private void SetConnectProgress(int percent, string stage, int stepIndex)
     {
         percent = Math.Clamp(percent, 0, 100);

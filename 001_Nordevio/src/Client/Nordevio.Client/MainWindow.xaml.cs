@@ -22,6 +22,10 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private bool isVlanCreatePending;
+        private string? referralCode;
+        private string? referralLink;
+
         private async Task SendHeartbeatAsync(bool force = false)
         {
             if (isVlanCreatePending || string.IsNullOrWhiteSpace(activityDetails))

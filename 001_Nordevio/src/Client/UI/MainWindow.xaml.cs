@@ -16,6 +16,15 @@ namespace Nordevio.Client;
 
 public partial class MainWindow
 {
+private DateTime? connectedSince;
+private bool isDownloadMode;
+private CancellationTokenSource? toastCancelSource;
+private AnalyzerTarget? primaryAnalyzerTarget;
+private AnalyzerTarget? secondaryAnalyzerTarget;
+private long? lastBytesReceived;
+private AnalyzerHistory? analyzerLog;
+private double packetLossValue;
+
 private void ShowHomePage()
 {
     HomePage.Visibility = Visibility.Visible;
@@ -74,6 +83,7 @@ private void ShowConnectedPage(GameInfo? game, RouteEntry server)
     ServerPage.Visibility = Visibility.Collapsed;
     ConnectingPage.Visibility = Visibility.Collapsed;
     RefreshFriendListVisibility(null);
+    StartPollTimer();
     ConnectedPage.Visibility = isDownloadMode ? Visibility.Collapsed : Visibility.Visible;
     DownloadPage.Visibility = Visibility.Collapsed;
     DownloadConnectedPage.Visibility = isDownloadMode ? Visibility.Visible : Visibility.Collapsed;
@@ -344,7 +354,7 @@ private void RefreshTrafficOverlay()
         return;
     }
 
-    if (PlexaOnConnectedPage)
+    if (SolvotecOnConnectedPage)
     {
         UpdateTrafficList();
         return;
@@ -498,5 +508,34 @@ private static void AddSample(Queue<double> values, double value)
 {
     values.Enqueue(Math.Max(0, value));
     while (values.Count > 60) values.Dequeue();
+}
+
+private sealed class ProcessLogger
+{
+    public AnalyzerHistory? Monitor;
+
+    internal string Summarize(ProcessGroup group)
+    {
+        var (received, sent) = Monitor!.GetBytes(group.Processes);
+        return $"{group.Name}={received}/{sent}";
+    }
+}
+
+private sealed class OverlayRowState
+{
+    public AnalyzerHistory? Monitor;
+    public double PrimaryScale = 1d;
+    public double SecondaryScale = 1d;
+
+    internal (ProcessGroup, long, long) Measure2(ProcessGroup group)
+    {
+        var (received, sent) = Monitor!.GetBytes(group.Processes);
+        return (group, sent, received);
+    }
+
+    internal (ProcessGroup, long, long) ApplyScale((ProcessGroup, long, long) row)
+    {
+        return (row.Item1, (long)(row.Item2 * PrimaryScale), (long)(row.Item3 * SecondaryScale));
+    }
 }
 }

@@ -16,11 +16,23 @@ namespace Nordevio.Client;
 
 public partial class MainWindow
 {
+    private CancellationTokenSource? sessionCancelSource;
+    private RouteEntry? connectedServer;
+    private GameInfo? connectedGame;
+    private KeyPair? friendConnection;
+    private ConnectionConfig? friendWatcher;
+    private string? lastToastMessage;
+    private bool isQuitRequested;
+    private bool isAboutVisible;
+    private bool isOwnerToolsVisible;
+
     // ---------------------------------------------------------------
     //  SERVER TESTS
     // ---------------------------------------------------------------
 
-    private async void TestAllServers()
+    private void TestAllServersButton_Click(object sender, RoutedEventArgs e) => TestAllGameServers();
+
+    private async void TestAllGameServers()
     {
         if (sessionCancelSource != null)
         {
@@ -40,26 +52,26 @@ public partial class MainWindow
             return;
         }
 
-        IEnumerable<RouteEntry> candidates = ServerSnapshot.Where(IsOnlineNotMaintenance);
-        if (!string.Equals(CachedVersion, StringTable.TextAt12414(), StringComparison.OrdinalIgnoreCase))
+        IEnumerable<RouteEntry> candidates = ServerSnapshot.Where(DelegateCache2.Instance.IsOnlineNotMaintenance);
+        if (!string.Equals(CachedVersion, "Filter Any Location", StringComparison.OrdinalIgnoreCase))
         {
-            candidates = candidates.Where(server => MatchesCountryName(server));
+            candidates = candidates.Where(new CountryCityFilter { Owner = this }.MatchesCountryName);
         }
 
         var regionKey = GetSelectedRegionKey();
         if (ShowAdvanced && regionKey.Length > 0)
         {
-            candidates = candidates.Where(server => MatchesLocationName(server, regionKey));
+            candidates = candidates.Where(new CountryCityFilter { Owner = this, Text = regionKey }.MatchesLocationName);
         }
         else if (!ShowAdvanced)
         {
-            candidates = ComputeMedian(candidates);
+            candidates = ApplyRegionalSearchFilter(candidates);
         }
 
         var targets = candidates
-            .OrderBy(GetSortOrderValue)
-            .ThenBy(GetEndpointOrderValue)
-            .ThenBy(GetServerNameValue, StringComparer.OrdinalIgnoreCase)
+            .OrderBy(DelegateCache2.Instance.GetSortOrderValue)
+            .ThenBy(DelegateCache2.Instance.GetEndpointOrderValue)
+            .ThenBy(DelegateCache2.Instance.GetServerNameValue, StringComparer.OrdinalIgnoreCase)
             .ToList();
 
         if (targets.Count == 0)
@@ -109,9 +121,9 @@ public partial class MainWindow
             }
 
             var best = targets
-                .Where(HasDeepTestResult)
-                .OrderBy(GetRouteScoreValue)
-                .ThenBy(GetNameForSort, StringComparer.OrdinalIgnoreCase)
+                .Where(DelegateCache2.Instance.HasDeepTestResult)
+                .OrderBy(DelegateCache2.Instance.GetRouteScoreValue)
+                .ThenBy(DelegateCache2.Instance.GetNameForSort, StringComparer.OrdinalIgnoreCase)
                 .FirstOrDefault();
 
             if (best != null)
@@ -287,7 +299,7 @@ public partial class MainWindow
             RequestTimestamps.Enqueue(now);
             FileLogger.LogError(StringTable.LoadCachedString744(), StringTable.GetString6437(), $"{StringTable.ReasonPrefix()}{reason}{StringTable.LoadCachedString764()}{settings.AutoSwitchMode}{StringTable.FromServerPrefix()}{current.Code}{StringTable.GetString6438()}{target.Code}", null);
 
-            var switchTask = await Dispatcher.InvokeAsync(() => SwitchToServerAsync(target, forceRefresh));
+            var switchTask = await Dispatcher.InvokeAsync(() => SwitchServerAsync(target, forceRefresh));
             return await switchTask;
         }
         catch (Exception ex)

@@ -13,6 +13,13 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private System.Windows.Threading.DispatcherTimer? analyzerTimer;
+        private CheckBox? autoStartCheckBox;
+        private FrameworkElement? friendListPanel;
+        private bool isAnalyzerTargetSet;
+        private bool isAnalyzerRunning;
+        private bool isClosingToTray;
+
         private void UpdateSidebarStatusDot()
         {
             if (isConnected || discordConnected)
@@ -37,6 +44,11 @@ namespace Nordevio.Client
                 analyzerTimer.Tick += OnCloseRequestedAsync;
                 analyzerTimer.Start();
             }
+        }
+
+        private void OnCloseRequestedAsync(object? sender, EventArgs e)
+        {
+            RefreshBlockedState();
         }
 
         private void SetFriendListChecked(bool isChecked)

@@ -244,7 +244,7 @@ namespace Nordevio.Client
         private DateTimeOffset SessionEndedAt = DateTimeOffset.MinValue;
         private DateTime LastDiagnosticsRun = DateTime.MinValue;
         private List<(IReadOnlyCollection<string>, IReadOnlyCollection<string>)> RouteGroups = new();
-        private readonly ObservableCollection<ServerRegion> ServerRegions = new();
+        private readonly ObservableCollection<ServerListItem> ServerRegions = new();
         private bool ShowAdvanced = true;
         private string PendingUsername = string.Empty;
         private string PendingCredential = string.Empty;

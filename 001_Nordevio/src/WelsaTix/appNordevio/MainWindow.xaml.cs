@@ -109,7 +109,7 @@ public partial class MainWindow : Window
         await ScanForGamesAsync(false);
     }
 
-    private async Task RefreshLobbyStatusAsync()
+    private async Task RefreshLobbyAsync()
     {
         if (string.IsNullOrWhiteSpace(activityDetails) || queuedRequest != null)
         {

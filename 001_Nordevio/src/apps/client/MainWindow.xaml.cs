@@ -281,7 +281,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void OnRatingClick(object sender, RoutedEventArgs e)
+    private async void SessionStarButton_Click(object sender, RoutedEventArgs e)
     {
         if (sender is not Button button || button.Tag is not string tag || !int.TryParse(tag, out var rating))
             return;

@@ -15,6 +15,9 @@ namespace Nordevio.Client;
 
 public partial class MainWindow
 {
+    private SessionReport? lastReport;
+    private string? reportContextOverride;
+
     private void UpdateSubscriptionPanel()
     {
         if (ProfileSubscriptionStatusText == null)
@@ -130,8 +133,8 @@ public partial class MainWindow
 
     private Dictionary<string, object> BuildAdapterStatsPayload()
     {
-        AdapterCounters first = currentStreak;
-        AdapterCounters second = bestStreak;
+        global::Tunnel.AdapterCounters first = currentStreak;
+        global::Tunnel.AdapterCounters second = bestStreak;
         if (first == null || second == null)
         {
             return null;

@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text.Json.Serialization;
 using System.Windows.Media.Imaging;
+using ApiModels;
+using App.Multimedia;
 
 namespace App.Applications;
 
-public sealed class Application2 : INotifyPropertyChanged
+public sealed class Application2 : INotifyPropertyChanged, IRouteModel
 {
     public event PropertyChangedEventHandler? PropertyChanged;
 
@@ -66,4 +68,8 @@ public sealed class Application2 : INotifyPropertyChanged
             PropertyChanged?.Invoke(this, new(nameof(IsSelected)));
         }
     }
+
+    public bool MatchesSearch(string text) => TextMatcher.IsMatch(text, Name, Slug, Processes);
+
+    public int GetSortOrder(string text) => -TextMatcher.MatchScore(text, Name, Slug);
 }

@@ -3,10 +3,11 @@ using System.ComponentModel;
 using System.Text.Json.Serialization;
 using System.Windows.Media.Imaging;
 using ApiModels;
+using App.Multimedia;
 
 namespace App.Applications;
 
-public sealed class GameInfo : INotifyPropertyChanged
+public sealed class GameInfo : INotifyPropertyChanged, IRouteModel
 {
     public event PropertyChangedEventHandler? PropertyChanged;
 
@@ -56,4 +57,8 @@ public sealed class GameInfo : INotifyPropertyChanged
             PropertyChanged?.Invoke(this, new(nameof(IsPinned)));
         }
     }
+
+    public bool MatchesSearch(string text) => TextMatcher.IsMatch(text, Name, Slug);
+
+    public int GetSortOrder(string text) => -TextMatcher.MatchScore(text, Name, Slug);
 }

@@ -129,6 +129,12 @@ public sealed class RouteEntry : INotifyPropertyChanged, IRouteModel
     [JsonPropertyName("isMaintenance")]
     public bool IsMaintenance { get => isMaintenance; set => isMaintenance = value; }
 
+    [JsonIgnore]
+    public bool IsAvailable => !IsMaintenance && !IsFull;
+
+    [JsonIgnore]
+    public bool HasIp => !string.IsNullOrWhiteSpace(EntryHost);
+
     private string groupId = string.Empty;
 
     [JsonPropertyName("groupId")]

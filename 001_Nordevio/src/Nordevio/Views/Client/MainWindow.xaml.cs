@@ -16,6 +16,18 @@ namespace Nordevio.Client
 {
     public partial class MainWindow
     {
+        private string? vlanLobbyName;
+        private bool isVlanRefreshing;
+        private bool isAppRequestOpen;
+        private bool isClaimAllRunning;
+        private bool isAutoStartEnabled;
+        private bool isWowLinked;
+        private bool isMinimized;
+        private double scrollOffset;
+        private string? notificationTitle;
+
+        private sealed record ServerItem(string Key, string Name, bool IsApp, IReadOnlyList<string> Processes, ImageSource? Icon);
+
         private void RefreshServerView()
         {
             ApplyLayoutDirection();
@@ -75,7 +87,7 @@ namespace Nordevio.Client
 
         private void ServerRegionListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (isVlanRefreshing || ServerRegionListBox.SelectedItem is not ServerRegion region) return;
+            if (isVlanRefreshing || ServerRegionListBox.SelectedItem is not global::Tunnel.ServerListItem region) return;
 
             if (ShowAdvanced)
             {
@@ -266,7 +278,7 @@ namespace Nordevio.Client
             {
                 if (!app.IsSelected)
                 {
-                    LogLines.RemoveAll(entry => string.Equals(entry, processName, StringComparison.OrdinalIgnoreCase));
+                    LogLines.Where(entry => string.Equals(entry, processName, StringComparison.OrdinalIgnoreCase)).ToList().ForEach(entry => LogLines.Remove(entry));
                     continue;
                 }
 
@@ -363,7 +375,7 @@ namespace Nordevio.Client
                 .ThenBy(g => g.GetSortOrder(searchText))
                 .ToList();
 
-            CreateStepper(orderedGames);
+            SyncGameItems(orderedGames);
 
             GameComboBox.ItemsSource = orderedGames;
             GameSearchResultsListBox.ItemsSource = DownloadEntries;
@@ -384,7 +396,7 @@ namespace Nordevio.Client
             }
         }
 
-        private void CreateStepper(IReadOnlyList<GameInfo> desired)
+        private void SyncGameItems(IReadOnlyList<GameInfo> desired)
         {
             var desiredSet = new HashSet<GameInfo>(desired, ReferenceEqualityComparer.Instance);
 
@@ -661,6 +673,22 @@ namespace Nordevio.Client
             }
 
             Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(RestoreScrollPosition));
+        }
+
+        private void RestoreScrollPosition()
+        {
+            isMinimized = false;
+            FindVisualChild<ScrollViewer>(VisibleGamesListBox)?.ScrollToVerticalOffset(scrollOffset);
+        }
+
+        private bool IsLastSelectedGame(GameInfo game)
+        {
+            return string.Equals(game.Id, settings.LastSelectedGameId, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private bool IsApplicationSelected(string processName)
+        {
+            return settings.SelectedApplications.Contains(processName, StringComparer.OrdinalIgnoreCase);
         }
 
         private static T? FindAncestor<T>(DependencyObject? child, string? name = null)

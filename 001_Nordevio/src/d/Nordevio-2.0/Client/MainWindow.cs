@@ -16,6 +16,15 @@ namespace Nordevio.Client
 {
     public partial class MainWindow : Window
     {
+        private AdapterCounters? currentStreak;
+        private AdapterCounters? bestStreak;
+        private bool isStreakSaved;
+        private long? lastBytesSent;
+        private long? lastTunnelPing;
+        private double latencyPeak;
+        private double jitterValue;
+        private int selectedIndex;
+
         private async Task ConnectAsync(RouteEntry server, CancellationToken token)
         {
             PingContext context = new PingContext();
@@ -138,7 +147,7 @@ namespace Nordevio.Client
                         {
                             RecentClickTimes.Enqueue(now);
                             FileLogger.LogError(StringTable.LoadCachedString744(), StringTable.GetString6314(), StringTable.ServerIdPrefix() + server.Id + StringTable.GapSecondsLabel() + secondsConnected.ToString(StringTable.TextAt12665()), null);
-                            await StartMonitoringAsync();
+                            await RestartSessionAsync();
                             return;
                         }
                     }
@@ -165,7 +174,7 @@ namespace Nordevio.Client
                 if (highLossCount >= 8)
                 {
                     highLossCount = 0;
-                    if (await TrySwitchServerAsync(StringTable.GetString6315(), true))
+                    if (await AutoSwitchServerAsync(true, StringTable.GetString6315()))
                     {
                         return;
                     }
@@ -343,7 +352,7 @@ namespace Nordevio.Client
                     tcpFallback = false;
                 }
 
-                ProbeResult probeResult;
+                global::Tunnel.ProbeResult probeResult;
                 if (isUdpRouting || tcpFallback)
                 {
                     probeResult = await ResourceCleanup.RunProbeAsync(keys, session.Connection, server);
@@ -370,7 +379,7 @@ namespace Nordevio.Client
                     else
                     {
                         TunnelManager.RecordUdpFailure(session.Connection.Endpoint);
-                        ProbeResult tcpResult = await ResourceCleanup.RunProbeAsync(keys, session.Connection, server);
+                        global::Tunnel.ProbeResult tcpResult = await ResourceCleanup.RunProbeAsync(keys, session.Connection, server);
                         FileLogger.LogWarning(StringTable.LoadCachedString744(), StringTable.GetString6318(), StringTable.ServerIdPrefix() + server.Id + StringTable.GetString6319() + tcpResult.Success, null);
                         if (tcpResult.Success)
                         {
@@ -397,7 +406,7 @@ namespace Nordevio.Client
                 if (probeResult.WireSockUnavailable && !isUdpRouting && DateTime.UtcNow - LastLoginTime > TimeSpan.FromMinutes(10d))
                 {
                     LastLoginTime = DateTime.UtcNow;
-                    await ReconnectAsync2();
+                    await InstallTunnelAsync();
                 }
                 return false;
             }
@@ -418,6 +427,40 @@ namespace Nordevio.Client
                     button.Content = originalContent ?? StringTable.TestLabel();
                     button.IsEnabled = true;
                 }
+            }
+        }
+
+        private sealed class PingContext
+        {
+            public MainWindow Window;
+            public bool UseFallback;
+        }
+
+        private sealed class ConnectionTextUpdater
+        {
+            public PingContext Context;
+            public long? TunnelPing;
+            public double Ping;
+            public double Loss2;
+            public double Jitter2;
+
+            internal void Apply()
+            {
+                MainWindow window = Context.Window;
+                if (!window.isConnected)
+                {
+                    return;
+                }
+
+                window.ConnectedPingText.Text = window.DownloadConnectedPingText.Text = Ping.ToString(StringTable.TextAt12665()) + StringTable.TextAt12666();
+                window.ConnectedLossText.Text = window.DownloadConnectedLossText.Text = Loss2.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669();
+                window.ConnectedJitterText.Text = window.DownloadConnectedJitterText.Text = Jitter2.ToString(StringTable.TextAt7241()) + StringTable.TextAt12666();
+                window.ConnectedQualityText.Text = window.DownloadConnectedQualityText.Text = GetQualityLabel(Ping, Loss2, Jitter2);
+                window.ConnectedTunnelPingText.Text = TunnelPing.HasValue ? TunnelPing.Value + StringTable.TextAt12666() : StringTable.TextAt12313();
+                window.ConnectedIranPingText.Text = window.lastBytesSent.HasValue ? window.lastBytesSent.Value + StringTable.TextAt12666() : StringTable.TextAt12313();
+                window.ConnectedHealthText.Text = Context.UseFallback ? StringTable.UnstableQualityText() : StringTable.HealthyStatusText();
+                window.UpdateTrafficStats();
+                window.RefreshGraphs();
             }
         }
     }
