@@ -287,35 +287,6 @@ namespace Nordevio.Client
             VlanCodeBox.Text = string.Empty;
         }
 
-        private async Task SignOutAsync()
-        {
-            NotificationTimer.Stop();
-            GameRequestTimer.Stop();
-            VlanPollTimer.Stop();
-            SessionStore.DeleteSessionFiles();
-            activityDetails = null;
-            shopCategory = null;
-            rewardsApi = null;
-            isAppRequestOpen = false;
-            VlanSessionState = new AccessStatus();
-            UpdateSubscriptionPanel();
-            UpdateContinueButton();
-
-            try
-            {
-                await TunnelManager.StopTunnelWithLockAsync();
-            }
-            catch
-            {
-            }
-
-            isConnected = false;
-            DashboardShell.Visibility = Visibility.Collapsed;
-            AuthShell.Visibility = Visibility.Visible;
-            LoginPasswordBox.Password = string.Empty;
-            LoginMessage.Text = localizer.SignedOutMessage;
-        }
-
         private sealed class WindowTexts
         {
             public string CategorySetupPrefix => "Setting up ";
@@ -342,7 +313,6 @@ namespace Nordevio.Client
             public string TunnelRunningPrefix => "running=";
             public string VirtualAdapterStoppedText => "Stopped";
             public string LobbyLeftReason => "lobby_left";
-            public string SignedOutMessage => StringTable.BR();
         }
     }
 }

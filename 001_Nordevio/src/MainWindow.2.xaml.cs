@@ -17,7 +17,7 @@ namespace Nordevio.Client
     {
         private async void HomeShowServersButton_Click(object sender, RoutedEventArgs e)
         {
-            await InitializeProfileAsync();
+            await RefreshAccessStatusAsync();
 
             if (this.isAppRequestOpen && this.VlanSessionState.CanUseVpn)
             {
@@ -50,7 +50,7 @@ namespace Nordevio.Client
                 this.ServerPageSelectedAppsList.ItemsSource = selectedApps;
                 this.ServerPageSelectedAppsCountText.Text = $"{StringTable.TextAt13056()}{selectedApps.Count}{StringTable.TextAt13058()}";
                 this.ServerAutoTestStatusText.Text = "Testing all servers for best connection...";
-                await ScanForGamesAsync(false);
+                await RefreshServerListAsync(false);
                 this.ServerAutoTestStatusText.Text = "Best connection selected";
             }
         }
@@ -141,10 +141,10 @@ namespace Nordevio.Client
                 {
                     var server = dnsServers[index];
                     DnsUpdatedText.Text = $"Testing {server.Name}... {index + 1}/{serverCount}";
-                    var placeholder = new ProbeResult(server.Name, server.Host, server.Note, double.NaN, 0) { Rank = index + 1 };
+                    var placeholder = new ProbeResult(server.Name, server.Primary, server.Secondary, double.NaN, 0) { Rank = index + 1 };
                     ServiceEvents.Add(placeholder);
                     ((ItemsControl)DnsResultsList).ItemsSource = ServiceEvents.Select((result, i) => { result.Rank = i + 1; return result; }).ToList();
-                    var result = await DnsResolverFinder.ProbeServer(server.Name, server.Host, server.Note, default);
+                    var result = await DnsResolverFinder.ProbeServer(server.Name, server.Primary, server.Secondary, default);
                     ServiceEvents[ServiceEvents.Count - 1] = result;
                     RunDnsBenchmark();
                 }
@@ -203,7 +203,7 @@ namespace Nordevio.Client
                     return;
                 }
 
-                await ReloadProfileAsync(true);
+                await LoadCachedCatalogAsync(true);
                 if (!await RefreshDnsSelectionAsync(true))
                 {
                     return;

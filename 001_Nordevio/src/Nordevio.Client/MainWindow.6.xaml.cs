@@ -50,6 +50,113 @@ public partial class MainWindow : Window
         UpdateConnectButton();
     }
 
+    private async void ConnectButton_Click(object sender, RoutedEventArgs e)
+    {
+        if (isConnected)
+        {
+            if (isConnectButtonActive && ServersListBox.SelectedItem is RouteEntry next && next.Id != connectedServer?.Id)
+            {
+                await SwitchServerAsync(next, true);
+            }
+            else
+            {
+                ConnectedDisconnectButton_Click(sender, e);
+            }
+
+            return;
+        }
+
+        bool downloadMode = isClaimAllRunning;
+        try
+        {
+            if (TunnelManager.ConnectInProgress || string.IsNullOrWhiteSpace(activityDetails) || !downloadMode && BeginButtonAction(ConnectButton))
+            {
+                return;
+            }
+
+            var game = downloadMode ? null : GameComboBox.SelectedItem as GameInfo;
+            var server = downloadMode ? coinSession : ServersListBox.SelectedItem as RouteEntry;
+            if (!downloadMode && ShowAdvanced)
+            {
+                server = await PickServerAsync();
+                if (isVlanBannerVisible)
+                {
+                    return;
+                }
+            }
+
+            if (server == null)
+            {
+                MessageBoxHelper.Show(StringTable.aqO(), StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information, null);
+                return;
+            }
+
+            await ConnectTunnelAsync(server, game, downloadMode);
+        }
+        finally
+        {
+            isClaimAllRunning = false;
+        }
+    }
+
+    private async Task ConnectTunnelAsync(RouteEntry server, GameInfo? game, bool downloadMode)
+    {
+        isLanguageChanged = false;
+        isClosingToTray = false;
+        ConnectButton.IsEnabled = false;
+        ShowConnectingPage();
+        try
+        {
+            await RunConnectStepAsync(15, Localizer.TranslateText("Preparing the connection…"), 1, 300);
+            RebuildRuleSets();
+            ExcludedNames = game?.Processes.ToArray() ?? Array.Empty<string>();
+            IncludedNames = LogLines.ToArray();
+            isOwnerToolsVisible = server.UsesDpiProtection;
+            var keys = await AuthService.GenerateKeyPairAsync();
+            var session = await ApiClient.CreateSessionAsync(activityDetails, server.Id, keys.PublicKey, true, game?.Slug, CancellationToken.None, null);
+            if (string.IsNullOrWhiteSpace(session.SessionId))
+            {
+                throw new InvalidOperationException(StringTable.SessionIdMissingText());
+            }
+
+            lastToastMessage = session.SessionId;
+            await RunConnectStepAsync(55, Localizer.TranslateText("Starting the tunnel…"), 2, 400);
+            await TunnelManager.ConnectAsync(keys, session.Connection, ExcludedNames, IncludedNames, isOwnerToolsVisible, null, server.Id, server.Code, server.ServerMode, game?.Slug, settings.RoutingProtocol, server);
+            if (isLanguageChanged)
+            {
+                await TunnelManager.StopTunnelWithLockAsync();
+                return;
+            }
+
+            friendConnection = keys;
+            friendWatcher = session.Connection;
+            connectedServer = server;
+            connectedGame = game;
+            isDownloadMode = downloadMode;
+            isConnected = true;
+            await RunConnectStepAsync(100, StringTable.ConnectDoneText(), 4, 300);
+            DiagnosticsTimer.Start();
+            SetConnectionStatus(StringTable.TextAt12791(), ThemePalette.SuccessHex, server.Name);
+            FileLogger.LogWarning(StringTable.LoadCachedString744(), "tunnel.connected", StringTable.ServerIdPrefix() + server.Id, null);
+            ShowConnectedPage(game, server);
+            UpdateConnectButton();
+        }
+        catch (Exception ex)
+        {
+            FileLogger.LogEventInformation(StringTable.LoadCachedString744(), "tunnel.connect_failed", ex, StringTable.ServerIdPrefix() + server.Id, null);
+            await CheckServicesAsync();
+            if (!isLanguageChanged)
+            {
+                ShowOnlyPage(downloadMode ? DownloadPage : ServerPage);
+                MessageBoxHelper.Show(ex.Message, StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Error, null);
+            }
+        }
+        finally
+        {
+            ConnectButton.IsEnabled = true;
+        }
+    }
+
     private async Task InstallTunnelAsync()
     {
         ConnectButton.IsEnabled = false;
@@ -95,7 +202,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async Task StartSessionAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
+    private async Task ReportConnectTelemetryAsync(RouteEntry serverInfo, double elapsedSeconds, long? averagePingMs, long? maxPingMs, int retryCount)
     {
         if (string.IsNullOrWhiteSpace(activityDetails))
         {

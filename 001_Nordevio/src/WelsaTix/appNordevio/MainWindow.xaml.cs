@@ -40,23 +40,29 @@ public partial class MainWindow : Window
         ProfileEmailText.Text = response.User.Email;
         ProfileDeviceText.Text = machineName;
 
-        await InitializeProfileAsync();
+        await RefreshAccessStatusAsync();
         FileLogger.LogWarning(StringTable.asv(), StringTable.Bfh(), null, null);
-        ReloadProfileAsync(true);
+        LoadCachedCatalogAsync(true);
         RefreshWireSockStatus();
-        await RefreshSubscriptionAsync();
+        await SaveSettingsAsync();
         await RefreshStatisticsAsync();
         FileLogger.LogWarning(StringTable.asv(), StringTable.BfI(), null, null);
         AuthShell.Visibility = Visibility.Collapsed;
         DashboardShell.Visibility = Visibility.Visible;
         ShowOnlyPage(HomePage);
         SelectNavButton(HomeNavButton);
-        await RefreshAsync2();
-        await SetRoutingAsync(true);
+        await LoadStartupDataAsync();
+        await RefreshNotificationsAsync(true);
         NotificationTimer.Start();
         GameRequestTimer.Start();
         VlanPollTimer.Start();
+        isQuestsLoaded = true;
         ScheduleDiagnosticsCheck();
+    }
+
+    private async Task RefreshStatisticsAsync()
+    {
+        await Task.WhenAll(SaveReportAsync(), LoadAccountsAsync(), RefreshConnectionTokenAsync(true));
     }
 
     private async Task RefreshConnectionTokenAsync(bool forceRefresh)
@@ -106,7 +112,7 @@ public partial class MainWindow : Window
         ServerPage.Visibility = Visibility.Visible;
         UpdateConnectButton();
         SelectNavButton(HomeNavButton);
-        await ScanForGamesAsync(false);
+        await RefreshServerListAsync(false);
     }
 
     private async Task RefreshLobbyAsync()
@@ -130,7 +136,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private async void CloseButton_Click(object sender, RoutedEventArgs e)
+    private async void CloseWindowButton_Click(object sender, RoutedEventArgs e)
     {
         if (settings.MinimizeToTray)
         {
@@ -138,35 +144,14 @@ public partial class MainWindow : Window
             return;
         }
 
-        await RunStartupAsync();
-    }
-
-    private async void AutoSwitchLossTextBox_LostFocus(object sender, RoutedEventArgs e)
-    {
-        if (isRewardsLoaded)
-        {
-            return;
-        }
-
-        var lossPercent = ClampPacketLossPercent(
-            double.TryParse(AutoSwitchLossTextBox.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var parsed)
-                ? parsed
-                : settings.AutoSwitchLossPercent);
-        AutoSwitchLossTextBox.Text = lossPercent.ToString(StringTable.TextAt12665(), CultureInfo.InvariantCulture);
-        if (Math.Abs(lossPercent - settings.AutoSwitchLossPercent) < 0.01)
-        {
-            return;
-        }
-
-        settings.AutoSwitchLossPercent = lossPercent;
-        await SettingsStore.SaveAsync(settings);
+        await ConfirmAndExitAsync();
     }
 
     private async void ConnectedDisconnectButton_Click(object sender, RoutedEventArgs e)
     {
         if (isPaused)
         {
-            await DisconnectAsync();
+            await ShutdownRoutingAsync();
             return;
         }
 
