@@ -82,6 +82,6 @@ public partial class MainWindow : Window
 
     private async void StartConnect()
     {
-        await ConnectAsync();
+        await StopVpnAsync(false);
     }
 }

@@ -233,7 +233,7 @@ public partial class MainWindow : Window
 
     private async Task LoadDashboardAsync()
     {
-        await ConnectAsync(true);
+        await StopVpnAsync(true);
         ShowHomeAndRefresh();
     }
 
