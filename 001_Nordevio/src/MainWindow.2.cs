@@ -120,7 +120,7 @@ namespace Nordevio.Client
                 return;
             }
 
-            var sharedServers = DownloadPicker.ApplyFilter(ServerSnapshot.Where(server => server.IsAvailable && !server.IsMaintenance))
+            var sharedServers = DownloadPicker.ApplyFilter(ServerSnapshot.Where(server => server.IsAvailable))
                 .OrderBy(server => server.SortOrder)
                 .ThenBy(server => server.EndpointOrder)
                 .ThenBy(server => server.Name, StringComparer.OrdinalIgnoreCase)

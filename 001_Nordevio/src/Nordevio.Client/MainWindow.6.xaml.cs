@@ -42,12 +42,12 @@ public partial class MainWindow : Window
     {
         isLanguageChanged = true;
         isClosingToTray = true;
-        await TunnelManager.ShutdownWithTimeoutAsync(4);
-        await CheckServicesAsync();
         isConnected = false;
         ShowOnlyPage(isDownloadMode ? DownloadPage : ServerPage);
         isDownloadMode = false;
         UpdateConnectButton();
+        await TunnelManager.ShutdownWithTimeoutAsync(4);
+        await CheckServicesAsync();
     }
 
     private async void ConnectButton_Click(object sender, RoutedEventArgs e)
