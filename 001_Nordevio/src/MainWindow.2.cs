@@ -250,14 +250,8 @@ namespace Nordevio.Client
             }
         }
 
-        private void StopLobbyPolling()
-        {
-            ConnectionPollTimer.Stop();
-        }
-
         private async Task LeaveLobbyAsync(bool refreshLobbies)
         {
-            StopLobbyPolling();
             string pendingCode = sessionId;
             queuedRequest = null;
             activeDownload = null;
@@ -278,7 +272,7 @@ namespace Nordevio.Client
 
             if (refreshLobbies)
             {
-                await RefreshLobbyAsync();
+                await RefreshLobbyStatusAsync();
             }
 
             VlanLobbyPanel.Visibility = Visibility.Collapsed;
@@ -313,6 +307,7 @@ namespace Nordevio.Client
             public string TunnelRunningPrefix => "running=";
             public string VirtualAdapterStoppedText => "Stopped";
             public string LobbyLeftReason => "lobby_left";
+            public string SignedOutMessage => StringTable.BR();
         }
     }
 }

@@ -211,7 +211,7 @@ public partial class MainWindow : Window
                 {
                     FileLogger.LogWarning(StringTable.BfJ(), StringTable.GetString6375(), ex.GetType().Name, null);
                     SessionLogger.AbandonSession(logSessionId, StringTable.GetString6376());
-                    await RefreshLobbyAsync();
+                    await RefreshLobbyStatusAsync();
                     sessionOpen = false;
                     ShowErrorMessage2(Localizer.TranslateText(StringTable.ada()));
                     return;
@@ -246,7 +246,7 @@ public partial class MainWindow : Window
         finally
         {
             if (sessionOpen)
-                await RefreshLobbyAsync();
+                await RefreshLobbyStatusAsync();
             HideBusyOverlay();
             SetBusyState(false);
         }

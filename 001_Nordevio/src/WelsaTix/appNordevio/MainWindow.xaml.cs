@@ -115,7 +115,7 @@ public partial class MainWindow : Window
         await RefreshServerListAsync(false);
     }
 
-    private async Task RefreshLobbyAsync()
+    private async Task RefreshLobbyStatusAsync()
     {
         if (string.IsNullOrWhiteSpace(activityDetails) || queuedRequest != null)
         {
