@@ -949,7 +949,7 @@ namespace Nordevio.Client
 
             internal Task<bool> ConnectAsync()
             {
-                return Owner.SwitchToServerAsync(Route, ForceRefresh);
+                return Owner.SwitchServerAsync(Route, ForceRefresh);
             }
         }
 
