@@ -446,6 +446,7 @@ public partial class MainWindow : Window
     {
         queuedRequest = lobby;
         activeDownload = config;
+        sessionStartTime = DateTime.UtcNow;
         VlanBrowsePanel.Visibility = Visibility.Collapsed;
         UpdateVlanPanelVisibility(this, new RoutedEventArgs());
         RenderLobbyDetails();

@@ -255,7 +255,7 @@ public partial class MainWindow : Window
             {
                 TargetSelection selection = new TargetSelection();
                 if (string.IsNullOrWhiteSpace(activityDetails)) return;
-                selection.Target = ServerRecordsByName.Values.OrderBy(DelegateCache2.Instance.TargetPrefixFlag).FirstOrDefault();
+                selection.Target = ServerRecordsByName.Values.OrderBy(MatchesTargetPrefix).FirstOrDefault();
                 uint? sessionPort = selection.Target != null
                     ? TunnelManager.GetSessionId(selection.Target.TargetKey)
                     : TunnelManager.GetSessionId(StringTable.DefaultTargetKey());
