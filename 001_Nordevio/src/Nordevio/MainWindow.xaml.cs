@@ -228,22 +228,6 @@ public partial class MainWindow
         HomeShowServersButton_Click(sender, e);
     }
 
-    private void ServerPageRemoveAppButton_Click(object sender, RoutedEventArgs e)
-    {
-        if ((sender as Button)?.Tag is not global::App.Applications.Application2 app) return;
-
-        app.IsSelected = false;
-        settings.AutoAddedAppIds.RemoveAll(id => string.Equals(id, app.Id, StringComparison.OrdinalIgnoreCase));
-        foreach (var name in LogLines.Where(name => app.Processes.Contains(name, StringComparer.OrdinalIgnoreCase)).ToList())
-            LogLines.Remove(name);
-        var selectedApps = AppEntries.Where(entry => entry.IsSelected).ToList();
-        ServerPageSelectedAppsList.ItemsSource = selectedApps;
-        ServerPageSelectedAppsCountText.Text = $"{StringTable.TextAt13056()}{selectedApps.Count}{StringTable.TextAt13058()}";
-        AppsListBox.Items.Refresh();
-        DownloadAppsListBox.Items.Refresh();
-        UpdateAppCounts();
-    }
-
     private void ManageAppsButton_Click(object sender, RoutedEventArgs e)
     {
         isConnectButtonActive = false;

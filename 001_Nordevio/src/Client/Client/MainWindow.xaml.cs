@@ -182,6 +182,7 @@ public partial class MainWindow : Window
         await EndActiveSessionAsync();
         if (report != null)
         {
+            lastReport = report;
             var upload = SubmitReportAsync(report);
             if (awaitUpload)
             {

@@ -201,7 +201,7 @@ namespace Nordevio.Client
         {
             ShowOnlyPage(DownloadPage);
             SelectNavButton(DownloadNavButton);
-            ReconnectAsync();
+            RefreshDownloadServers();
         }
 
         private void OnConnectClick(object sender, RoutedEventArgs e)

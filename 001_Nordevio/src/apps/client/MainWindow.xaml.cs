@@ -259,7 +259,7 @@ public partial class MainWindow : Window
         internal bool Matches(string id) => string.Equals(id, Target.Id, StringComparison.OrdinalIgnoreCase);
     }
 
-    private async void OnRemoveAppClick(object sender, RoutedEventArgs e)
+    private async void ServerPageRemoveAppButton_Click(object sender, RoutedEventArgs e)
     {
         if (sender is not Button button || button.Tag is not Application2 app)
             return;
