@@ -363,7 +363,7 @@ namespace Nordevio.Client
             base.Closing += HandleWindowClosing;
             base.Closed += MainWindow_Closed;
             ImageCache.StartCleanup();
-            ImageCache.BatchApplied += UpdateConnectedGameImages;
+            ImageCache.BatchApplied += key => Dispatcher.BeginInvoke(new Action(() => UpdateConnectedGameImages(key)));
             AppDomain.CurrentDomain.ProcessExit += OnWindowClosed;
             Task.Run(DnsStatus.InitializeAsync);
             TunnelManager.TunnelProcessExited += OnTunnelExited;
