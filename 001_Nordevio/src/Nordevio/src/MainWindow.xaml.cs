@@ -82,18 +82,11 @@ public partial class MainWindow : Window
 
     private async void PcDefaultPreset_Click(object sender, RoutedEventArgs e)
     {
-        try
-        {
-            await TweakApplier.RestoreDefaultsAsync();
-            ResetOptimizationSettings();
-            ApplySettingsToUi();
-            await SettingsStore.SaveAsync(settings);
-            PcBoostStatusText.Text = "Low Power mode applied.";
-        }
-        catch (Exception ex)
-        {
-            MessageBoxHelper.Show(ex.Message, "PC Boost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
-        }
+        await TweakApplier.RestoreDefaultsAsync();
+        ResetOptimizationSettings();
+        ApplySettingsToUi();
+        await SettingsStore.SaveAsync(settings);
+        PcBoostStatusText.Text = "Low Power mode applied.";
     }
 
     private void SetReduceInputLag(bool value) => settings.ReduceInputLag = value;

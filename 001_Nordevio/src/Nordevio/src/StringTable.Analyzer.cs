@@ -724,12 +724,12 @@ namespace Resources
 
     public static string GetString6346()
     {
-      return ("Text files (*.txt)|*.txt|All files (*.*)|*.*");
+      return ("Zip archives (*.zip)|*.zip|All files (*.*)|*.*");
     }
 
     public static string GetString6347()
     {
-      return ("nordevio-analyzer-");
+      return ("nordevio-logs-");
     }
 
     public static string LoadCachedString794()
@@ -739,7 +739,7 @@ namespace Resources
 
     public static string LogFileExtension()
     {
-      return (".txt");
+      return (".zip");
     }
 
     public static string LogSavedText()
