@@ -10,21 +10,20 @@ namespace Nordevio.Tests;
 
 public class DiagnosticsTests
 {
-    // A UDP socket on the given address and port that answers each datagram through reply (null: stays silent).
+    // A UDP socket on the given address and port that answers each datagram through reply (null: stays silent), on its
+    // own thread: the checks wait only a second for an answer, even while the thread pool is busy.
     static UdpClient Serve(IPEndPoint at, Func<byte[], Task<byte[]?>> reply, CancellationToken stop)
     {
         var server = new UdpClient(at.AddressFamily);
         server.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         server.Client.Bind(at);
-        _ = Task.Run(async () =>
+        _ = Task.Factory.StartNew(() =>
         {
+            var from = new IPEndPoint(at.Address, 0);
             while (!stop.IsCancellationRequested)
-            {
-                var request = await server.ReceiveAsync(stop);
-                if (await reply(request.Buffer) is { } answer)
-                    await server.SendAsync(answer, request.RemoteEndPoint, stop);
-            }
-        });
+                if (reply(server.Receive(ref from)).Result is { } answer)
+                    server.Send(answer, from);
+        }, TaskCreationOptions.LongRunning);
         return server;
     }
 

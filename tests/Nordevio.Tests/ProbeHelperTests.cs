@@ -36,14 +36,13 @@ public class ProbeHelperTests
         using var echo = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         int port = ((IPEndPoint)echo.Client.LocalEndPoint!).Port;
         using var stop = new CancellationTokenSource();
-        _ = Task.Run(async () =>
+        // On its own thread: the helper waits only a second for the echo, even while the thread pool is busy.
+        _ = Task.Factory.StartNew(() =>
         {
+            var from = new IPEndPoint(IPAddress.Any, 0);
             while (!stop.IsCancellationRequested)
-            {
-                var r = await echo.ReceiveAsync(stop.Token);
-                await echo.SendAsync(r.Buffer, r.RemoteEndPoint, stop.Token);
-            }
-        });
+                echo.Send(echo.Receive(ref from), from);
+        }, TaskCreationOptions.LongRunning);
         using var silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         int silentPort = ((IPEndPoint)silent.Client.LocalEndPoint!).Port;
 

@@ -76,15 +76,16 @@ public class TunnelTests
     {
         using var echo = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         using var stop = new CancellationTokenSource();
-        _ = Task.Run(async () =>
+        _ = Task.Factory.StartNew(() =>
         {
+            var from = new IPEndPoint(IPAddress.Any, 0);
             while (!stop.IsCancellationRequested)
             {
-                var request = await echo.ReceiveAsync(stop.Token);
-                await Task.Delay(5);
-                await echo.SendAsync(request.Buffer, request.RemoteEndPoint, stop.Token);
+                var request = echo.Receive(ref from);
+                Thread.Sleep(5);
+                echo.Send(request, from);
             }
-        });
+        }, TaskCreationOptions.LongRunning);
         var route = new RouteEntry { Name = "Echo", Code = "echo", ProbeHost = "127.0.0.1", ProbePort = ((IPEndPoint)echo.Client.LocalEndPoint!).Port };
 
         var result = await TunnelManager.RunProbeAsync(Keys, Connection(), route);
