@@ -110,11 +110,12 @@ public class ApiRewardsLobbyTests
         var api = await ApiStandIn.ClientAsync();
         var (_, _, auth) = await ApiStandIn.RegisterAsync();
         Assert.True((await api.GetVoucher(auth.AccessToken))!.FocusGame!.CanChange);
+        var unknown = await Assert.ThrowsAsync<ApiException>(() => api.SetFocusGameAsync(auth.AccessToken, "no-such-game"));
+        Assert.Equal("game_not_found", unknown.ErrorCode);
 
         await api.SetFocusGameAsync(auth.AccessToken, "lol");
         var focus = (await api.GetVoucher(auth.AccessToken))!.FocusGame!;
         Assert.False(focus.CanChange);
         Assert.Equal("cooldown", focus.Reason);
-        await Assert.ThrowsAsync<ApiException>(() => api.SetFocusGameAsync(auth.AccessToken, "cs2"));
     }
 }
