@@ -117,5 +117,5 @@ public static class ApiServer
 public sealed record Body(
     string? Username, string? Email, string? Password, string? ReferralCode, string? RefreshToken,
     string? DeviceId, string? DeviceName, string? Mode, string? Region,
-    string? ServerId, string? PublicKey, bool ReplaceExisting, string? GameSlug, string? Kind, string? SessionId,
-    string? ExitId, List<string>? RelayIds, bool Probe, string? ReportId, int Rating);
+    string? ServerId, string? PublicKey, bool ReplaceExisting, string? SessionId,
+    string? ExitId, List<string>? RelayIds, string? ReportId, int Rating);

@@ -22,7 +22,6 @@ public sealed partial class Store
         public readonly List<DateTimeOffset> Requests = new();
         public readonly List<(string Region, string Realm, string Name)> Wow = new();
         public (string Region, string Realm, string Name, DateTimeOffset Expires)? WowChallenge;
-        public string? FocusGame;
         public DateTimeOffset FocusChangedAt;
     }
 
@@ -113,7 +112,7 @@ public sealed partial class Store
             return Error(404, "game_not_found");
         if (!CanChangeFocus(u))
             return Error(409, "cooldown");
-        (u.FocusGame, u.FocusChangedAt) = (key, DateTimeOffset.UtcNow);
+        u.FocusChangedAt = DateTimeOffset.UtcNow;
         return Ok();
     }
 

@@ -35,8 +35,8 @@ public sealed partial class Store
 
     public sealed partial class User
     {
-        public string Id = Guid.NewGuid().ToString("N"), Username = "", Email = "", ReferralCode = NewToken(6), DnsMode = "auto";
-        public string? ReferredBy, DnsRegion, ConnectionToken;
+        public string Id = Guid.NewGuid().ToString("N"), Username = "", Email = "", ReferralCode = NewToken(6);
+        public string? ReferredBy;
         public byte[] Salt = RandomNumberGenerator.GetBytes(16), Hash = [];
         public DateTimeOffset PaidUntil;
         public readonly Dictionary<string, string> Devices = new();
@@ -47,7 +47,6 @@ public sealed partial class Store
     {
         public readonly User User = user;
         public readonly string ServerId = serverId, Address = address;
-        public DateTimeOffset LastSeen = DateTimeOffset.UtcNow;
     }
 
     static string NewToken(int bytes) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
@@ -131,7 +130,6 @@ public sealed partial class Store
     {
         if (b.Mode is null || b.Mode == "relay" && !Data["regions"]!.AsArray().Any(r => (string?)r == b.Region))
             return Error(400, "invalid_region");
-        (u.DnsMode, u.DnsRegion) = (b.Mode, b.Region);
         return Ok();
     }
 
@@ -166,11 +164,7 @@ public sealed partial class Store
         return Results.Json(new { isp = new { name = Data["isp"] }, servers });
     }
 
-    public IResult ConnectionToken(User u)
-    {
-        u.ConnectionToken = NewToken(16);
-        return Results.Json(new { token = u.ConnectionToken, expiresInSeconds = 900, isp = new { name = Data["isp"] } });
-    }
+    public IResult ConnectionToken(User u) => Results.Json(new { token = NewToken(16), expiresInSeconds = 900, isp = new { name = Data["isp"] } });
 
     public IResult Images(string category, string ids) => Results.Json(new
     {
@@ -226,7 +220,6 @@ public sealed partial class Store
     {
         if (b.SessionId is null || !sessions.TryGetValue(b.SessionId, out var session) || session.User != u)
             return Error(404, "session_not_found");
-        session.LastSeen = DateTimeOffset.UtcNow;
         return Ok();
     }
 
