@@ -30,13 +30,14 @@ public class DiagnosticsTests
     [Fact]
     public async Task Udp_echo_check_is_answered_by_an_echo_and_times_out_where_nothing_answers()
     {
+        // The check always dials the product's echo port (NetworkCheck.UdpEchoPort), here on 127.0.0.1.
         using var stop = new CancellationTokenSource();
-        using var echo = Serve(new IPEndPoint(IPAddress.Loopback, NetworkCheck.UdpEchoPort), request => Task.FromResult<byte[]?>(request), stop.Token);
-        using var silent = Serve(new IPEndPoint(IPAddress.Parse("127.0.0.2"), NetworkCheck.UdpEchoPort), _ => Task.FromResult<byte[]?>(null), stop.Token);
+        using (Serve(new IPEndPoint(IPAddress.Loopback, NetworkCheck.UdpEchoPort), request => Task.FromResult<byte[]?>(request), stop.Token))
+            Assert.True(await NetworkCheck.IsEndpointReachableAsync("127.0.0.1"));
+        using var silent = Serve(new IPEndPoint(IPAddress.Loopback, NetworkCheck.UdpEchoPort), _ => Task.FromResult<byte[]?>(null), stop.Token);
 
-        Assert.True(await NetworkCheck.IsEndpointReachableAsync("127.0.0.1"));
         var clock = Stopwatch.StartNew();
-        Assert.False(await NetworkCheck.IsEndpointReachableAsync("127.0.0.2:443"));
+        Assert.False(await NetworkCheck.IsEndpointReachableAsync("127.0.0.1:443"));
         Assert.True(clock.ElapsedMilliseconds >= 900);
         stop.Cancel();
     }
