@@ -38,7 +38,7 @@ public static class ApiServer
         api.MapGet("/applications", (HttpContext c) => s.With(c, _ => Results.Json(new { applications = s.Data["applications"] })));
         api.MapGet("/images/{category}", (HttpContext c, string category, string ids) => s.With(c, _ => s.Images(category, ids)));
         api.MapGet("/notifications", (HttpContext c) => s.With(c, _ => Results.Json(new { notifications = s.Data["notifications"] })));
-        api.MapGet("/diagnostics/endpoints", (HttpContext c) => s.With(c, _ => Results.Json(new { endpoints = s.Data["endpoints"]!.AsArray().Select(n => new { name = (string?)n, hosts = new[] { s.EdgeHost }, hasLoss = false }) })));
+        api.MapGet("/diagnostics/endpoints", (HttpContext c) => s.With(c, _ => Results.Json(new { endpoints = s.Data["endpoints"]!.AsArray().Select(n => new { name = (string?)n, hosts = new[] { s.EdgeHost } }) })));
         api.MapGet("/blocklists", (HttpContext c) => s.With(c, _ => Blocklist(c, s)));
         api.MapGet("/referrals", (HttpContext c) => s.With(c, s.Referrals));
         api.MapGet("/settings", (HttpContext c) => s.With(c, _ => Results.Json(new { })));
