@@ -38,7 +38,7 @@ public static class ApiServer
         api.MapGet("/applications", (HttpContext c) => s.With(c, _ => Results.Json(new { applications = s.Data["applications"] })));
         api.MapGet("/images/{category}", (HttpContext c, string category, string ids) => s.With(c, _ => s.Images(category, ids)));
         api.MapGet("/notifications", (HttpContext c) => s.With(c, _ => Results.Json(new { notifications = s.Data["notifications"] })));
-        api.MapGet("/diagnostics/endpoints", (HttpContext c) => s.With(c, _ => Results.Json(new { endpoints = s.Data["endpoints"]!.AsArray().Select(n => new { name = (string?)n, hosts = new[] { s.EdgeHost }, hasLoss = false }) })));
+        api.MapGet("/diagnostics/endpoints", (HttpContext c) => s.With(c, _ => Results.Json(new { endpoints = s.Data["endpoints"]!.AsArray().Select(n => new { name = (string?)n, hosts = new[] { s.EdgeHost } }) })));
         api.MapGet("/blocklists", (HttpContext c) => s.With(c, _ => Blocklist(c, s)));
         api.MapGet("/referrals", (HttpContext c) => s.With(c, s.Referrals));
         api.MapGet("/settings", (HttpContext c) => s.With(c, _ => Results.Json(new { })));
@@ -117,5 +117,5 @@ public static class ApiServer
 public sealed record Body(
     string? Username, string? Email, string? Password, string? ReferralCode, string? RefreshToken,
     string? DeviceId, string? DeviceName, string? Mode, string? Region,
-    string? ServerId, string? PublicKey, bool ReplaceExisting, string? GameSlug, string? Kind, string? SessionId,
-    string? ExitId, List<string>? RelayIds, bool Probe, string? ReportId, int Rating);
+    string? ServerId, string? PublicKey, bool ReplaceExisting, string? SessionId,
+    string? ExitId, List<string>? RelayIds, string? ReportId, int Rating);

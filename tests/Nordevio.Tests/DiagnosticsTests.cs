@@ -10,34 +10,34 @@ namespace Nordevio.Tests;
 
 public class DiagnosticsTests
 {
-    // A UDP socket on the given address and port that answers each datagram through reply (null: stays silent).
+    // A UDP socket on the given address and port that answers each datagram through reply (null: stays silent), on its
+    // own thread: the checks wait only a second for an answer, even while the thread pool is busy.
     static UdpClient Serve(IPEndPoint at, Func<byte[], Task<byte[]?>> reply, CancellationToken stop)
     {
         var server = new UdpClient(at.AddressFamily);
         server.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         server.Client.Bind(at);
-        _ = Task.Run(async () =>
+        _ = Task.Factory.StartNew(() =>
         {
+            var from = new IPEndPoint(at.Address, 0);
             while (!stop.IsCancellationRequested)
-            {
-                var request = await server.ReceiveAsync(stop);
-                if (await reply(request.Buffer) is { } answer)
-                    await server.SendAsync(answer, request.RemoteEndPoint, stop);
-            }
-        });
+                if (reply(server.Receive(ref from)).Result is { } answer)
+                    server.Send(answer, from);
+        }, TaskCreationOptions.LongRunning);
         return server;
     }
 
     [Fact]
     public async Task Udp_echo_check_is_answered_by_an_echo_and_times_out_where_nothing_answers()
     {
+        // The check always dials the product's echo port (NetworkCheck.UdpEchoPort), here on 127.0.0.1.
         using var stop = new CancellationTokenSource();
-        using var echo = Serve(new IPEndPoint(IPAddress.Loopback, NetworkCheck.UdpEchoPort), request => Task.FromResult<byte[]?>(request), stop.Token);
-        using var silent = Serve(new IPEndPoint(IPAddress.Parse("127.0.0.2"), NetworkCheck.UdpEchoPort), _ => Task.FromResult<byte[]?>(null), stop.Token);
+        using (Serve(new IPEndPoint(IPAddress.Loopback, NetworkCheck.UdpEchoPort), request => Task.FromResult<byte[]?>(request), stop.Token))
+            Assert.True(await NetworkCheck.IsEndpointReachableAsync("127.0.0.1"));
+        using var silent = Serve(new IPEndPoint(IPAddress.Loopback, NetworkCheck.UdpEchoPort), _ => Task.FromResult<byte[]?>(null), stop.Token);
 
-        Assert.True(await NetworkCheck.IsEndpointReachableAsync("127.0.0.1"));
         var clock = Stopwatch.StartNew();
-        Assert.False(await NetworkCheck.IsEndpointReachableAsync("127.0.0.2:443"));
+        Assert.False(await NetworkCheck.IsEndpointReachableAsync("127.0.0.1:443"));
         Assert.True(clock.ElapsedMilliseconds >= 900);
         stop.Cancel();
     }
