@@ -64,6 +64,7 @@ namespace Nordevio.Client
                 RememberApplicationsCheckBox.IsChecked = settings.RememberApplications;
                 AutoReconnectCheckBox.IsChecked = settings.AutoReconnect;
                 KillSwitchCheckBox.IsChecked = settings.KillSwitch;
+                global::Tunnel.TunnelManager.KillSwitchEnabled = settings.KillSwitch;
                 PlexaTunnelDnsCheckBox.IsChecked = settings.PlexaTunnelDns;
                 BlockIpv6CheckBox.IsChecked = settings.BlockIpv6WhileConnected;
                 SiteRoutingCheckBox.IsChecked = settings.SiteRoutingEnabled;
@@ -158,6 +159,7 @@ namespace Nordevio.Client
             settings.RememberApplications = RememberApplicationsCheckBox.IsChecked == true;
             settings.AutoReconnect = AutoReconnectCheckBox.IsChecked == true;
             settings.KillSwitch = KillSwitchCheckBox.IsChecked == true;
+            global::Tunnel.TunnelManager.KillSwitchEnabled = settings.KillSwitch;
             settings.PlexaTunnelDns = PlexaTunnelDnsCheckBox.IsChecked == true;
             settings.BlockIpv6WhileConnected = BlockIpv6CheckBox.IsChecked == true;
             settings.SiteRoutingEnabled = SiteRoutingCheckBox.IsChecked == true;
