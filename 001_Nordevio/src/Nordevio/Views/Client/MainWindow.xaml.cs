@@ -153,6 +153,9 @@ namespace Nordevio.Client
                 return;
             }
 
+            SelectedGameNameText.Text = (GameComboBox.SelectedItem as GameInfo)?.Name ?? string.Empty;
+            SelectedGameIconImage.Source = (GameComboBox.SelectedItem as GameInfo)?.IconImage;
+
             if (isAutoStartEnabled)
             {
                 return;
@@ -164,6 +167,10 @@ namespace Nordevio.Client
                 GameSearchResultsListBox.Visibility = Visibility.Collapsed;
                 settings.LastSelectedGameId = (GameComboBox.SelectedItem as GameInfo)?.Id ?? string.Empty;
                 ClearAutoAddedApps();
+                if (settings.AutoAddLinkedApps && GameComboBox.SelectedItem is GameInfo chosenGame)
+                {
+                    SelectGameApps(chosenGame);
+                }
                 await SettingsStore.SaveAsync(settings);
             }
 
