@@ -60,6 +60,7 @@ public partial class MainWindow : Window
         if (isSilent) return;
         await SaveReportAsync();
         SubmitRouteLists();
+        await Task.WhenAll(ApplyNetworkScoresAsync(), RefreshServerUsersAsync());
     }
     private async Task RefreshAccessStatusAsync()
     {
