@@ -330,6 +330,7 @@ namespace Nordevio.Client
                     friendWatcher = session.Connection;
 
                     TunnelManager.ApplyCachedWireGuardInventory(RouteGroups);
+                    isOwnerToolsVisible = target.UsesDpiProtection;
                     await TunnelManager.ConnectAsync(
                         keyPair,
                         session.Connection,
