@@ -54,7 +54,7 @@ public partial class MainWindow : Window
     {
         if (isConnected)
         {
-            if (isConnectButtonActive && ServersListBox.SelectedItem is RouteEntry next && next.Id != connectedServer?.Id)
+            if (isConnectButtonActive && (ShowAdvanced ? await PickServerAsync(connectedServer) : ServersListBox.SelectedItem) is RouteEntry next && next.Id != connectedServer?.Id)
             {
                 await SwitchServerAsync(next, true);
             }
@@ -292,9 +292,9 @@ public partial class MainWindow : Window
         GameAppRequestNameTextBox.Focus();
     }
 
-    private async Task<RouteEntry> PickServerAsync()
+    private async Task<RouteEntry> PickServerAsync(RouteEntry? except = null)
     {
-        var candidates = GetActiveServers().Where(PassesFilter).ToList();
+        var candidates = GetActiveServers().Where(PassesFilter).Where(server => server.Id != except?.Id).ToList();
         var best = await RunServerChecksAsync(candidates, SetConnectButtonText, ResetConnectButton);
         if (best != null)
         {
