@@ -71,7 +71,7 @@ namespace Nordevio.Client
                 var button = sender as Button;
                 var originalContent = button?.Content;
                 profile = await RunServerChecksAsync(
-                    DownloadPicker.ApplyFilter(ServerSnapshot.Where(server => server.IsAvailable)).ToList(),
+                    DownloadPicker.ApplyFilter(ServerSnapshot.Where(DelegateCache2.Instance.IsAvailableServer)).ToList(),
                     status => { if (button != null) button.Content = status; },
                     () => { if (button != null) button.Content = originalContent; });
                 if (isVlanBannerVisible)
@@ -120,7 +120,7 @@ namespace Nordevio.Client
                 return;
             }
 
-            var sharedServers = DownloadPicker.ApplyFilter(ServerSnapshot.Where(server => server.IsAvailable))
+            var sharedServers = DownloadPicker.ApplyFilter(ServerSnapshot.Where(DelegateCache2.Instance.IsOnlineMaintenanceFree))
                 .OrderBy(server => server.SortOrder)
                 .ThenBy(server => server.EndpointOrder)
                 .ThenBy(server => server.Name, StringComparer.OrdinalIgnoreCase)
