@@ -80,7 +80,7 @@ namespace Nordevio.Client
                 var dialog = new SaveFileDialog
                 {
                     Title = "Session Report Save Dialog Title",
-                    Filter = "Session Report Save Filter",
+                    Filter = "PNG images (*.png)|*.png",
                     FileName = $"NordevioSessionScore-{DateTime.Now:yyyyMMdd-HHmm}.png",
                     AddExtension = true,
                     DefaultExt = ".png"
