@@ -140,6 +140,10 @@ public partial class MainWindow : Window
             FileLogger.LogWarning(StringTable.LoadCachedString744(), "tunnel.connected", StringTable.ServerIdPrefix() + server.Id, null);
             ShowConnectedPage(game, server);
             UpdateConnectButton();
+            if (settings.AutoRamCleanOnConnect)
+            {
+                RamCleanButton_Click(this, new RoutedEventArgs());
+            }
         }
         catch (Exception ex)
         {
