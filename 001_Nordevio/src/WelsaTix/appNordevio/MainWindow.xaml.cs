@@ -117,15 +117,28 @@ public partial class MainWindow : Window
 
     private async Task RefreshLobbyStatusAsync()
     {
-        if (string.IsNullOrWhiteSpace(activityDetails) || queuedRequest != null)
+        if (string.IsNullOrWhiteSpace(activityDetails))
         {
             return;
         }
 
         try
         {
+            var shownLobby = queuedRequest;
             var lobby = await ApiClient.h(activityDetails, default(CancellationToken));
-            if (lobby != null)
+            if (shownLobby != null && shownLobby == queuedRequest)
+            {
+                if (lobby == null)
+                {
+                    await LeaveLobbyAsync(false);
+                }
+                else
+                {
+                    queuedRequest = lobby;
+                    RenderLobbyDetails();
+                }
+            }
+            else if (shownLobby == null && lobby != null)
             {
                 await ApiClient.i(activityDetails, default(CancellationToken));
             }
