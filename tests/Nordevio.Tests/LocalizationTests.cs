@@ -27,6 +27,7 @@ public class LocalizationTests
             Assert.Equal("در حال آزمایش Frankfurt…", Localizer.TranslateText("Testing Frankfurt…"));
             Assert.Equal("انقضا: 5 ژانویه 2026", Localizer.TranslateText("Expires on January 5, 2026"));
             Assert.Equal("کوچک کردن", Localizer.Translate("Minimize"));
+            Assert.Equal("حساب کاربری ندارید؟ ثبت\u200cنام کنید", Localizer.TranslateText("Don't have an account? Sign up"));
             Assert.Equal("No such text", Localizer.TranslateText("No such text"));
 
             Localizer.ChangeLanguage("en");
