@@ -14,7 +14,7 @@ public class PcBoostTests
     public async Task Recommended_preset_chooses_its_tweaks_and_the_backup_gives_their_prior_values_back()
     {
         var chosen = TweakApplier.ChooseCategory(StringTable.LoadString5269()).ToList();
-        Assert.Equal(Enum.GetValues<TweakId>(), chosen.Select(c => c.Tweak));
+        Assert.Equal(Enum.GetValues<TweakId>().Distinct(), chosen.Select(c => c.Tweak));
         Assert.Equal(new[] { TweakId.FullscreenOptimizations, TweakId.MouseAcceleration, TweakId.GamesTaskPriority, TweakId.SystemResponsiveness,
             TweakId.PowerThrottling, TweakId.GameCapture, TweakId.PerformancePlan, TweakId.PowerScheme }, chosen.Where(c => c.Enable).Select(c => c.Tweak));
         Assert.DoesNotContain(TweakApplier.ChooseCategory("balanced"), c => c.Enable);
@@ -35,6 +35,17 @@ public class PcBoostTests
         Assert.Equal<(object, RegistryValueKind)?>(("1", RegistryValueKind.String), TweakApplier.ReadRecorded(read.Registry["HKCU|Control Panel\\Mouse|MouseSpeed"]!));
         Assert.Equal<(object, RegistryValueKind)?>((20, RegistryValueKind.DWord), TweakApplier.ReadRecorded(read.Registry["HKLM|SOFTWARE\\Profile|SystemResponsiveness"]!));
         Assert.Equal(new[] { "a", "b" }, TweakApplier.ReadRecorded(read.Registry["HKLM|SOFTWARE\\Profile|Lines"]!)!.Value.Data);
+    }
+
+    // Each tweak the switch handles calls the registry or a Windows tool, which Linux refuses; the default branch returns quietly.
+    [Fact]
+    public async Task Every_pc_boost_toggle_reaches_a_tweak_that_changes_windows()
+    {
+        TweakId[] toggles = { TweakId.ReduceInputLag, TweakId.ReduceKeyboardInputTime, TweakId.DisablePerformanceCounters, TweakId.MaximumGamePerformance,
+            TweakId.MinimumBackgroundPriority, TweakId.DisableNetworkPowerSaving, TweakId.DisableGameBarRecording, TweakId.KeepAllCoresActive,
+            TweakId.DisableNtfsLastAccess, TweakId.DisableSysMain, TweakId.DisableWindowsSearch, TweakId.UltimatePerformanceMode };
+        foreach (var toggle in toggles)
+            await Assert.ThrowsAnyAsync<SystemException>(() => TweakApplier.ApplyTweakAsync(toggle, false));
     }
 
     [Fact]

@@ -86,7 +86,7 @@ namespace App.Multimedia
                 TweakId.PerformancePlan,
                 TweakId.PowerScheme,
             };
-            return Enum.GetValues<TweakId>().Select(tweak => (tweak, isDefault && defaultTweaks.Contains(tweak)));
+            return Enum.GetValues<TweakId>().Distinct().Select(tweak => (tweak, isDefault && defaultTweaks.Contains(tweak)));
         }
 
         /// <summary>Applies the default category.</summary>
