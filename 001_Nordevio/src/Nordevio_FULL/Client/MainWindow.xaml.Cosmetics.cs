@@ -159,7 +159,7 @@ namespace Nordevio.Client
                         Margin = new Thickness(5, 4, 0, 4),
                         Style = (Style)FindResource(cosmetic.Equipped ? "GhostButtonStyle" : "PrimaryButtonStyle")
                     };
-                    button.Click += OnSecondaryActionClick2;
+                    button.Click += inventory.Any(i => i.ItemKey == cosmetic.Key) ? OnSecondaryActionClick2 : OnCosmeticClaim;
                     RewardsCosmeticsPanel.Children.Add(button);
                 }
 
