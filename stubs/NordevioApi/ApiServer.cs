@@ -92,8 +92,8 @@ public static class ApiServer
         foreach (var action in new[] { "kick", "ban", "transfer" })
             api.MapPost("/lobbies/" + action, (HttpContext c, JsonObject b) => s.With(c, u => s.MemberAction(u, b, action)));
         api.MapPost("/lobbies/unban", (HttpContext c, JsonObject b) => s.With(c, u => s.Unban(u, b)));
-        api.MapGet("/game-requests", (HttpContext c) => s.With(c, u => Results.Json(new { requests = u.Requests.Select(createdAt => new { createdAt }) })));
-        api.MapPost("/game-requests", (HttpContext c) => s.With(c, s.SubmitRequest));
+        api.MapGet("/game-requests", (HttpContext c) => s.With(c, u => Results.Json(new { requests = u.Requests.Select(r => new { type = r.Type, name = r.Name, createdAt = r.CreatedAt }) })));
+        api.MapPost("/game-requests", (HttpContext c, JsonObject b) => s.With(c, u => s.SubmitRequest(u, b)));
         app.MapPost("/admin/users/{username}/paid", (HttpContext c, string username, int? days) => s.SetPaid(c, username, days ?? 30));
     }
 

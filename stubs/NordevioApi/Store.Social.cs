@@ -19,7 +19,7 @@ public sealed partial class Store
         public readonly List<object> Ledger = new(), Redemptions = new();
         public readonly List<(string Provider, string ExternalId, string DisplayName)> Links = new();
         public readonly Dictionary<string, (string RiotId, DateTimeOffset Expires)> Challenges = new();
-        public readonly List<DateTimeOffset> Requests = new();
+        public readonly List<(string Type, string Name, DateTimeOffset CreatedAt)> Requests = new();
         public readonly List<(string Region, string Realm, string Name)> Wow = new();
         public (string Region, string Realm, string Name, DateTimeOffset Expires)? WowChallenge;
         public DateTimeOffset FocusChangedAt;
@@ -455,9 +455,13 @@ public sealed partial class Store
     public IResult Unban(User u, JsonObject b) => OwnerAction(u, lobby =>
         lobby.Bans.Keys.FirstOrDefault(x => x.Id == (string?)b["userId"]) is { } banned && lobby.Bans.Remove(banned) ? Ok() : Error(404, "member_not_found"));
 
-    public IResult SubmitRequest(User u)
+    public IResult SubmitRequest(User u, JsonObject b)
     {
-        u.Requests.Add(DateTimeOffset.UtcNow);
-        return Results.Json(new { createdAt = u.Requests[^1] }, statusCode: 201);
+        var names = b["names"]?.AsArray().Select(n => (string?)n).OfType<string>().ToList() ?? [];
+        if (names.Count == 0)
+            return Error(400, "validation_failed");
+        var createdAt = DateTimeOffset.UtcNow;
+        u.Requests.AddRange(names.Select(name => ((string?)b["type"] ?? "auto", name, createdAt)));
+        return Results.Json(new { createdAt }, statusCode: 201);
     }
 }

@@ -1,4 +1,5 @@
 using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using System.Security.Cryptography;
 using ApiClient;
 using Xunit;
@@ -78,12 +79,13 @@ public class ApiRewardsLobbyTests
         var (_, _, auth) = await ApiStandIn.RegisterAsync();
 
         using var http = new HttpClient();
-        using var request = new HttpRequestMessage(HttpMethod.Post, GameValidationServerContract.RequestGameApp);
+        using var request = new HttpRequestMessage(HttpMethod.Post, GameValidationServerContract.RequestGameApp) { Content = JsonContent.Create(new { type = "game", names = new[] { "Valorant.exe" } }) };
         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", auth.AccessToken);
         (await http.SendAsync(request)).EnsureSuccessStatusCode();
 
-        var requests = await api.GetGameAppRequestsAsync(auth.AccessToken, default);
-        Assert.True(Assert.Single(requests).CreatedAt > DateTimeOffset.UtcNow.AddMinutes(-1));
+        var listed = Assert.Single(await api.GetGameAppRequestsAsync(auth.AccessToken, default));
+        Assert.True(listed.CreatedAt > DateTimeOffset.UtcNow.AddMinutes(-1));
+        Assert.Equal(("game", "Valorant.exe"), (listed.Type, listed.Name));
     }
 
     [Fact]
