@@ -27,7 +27,7 @@ public sealed partial class Store
     {
         using var stream = typeof(Store).Assembly.GetManifestResourceStream("data.json")!;
         Data = JsonNode.Parse(stream)!.AsObject();
-        EdgeHost = config["EdgeHost"] ?? "localhost";
+        EdgeHost = config["EdgeHost"] ?? "127.0.0.1";
         adminKey = config["AdminKey"];
         accessLifetime = TimeSpan.FromSeconds(config.GetValue("AccessTokenSeconds", 3600));
         serverPublicKey = Convert.ToBase64String(new X25519PrivateKeyParameters(new SecureRandom()).GeneratePublicKey().GetEncoded());
@@ -128,7 +128,7 @@ public sealed partial class Store
 
     public IResult SetRegion(User u, Body b)
     {
-        if (b.Mode is null || b.Mode == "relay" && !Data["regions"]!.AsArray().Any(r => (string?)r == b.Region))
+        if (b.Mode is null || b.Mode == "relay" && !Servers().Any(r => (string?)r["id"] == b.Region && (string?)r["serverMode"] != "download"))
             return Error(400, "invalid_region");
         return Ok();
     }
