@@ -92,6 +92,8 @@ public sealed partial class Store
             completed = u.Metrics.GetValueOrDefault((string)a["metric"]!) >= (int)a["target"]!, unlocked = u.Metrics.GetValueOrDefault((string)a["metric"]!) >= (int)a["target"]!,
             ready = u.Metrics.GetValueOrDefault((string)a["metric"]!) >= (int)a["target"]! && !u.Claims.Contains("achievement:" + a["key"]), claimed = u.Claims.Contains("achievement:" + a["key"])
         }),
+        seasons = new[] { Season(u) },
+        leaderboard = Leaderboard(u),
         cosmetics = Data["cosmetics"]!.AsArray().Select(c => new { key = (string?)c!["key"], type = (string?)c["type"], title = (string?)c["title"], titleEn = (string?)c["title"], rarity = (string?)c["rarity"], equipped = u.Equipped == (string?)c["key"] }),
         inventory = u.Owned.Select(itemKey => new { itemKey, quantity = 1 }),
         shop = Data["shop"],
@@ -102,6 +104,24 @@ public sealed partial class Store
         wowCharacters = u.Wow.Select(WowCharacter),
         focusGame = new { options = Data["focusGames"], canChange = CanChangeFocus(u), reason = CanChangeFocus(u) ? null : "cooldown" }
     });
+
+    // The season's tiers unlock by the coins the user earned; each unlocked tier is claimed once.
+    object Season(User u)
+    {
+        var id = (string?)Data["season"]!["id"];
+        var tiers = Data["season"]!["tiers"]!.AsArray().Select(t => new { tier = (int)t!["tier"]!, coinsRequired = (int)t["coinsRequired"]!, unlocked = u.Earned >= (int)t["coinsRequired"]!, claimed = u.Claims.Contains($"season:{id}:{t["tier"]}") }).ToList();
+        return new
+        {
+            id, title = (string?)Data["season"]!["title"], titleEn = (string?)Data["season"]!["title"], coinsEarned = u.Earned,
+            currentTier = tiers.Where(t => t.unlocked).Select(t => t.tier).DefaultIfEmpty(0).Max(), nextTierCoins = tiers.FirstOrDefault(t => !t.unlocked)?.coinsRequired ?? 0, tiers
+        };
+    }
+
+    object Leaderboard(User u)
+    {
+        var ranked = users.Values.OrderByDescending(x => x.Earned).Select((x, i) => new { rank = i + 1, username = x.Username, coinsEarned = x.Earned, isMe = x == u }).ToList();
+        return new { entries = ranked.Take(10), me = ranked.First(x => x.isMe) };
+    }
 
     static bool CanChangeFocus(User u) => u.FocusChangedAt < DateTimeOffset.UtcNow.AddDays(-7);
 
@@ -206,6 +226,8 @@ public sealed partial class Store
 
     public IResult DailyChest(User u, JsonObject b)
     {
+        if ((string?)b["chestId"] == (string?)Data["season"]!["id"])
+            return ClaimTier(u, (int?)b["priceCoins"]);
         if ((string?)b["chestId"] != (string?)Data["dailyChest"]!["id"] || (int?)b["priceCoins"] != Num("dailyChest", "priceCoins"))
             return Error(404, "catalog_item_not_found");
         if (u.Claims.Contains("chest:" + Day))
@@ -215,6 +237,20 @@ public sealed partial class Store
         u.Claims.Add("chest:" + Day);
         Credit(u, Num("dailyChest", "rewardCoins"), "chest");
         return Claimed(Num("dailyChest", "rewardCoins"), 1);
+    }
+
+    // The season tier's claim button sends the season's id and the tier through the daily chest call.
+    IResult ClaimTier(User u, int? number)
+    {
+        var tier = Data["season"]!["tiers"]!.AsArray().FirstOrDefault(t => (int)t!["tier"]! == number);
+        if (tier is null)
+            return Error(404, "tier_not_found");
+        if (u.Earned < (int)tier["coinsRequired"]!)
+            return Error(409, "tier_locked");
+        if (!u.Claims.Add($"season:{(string?)Data["season"]!["id"]}:{number}"))
+            return Error(409, "already_claimed");
+        Credit(u, (int)tier["rewardCoins"]!, "season");
+        return Claimed((int)tier["rewardCoins"]!, 1);
     }
 
     public IResult WeeklyChest(User u)

@@ -15,4 +15,24 @@ public class ApiSeasonDnsTests
         var refused = await Assert.ThrowsAsync<ApiException>(() => api.SetRegionAsync(auth.AccessToken, "relay", "ams-dl", default));
         Assert.Equal("invalid_region", refused.ErrorCode);
     }
+
+    [Fact]
+    public async Task Season_tier_unlocked_by_earned_coins_is_claimed_once()
+    {
+        var api = await ApiStandIn.ClientAsync();
+        var (username, _, auth) = await ApiStandIn.RegisterAsync();
+        await api.ClaimDailyAsync(auth.AccessToken);
+        var season = Assert.Single((await api.GetVoucher(auth.AccessToken))!.Seasons);
+        Assert.Equal(new[] { true, false }, season.Tiers.Take(2).Select(t => t.Unlocked));
+
+        Assert.Equal(10, (await api.PurchaseDailyChestAsync(auth.AccessToken, season.Id, 1)).Coins);
+        var again = await Assert.ThrowsAsync<ApiException>(() => api.PurchaseDailyChestAsync(auth.AccessToken, season.Id, 1));
+        Assert.Equal("already_claimed", again.ErrorCode);
+        var locked = await Assert.ThrowsAsync<ApiException>(() => api.PurchaseDailyChestAsync(auth.AccessToken, season.Id, 2));
+        Assert.Equal("tier_locked", locked.ErrorCode);
+
+        var dashboard = (await api.GetVoucher(auth.AccessToken))!;
+        Assert.True(dashboard.Seasons[0].Tiers[0].Claimed);
+        Assert.Equal((username, 60L), (dashboard.Leaderboard.Me!.Username, dashboard.Leaderboard.Me.CoinsEarned));
+    }
 }
