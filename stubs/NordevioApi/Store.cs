@@ -288,7 +288,7 @@ public sealed partial class Store
 
     public IResult SetPaid(HttpContext c, string username, int days)
     {
-        if (adminKey is null || c.Request.Headers["X-Admin-Key"] != adminKey)
+        if (string.IsNullOrEmpty(adminKey) || c.Request.Headers["X-Admin-Key"] != adminKey)
             return Results.NotFound();
         lock (sync)
         {
