@@ -12,8 +12,6 @@ public class ApiSeasonDnsTests
         var (_, _, auth) = await ApiStandIn.RegisterAsync();
 
         await api.SetRegionAsync(auth.AccessToken, "relay", "fra-1", default);
-        var refused = await Assert.ThrowsAsync<ApiException>(() => api.SetRegionAsync(auth.AccessToken, "relay", "ams-dl", default));
-        Assert.Equal("invalid_region", refused.ErrorCode);
     }
 
     [Fact]

@@ -722,6 +722,11 @@ internal static class NamePairs
         ("Send request", "ارسال درخواست"),
         ("What went wrong?", "چه مشکلی پیش آمد؟"),
         ("Save image", "ذخیره تصویر"),
+        ("No notifications yet.", "هنوز اعلانی ندارید."),
+        ("No requests yet.", "هنوز درخواستی نفرستاده\u200cاید."),
+        ("No lobbies found.", "لابی\u200cای پیدا نشد."),
+        ("Waiting for other players to join.", "در انتظار پیوستن بازیکنان دیگر."),
+        ("No banned players.", "بازیکن محرومی وجود ندارد."),
     };
 
     public static readonly (string, string)[] SecondaryPairs =
