@@ -166,7 +166,19 @@ public sealed partial class Store
         return Claimed(ready.Sum(x => (int)x.Quest["reward"]!), ready.Count);
     }
 
-    public IResult ClaimAll(User u) => ClaimQuests(u, (_, _) => true);
+    // Claims every kind of reward the window counts as ready, each under its own claim's rule; each claim credits once.
+    public IResult ClaimAll(User u)
+    {
+        int earned = u.Earned, credits = u.Ledger.Count;
+        ClaimQuests(u, (_, _) => true);
+        foreach (var a in Data["achievements"]!.AsArray())
+            ClaimAchievement(u, new JsonObject { ["key"] = (string?)a!["key"] });
+        ClaimCombo(u);
+        WeeklyChest(u);
+        foreach (var t in Data["season"]!["tiers"]!.AsArray())
+            ClaimTier(u, (int)t!["tier"]!);
+        return Claimed(u.Earned - earned, u.Ledger.Count - credits);
+    }
 
     public IResult ClaimQuest(User u, JsonObject b)
     {

@@ -23,6 +23,12 @@ public class ApiRewardsLobbyTests
         var dashboard = await api.GetVoucher(auth.AccessToken);
         Assert.Equal(50, dashboard!.Wallet.Balance);
         Assert.False(dashboard.Daily.CanClaim);
+
+        var all = await api.ClaimRewardsAsync(auth.AccessToken);
+        Assert.Equal((20 + 25 + 10, 3), (all.Coins, all.TotalClaims));
+        dashboard = await api.GetVoucher(auth.AccessToken);
+        Assert.True(dashboard!.DailyCombo.Claimed && dashboard.Seasons[0].Tiers[0].Claimed);
+        Assert.Equal(0, (await api.ClaimRewardsAsync(auth.AccessToken)).TotalClaims);
     }
 
     [Fact]
