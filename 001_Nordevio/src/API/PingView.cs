@@ -40,8 +40,16 @@ namespace App.Multimedia
 
             try
             {
-                currentApplicationId = applicationId?.Trim() ?? string.Empty;
-                currentLargeImageKey = string.IsNullOrWhiteSpace(largeImageKey) ? StringTable.ns() : largeImageKey.Trim().ToLowerInvariant();
+                var requestedApplicationId = applicationId?.Trim() ?? string.Empty;
+                var requestedLargeImageKey = string.IsNullOrWhiteSpace(largeImageKey) ? StringTable.ns() : largeImageKey.Trim().ToLowerInvariant();
+
+                if (IsConnected && requestedApplicationId == currentApplicationId && requestedLargeImageKey == currentLargeImageKey)
+                {
+                    return;
+                }
+
+                currentApplicationId = requestedApplicationId;
+                currentLargeImageKey = requestedLargeImageKey;
 
                 DisposePipe();
 
