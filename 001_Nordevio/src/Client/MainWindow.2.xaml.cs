@@ -45,8 +45,8 @@ public partial class MainWindow
         if (!obj)
         {
             ApplyPersianTextRecursive(this);
-            ApplyRewardsLayout();
         }
+        ApplyRewardsLayout();
         if (isQuestsLoaded && !string.IsNullOrWhiteSpace(activityDetails))
         {
             LoadRewardsAsync(true);
@@ -133,7 +133,7 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 	}
 	private void ApplyRewardsLayout()
 	{
-		if (Localizer.IsPersian)
+		if (!Localizer.IsPersian)
 		{
 			return;
 		}
