@@ -1110,7 +1110,12 @@ public partial class App : Application
 
     internal static string EscapeArgument(string value)
     {
-        return "'" + value.Replace("'", "''") + "'";
+        return "'" + value
+            .Replace("'", "''")
+            .Replace("\u2018", "\u2018\u2018")
+            .Replace("\u2019", "\u2019\u2019")
+            .Replace("\u201A", "\u201A\u201A")
+            .Replace("\u201B", "\u201B\u201B") + "'";
     }
 
     private static void LogAppExit(object sender, ExitEventArgs e)
