@@ -329,7 +329,14 @@ public partial class MainWindow
         internal void OnPresetChanged(object sender, SelectionChangedEventArgs e)
         {
             ResetRows(null);
-            RefreshAsync();
+            if (IsRefreshing)
+            {
+                isLoaded = true;
+            }
+            else
+            {
+                RefreshAsync();
+            }
         }
         internal void JoinRelayRoute()
         {
