@@ -14,6 +14,7 @@ namespace ApiClient
         private static readonly byte[] Entropy = SHA256.HashData(Encoding.UTF8.GetBytes(StringTable.KeyEntropyText()));
 
         private static long serverOffsetMs;
+        private static readonly object KeyLock = new object();
 
         public static void SetServerTime(DateTimeOffset? serverTime)
         {
@@ -34,39 +35,42 @@ namespace ApiClient
 
         private static ECDsa LoadKey()
         {
-            byte[] pkcs8 = File.Exists(KeyPath) ? ReadStoredKey() : null;
-            if (pkcs8 == null)
+            lock (KeyLock)
             {
-                using (ECDsa created = ECDsa.Create(ECCurve.NamedCurves.nistP256))
+                byte[] pkcs8 = File.Exists(KeyPath) ? ReadStoredKey() : null;
+                if (pkcs8 == null)
                 {
-                    pkcs8 = created.ExportPkcs8PrivateKey();
-                    Directory.CreateDirectory(Path.GetDirectoryName(KeyPath));
+                    using (ECDsa created = ECDsa.Create(ECCurve.NamedCurves.nistP256))
+                    {
+                        pkcs8 = created.ExportPkcs8PrivateKey();
+                        Directory.CreateDirectory(Path.GetDirectoryName(KeyPath));
 
-                    byte[] protectedKey;
-                    try
-                    {
-                        protectedKey = ProtectedData.Protect(pkcs8, Entropy, DataProtectionScope.CurrentUser);
-                    }
-                    catch (CryptographicException ex)
-                    {
-                        throw new InvalidOperationException(StringTable.KeyProtectionFailedMessage(), ex);
-                    }
+                        byte[] protectedKey;
+                        try
+                        {
+                            protectedKey = ProtectedData.Protect(pkcs8, Entropy, DataProtectionScope.CurrentUser);
+                        }
+                        catch (CryptographicException ex)
+                        {
+                            throw new InvalidOperationException(StringTable.KeyProtectionFailedMessage(), ex);
+                        }
 
-                    File.WriteAllBytes(KeyPath, protectedKey);
-                    try
-                    {
-                        File.SetAttributes(KeyPath, File.GetAttributes(KeyPath) | FileAttributes.Hidden);
-                    }
-                    catch
-                    {
+                        File.WriteAllBytes(KeyPath, protectedKey);
+                        try
+                        {
+                            File.SetAttributes(KeyPath, File.GetAttributes(KeyPath) | FileAttributes.Hidden);
+                        }
+                        catch
+                        {
+                        }
                     }
                 }
-            }
 
-            ECDsa key = ECDsa.Create();
-            key.ImportPkcs8PrivateKey(pkcs8, out _);
-            CryptographicOperations.ZeroMemory(pkcs8);
-            return key;
+                ECDsa key = ECDsa.Create();
+                key.ImportPkcs8PrivateKey(pkcs8, out _);
+                CryptographicOperations.ZeroMemory(pkcs8);
+                return key;
+            }
         }
 
         private static byte[] ReadStoredKey()
@@ -102,7 +106,7 @@ namespace ApiClient
                 File.WriteAllBytes(KeyPath, ProtectedData.Protect(legacyKey, Entropy, DataProtectionScope.CurrentUser));
                 return legacyKey;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is IOException))
             {
                 FileLogger.LogWarning(StringTable.SignerLogSource(), StringTable.KeyLoadFailedEvent(), ex.GetType().Name, null);
                 TryDelete(KeyPath);
