@@ -15,16 +15,16 @@ public static class ThemePalette
     public static Color Input => From("#030B17");
     
     // Borders
-    public static Color Border => From("rgba(30, 150, 220, 0.30)");
-    public static Color BorderSoft => From("rgba(30, 150, 220, 0.16)");
+    public static Color Border => From("#4D1E96DC");
+    public static Color BorderSoft => From("#291E96DC");
     public static Color BorderActive => From("#7FDFFF");
     
     // Accent Colors
     public static Color Accent => From("#4DC9FF");
     public static Color AccentHover => From("#64D2FF");
     public static Color AccentBright => From("#7FDFFF");
-    public static Color AccentSoft => From("rgba(77, 201, 255, 0.13)");
-    public static Color AccentSoftHover => From("rgba(77, 201, 255, 0.20)");
+    public static Color AccentSoft => From("#214DC9FF");
+    public static Color AccentSoftHover => From("#334DC9FF");
     
     // Text
     public static Color Text => From("#EEF9FF");
