@@ -203,7 +203,7 @@ public partial class MainWindow : Window
                 StatusLabel.Text = StringTable.EmptyTextAt9382();
                 return;
             }
-            layout.Height = Math.Max(125000, layout.Points.Max(item => item.Item1));
+            layout.Height = Math.Max(125000, layout.Points.Max(item => Math.Max(item.Item1, item.Item2)));
             StatusLabel.Text = StringTable.BFi() + FormatBitsPerSecond(layout.Height);
 
             var uploadPointsLocal = new PointCollection();
