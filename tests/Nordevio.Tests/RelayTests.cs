@@ -54,6 +54,9 @@ public class RelayTests
         Assert.Equal(3, receiver.PayloadsAccepted);
         Assert.Equal(4, receiver.PacketsDropped);
         Assert.Equal(0, receiver.PacketsForeign);
+
+        // a keep-alive that comes due before Start sends nothing and does not end the process
+        using (new MultiPathSocket(7, key, [sinkEp], TimeSpan.FromMilliseconds(20))) await Task.Delay(200);
     }
 
     static (TcpListener Listener, List<int> Peers) StartEcho()

@@ -174,6 +174,7 @@ internal sealed class MultiPathSocket : IDisposable
     {
         foreach (var path in _paths)
         {
+            if (path.Socket == null) continue;   // путь ещё не запущен (до Start)
             uint seq = (uint)Interlocked.Increment(ref _keepSeq);
             SendOn(path, PacketCodec2.BuildPacket(TypeHeartbeat, 0, _session, (byte)path.Index, seq,
                 IPAddress.Any, 0, ReadOnlySpan<byte>.Empty, _key, -1));
