@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -429,9 +430,12 @@ public sealed class HostRewriteHandler(HttpMessageHandler inner, params string[]
             request2.Headers.TryAddWithoutValidation(header.Key, header.Value);
         if (request.Content is not null)
         {
-            var content = await request.Content.ReadAsStringAsync(cancellationToken);
+            var content = await request.Content.ReadAsByteArrayAsync(cancellationToken);
             var mediaType = request.Content.Headers.ContentType?.MediaType ?? Resources.StringTable.GetString6499();
-            request2.Content = new StringContent(content, System.Text.Encoding.UTF8, mediaType);
+            request2.Content = new ByteArrayContent(content);
+            foreach (var header in request.Content.Headers)
+                request2.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            request2.Content.Headers.ContentType ??= new MediaTypeHeaderValue(mediaType);
         }
         return request2;
     }
