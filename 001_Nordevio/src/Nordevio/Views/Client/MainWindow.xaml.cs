@@ -347,9 +347,10 @@ namespace Nordevio.Client
             {
                 return;
             }
+            bool wasVisible = GameSearchResultsListBox.Visibility == Visibility.Visible;
             RefreshGameList();
             GameSearchResultsListBox.Visibility =
-                GameSearchResultsListBox.Visibility == Visibility.Visible
+                wasVisible
                     ? Visibility.Collapsed
                     : Visibility.Visible;
         }
