@@ -245,6 +245,7 @@ public sealed class EngineSelectionWindow : Window
             BorderThickness = new Thickness(2),
             Cursor = Cursors.Hand
         };
+        card.MouseLeftButtonDown += (_, e) => e.Handled = true;
         card.MouseLeftButtonUp += (_, _) => { SelectedEngine = option.Key; ApplySelection(); };
         cards[option.Key] = card;
         return card;
