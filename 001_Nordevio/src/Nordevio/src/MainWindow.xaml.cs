@@ -82,11 +82,18 @@ public partial class MainWindow : Window
 
     private async void PcDefaultPreset_Click(object sender, RoutedEventArgs e)
     {
-        await TweakApplier.RestoreDefaultsAsync();
-        ResetOptimizationSettings();
-        ApplySettingsToUi();
-        await SettingsStore.SaveAsync(settings);
-        PcBoostStatusText.Text = "Low Power mode applied.";
+        try
+        {
+            await TweakApplier.RestoreDefaultsAsync();
+            ResetOptimizationSettings();
+            ApplySettingsToUi();
+            await SettingsStore.SaveAsync(settings);
+            PcBoostStatusText.Text = "Low Power mode applied.";
+        }
+        catch (Exception ex)
+        {
+            MessageBoxHelper.Show(ex.Message, "PC Boost Error", MessageBoxButton.OK, MessageBoxImage.Warning, null);
+        }
     }
 
     private void SetReduceInputLag(bool value) => settings.ReduceInputLag = value;
