@@ -66,6 +66,7 @@ public static class SelectionDialog
         var closeButton = new Border { Width = 28, Height = 28, CornerRadius = new CornerRadius(6), Background = Brushes.Transparent, Cursor = Cursors.Hand, Child = closeLabel };
         closeButton.MouseEnter += (_, __) => { SetReference(closeButton, Border.BackgroundProperty, StringTable.HoverSurfaceKey()); SetReference(closeLabel, TextBlock.ForegroundProperty, StringTable.TextAt8641()); };
         closeButton.MouseLeave += (_, __) => { closeButton.ClearValue(Border.BackgroundProperty); closeButton.Background = Brushes.Transparent; SetReference(closeLabel, TextBlock.ForegroundProperty, StringTable.TextAt8657()); };
+        closeButton.MouseLeftButtonDown += (_, e) => e.Handled = true;
         closeButton.MouseLeftButtonUp += (_, __) => dialog.DialogResult = false;
         Grid.SetColumn(closeButton, 2); titleGrid.Children.Add(closeButton);
         titleBar.Child = titleGrid;
