@@ -105,6 +105,8 @@ public static class NatRelay
     {
         Process? helper;
         Thread? loop;
+        MemoryMappedViewAccessor? nat;
+        MemoryMappedFile? table;
         lock (SyncRoot)
         {
             if (_divert != 0)
@@ -117,14 +119,19 @@ public static class NatRelay
             _loop = null;
             helper = _helper;
             _helper = null;
-            _nat?.Dispose();
-            _table?.Dispose();
+            nat = _nat;
+            table = _table;
             _nat = null;
             _table = null;
             _relayPort = 0;
         }
 
-        loop?.Join(2000);
+        if (loop == null || loop.Join(2000))
+        {
+            nat?.Dispose();
+            table?.Dispose();
+        }
+
         try
         {
             if (helper != null && !helper.HasExited)
