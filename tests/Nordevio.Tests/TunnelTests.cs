@@ -89,12 +89,16 @@ public class TunnelTests
         var route = new RouteEntry { Name = "Echo", Code = "echo", ProbeHost = "127.0.0.1", ProbePort = ((IPEndPoint)echo.Client.LocalEndPoint!).Port };
 
         var result = await TunnelManager.RunProbeAsync(Keys, Connection(), route);
+        // a probe host given with its prefix length is probed at its address
+        route.ProbeHost = "127.0.0.1/32";
+        var prefixed = await TunnelManager.RunProbeAsync(Keys, Connection(), route);
         stop.Cancel();
 
         Assert.True(result.Success, result.Message);
         Assert.Equal(10, result.SuccessfulSamples);
         Assert.InRange(result.LatencyMs!.Value, 5, 1000);
         Assert.False(TunnelManager.IsRunning);
+        Assert.True(prefixed.Success, prefixed.Message);
     }
 
     [Fact]

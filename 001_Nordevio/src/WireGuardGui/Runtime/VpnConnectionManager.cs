@@ -624,6 +624,12 @@ public static partial class TunnelManager
 
                 await Task.Delay(250);
 
+                int slashIndex = host.IndexOf('/');
+                if (slashIndex > 0)
+                {
+                    host = host.Substring(0, slashIndex);
+                }
+
                 var family = host.Contains(':') ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork;
                 using var client = new UdpClient(family);
                 client.Connect(host, port);
@@ -1295,7 +1301,7 @@ public static partial class TunnelManager
 
     private static string BuildProbeRoute(RouteEntry? server)
     {
-        string host = string.IsNullOrWhiteSpace(server?.ProbeHost) ? StringTable.DefaultProbeHost() : server!.ProbeHost.Trim();
+        string host = string.IsNullOrWhiteSpace(server?.ProbeHost) ? StringTable.DefaultProbeHost() : server!.ProbeHost.Trim().Split('/')[0];
         if (!IPAddress.TryParse(host, out var address) || address.AddressFamily != AddressFamily.InterNetwork)
         {
             return StringTable.NoProbeRoute();
