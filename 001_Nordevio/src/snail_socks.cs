@@ -170,6 +170,11 @@ public static class TunnelRelay
             {
                 r = u.ReceiveFrom(buff, ref from);
             }
+            catch (SocketException se) when (se.SocketErrorCode == SocketError.MessageSize && !ct.IsCancellationRequested)
+            {
+                Interlocked.Increment(ref udp_discard);
+                continue;
+            }
             catch
             {
                 break;
