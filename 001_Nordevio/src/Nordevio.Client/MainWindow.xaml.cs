@@ -1,455 +1,559 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media;
+using System.Windows.Threading;
 using ApiClient;
 using ApiModels;
 using App.Applications;
+using App.Models;
+using App.Multimedia;
 using Resources;
 using Tunnel;
 
-namespace Nordevio.Client;
-
-public partial class MainWindow : Window
+namespace Nordevio.Client
 {
-    private void BuildServerPanel(ServerItem server)
+    public partial class MainWindow : Window
     {
-        ResetLoadToken();
-        var outer = CreateContentPanel();
-        var step1 = CreateHeader(
-            server.Name,
-            server.IsApp ? StringTable.TextAt20468() : StringTable.TextAt20449(),
-            RebuildView,
-            server.Icon,
-            Array.Empty<UIElement>());
-        AddTourHelpButton(step1, StringTable.TextAt20486());
-        outer.Children.Add(step1);
-        var existing = TargetStore.Get(server.Key);
-        if (existing is not null)
+        private void UpdateVlanPanelVisibility(object? sender, RoutedEventArgs e)
         {
-            var finder = new Grid();
-            finder.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            finder.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            var textPanel = new StackPanel();
-            textPanel.Children.Add(CreateSectionLabel(StringTable.TextAt20491()));
-            var chainText = CreateText(existing.ExitName + StringTable.TextAt9444() + string.Join(StringTable.TextAt20504(), existing.RelayNames),
-                                       13.5, true, null, false);
-            chainText.Margin = new Thickness(0, 4, 0, 0);
-            textPanel.Children.Add(chainText);
-            finder.Children.Add(textPanel);
-            var optimize = CreateButton(StringTable.TextAt20506(),
-                                        StringTable.TextAt20518(),
-                                        () => new ExitPageContext { Owner = this, Target = server, LastExit = existing }.ConfirmRemove(),
-                                        ThemeBrushes.Danger,
-                                        false,
-                                        120,
-                                        40);
-            optimize.Margin = new Thickness(0);
-            optimize.VerticalAlignment = VerticalAlignment.Center;
-            Grid.SetColumn(optimize, 1);
-            finder.Children.Add(optimize);
-            var intent = CreateCard(finder, 16);
-            intent.Margin = new Thickness(0, 0, 0, 14);
-            RegisterAnchor(StringTable.TextAt20595(), intent);
-            outer.Children.Add(intent);
-        }
-        var captures = CreateStepper(new[]
-        {
-            StringTable.TextAt20602(),
-            StringTable.TextAt20609(),
-            StringTable.TextAt20614(),
-            StringTable.TextAt20625()
-        });
-        captures.Margin = new Thickness(0, 0, 0, 18);
-        RegisterAnchor(StringTable.TextAt20637(), captures);
-        outer.Children.Add(captures);
-        var actions = new Grid();
-        actions.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-        actions.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(16) });
-        actions.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-        var detailsCard = CreateActionCard(StringTable.TextAt20644(),
-                                           StringTable.TextAt20670(),
-                                           StringTable.TextAt20731(),
-                                           StringTable.TextAt20746(),
-                                           SecondaryBrush,
-                                           () => ShowCountryPicker(server),
-                                           true);
-        var profileCard = CreateActionCard(StringTable.TextAt20897(),
-                                           StringTable.TextAt20913(),
-                                           StringTable.TextAt20971(),
-                                           StringTable.TextAt20986(),
-                                           PrimaryBrush,
-                                           () => ShowExitPage(existing, server),
-                                           false);
-        Grid.SetColumn(profileCard, 2);
-        actions.Children.Add(detailsCard);
-        actions.Children.Add(profileCard);
-        RegisterAnchor(StringTable.TextAt21105(), detailsCard);
-        RegisterAnchor(StringTable.TextAt21109(), profileCard);
-        outer.Children.Add(actions);
-        ShowContent(outer);
-        QueueTour(StringTable.TextAt20486(), outer);
-    }
-
-    private System.Windows.Media.ImageSource? GetServerImage(string country, string countryCode)
-    {
-        try
-        {
-            return ServerSnapshot
-                .FirstOrDefault(entry => MatchesExitCountry(entry, country, countryCode))?.ServerImage;
-        }
-        catch
-        {
-            return null;
-        }
-    }
-
-    private static string GetCountryLabel(ExitNode node)
-    {
-        if (string.IsNullOrWhiteSpace(node.Country))
-        {
-            return string.IsNullOrWhiteSpace(node.CountryCode) ? StringTable.TextAt21115() : node.CountryCode;
-        }
-
-        return node.Country;
-    }
-
-    private (Border, Grid, TextBlock) CreateSectionHeader(string title)
-    {
-        var row = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-        row.Margin = new Thickness(0, 0, 0, 12);
-        var icon = CreateIconSlot();
-        var label = CreateText(title, 13.5, true, ThemeBrushes.Muted, false);
-        label.VerticalAlignment = VerticalAlignment.Center;
-        row.Children.Add(icon);
-        row.Children.Add(label);
-        var holder = new Border();
-        holder.Child = row;
-        return (holder, icon, label);
-    }
-
-    private static void SetTextTone(Grid icon, TextBlock label, int state, string? text = null)
-    {
-        SetStatusIcon(icon, state);
-        label.Foreground = state == 2 ? ThemeBrushes.Success : state == 1 ? ThemeBrushes.Text : ThemeBrushes.Muted;
-        if (text != null)
-        {
-            label.Text = text;
-        }
-    }
-
-    private UIElement CreateExitRow(ConnectionState route, CheckBox? box, bool showExit = true)
-    {
-        var summaryGrid = new Grid();
-        var card = new Border
-        {
-            Margin = new Thickness(0, 0, 0, 10),
-            Background = ThemeBrushes.Card,
-            BorderBrush = ThemeBrushes.Border,
-            BorderThickness = new Thickness(1),
-            CornerRadius = new CornerRadius(10),
-            Padding = new Thickness(14, 10, 14, 10),
-            Child = summaryGrid
-        };
-        summaryGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-        summaryGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-        summaryGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-        if (box is not null)
-        {
-            box.VerticalAlignment = VerticalAlignment.Center;
-            box.Margin = new Thickness(0, 0, 14, 0);
-            summaryGrid.Children.Add(box);
-        }
-        var sequencePanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-        sequencePanel.VerticalAlignment = VerticalAlignment.Center;
-        sequencePanel.Children.Add(CreateEntryRow(route.RelayName, 30, 13));
-        if (showExit)
-        {
-            var arrow = CreateIcon(StringTable.TextAt21120(), ThemeBrushes.Muted, 15);
-            arrow.Margin = new Thickness(14, 0, 14, 0);
-            sequencePanel.Children.Add(arrow);
-            sequencePanel.Children.Add(CreateRoomRow(route.ExitId, route.ExitName, route.ExitCountry, 30, 13));
-        }
-        Grid.SetColumn(sequencePanel, 1);
-        summaryGrid.Children.Add(sequencePanel);
-        UIElement resultArea = !route.Ms.HasValue
-            ? CreateTagChip(StringTable.TextAt17060(), ThemeBrushes.Warning)
-            : CreateStatRow(route.Ms, route.JitterMs, route.Loss, route.Quality);
-        if (resultArea is FrameworkElement resultElement)
-        {
-            resultElement.VerticalAlignment = VerticalAlignment.Center;
-        }
-        Grid.SetColumn(resultArea, 2);
-        summaryGrid.Children.Add(resultArea);
-        return card;
-    }
-
-    private void BuildRelayList(ServerItem server, List<ConnectionState> routes, string country)
-    {
-        ResetLoadToken();
-        var measured = RouteSelector.OrderByQuality(routes)
-            .Where(HasLatencyResult)
-            .ToList();
-        var outer = CreateContentPanel();
-        var step2 = CreateHeader(
-            StringTable.TextAt21177(),
-            server.Name,
-            () => ShowCountryPicker(server),
-            server.Icon,
-            Array.Empty<UIElement>());
-        AddTourHelpButton(step2, StringTable.TextAt21195());
-        outer.Children.Add(step2);
-        if (measured.Count == 0)
-        {
-            var empty = new StackPanel();
-            empty.Children.Add(CreateText(StringTable.TextAt21202(), 16, true, null, false));
-            var note = CreateText(StringTable.TextAt21219(), 12.5, false, ThemeBrushes.Muted, true);
-            note.Margin = new Thickness(0, 4, 0, 16);
-            empty.Children.Add(note);
-            var back = CreateButton(StringTable.TextAt21281(),
-                                    StringTable.TextAt21291(),
-                                    () => _ = RefreshAsync(server, null),
-                                    dangerBrush,
-                                    true,
-                                    150,
-                                    42);
-            back.HorizontalAlignment = HorizontalAlignment.Left;
-            empty.Children.Add(back);
-            outer.Children.Add(CreateCard(empty, 22));
-            ShowContent(outer);
-            return;
-        }
-        var first = measured[0];
-        var second = measured.Skip(1).FirstOrDefault(route => IsSameExitOtherRelay(route, first));
-        var autoPanel = new StackPanel();
-        var autoBadge = CreateSectionLabel(second == null ? StringTable.TextAt21508() : StringTable.TextAt21493());
-        autoBadge.Margin = new Thickness(0, 0, 0, 10);
-        autoPanel.Children.Add(autoBadge);
-        var exitLabel = CreateText(StringTable.TextAt21518() + server.Name, 11.5, true, ThemeBrushes.Success, false);
-        exitLabel.Margin = new Thickness(0, 0, 0, 4);
-        autoPanel.Children.Add(exitLabel);
-        var autoChain = CreateExitRow(first, null, true);
-        if (autoChain is FrameworkElement autoChainElement)
-        {
-            RegisterAnchor(StringTable.TextAt21533(), autoChainElement);
-        }
-        autoPanel.Children.Add(autoChain);
-        if (second is not null)
-        {
-            var viaLabel = CreateText(StringTable.TextAt21540() + first.ExitName, 11.5, true, ThemeBrushes.Muted, false);
-            viaLabel.Margin = new Thickness(0, 0, 0, 4);
-            autoPanel.Children.Add(viaLabel);
-            autoPanel.Children.Add(CreateExitRow(second, null, true));
-        }
-        var actionDock = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-        actionDock.Margin = new Thickness(0, 4, 0, 0);
-        if (second is not null)
-        {
-            actionDock.Children.Add(CreateButton(StringTable.TextAt21566(),
-                                                 StringTable.TextAt21581(),
-                                                 () => SaveTarget(server, new[] { first, second }, true),
-                                                 ThemeBrushes.Success,
-                                                 true,
-                                                 180,
-                                                 42));
-            actionDock.Children.Add(CreateButton(StringTable.TextAt21630(),
-                                                 StringTable.TextAt20746(),
-                                                 () => SaveTarget(server, new[] { first }, true),
-                                                 SecondaryBrush,
-                                                 false,
-                                                 170,
-                                                 42));
-        }
-        else
-        {
-            actionDock.Children.Add(CreateButton(StringTable.TextAt21647(),
-                                                 StringTable.TextAt21581(),
-                                                 () => SaveTarget(server, new[] { first }, true),
-                                                 ThemeBrushes.Success,
-                                                 true,
-                                                 170,
-                                                 42));
-        }
-        autoPanel.Children.Add(actionDock);
-        var autoCard = CreateCard(autoPanel, 22);
-        autoCard.BorderBrush = ThemeBrushes.AccentBright;
-        RegisterAnchor(StringTable.TextAt21661(), autoCard);
-        outer.Children.Add(autoCard);
-        var manualPanel = new StackPanel();
-        manualPanel.Children.Add(CreateText($"{StringTable.TextAt21665()}{3}{StringTable.TextAt21679()}", 15, true, null, false));
-        var manualDesc = CreateText(StringTable.TextAt21695(), 12, false, ThemeBrushes.Muted, true);
-        manualDesc.Margin = new Thickness(0, 3, 0, 12);
-        manualPanel.Children.Add(manualDesc);
-        var checkedRoutes = new List<(CheckBox Box, ConnectionState Route)>();
-        var launchAllButton = CreateButton(StringTable.Dz(),
-                                           StringTable.TextAt21581(),
-                                           () => { },
-                                           PrimaryBrush,
-                                           true,
-                                           200,
-                                           42);
-        RoutedEventHandler onUnchecked = (_, _) => UpdateApplyState(checkedRoutes, launchAllButton);
-        foreach (var group in measured.GroupBy(route => route.ExitId).OrderBy(ExitGroupLatency))
-        {
-            var exitFirst = group.First();
-            var head = new Grid();
-            head.Margin = new Thickness(0, 10, 0, 8);
-            head.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            head.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            head.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            var targetLabel = CreateRoomRow(exitFirst.ExitId, exitFirst.ExitName, exitFirst.ExitCountry, 36, 15);
-            head.Children.Add(targetLabel);
-            var separator = new Border
+            VlanBanPanel.Visibility = Visibility.Collapsed;
+            if (queuedRequest != null)
             {
-                Height = 1,
-                Background = ThemeBrushes.Border,
-                Margin = new Thickness(14, 0, 14, 0),
-                VerticalAlignment = VerticalAlignment.Center
+                VlanLobbyPanel.Visibility = Visibility.Visible;
+                return;
+            }
+
+            VlanBrowsePanel.Visibility = Visibility.Visible;
+        }
+
+        private void OnBanSearchTextChanged(object? sender, TextChangedEventArgs e)
+        {
+            if (base.IsLoaded)
+            {
+                RefreshVlanBanList();
+            }
+        }
+
+        private void RefreshVlanBanList()
+        {
+            if (VlanBanList == null)
+            {
+                return;
+            }
+
+            string searchText = VlanBanSearchBox.Text.Trim();
+            List<BanListEntry> list = BanEntries.Where(entry => (entry.Username ?? string.Empty).Contains(searchText, StringComparison.OrdinalIgnoreCase)).ToList();
+            VlanBanEmptyText.Visibility = ((list.Count == 0) ? Visibility.Visible : Visibility.Collapsed);
+            VlanBanList.Children.Clear();
+            foreach (BanListEntry item in list)
+            {
+                Grid element = new Grid
+                {
+                    Height = 48.0
+                };
+                Grid grid = element;
+                grid.ColumnDefinitions.Add(new ColumnDefinition
+                {
+                    Width = new GridLength(1.0, GridUnitType.Star)
+                });
+                grid.ColumnDefinitions.Add(new ColumnDefinition
+                {
+                    Width = GridLength.Auto
+                });
+                StackPanel stackPanel = new StackPanel
+                {
+                    VerticalAlignment = VerticalAlignment.Center
+                };
+                StackPanel stackPanel2 = stackPanel;
+                stackPanel2.Children.Add(new TextBlock
+                {
+                    Text = item.Username,
+                    FontWeight = FontWeights.SemiBold,
+                    Foreground = Brushes.White,
+                    FlowDirection = FlowDirection.LeftToRight,
+                    HorizontalAlignment = HorizontalAlignment.Left
+                });
+                UIElementCollection children = stackPanel2.Children;
+                TextBlock element2 = new TextBlock
+                {
+                    Text = item.CreatedAt.ToLocalTime().ToString(StringTable.BanDateFormat()),
+                    FontSize = 10.5,
+                    Margin = new Thickness(0.0, 2.0, 0.0, 0.0),
+                    Foreground = (Brush)FindResource(StringTable.TextAt8657()),
+                    FlowDirection = FlowDirection.LeftToRight,
+                    HorizontalAlignment = HorizontalAlignment.Left
+                };
+                children.Add(element2);
+                grid.Children.Add(stackPanel2);
+                Button button = new Button
+                {
+                    Content = Localizer.TranslateText(StringTable.UnbanText()),
+                    Tag = item.UserId,
+                    VerticalAlignment = VerticalAlignment.Center,
+                    Style = (Style)VlanPage.FindResource(StringTable.BanButtonStyleKey())
+                };
+                button.Click += new RoutedEventHandler(this.OnRemoveBanClick);
+                Grid.SetColumn(button, 1);
+                grid.Children.Add(button);
+                VlanBanList.Children.Add(new Border
+                {
+                    BorderBrush = (Brush)FindResource(StringTable.TextAt8526()),
+                    BorderThickness = new Thickness(0.0, 1.0, 0.0, 0.0),
+                    Child = grid
+                });
+            }
+        }
+
+        private void BuildBusySteps(string stage, bool isReconnect)
+        {
+            string[] keys = { "access", "session", StringTable.Fk() };
+            string[] texts = { "Checking access", isReconnect ? "Reconnecting to the lobby" : "Opening the lobby session", "Starting the LAN tunnel" };
+            var current = Array.IndexOf(keys, stage);
+            VlanBusySteps.Children.Clear();
+            for (var i = 0; i < keys.Length; i++)
+            {
+                VlanBusySteps.Children.Add(new TextBlock
+                {
+                    Text = (i < current ? "✓ " : i == current ? "● " : "○ ") + Localizer.TranslateText(texts[i]),
+                    Foreground = i <= current ? ThemeBrushes.Text : ThemeBrushes.Muted,
+                    Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
+                });
+            }
+        }
+
+        private void OnCopyAddressClick(object? sender, RoutedEventArgs e)
+        {
+            if (queuedRequest == null || activeDownload == null || !(sender is FrameworkElement element) || !(element.Tag is string tag))
+            {
+                return;
+            }
+            try
+            {
+                Clipboard.SetText((tag == StringTable.LobbyCodeTag()) ? queuedRequest.Code : activeDownload.Address.Split('/', StringSplitOptions.None)[0]);
+            }
+            catch
+            {
+            }
+        }
+
+        private IReadOnlyList<string> ActiveFilters = Array.Empty<string>();
+        private readonly Queue<bool> PendingFlags = new();
+        private string CurrentTitle = StringTable.DefaultTitle();
+        private readonly ObservableCollection<RouteEntry> ServerItems = new();
+        private string StatusLabel = StringTable.TextAt12414();
+        private readonly DispatcherTimer ConnectionPollTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(3)
+        };
+        private readonly DispatcherTimer HealthCheckTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(30)
+        };
+        private string DefaultRegion = StringTable.DefaultRegionText();
+        private List<global::App.Models.ServerRegion> SessionList = new();
+        private List<string> RecentNames = new();
+        private readonly Dictionary<string, SavedSelection> ServerRecordsByName = new(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, int> RetryCountsByKey = new(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, DateTime> LastSeenByKey = new(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, (long, long, DateTime)> TrafficSnapshotsByKey = new(StringComparer.OrdinalIgnoreCase);
+        private DateTime LastRefreshTime = DateTime.MinValue;
+        private readonly List<ListCollectionView> collectionViews = new();
+        private int SelectedTabIndex = -1;
+        private readonly Dictionary<string, DateTime> LastAppliedByKey = new(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, int> AttemptCountByKey = new(StringComparer.OrdinalIgnoreCase);
+        private string PrimaryToken = StringTable.EmptyTextAt9382();
+        private string SecondaryToken = StringTable.EmptyTextAt9382();
+        private readonly Dictionary<string, ExitNode> ConnectionsByKey = new(StringComparer.OrdinalIgnoreCase);
+        private string BuildChannel = StringTable.TextAt13120();
+        private int ActiveIndex = -1;
+        private int UpdateBatchSize = 1;
+        private readonly Dictionary<string, FrameworkElement> ElementsByKey = new();
+        private int TimeoutSeconds = 60;
+        private List<LobbySummary> ConfigEntries = new();
+        private string SearchText = string.Empty;
+        private string[] SelectedNames = Array.Empty<string>();
+        private List<BanListEntry> BanEntries = new();
+        private readonly ApiClient2 ApiClient = new();
+        private readonly ObservableCollection<string> LogLines = new();
+        private readonly ObservableCollection<Application2> AppEntries = new();
+        private readonly ObservableCollection<RouteEntry> ServerEntries = new();
+        private readonly ObservableCollection<RouteEntry> DownloadServerEntries = new();
+        private readonly List<RouteEntry> ServerSnapshot = new();
+        private readonly List<GameInfo> DownloadSnapshot = new();
+        private readonly ObservableCollection<GameInfo> DownloadEntries = new();
+        private readonly ObservableCollection<Application2> InstalledApps = new();
+        private string CachedVersion = StringTable.TextAt12414();
+        private string CachedChannel = StringTable.TextAt12414();
+        private AppSettings settings = new();
+        private readonly SemaphoreSlim ConnectGate = new(1, 1);
+        private readonly SemaphoreSlim RefreshGate = new(1, 1);
+        private readonly DispatcherTimer DiagnosticsTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(30)
+        };
+        private readonly DispatcherTimer ClockTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(1)
+        };
+        private readonly Queue<double> CpuSamples = new();
+        private readonly Queue<double> MemorySamples = new();
+        private readonly Queue<double> NetworkSamples = new();
+        private readonly SessionScorer TrafficMonitor = new();
+        private string ProfileName = StringTable.EmptyTextAt9382();
+        private string ProfileEmail = StringTable.EmptyTextAt9382();
+        private DateTime ReferralExpiry = DateTime.MinValue;
+        private DateTimeOffset NotificationCutoff = DateTimeOffset.MinValue;
+        private readonly ObservableCollection<Notification> NotificationList = new();
+        private readonly ObservableCollection<AccessRequest> GameRequestList = new();
+        private readonly DispatcherTimer NotificationTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(60)
+        };
+        private readonly DispatcherTimer GameRequestTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(60)
+        };
+        private readonly DispatcherTimer VlanPollTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(60)
+        };
+        private AccessStatus VlanSessionState = new();
+        private readonly List<ProcessGroup> PendingActions = new();
+        private DateTimeOffset LastSyncOffset = DateTimeOffset.MinValue;
+        private readonly Queue<DateTime> RecentClickTimes = new();
+        private string[] ExcludedNames = Array.Empty<string>();
+        private string[] IncludedNames = Array.Empty<string>();
+        private readonly List<global::App.Multimedia.ProbeResult> ServiceEvents = new();
+        private readonly Dictionary<string, ProbeResult2> ServiceStatusByKey = new(StringComparer.OrdinalIgnoreCase);
+        private string UpdateUrl = StringTable.DefaultUpdateUrl();
+        private readonly DispatcherTimer StatusTickTimer = new()
+        {
+            Interval = TimeSpan.FromSeconds(1)
+        };
+        private readonly Queue<double> LatencySamples = new();
+        private readonly Queue<double> JitterSamples = new();
+        private readonly Queue<double> LossSamples = new();
+        private readonly Queue<double> ThroughputSamples = new();
+        private readonly Queue<DateTime> EventTimestamps = new();
+        private readonly List<string> ErrorMessages = new();
+        private int RetryLimit = 1;
+        private int ReconnectDelaySeconds = 60;
+        private string RegionLabel = StringTable.RegionLabelText();
+        private string ProtocolLabel = StringTable.ProtocolLabelText();
+        private string PortLabel = StringTable.PortLabelText();
+        private string AddressLabel = StringTable.TextAt11468();
+        private string DnsLabel = StringTable.DnsLabelText();
+        private string MtuLabel = StringTable.MtuLabelText();
+        private bool ShowNotifications = true;
+        private bool ShowGameRequests = true;
+        private bool AutoConnect = true;
+        private bool AutoReconnect = true;
+        private DateTimeOffset SessionStartedAt = DateTimeOffset.MinValue;
+        private DateTimeOffset SessionEndedAt = DateTimeOffset.MinValue;
+        private DateTime LastDiagnosticsRun = DateTime.MinValue;
+        private List<(IReadOnlyCollection<string>, IReadOnlyCollection<string>)> RouteGroups = new();
+        private readonly ObservableCollection<ServerListItem> ServerRegions = new();
+        private bool ShowAdvanced = true;
+        private string PendingUsername = string.Empty;
+        private string PendingCredential = string.Empty;
+        private readonly SemaphoreSlim SaveGate = new(1, 1);
+        private bool IsFirstRun = true;
+        private readonly List<CheckBox> FilterCheckBoxes = new();
+        private List<AnalyzerCheckBox> PendingRequests = new();
+        private string DefaultAppName = StringTable.DefaultAppNameText();
+        private TimeSpan ElapsedTime = TimeSpan.Zero;
+        private List<LinkedAccount> TunnelList = new();
+        private readonly List<(WeakReference<DependencyObject>, DependencyProperty, object, string)> WeakBindings = new();
+        private readonly ConditionalWeakTable<DependencyObject, object> AttachedValues = new();
+        private List<WowCharacter> LinkRecords = new();
+        private DateTime LastLoginTime = DateTime.MinValue;
+        private DateTime LastSaveTime = DateTime.MinValue;
+        private DateTime LastCheckTime = DateTime.MinValue;
+        private readonly Queue<DateTime> RequestTimestamps = new();
+        private readonly Dictionary<string, DateTime> CooldownByKey = new();
+        private AuthResponse? vlanApi;
+        private bool isElevated;
+        private bool isFirstRun;
+        private bool isVlanOwner;
+        private bool settingsLoaded;
+        private string? shopCategory;
+        private UserProfile? rewardsApi;
+        private string? networkLabel;
+        private bool isConnected;
+        private bool isConnectButtonActive;
+        private int connectProgress;
+        private bool dashboardPending;
+        private bool isQuestsLoaded;
+        private bool isBalanceLoaded;
+        private bool isBanListOpen;
+        private bool isCoinsRefreshing;
+        private bool isSubmitting;
+        private bool isSearchResultsVisible;
+        private bool isShopOpen;
+        private bool isVlanBusy;
+        private bool isVlanConnected;
+        private bool isLobbyBusy;
+        private bool isMonitoringPaused;
+        private bool isChartReady;
+        private bool isRiotLinked;
+        private DispatcherTimer? reconnectTimer;
+        private ServerItem? currentResult;
+        private LobbyConnection? activeDownload;
+        private string? _discordUsername => rewardsApi?.Username;
+        private string EffectiveDisplayName => rewardsApi?.Username ?? string.Empty;
+
+        public MainWindow(AuthResponse? authResponse = null, bool elevated = false, bool firstRun = false)
+        {
+            vlanApi = authResponse;
+            isElevated = elevated;
+            isFirstRun = firstRun;
+            InitializeComponent();
+            InsertOverlay();
+            Localizer.Changed += ApplyLanguage;
+            ApplyLanguage();
+            PersianTextFixer.HookWindow(this);
+            FileLogger.LogWarning(StringTable.LogSource(), StringTable.WindowCreatedMessage(), null, null);
+            RpcHooks.EventCallback = TrackAnalyticsEventAsync;
+            StatusTickTimer.Tick += StatusTickTimer_Tick;
+            if (vlanApi != null)
+            {
+                AuthShell.Visibility = Visibility.Collapsed;
+                DashboardShell.Visibility = Visibility.Visible;
+            }
+            base.IsVisibleChanged += OnSettingsPropertyChanged;
+            base.Loaded += OnRefreshClicked;
+            DiagnosticsTimer.Tick += HandleWindowClosed;
+            ClockTimer.Tick += OnConnectedStatusUpdate;
+            HealthCheckTimer.Tick += Timer_Tick;
+            ClockTimer.Start();
+            SidebarUserCard.ToolTip = new ToolTip
+            {
+                Content = StringTable.SidebarUserCardToolTip(),
+                Style = (Style)FindResource(StringTable.ToolTipStyleKey())
             };
-            Grid.SetColumn(separator, 1);
-            head.Children.Add(separator);
-            var countPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-            ConnectionsByKey.TryGetValue(exitFirst.ExitId, out ExitNode? exitNode);
-            var capacity = CreateCapacityBadge(exitNode, false);
-            if (capacity is not null)
+            UpdateSidebarStatusDot();
+            ShowHomePage();
+            UpdateConnectButton();
+            ApplySidebarLayout();
+            AppsListBox.ItemsSource = InstalledApps;
+            ServersListBox.ItemsSource = ServerEntries;
+            ServerRegionListBox.ItemsSource = ServerRegions;
+            RefreshServerView();
+            SetPickerContent(DownloadPicker, DownloadPickerTop, DownloadPickerList);
+            SetPickerContent(ConsolePicker, ConsolePickerTop, ConsolePickerList);
+            DownloadPicker.SelectionChanged += OnCardRefresh;
+            ConsolePicker.SelectionChanged += OnConnectionLost;
+            DownloadServersListBox.ItemsSource = DownloadServerEntries;
+            DownloadAppsListBox.ItemsSource = InstalledApps;
+            NotificationListItems.ItemsSource = NotificationList;
+            GameAppRequestsListItems.ItemsSource = GameRequestList;
+            NotificationTimer.Tick += OnServerRefreshTick;
+            GameRequestTimer.Tick += OnSidebarUpdated;
+            VlanPollTimer.Tick += OnDisplayUpdated;
+            base.Loaded += MainWindow_Loaded;
+            base.Closing += HandleWindowClosing;
+            base.Closed += MainWindow_Closed;
+            ImageCache.StartCleanup();
+            ImageCache.BatchApplied += key => Dispatcher.BeginInvoke(new Action(() => UpdateConnectedGameImages(key)));
+            AppDomain.CurrentDomain.ProcessExit += OnWindowClosed;
+            Task.Run(DnsStatus.InitializeAsync);
+            TunnelManager.TunnelProcessExited += OnTunnelExited;
+            CreateTrayIcon();
+        }
+
+        private void ApplyLanguage()
+        {
+            LanguageButton.Content = Localizer.IsPersian ? "English" : "فارسی";
+            ApplyLayoutDirection();
+            ApplyLayoutDirection2();
+        }
+
+        private async void OnLanguageClick(object sender, RoutedEventArgs e)
+        {
+            settings.Language = Localizer.IsPersian ? StringTable.TextAt10919() : StringTable.TextAt10917();
+            Localizer.ChangeLanguage(settings.Language);
+            await SettingsStore.SaveAsync(settings);
+        }
+
+        private void AuthSwitchToRegister_Click(object sender, RoutedEventArgs e)
+        {
+            OpenUrl(StringTable.RegisterUrl());
+        }
+
+        private void ForgotPassword_Click(object sender, RoutedEventArgs e)
+        {
+            OpenUrl(StringTable.ForgotPasswordUrl());
+        }
+
+        private static void OpenUrl(string url)
+        {
+            try
             {
-                countPanel.Children.Add(capacity);
+                Process.Start(new ProcessStartInfo
+                {
+                    FileName = url,
+                    UseShellExecute = true
+                });
             }
-            countPanel.Children.Add(CreateTagChip(
-                $"{group.Count()}{StringTable.dA()}{(group.Count() == 1 ? StringTable.EmptyTextAt9382() : StringTable.da())}",
-                ThemeBrushes.AccentBright));
-            Grid.SetColumn(countPanel, 2);
-            head.Children.Add(countPanel);
-            manualPanel.Children.Add(head);
-            foreach (var route in group)
+            catch
             {
-                var box = new CheckBox();
-                box.Style = FindStyle(StringTable.dB());
-                box.Checked += (_, _) => OnClearClick(box, route, checkedRoutes, launchAllButton);
-                box.Unchecked += onUnchecked;
-                checkedRoutes.Add((box, route));
-                manualPanel.Children.Add(CreateExitRow(route, box, false));
+                MessageBox.Show(StringTable.OpenLinkFailedMessage(), StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
-        var hidden = routes.Count - measured.Count;
-        if (hidden > 0)
+
+        private void LoginTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var more = CreateText($"{hidden}{StringTable.db()}", 11.5, false, ThemeBrushes.Muted, false);
-            more.Margin = new Thickness(0, 4, 0, 0);
-            manualPanel.Children.Add(more);
+            LoginPlaceholder.Visibility = string.IsNullOrWhiteSpace(LoginTextBox.Text) ? Visibility.Visible : Visibility.Collapsed;
         }
-        launchAllButton.Click += (_, _) => OnApplyClick(server, checkedRoutes);
-        UpdateApplyState(checkedRoutes, launchAllButton);
-        launchAllButton.Margin = new Thickness(0, 14, 0, 0);
-        launchAllButton.HorizontalAlignment = HorizontalAlignment.Left;
-        manualPanel.Children.Add(launchAllButton);
-        var manualCard = CreateCard(manualPanel, 22);
-        manualCard.Margin = new Thickness(0, 14, 0, 0);
-        RegisterAnchor(StringTable.dC(), manualCard);
-        RegisterAnchor(StringTable.dc(), launchAllButton);
-        outer.Children.Add(manualCard);
-        ShowContent(outer);
-        QueueTour(StringTable.TextAt21195(), outer);
-    }
 
-    private void SaveTarget(ServerItem server, IReadOnlyList<ConnectionState> routes, bool auto)
-    {
-        var first = routes[0];
-        var selection = new SavedSelection
+        private void LoginPasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            TargetKey = server.Key,
-            TargetName = server.Name,
-            ExitId = first.ExitId,
-            ExitName = first.ExitName,
-            RelayIds = routes.Select(route => route.RelayId).Distinct().Take(3).ToList(),
-            RelayNames = routes.Select(route => route.RelayName).Distinct().Take(3).ToList(),
-            Auto = auto
-        };
-        TargetStore.Save(selection);
-        FileLogger.LogWarning(
-            StringTable.TextAt13032(),
-            StringTable.dD(),
-            $"{server.Key}{StringTable.dd()}{selection.ExitName}{StringTable.dE()}{selection.RelayIds.Count}",
-            null);
-        WatchTrafficAsync();
-        RebuildView();
-    }
+            if (isVlanBusy)
+            {
+                return;
+            }
 
-    private UIElement CreateLatencyBadge(string name, double? latency, bool showPending = false)
-    {
-        var panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-        panel.Children.Add(CreateEntryRow(name, 24, 12));
-        if (latency.HasValue)
-        {
-            string tone = latency <= 70
-                ? StringTable.TextAt13071()
-                : latency <= 90
-                    ? StringTable.TextAt13067()
-                    : latency <= 130
-                        ? StringTable.TextAt13063()
-                        : StringTable.TextAt13059();
-            var latencyText = CreateText($"{Math.Round(latency.Value)}{StringTable.TextAt12666()}", 11.5, true, StatusBrush(tone), false);
-            latencyText.Margin = new Thickness(10, 0, 0, 0);
-            latencyText.VerticalAlignment = VerticalAlignment.Center;
-            panel.Children.Add(latencyText);
+            LoginPasswordPlaceholder.Visibility = string.IsNullOrEmpty(LoginPasswordBox.Password) ? Visibility.Visible : Visibility.Collapsed;
+            if (isVlanConnected)
+            {
+                isVlanBusy = true;
+                LoginPasswordVisibleTextBox.Text = LoginPasswordBox.Password;
+                isVlanBusy = false;
+            }
         }
-        else if (showPending)
+
+        private void LoginPasswordVisibleTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var pending = CreateText(StringTable.de(), 11.5, false, ThemeBrushes.Muted, false);
-            pending.Margin = new Thickness(8, 0, 0, 0);
-            pending.VerticalAlignment = VerticalAlignment.Center;
-            panel.Children.Add(pending);
+            if (isVlanBusy)
+            {
+                return;
+            }
+
+            LoginPasswordPlaceholder.Visibility = string.IsNullOrEmpty(LoginPasswordVisibleTextBox.Text) ? Visibility.Visible : Visibility.Collapsed;
+            if (isVlanConnected)
+            {
+                isVlanBusy = true;
+                LoginPasswordBox.Password = LoginPasswordVisibleTextBox.Text;
+                isVlanBusy = false;
+            }
         }
-        return new Border
+
+        private void ToggleLoginPasswordButton_Click(object sender, RoutedEventArgs e)
         {
-            Background = ThemeBrushes.Card,
-            BorderBrush = ThemeBrushes.Border,
-            BorderThickness = new Thickness(1),
-            CornerRadius = new CornerRadius(9),
-            Padding = new Thickness(10, 5, 12, 5),
-            Margin = new Thickness(0, 0, 8, 6),
-            Child = panel
-        };
-    }
+            isVlanConnected = !isVlanConnected;
+            if (isVlanConnected)
+            {
+                LoginPasswordVisibleTextBox.Text = LoginPasswordBox.Password;
+                LoginPasswordVisibleTextBox.Visibility = Visibility.Visible;
+                LoginPasswordBox.Visibility = Visibility.Collapsed;
+                LoginPasswordVisibleTextBox.Focus();
+                LoginPasswordVisibleTextBox.CaretIndex = LoginPasswordVisibleTextBox.Text.Length;
+                return;
+            }
 
-    private static bool MatchesExitCountry(RouteEntry entry, string country, string countryCode)
-    {
-        return !string.IsNullOrWhiteSpace(country) && string.Equals(entry.ExitCountry?.Trim(), country.Trim(), StringComparison.OrdinalIgnoreCase)
-            || !string.IsNullOrWhiteSpace(countryCode) && string.Equals(entry.Code, countryCode, StringComparison.OrdinalIgnoreCase);
-    }
-
-    private static bool HasLatencyResult(ConnectionState route) => route.Ms.HasValue;
-
-    private static bool IsSameExitOtherRelay(ConnectionState route, ConnectionState best) => route.ExitId == best.ExitId && route.RelayId != best.RelayId;
-
-    private static double ExitGroupLatency(IGrouping<string, ConnectionState> group) => group.Min(route => route.Ms ?? double.MaxValue);
-
-    private void OnClearClick(CheckBox box, ConnectionState route, List<(CheckBox Box, ConnectionState Route)> routes, Button apply)
-    {
-        foreach (var (other, otherRoute) in routes)
-        {
-            if (other != box && other.IsChecked == true && otherRoute.ExitId != route.ExitId)
-                other.IsChecked = false;
+            LoginPasswordBox.Password = LoginPasswordVisibleTextBox.Text;
+            LoginPasswordBox.Visibility = Visibility.Visible;
+            LoginPasswordVisibleTextBox.Visibility = Visibility.Collapsed;
+            LoginPasswordBox.Focus();
         }
-        if (routes.Count(entry => entry.Box.IsChecked == true) > 3)
+
+        private void ScheduleDiagnosticsCheck()
         {
-            box.IsChecked = false;
-            MessageBoxHelper.Show(StringTable.RelayLimitPrefix() + 3 + StringTable.LoadString5320(), StringTable.TextAt624(), MessageBoxButton.OK, MessageBoxImage.Information);
+            base.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(TryAutoRunDiagnostics));
         }
-        UpdateApplyState(routes, apply);
-    }
 
-    private static void UpdateApplyState(List<(CheckBox Box, ConnectionState Route)> routes, Button apply)
-    {
-        apply.IsEnabled = routes.Any(entry => entry.Box.IsChecked == true);
-    }
+        private void TryAutoRunDiagnostics()
+        {
+            if (dashboardPending || !isQuestsLoaded || !base.IsLoaded || !base.IsVisible || DashboardShell.Visibility != Visibility.Visible || string.IsNullOrWhiteSpace(activityDetails))
+            {
+                return;
+            }
 
-    private void OnApplyClick(ServerItem server, List<(CheckBox Box, ConnectionState Route)> routes)
-    {
-        List<ConnectionState> chosen = routes.Where(entry => entry.Box.IsChecked == true).Select(entry => entry.Route).ToList();
-        if (chosen.Count > 0)
-            SaveTarget(server, chosen, false);
+            if (!string.IsNullOrWhiteSpace(settings.DiagnosticsCompletedVersion))
+            {
+                MaybeShowEngineChoice();
+                return;
+            }
+
+            ShowDiagnosticsDialog(true);
+            if (!string.IsNullOrWhiteSpace(settings.DiagnosticsCompletedVersion))
+            {
+                MaybeShowEngineChoice();
+            }
+        }
+
+        private void ShowDiagnosticsDialog(bool autoRun)
+        {
+            if (dashboardPending || string.IsNullOrWhiteSpace(activityDetails))
+            {
+                return;
+            }
+
+            dashboardPending = true;
+            try
+            {
+                new DiagnosticsWindow(new DiagnosticsContext(ApiClient, activityDetails, settings, new Func<IReadOnlyList<RouteEntry>>(GetEngineSnapshot), new Func<bool>(IsOnline)), autoRun)
+                {
+                    Owner = this
+                }.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                FileLogger.LogEventInformation(StringTable.LogSource(), StringTable.DiagnosticsDialogFailedMessage(), ex, null, null);
+            }
+            finally
+            {
+                dashboardPending = false;
+            }
+        }
+
+        private void DiagnosticsButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowDiagnosticsDialog(false);
+        }
+
+        private void ServerStatusButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Process.Start(new ProcessStartInfo(StringTable.ServerStatusUrl())
+                {
+                    UseShellExecute = true
+                });
+            }
+            catch (Exception ex)
+            {
+                FileLogger.LogError(StringTable.ServerStatusLogSource(), StringTable.ServerStatusOpenFailedMessage(), ex.Message, null);
+            }
+        }
+
+        private void CopyReferralLinkButton_Click(object sender, RoutedEventArgs e)
+        {
+            string? link = appRequests?.Link;
+            if (string.IsNullOrWhiteSpace(link))
+            {
+                ProfileReferralStatusText.Text = StringTable.ReferralLinkMissingMessage();
+                return;
+            }
+
+            try
+            {
+                Clipboard.SetText(link);
+                ProfileReferralStatusText.Text = StringTable.ReferralLinkCopiedMessage();
+            }
+            catch
+            {
+                ProfileReferralStatusText.Text = StringTable.ReferralLinkCopyFailedMessage();
+            }
+        }
     }
 }
