@@ -24,19 +24,15 @@ namespace Nordevio.Client
         private static async Task<long?> MeasurePingAsync(RouteEntry endpoint, CancellationToken cancellation = default(CancellationToken))
         {
             string? host = endpoint.EntryHost?.Trim();
-            bool flag = string.IsNullOrWhiteSpace(host);
-            if (flag)
+            if (string.IsNullOrWhiteSpace(host))
             {
                 return null;
             }
             try
             {
-                bool flag2 = !MainWindow.resolvedAddresses.TryGetValue(host!, out IPAddress? address);
-                if (flag2)
+                if (!MainWindow.resolvedAddresses.TryGetValue(host!, out IPAddress? address))
                 {
-                    IPAddress? parsedAddress;
-                    bool flag3 = IPAddress.TryParse(host, out parsedAddress);
-                    if (flag3)
+                    if (IPAddress.TryParse(host, out IPAddress? parsedAddress))
                     {
                         address = parsedAddress;
                     }
@@ -46,8 +42,7 @@ namespace Nordevio.Client
                                    where candidate.AddressFamily == AddressFamily.InterNetwork
                                    select candidate).FirstOrDefault<IPAddress>();
                     }
-                    bool flag4 = address is null;
-                    if (flag4)
+                    if (address is null)
                     {
                         return null;
                     }
@@ -55,7 +50,7 @@ namespace Nordevio.Client
                 }
                 using (UdpClient udpClient = new UdpClient(address!.AddressFamily))
                 {
-                    udpClient.Connect(address, 39999);
+                    udpClient.Connect(address, NetworkCheck.UdpEchoPort);
                     byte[] bytes = Encoding.ASCII.GetBytes(StringTable.BHf() + Guid.NewGuid().ToString(StringTable.atA()).Substring(0, 12));
                     using (CancellationTokenSource timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellation))
                     {
@@ -119,8 +114,7 @@ namespace Nordevio.Client
         {
             this.LastLoginTime = DateTime.UtcNow;
             FileLogger.LogError(StringTable.LoadCachedString744(), StringTable.BHG(), StringTable.BHg(), null);
-            bool flag = MessageBoxHelper.ShowConfirm(StringTable.BHH(), StringTable.BHh() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHI() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHi() + MainWindow.DecorateText(StringTable.BfF()) + StringTable.BHJ() + MainWindow.DecorateText(StringTable.PO()) + StringTable.BHj() + MainWindow.DecorateText(StringTable.Pp()) + StringTable.BHK() + MainWindow.DecorateText(StringTable.BHk()) + StringTable.BHL() + MainWindow.DecorateText(StringTable.BHl()) + StringTable.BHM(), StringTable.BHm(), StringTable.aaG(), MessageBoxImage.Warning, null) == MessageBoxResult.Yes;
-            if (flag)
+            if (MessageBoxHelper.ShowConfirm(StringTable.BHH(), StringTable.BHh() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHI() + MainWindow.DecorateText(StringTable.TextAt10256()) + StringTable.BHi() + MainWindow.DecorateText(StringTable.BfF()) + StringTable.BHJ() + MainWindow.DecorateText(StringTable.PO()) + StringTable.BHj() + MainWindow.DecorateText(StringTable.Pp()) + StringTable.BHK() + MainWindow.DecorateText(StringTable.BHk()) + StringTable.BHL() + MainWindow.DecorateText(StringTable.BHl()) + StringTable.BHM(), StringTable.BHm(), StringTable.aaG(), MessageBoxImage.Warning, null) == MessageBoxResult.Yes)
             {
                 await this.SaveSettingsAsync();
             }
@@ -131,14 +125,10 @@ namespace Nordevio.Client
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = StringTable.BHN();
             openFileDialog.Multiselect = false;
-            OpenFileDialog openFileDialog2 = openFileDialog;
-            bool? flag = openFileDialog2.ShowDialog();
-            bool flag2 = flag.GetValueOrDefault();
-            if (flag2)
+            if (openFileDialog.ShowDialog().GetValueOrDefault())
             {
-                string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(openFileDialog2.FileName);
-                bool flag3 = !this.settings.RamCleanerAllowList.Contains(fileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
-                if (flag3)
+                string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(openFileDialog.FileName);
+                if (!this.settings.RamCleanerAllowList.Contains(fileNameWithoutExtension, StringComparer.OrdinalIgnoreCase))
                 {
                     this.settings.RamCleanerAllowList.Add(fileNameWithoutExtension);
                 }
@@ -152,7 +142,7 @@ namespace Nordevio.Client
             try
             {
                 this.RamCleanResultText.Text = StringTable.aqQ();
-                MetricsSnapshot result = await RamCleaner.A(this.settings.RamCleanerAllowList);
+                MetricsSnapshot result = await RamCleaner.CleanAsync(this.settings.RamCleanerAllowList);
                 this.RamCleanResultText.Text = StringTable.BHn() + result.ProcessesTrimmed + StringTable.BHO() + (result.FreedBytes / 1024.0 / 1024.0).ToString(StringTable.TextAt12665()) + StringTable.TextAt7244();
                 this.RefreshRamUsage();
             }
@@ -165,8 +155,7 @@ namespace Nordevio.Client
         private async void RamRemoveAllowAppButton_Click(object sender, RoutedEventArgs e)
         {
             string? selected = this.RamAllowListBox.SelectedItem as string;
-            bool flag = selected is null;
-            if (!flag)
+            if (selected is not null)
             {
                 this.settings.RamCleanerAllowList.RemoveAll(item => string.Equals(item, selected, StringComparison.OrdinalIgnoreCase));
                 await SettingsStore.SaveAsync(this.settings);
@@ -176,8 +165,7 @@ namespace Nordevio.Client
 
         private async Task StopTunnelAndRefreshAsync()
         {
-            bool flag = this.isQuitRequested || this.isClosingToTray;
-            if (flag)
+            if (this.isQuitRequested || this.isClosingToTray)
             {
                 return;
             }
@@ -203,24 +191,23 @@ namespace Nordevio.Client
         private async Task RefreshDeviceAsync(SavedSelection target)
         {
             MainWindow.ServerItem dashboardEntry = this.FindItemByKey(target.TargetKey);
-            IReadOnlyList<string> readOnlyList = await this.GetProcessNamesAsync(dashboardEntry);
-            bool flag = readOnlyList.Count != 0;
-            if (flag)
+            IReadOnlyList<string> processNames = await this.GetProcessNamesAsync(dashboardEntry);
+            if (processNames.Count != 0)
             {
-                readOnlyList = this.PassThroughList(target.TargetKey, readOnlyList);
-                bool flag2 = false;
+                processNames = this.PassThroughList(target.TargetKey, processNames);
+                bool connected = false;
                 try
                 {
                     int mode = target.TargetKey.StartsWith(StringTable.dn(), StringComparison.OrdinalIgnoreCase) ? 1 : 0;
-                    flag2 = await global::Tunnel.TunnelManager.ConnectAsync(this.ApiClient, this.activityDetails, this.settings, readOnlyList, target.ExitId, default(CancellationToken), target.RelayIds, target.TargetKey, mode, target.TargetName);
+                    connected = await global::Tunnel.TunnelManager.ConnectAsync(this.ApiClient, this.activityDetails, this.settings, processNames, target.ExitId, default(CancellationToken), target.RelayIds, target.TargetKey, mode, target.TargetName);
                 }
                 catch (Exception ex)
                 {
                     FileLogger.LogError(StringTable.TextAt13032(), StringTable.BHP(), ex.GetType().Name, null);
                 }
-                this.LastSeenByKey[target.TargetKey] = DateTime.UtcNow.AddSeconds((double)(flag2 ? 0 : 20));
+                this.LastSeenByKey[target.TargetKey] = DateTime.UtcNow.AddSeconds(connected ? 0 : 20);
                 this.TrafficSnapshotsByKey.Remove(target.TargetKey);
-                FileLogger.LogWarning(StringTable.TextAt13032(), flag2 ? StringTable.BHQ() : StringTable.BHp(), target.TargetKey, null);
+                FileLogger.LogWarning(StringTable.TextAt13032(), connected ? StringTable.BHQ() : StringTable.BHp(), target.TargetKey, null);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace App.Multimedia
         [DllImport("psapi.dll", SetLastError = true)]
         private static extern bool EmptyWorkingSet(nint processHandle);
 
-        public static Task<MetricsSnapshot> A(IEnumerable<string> allowList)
+        public static Task<MetricsSnapshot> CleanAsync(IEnumerable<string> allowList)
         {
             return Task.Run(() =>
             {
