@@ -27,22 +27,22 @@ public partial class MainWindow
     private AccountLinks accountLinks => new(this);
     private WowChallenge wowChallenge => new(this);
 
-    private void ApplyLayoutDirection2()
+    private void ApplyLanguageLayout()
     {
         Resources[StringTable.FlowDirectionResourceKey()] = RtlFlow;
-        bool obj = Localizer.IsPersian;
-        AboutRiotIdRow.ColumnDefinitions[0].Width = obj ? GridLength.Auto : new GridLength(1.0, GridUnitType.Star);
-        AboutRiotIdRow.ColumnDefinitions[1].Width = obj ? new GridLength(1.0, GridUnitType.Star) : GridLength.Auto;
-        Grid.SetColumn(AboutRiotStartButton, (!obj) ? 1 : 0);
-        Grid.SetColumn(AboutRiotIdBox, (obj ? 1 : 0));
-        AboutRiotStartButton.Margin = (obj ? new Thickness(0.0, 0.0, 8.0, 0.0) : new Thickness(8.0, 0.0, 0.0, 0.0));
-        AboutLolFormRow.ColumnDefinitions[0].Width = (obj ? GridLength.Auto : new GridLength(1.0, GridUnitType.Star));
-        AboutLolFormRow.ColumnDefinitions[2].Width = (obj ? new GridLength(1.0, GridUnitType.Star) : GridLength.Auto);
-        Grid.SetColumn(AboutLolStartButton, obj ? 0 : 2);
-        Grid.SetColumn(AboutLolIdBox, (obj ? 2 : 0));
-        AboutLolIdBox.Margin = (obj ? new Thickness(0.0) : new Thickness(0.0, 0.0, 8.0, 0.0));
+        bool isPersian = Localizer.IsPersian;
+        AboutRiotIdRow.ColumnDefinitions[0].Width = isPersian ? GridLength.Auto : new GridLength(1.0, GridUnitType.Star);
+        AboutRiotIdRow.ColumnDefinitions[1].Width = isPersian ? new GridLength(1.0, GridUnitType.Star) : GridLength.Auto;
+        Grid.SetColumn(AboutRiotStartButton, (!isPersian) ? 1 : 0);
+        Grid.SetColumn(AboutRiotIdBox, (isPersian ? 1 : 0));
+        AboutRiotStartButton.Margin = (isPersian ? new Thickness(0.0, 0.0, 8.0, 0.0) : new Thickness(8.0, 0.0, 0.0, 0.0));
+        AboutLolFormRow.ColumnDefinitions[0].Width = (isPersian ? GridLength.Auto : new GridLength(1.0, GridUnitType.Star));
+        AboutLolFormRow.ColumnDefinitions[2].Width = (isPersian ? new GridLength(1.0, GridUnitType.Star) : GridLength.Auto);
+        Grid.SetColumn(AboutLolStartButton, isPersian ? 0 : 2);
+        Grid.SetColumn(AboutLolIdBox, (isPersian ? 2 : 0));
+        AboutLolIdBox.Margin = (isPersian ? new Thickness(0.0) : new Thickness(0.0, 0.0, 8.0, 0.0));
         RestoreTrackedValues();
-        if (!obj)
+        if (!isPersian)
         {
             ApplyPersianTextRecursive(this);
         }
@@ -97,33 +97,33 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		}
 	}
 	
-	private void ApplyPersianTextRecursive(DependencyObject disconnected)
+	private void ApplyPersianTextRecursive(DependencyObject element)
 	{
-		if (disconnected is TextBlock textBlock && textBlock.ReadLocalValue(TextBlock.TextProperty) is string text && PersianTextConverter.IsConvertible(text))
+		if (element is TextBlock textBlock && textBlock.ReadLocalValue(TextBlock.TextProperty) is string text && PersianTextConverter.IsConvertible(text))
 		{
-			string text2 = PersianTextConverter.Convert(text);
-			if (text2 != text)
+			string converted = PersianTextConverter.Convert(text);
+			if (converted != text)
 			{
-				SetTrackedValue(textBlock, TextBlock.TextProperty, text2, text2);
+				SetTrackedValue(textBlock, TextBlock.TextProperty, converted, converted);
 			}
 		}
-		if (disconnected is ContentControl contentControl && contentControl.ReadLocalValue(ContentControl.ContentProperty) is string text3 && PersianTextConverter.IsConvertible(text3))
+		if (element is ContentControl contentControl && contentControl.ReadLocalValue(ContentControl.ContentProperty) is string content && PersianTextConverter.IsConvertible(content))
 		{
-			string text4 = PersianTextConverter.Convert(text3);
-			if (text4 != text3)
+			string converted = PersianTextConverter.Convert(content);
+			if (converted != content)
 			{
-				SetTrackedValue(contentControl, ContentControl.ContentProperty, text4, text4);
+				SetTrackedValue(contentControl, ContentControl.ContentProperty, converted, converted);
 			}
 		}
-		if (disconnected is FrameworkElement frameworkElement && frameworkElement.ReadLocalValue(FrameworkElement.ToolTipProperty) is string text5 && PersianTextConverter.IsConvertible(text5))
+		if (element is FrameworkElement frameworkElement && frameworkElement.ReadLocalValue(FrameworkElement.ToolTipProperty) is string toolTip && PersianTextConverter.IsConvertible(toolTip))
 		{
-			string text6 = PersianTextConverter.Convert(text5);
-			if (text6 != text5)
+			string converted = PersianTextConverter.Convert(toolTip);
+			if (converted != toolTip)
 			{
-				SetTrackedValue(frameworkElement, FrameworkElement.ToolTipProperty, text6, text6);
+				SetTrackedValue(frameworkElement, FrameworkElement.ToolTipProperty, converted, converted);
 			}
 		}
-		foreach (object child in LogicalTreeHelper.GetChildren(disconnected))
+		foreach (object child in LogicalTreeHelper.GetChildren(element))
 		{
 			if (child is DependencyObject dependencyObject)
 			{
@@ -137,8 +137,8 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		{
 			return;
 		}
-		DependencyObject[] array = new DependencyObject[3] { RewardsPage, RewardsAchievementsPage, RewardsShopPage };
-		foreach (DependencyObject dependencyObject in array)
+		DependencyObject[] pages = new DependencyObject[3] { RewardsPage, RewardsAchievementsPage, RewardsShopPage };
+		foreach (DependencyObject dependencyObject in pages)
 		{
 			if (dependencyObject != null)
 			{
@@ -156,21 +156,21 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		if (obj is FrameworkElement frameworkElement && !AttachedValues.TryGetValue(frameworkElement, out var _))
 		{
 			AttachedValues.Add(frameworkElement, new object());
-			object obj2 = frameworkElement.ReadLocalValue(FrameworkElement.FlowDirectionProperty);
+			object localFlowDirection = frameworkElement.ReadLocalValue(FrameworkElement.FlowDirectionProperty);
 			if (!ReferenceEquals(frameworkElement, RewardsQuestTabsGrid))
 			{
-				if (frameworkElement is Panel && obj2 is FlowDirection flowDirection && flowDirection == FlowDirection.LeftToRight)
+				if (frameworkElement is Panel && localFlowDirection is FlowDirection flowDirection && flowDirection == FlowDirection.LeftToRight)
 				{
 					SetTrackedValue(frameworkElement, FrameworkElement.FlowDirectionProperty, FlowDirection.RightToLeft);
 				}
 				else
 				{
-					bool @object = (obj2 is not FlowDirection flowDirection2 || flowDirection2 != FlowDirection.LeftToRight) && obj2 is not Expression;
-					if (@object)
+					bool keepLeftToRight = (localFlowDirection is not FlowDirection flowDirection2 || flowDirection2 != FlowDirection.LeftToRight) && localFlowDirection is not Expression;
+					if (keepLeftToRight)
 					{
-						@object = ((frameworkElement is TextBlock || frameworkElement is TextBox || frameworkElement is ProgressBar || frameworkElement is System.Windows.Controls.Image || frameworkElement is System.Windows.Shapes.Shape || frameworkElement is ComboBox) ? true : (frameworkElement is Button button && button.Content is string));
+						keepLeftToRight = ((frameworkElement is TextBlock || frameworkElement is TextBox || frameworkElement is ProgressBar || frameworkElement is System.Windows.Controls.Image || frameworkElement is System.Windows.Shapes.Shape || frameworkElement is ComboBox) ? true : (frameworkElement is Button button && button.Content is string));
 					}
-					if (@object)
+					if (keepLeftToRight)
 					{
 						SetTrackedValue(frameworkElement, FrameworkElement.FlowDirectionProperty, FlowDirection.LeftToRight);
 					}
@@ -179,9 +179,9 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		}
 		foreach (object child in LogicalTreeHelper.GetChildren(obj))
 		{
-			if (child is DependencyObject obj3)
+			if (child is DependencyObject childObject)
 			{
-				ApplyFlowDirectionRecursive(obj3);
+				ApplyFlowDirectionRecursive(childObject);
 			}
 		}
 	}
@@ -191,10 +191,9 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		{
 			return;
 		}
-		FrameworkElement[] array = ((!persian) ? new FrameworkElement[5] { RewardsEventQuestsTabButton, RewardsMonthlyQuestsTabButton, RewardsWeeklyQuestsTabButton, RewardsDailyQuestsTabButton, RewardsGameQuestsTabButton } : new FrameworkElement[5] { RewardsDailyQuestsTabButton, RewardsWeeklyQuestsTabButton, RewardsMonthlyQuestsTabButton, RewardsEventQuestsTabButton, RewardsGameQuestsTabButton });
+		FrameworkElement[] tabOrder = ((!persian) ? new FrameworkElement[5] { RewardsEventQuestsTabButton, RewardsMonthlyQuestsTabButton, RewardsWeeklyQuestsTabButton, RewardsDailyQuestsTabButton, RewardsGameQuestsTabButton } : new FrameworkElement[5] { RewardsDailyQuestsTabButton, RewardsWeeklyQuestsTabButton, RewardsMonthlyQuestsTabButton, RewardsEventQuestsTabButton, RewardsGameQuestsTabButton });
 		RewardsQuestTabsGrid.Children.Clear();
-		FrameworkElement[] array2 = array;
-		foreach (FrameworkElement child in array2)
+		foreach (FrameworkElement child in tabOrder)
 		{
 			RewardsQuestTabsGrid.Children.Add(child);
 		}

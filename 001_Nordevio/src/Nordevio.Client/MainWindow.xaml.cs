@@ -374,7 +374,7 @@ namespace Nordevio.Client
         {
             LanguageButton.Content = Localizer.IsPersian ? "English" : "فارسی";
             ApplyLayoutDirection();
-            ApplyLayoutDirection2();
+            ApplyLanguageLayout();
         }
 
         private async void OnLanguageClick(object sender, RoutedEventArgs e)
