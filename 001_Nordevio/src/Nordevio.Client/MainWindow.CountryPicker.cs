@@ -127,7 +127,7 @@ public partial class MainWindow : Window
         foreach (var (groupKey, count, icon) in groups)
         {
             GroupMatcher matcher = new GroupMatcher();
-            matcher.dir = context;
+            matcher.context = context;
             matcher.groupKey = groupKey;
             GroupClickHandler clickHandler = new GroupClickHandler();
             clickHandler.matcher = matcher;
@@ -182,7 +182,7 @@ public partial class MainWindow : Window
 
     private sealed class GroupMatcher
     {
-        public CategoryContext dir;
+        public CategoryContext context;
         public string groupKey;
 
         internal bool IsInGroup(ExitNode exit) => GetCountryLabel(exit) == groupKey;
@@ -193,6 +193,6 @@ public partial class MainWindow : Window
         public GroupMatcher matcher;
         public string groupKey;
 
-        internal void OnClick(object sender, MouseButtonEventArgs e) => matcher.dir.SelectGroup(groupKey);
+        internal void OnClick(object sender, MouseButtonEventArgs e) => matcher.context.SelectGroup(groupKey);
     }
 }

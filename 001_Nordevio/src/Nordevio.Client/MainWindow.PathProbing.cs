@@ -191,7 +191,7 @@ namespace Nordevio.Client
             if (paused)
             {
                 await StopVpnAsync(false);
-                if (contentHost2 == null || contentHost2.Visibility != Visibility.Visible)
+                if (overlayHost == null || overlayHost.Visibility != Visibility.Visible)
                     HandleOverlayAction();
             }
             else

@@ -18,7 +18,7 @@ public partial class MainWindow
 
     private void BuildRouteDiagram(string serverRegion, IReadOnlyList<string> routeHops)
     {
-        if (contentHost2 is null) return;
+        if (overlayHost is null) return;
         const double topologyWidth = 820;
         var topPadding = 70;
         var rowHeight = 70;
@@ -98,9 +98,9 @@ public partial class MainWindow
         card.VerticalAlignment = VerticalAlignment.Center;
         card.HorizontalAlignment = HorizontalAlignment.Center;
         card.Margin = new Thickness(24);
-        contentHost2.Children.Clear();
-        contentHost2.Children.Add(card);
-        contentHost2.Visibility = Visibility.Visible;
+        overlayHost.Children.Clear();
+        overlayHost.Children.Add(card);
+        overlayHost.Visibility = Visibility.Visible;
     }
 
     private static UIElement CreateLabeledValue(string caption, string label, Brush brush)
@@ -115,7 +115,7 @@ public partial class MainWindow
 
     private void ShowActionDialog(Action onAccept)
     {
-        if (contentHost2 is null) { onAccept(); return; }
+        if (overlayHost is null) { onAccept(); return; }
         var panel = new StackPanel { Margin = new Thickness(24) };
         DialogContentHolder holder;
         var headerRow = new Grid();
@@ -194,16 +194,16 @@ public partial class MainWindow
         card.HorizontalAlignment = HorizontalAlignment.Center;
         card.Margin = new Thickness(24);
         card.BorderBrush = WithAlpha(ThemeBrushes.Warning, 102);
-        contentHost2.Children.Clear();
-        contentHost2.Children.Add(card);
-        contentHost2.Visibility = Visibility.Visible;
+        overlayHost.Children.Clear();
+        overlayHost.Children.Add(card);
+        overlayHost.Visibility = Visibility.Visible;
     }
 
     private void HideOverlay()
     {
-        if (contentHost2 is null) return;
-        contentHost2.Visibility = Visibility.Collapsed;
-        contentHost2.Children.Clear();
+        if (overlayHost is null) return;
+        overlayHost.Visibility = Visibility.Collapsed;
+        overlayHost.Children.Clear();
     }
 
     private int GetOrAssignNumber(string key)

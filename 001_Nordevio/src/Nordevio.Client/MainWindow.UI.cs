@@ -34,7 +34,7 @@ public partial class MainWindow
                     HorizontalContentAlignment = HorizontalAlignment.Stretch,
                     VerticalContentAlignment = VerticalAlignment.Stretch
                 };
-                contentHost2 = new Grid
+                overlayHost = new Grid
                 {
                     Visibility = Visibility.Collapsed,
                     Background = new SolidColorBrush(Color.FromArgb(208, 0, 0, 0))
@@ -57,7 +57,7 @@ public partial class MainWindow
                     Background = ThemeBrushes.Background
                 };
                 connectedPageGrid.Children.Add(scroll);
-                connectedPageGrid.Children.Add(contentHost2);
+                connectedPageGrid.Children.Add(overlayHost);
                 EnsureOverlay();
                 Panel.SetZIndex(connectedPageGrid, 50);
                 shell.Children.Add(connectedPageGrid);
@@ -581,7 +581,7 @@ public partial class MainWindow
     
 
         private ContentControl contentHost;
-        private Grid contentHost2;
+        private Grid overlayHost;
         private Grid connectedPageGrid;
         private Grid setupGrid;
         private DispatcherTimer pingTimer;
