@@ -61,24 +61,23 @@ public partial class MainWindow : Window
 				}
 				ShowConnectingPage();
 				SetConnectProgress(15, StringTable.ConnectStartText(), 1);
-				bool flag;
+				bool connected;
 				try
 				{
-					flag = await TunnelManager.ConnectAsync(ApiClient, activityDetails, settings, list, (string)null, default(CancellationToken), (IReadOnlyList<string>)null, (string)null, 0, (string)null);
+					connected = await TunnelManager.ConnectAsync(ApiClient, activityDetails, settings, list, null, default(CancellationToken), null, null, 0, null);
 				}
 				catch (Exception ex)
 				{
-					FileLogger.LogError(StringTable.TextAt13032(), StringTable.ConnectFailedLogText(), ex.GetType().Name, (string)null);
-					flag = false;
+					FileLogger.LogError(StringTable.TextAt13032(), StringTable.ConnectFailedLogText(), ex.GetType().Name, null);
+					connected = false;
 				}
-				bool result2;
-				if (flag)
+				if (connected)
 				{
 					if (isLanguageChanged)
 					{
 						await TunnelManager.StopAllAsync(ApiClient, activityDetails, true);
 						ShowHomeAndRefresh();
-						result2 = true;
+						result = true;
 					}
 					else
 					{
@@ -88,7 +87,7 @@ public partial class MainWindow : Window
 						isDownloadMode = false;
 						isClosingToTray = false;
 						SetConnectProgress(65, StringTable.ConnectRoutesText(), 3);
-						List<TunnelManager.PathSample> samples = await ProbePathsAsync((string)null);
+						List<TunnelManager.PathSample> samples = await ProbePathsAsync(null);
 						TunnelManager.PathSample best = samples.Where((TunnelManager.PathSample n) => n.Reachable).OrderBy((TunnelManager.PathSample n) => n.ControlLatencyMs ?? int.MaxValue).FirstOrDefault();
 						RouteEntry route = CreateMultipathRoute(best, samples.Count);
 						SetConnectionStatus(StringTable.TextAt12791(), ThemePalette.SuccessHex, StringTable.ConnectedExitPrefix() + TunnelManager.LastExitName + StringTable.ConnectedRouteSeparator() + samples.Count + StringTable.TextAt9417());
@@ -98,18 +97,17 @@ public partial class MainWindow : Window
 						ShowMultipathStats(best, samples);
 						UpdateSidebarStatusDot();
 						StartRefreshTimer();
-						FileLogger.LogWarning(StringTable.TextAt13032(), StringTable.ConnectedLogText(), StringTable.GetString6441() + TunnelManager.ActiveDriver + StringTable.RouteCountSeparator() + samples.Count, (string)null);
+						FileLogger.LogWarning(StringTable.TextAt13032(), StringTable.ConnectedLogText(), StringTable.GetString6441() + TunnelManager.ActiveDriver + StringTable.RouteCountSeparator() + samples.Count, null);
 						NotifyConnected(profile.Name ?? StringTable.EmptyTextAt9382(), TunnelManager.LastExitName, route.LatencyMs);
-						result2 = true;
+						result = true;
 					}
 				}
 				else
 				{
-					FileLogger.LogWarning(StringTable.TextAt13032(), StringTable.GetString6440(), (string)null, (string)null);
+					FileLogger.LogWarning(StringTable.TextAt13032(), StringTable.GetString6440(), null, null);
 					ShowHomeAndRefresh();
-					result2 = false;
+					result = false;
 				}
-				result = result2;
 			}
 		}
 		return result;
@@ -121,7 +119,7 @@ public partial class MainWindow : Window
 		{
 			SaveSettingsFromUi();
 			UpdateTunnelMethodHint();
-			FileLogger.LogWarning(StringTable.SettingsLogCategory(), StringTable.GetString6442(), StringTable.TextAt11497() + settings.TunnelMethod, (string)null);
+			FileLogger.LogWarning(StringTable.SettingsLogCategory(), StringTable.GetString6442(), StringTable.TextAt11497() + settings.TunnelMethod, null);
 			await SettingsStore.SaveAsync(settings);
 		}
 	}
@@ -177,7 +175,7 @@ public partial class MainWindow : Window
 		}
 		catch (Exception ex)
 		{
-			FileLogger.LogError(StringTable.TextAt11475(), StringTable.GetString6448(), StringTable.TextAt12339() + ex.GetType().Name, (string)null);
+			FileLogger.LogError(StringTable.TextAt11475(), StringTable.GetString6448(), StringTable.TextAt12339() + ex.GetType().Name, null);
 		}
 		finally
 		{
@@ -208,7 +206,7 @@ public partial class MainWindow : Window
 			ConsoleLanAdapterText.Text = $"{networkAdapter.Kind}{StringTable.TextAt13138()}{networkAdapter.Name}{StringTable.GetString6449()}{networkAdapter.Ip}{StringTable.GetString6450()}{networkAdapter.Gateway}{StringTable.LanAdapterSuffix()}";
 			if (lastErrorMessage == null || !IsAddressInSubnet(lastErrorMessage, networkAdapter))
 			{
-				lastErrorMessage = await NetworkScanner.FindFreeAddressAsync(networkAdapter, (string)null);
+				lastErrorMessage = await NetworkScanner.FindFreeAddressAsync(networkAdapter, null);
 			}
 			ConsoleLanIpText.Text = lastErrorMessage ?? StringTable.TextAt12313();
 			ConsoleLanMaskText.Text = networkAdapter.Mask.ToString();
@@ -237,7 +235,7 @@ public partial class MainWindow : Window
 		}
 		catch (Exception ex)
 		{
-			FileLogger.LogError(StringTable.TextAt11475(), StringTable.GetString6459(), StringTable.TextAt12339() + ex.GetType().Name, (string)null);
+			FileLogger.LogError(StringTable.TextAt11475(), StringTable.GetString6459(), StringTable.TextAt12339() + ex.GetType().Name, null);
 		}
 		finally
 		{
