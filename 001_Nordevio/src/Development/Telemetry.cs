@@ -198,11 +198,11 @@ namespace ApiClient
                 eventCode = CleanToken(eventCode, 96);
                 correlationId = (string.IsNullOrWhiteSpace(correlationId) ? null : CleanToken(correlationId, 80));
                 details = SanitizeDetails(details, 900);
-                string text = DescribeException(exception);
+                string exceptionText = DescribeException(exception);
                 string path = Path.Combine(LogDirectory, category + Resources.StringTable.asH());
                 string path2 = Path.Combine(LogDirectory, Resources.StringTable.ash());
                 DateTimeOffset now = DateTimeOffset.Now;
-                string text2;
+                string line;
                 DefaultInterpolatedStringHandler defaultInterpolatedStringHandler = new DefaultInterpolatedStringHandler(16, 5);
                 defaultInterpolatedStringHandler.AppendFormatted(now, Resources.StringTable.ot());
                 defaultInterpolatedStringHandler.AppendLiteral(Resources.StringTable.asI());
@@ -213,20 +213,20 @@ namespace ApiClient
                 defaultInterpolatedStringHandler.AppendFormatted(eventCode);
                 defaultInterpolatedStringHandler.AppendLiteral(Resources.StringTable.asC());
                 defaultInterpolatedStringHandler.AppendFormatted(SessionId);
-                text2 = defaultInterpolatedStringHandler.ToStringAndClear();
+                line = defaultInterpolatedStringHandler.ToStringAndClear();
                 if (!string.IsNullOrWhiteSpace(correlationId))
                 {
-                    text2 = text2 + Resources.StringTable.asJ() + correlationId;
+                    line = line + Resources.StringTable.asJ() + correlationId;
                 }
                 if (!string.IsNullOrWhiteSpace(details))
                 {
-                    text2 = text2 + Resources.StringTable.TextAt7070() + details;
+                    line = line + Resources.StringTable.TextAt7070() + details;
                 }
-                if (!string.IsNullOrWhiteSpace(text))
+                if (!string.IsNullOrWhiteSpace(exceptionText))
                 {
-                    text2 = text2 + Resources.StringTable.TextAt7070() + text;
+                    line = line + Resources.StringTable.TextAt7070() + exceptionText;
                 }
-                QueueWrite(text2, path, path2);
+                QueueWrite(line, path, path2);
             }
             catch
             {
@@ -238,20 +238,20 @@ namespace ApiClient
             try
             {
                 DateTimeOffset now = DateTimeOffset.Now;
-                string text;
+                string line;
                 DefaultInterpolatedStringHandler defaultInterpolatedStringHandler = new DefaultInterpolatedStringHandler(29, 3);
                 defaultInterpolatedStringHandler.AppendFormatted(now, Resources.StringTable.ot());
                 defaultInterpolatedStringHandler.AppendLiteral(Resources.StringTable.asj());
                 defaultInterpolatedStringHandler.AppendFormatted(CleanToken(eventCode, 96));
                 defaultInterpolatedStringHandler.AppendLiteral(Resources.StringTable.asC());
                 defaultInterpolatedStringHandler.AppendFormatted(SessionId);
-                text = defaultInterpolatedStringHandler.ToStringAndClear();
-                string text2 = SanitizeDetails(details, 600);
-                if (!string.IsNullOrWhiteSpace(text2))
+                line = defaultInterpolatedStringHandler.ToStringAndClear();
+                string safeDetails = SanitizeDetails(details, 600);
+                if (!string.IsNullOrWhiteSpace(safeDetails))
                 {
-                    text = text + Resources.StringTable.TextAt7070() + text2;
+                    line = line + Resources.StringTable.TextAt7070() + safeDetails;
                 }
-                QueueWrite(text, Path.Combine(LogDirectory, Resources.StringTable.asK()));
+                QueueWrite(line, Path.Combine(LogDirectory, Resources.StringTable.asK()));
             }
             catch
             {
@@ -301,23 +301,23 @@ namespace ApiClient
             {
                 value = text;
             }
-            string[] array = value.Split('/', StringSplitOptions.RemoveEmptyEntries);
-            string[] array2 = new string[array.Length];
-            for (int i = 0; i < array.Length; i++)
+            string[] segments = value.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            string[] cleanedSegments = new string[segments.Length];
+            for (int i = 0; i < segments.Length; i++)
             {
-                string text2 = SanitizePathSegment(array[i]);
-                if (i > 0 && IdentifierParentSegments.Contains(array[i - 1]) && !KnownSegments.Contains(array[i]))
+                string segment = SanitizePathSegment(segments[i]);
+                if (i > 0 && IdentifierParentSegments.Contains(segments[i - 1]) && !KnownSegments.Contains(segments[i]))
                 {
-                    text2 = Resources.StringTable.asp();
+                    segment = Resources.StringTable.asp();
                 }
-                array2[i] = text2;
+                cleanedSegments[i] = segment;
             }
-            string text3 = Resources.StringTable.Fh() + string.Join('/', array2);
-            if (text3.Length > 180)
+            string result = Resources.StringTable.Fh() + string.Join('/', cleanedSegments);
+            if (result.Length > 180)
             {
-                return text3.Substring(0, 180);
+                return result.Substring(0, 180);
             }
-            return text3;
+            return result;
         }
 
         private static string SanitizePathSegment(string segment)
@@ -358,8 +358,7 @@ namespace ApiClient
             string text = Sanitize(details, maximumLength * 2);
             text = SensitiveTextPattern.Replace(text, Resources.StringTable.asn());
             StringBuilder stringBuilder = new StringBuilder(text.Length);
-            string text2 = text;
-            foreach (char c in text2)
+            foreach (char c in text)
             {
                 if (!char.IsControl(c) || c == '\t')
                 {
@@ -559,17 +558,17 @@ namespace ApiClient
             {
                 return;
             }
-            string text = path + GetRotationSuffix(MaxRotatedFiles);
-            if (File.Exists(text))
+            string oldest = path + GetRotationSuffix(MaxRotatedFiles);
+            if (File.Exists(oldest))
             {
-                File.Delete(text);
+                File.Delete(oldest);
             }
-            for (int num = MaxRotatedFiles - 1; num >= 1; num--)
+            for (int index = MaxRotatedFiles - 1; index >= 1; index--)
             {
-                string text2 = path + GetRotationSuffix(num);
-                if (File.Exists(text2))
+                string rotated = path + GetRotationSuffix(index);
+                if (File.Exists(rotated))
                 {
-                    File.Move(text2, path + GetRotationSuffix(num + 1), overwrite: true);
+                    File.Move(rotated, path + GetRotationSuffix(index + 1), overwrite: true);
                 }
             }
             File.Move(path, path + Resources.StringTable.asu(), overwrite: true);
