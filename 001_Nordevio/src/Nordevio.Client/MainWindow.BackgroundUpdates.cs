@@ -91,7 +91,7 @@ namespace Nordevio.Client
         {
             bool blocked = isConnected || IsDiscordEngineSelected();
             if (blocked)
-                blocked = await Task.Run(AccountBlocker.B);
+                blocked = await Task.Run(AccountBlocker.IsRuleInPlace);
 
             if (blocked != isAnalyzerRunning || AccountBlocker.IsBlocked)
             {

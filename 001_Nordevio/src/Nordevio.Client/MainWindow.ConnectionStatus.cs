@@ -64,7 +64,7 @@ namespace Nordevio.Client
 
         private void RefreshFriendListVisibility(GameInfo game)
         {
-            bool showFriendList = isConnected && !isDownloadMode && (isAnalyzerRunning || AccountBlocker.A(game?.Slug ?? connectedGame?.Slug));
+            bool showFriendList = isConnected && !isDownloadMode && (isAnalyzerRunning || AccountBlocker.IsRiotGame(game?.Slug ?? connectedGame?.Slug));
             bool showDiscordPanel = IsDiscordEngineSelected() && isAnalyzerRunning;
             RiotFriendListPanel.Visibility = (showFriendList ? Visibility.Visible : Visibility.Collapsed);
             if (friendListPanel != null)
@@ -77,7 +77,7 @@ namespace Nordevio.Client
             }
             if (AccountBlocker.IsBlocked)
             {
-                AccountBlocker.C();
+                AccountBlocker.Unblock();
             }
             if (RiotFriendListCheckBox.IsChecked == true && autoStartCheckBox?.IsChecked != false)
             {

@@ -650,17 +650,17 @@ namespace Nordevio.Client
                 }
             }
 
-            internal bool IsProviderMatchA(LinkedAccount account)
+            internal bool IsSteamAccount(LinkedAccount account)
             {
                 return string.Equals(account.Provider, StringTable.Lv(), StringComparison.OrdinalIgnoreCase);
             }
 
-            internal bool IsProviderMatchB(LinkedAccount account)
+            internal bool IsRiotAccount(LinkedAccount account)
             {
                 return string.Equals(account.Provider, StringTable.Ly(), StringComparison.OrdinalIgnoreCase);
             }
 
-            internal bool IsProviderNotMatchB(LinkedAccount account)
+            internal bool IsNotRiotAccount(LinkedAccount account)
             {
                 return !string.Equals(account.Provider, StringTable.Ly(), StringComparison.OrdinalIgnoreCase);
             }
@@ -670,22 +670,17 @@ namespace Nordevio.Client
                 return !entry.Item1.TryGetTarget(out _);
             }
 
-            internal bool IsProviderMatchC(LinkedAccount account)
+            internal bool IsLeagueAccount(LinkedAccount account)
             {
                 return string.Equals(account.Provider, StringTable.LZ(), StringComparison.OrdinalIgnoreCase);
             }
 
-            internal bool IsProviderNotMatchC(LinkedAccount account)
+            internal bool IsNotLeagueAccount(LinkedAccount account)
             {
                 return !string.Equals(account.Provider, StringTable.LZ(), StringComparison.OrdinalIgnoreCase);
             }
 
-            internal bool IsProviderMatchD(LinkedAccount account)
-            {
-                return string.Equals(account.Provider, StringTable.Lv(), StringComparison.OrdinalIgnoreCase);
-            }
-
-            internal bool IsProviderNotMatchD(LinkedAccount account)
+            internal bool IsNotSteamAccount(LinkedAccount account)
             {
                 return !string.Equals(account.Provider, StringTable.Lv(), StringComparison.OrdinalIgnoreCase);
             }

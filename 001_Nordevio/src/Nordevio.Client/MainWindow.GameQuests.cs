@@ -330,7 +330,7 @@ public partial class MainWindow : Window
         {
             return;
         }
-        LinkedAccount account = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsProviderMatchB);
+        LinkedAccount account = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsRiotAccount);
         bool linked = account != null;
         AboutRiotStatusText.Text = linked
             ? (string.IsNullOrWhiteSpace(account.DisplayName) ? Localize(StringTable.OE()) : account.DisplayName)

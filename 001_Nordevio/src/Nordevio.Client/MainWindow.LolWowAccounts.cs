@@ -277,7 +277,7 @@ private void SetTrackedValue(DependencyObject obj, DependencyProperty dp, object
 		{
 			return;
 		}
-		LinkedAccount account = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsProviderMatchC);
+		LinkedAccount account = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsLeagueAccount);
 		bool linked = account != null;
 		AboutLolStatusText.Text = linked ? (string.IsNullOrWhiteSpace(account.DisplayName) ? StringTable.LolDefaultAccountName() : account.DisplayName) : (isDnsUpdated ? StringTable.LolChallengeActiveText() : StringTable.LolNotLinkedText());
 		AboutLolDisconnectButton.Visibility = linked ? Visibility.Visible : Visibility.Collapsed;
@@ -680,7 +680,7 @@ private void UpdateWowStatus()
 		{
 			return;
 		}
-		if (TunnelList.FirstOrDefault(DelegateCache2.Instance.IsProviderMatchD) is { } obj)
+		if (TunnelList.FirstOrDefault(DelegateCache2.Instance.IsSteamAccount) is { } obj)
 		{
 			AboutSteamStatusText.Text = (string.IsNullOrWhiteSpace(obj.DisplayName) ? Localize(StringTable.SteamDefaultAccountName()) : obj.DisplayName);
 			AboutSteamLinkButtonText.Text = Localize(StringTable.SteamRelinkText());

@@ -111,7 +111,7 @@ public partial class MainWindow
         {
             await this.ApiClient.UnlinkRiotAsync(this.activityDetails, default);
             this.isRamAutoClean = false;
-            this.TunnelList = this.TunnelList.Where(DelegateCache2.Instance.IsProviderNotMatchB).ToList();
+            this.TunnelList = this.TunnelList.Where(DelegateCache2.Instance.IsNotRiotAccount).ToList();
             AboutRiotHintText.Text = Localize(StringTable.RiotDisconnectedKey());
             this.UpdateSteamStatus();
             await this.LoadRewardsAsync(true);
@@ -214,7 +214,7 @@ public partial class MainWindow
         try
         {
             await this.ApiClient.UnlinkSteamAsync(this.activityDetails, default);
-            this.TunnelList = this.TunnelList.Where(DelegateCache2.Instance.IsProviderNotMatchD).ToList();
+            this.TunnelList = this.TunnelList.Where(DelegateCache2.Instance.IsNotSteamAccount).ToList();
             this.UpdateSteamStatus();
             await this.LoadRewardsAsync(true);
         }

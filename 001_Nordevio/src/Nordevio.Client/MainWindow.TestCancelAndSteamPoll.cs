@@ -70,7 +70,7 @@ namespace Nordevio.Client
             }
 
             isDnsTesting = true;
-            var excludedExternalId = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsProviderMatchA)?.ExternalId;
+            var excludedExternalId = TunnelList.FirstOrDefault(DelegateCache2.Instance.IsSteamAccount)?.ExternalId;
 
             try
             {
@@ -82,7 +82,7 @@ namespace Nordevio.Client
                     await Task.Delay(4000);
 
                     var response = await ApiClient.k(activityDetails, default);
-                    if (response.Accounts.Any(account => DelegateCache2.Instance.IsProviderMatchA(account) && account.ExternalId != excludedExternalId))
+                    if (response.Accounts.Any(account => DelegateCache2.Instance.IsSteamAccount(account) && account.ExternalId != excludedExternalId))
                     {
                         TunnelList = response.Accounts;
                         UpdateSteamStatus();

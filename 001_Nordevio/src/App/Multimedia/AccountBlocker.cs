@@ -16,13 +16,13 @@ public static class AccountBlocker
     public static bool IsBlocked { get; private set; }
 
     /// <summary>Whether the game is a Riot game, whose friend list can be hidden.</summary>
-    public static bool A(string? slug) => !string.IsNullOrWhiteSpace(slug) && RiotGameSlugs.Contains(slug.Trim().Replace('-', '_'));
+    public static bool IsRiotGame(string? slug) => !string.IsNullOrWhiteSpace(slug) && RiotGameSlugs.Contains(slug.Trim().Replace('-', '_'));
 
     /// <summary>Whether the blocking rule stands in the firewall (also one left by an earlier run).</summary>
-    public static bool B() => RunNetsh("advfirewall firewall show rule name=\"" + RuleName + "\"") == 0;
+    public static bool IsRuleInPlace() => RunNetsh("advfirewall firewall show rule name=\"" + RuleName + "\"") == 0;
 
     /// <summary>Takes the blocking rule away.</summary>
-    public static void C()
+    public static void Unblock()
     {
         RunNetsh("advfirewall firewall delete rule name=\"" + RuleName + "\"");
         IsBlocked = false;
@@ -33,12 +33,12 @@ public static class AccountBlocker
         bool succeeded;
         if (blocked)
         {
-            succeeded = B() || RunNetsh("advfirewall firewall add rule name=\"" + RuleName + "\" dir=out action=block protocol=TCP remoteport=5223") == 0;
+            succeeded = IsRuleInPlace() || RunNetsh("advfirewall firewall add rule name=\"" + RuleName + "\" dir=out action=block protocol=TCP remoteport=5223") == 0;
         }
         else
         {
-            C();
-            succeeded = !B();
+            Unblock();
+            succeeded = !IsRuleInPlace();
         }
         if (succeeded)
             IsBlocked = blocked;
@@ -50,7 +50,7 @@ public static class AccountBlocker
     public static void ReleaseForApplicationExit()
     {
         if (IsBlocked)
-            C();
+            Unblock();
     }
 
     private static int RunNetsh(string arguments)
