@@ -12,7 +12,7 @@ public class ApiClientTests
         var api = await ApiStandIn.ClientAsync();
 
         Assert.True(await api.IsServerAvailableAsync(default));
-        var update = await api.GetProfile(default);
+        var update = await api.GetUpdateInfoAsync(default);
         Assert.Equal("2.0.0.0", update.LatestVersion);
         Assert.StartsWith("https://", update.UpdateUrl);
     }
@@ -23,9 +23,9 @@ public class ApiClientTests
         var api = await ApiStandIn.ClientAsync();
         var (username, password, _) = await ApiStandIn.RegisterAsync();
 
-        var auth = await api.bubrm(username, password);
+        var auth = await api.LoginAsync(username, password, default);
         Assert.Equal(username, auth.User.Username);
-        var tokens = await api.GetLobby(auth.RefreshToken, default);
+        var tokens = await api.RefreshTokenAsync(auth.RefreshToken, default);
         Assert.NotEqual(auth.AccessToken, tokens.AccessToken);
         Assert.NotNull(await api.GetReferralInfoAsync(tokens.AccessToken));
 
@@ -39,7 +39,7 @@ public class ApiClientTests
         var api = await ApiStandIn.ClientAsync();
         var (username, _, _) = await ApiStandIn.RegisterAsync();
 
-        var refused = await Assert.ThrowsAsync<ApiException>(() => api.A(username, "not-the-password", default));
+        var refused = await Assert.ThrowsAsync<ApiException>(() => api.LoginAsync(username, "not-the-password", default));
         Assert.Equal(401, refused.StatusCode);
         Assert.Equal("invalid_credentials", refused.ErrorCode);
     }
@@ -51,13 +51,13 @@ public class ApiClientTests
     {
         var api = await ApiStandIn.ClientAsync();
         var (_, _, auth) = await ApiStandIn.RegisterAsync();
-        var token = (await api.C(auth.AccessToken, default))!.Token;
+        var token = (await api.GetConnectionTokenAsync(auth.AccessToken, default))!.Token;
 
         Assert.NotNull(await api.GetServerDetailsAsync("fra-1", "ist-1", auth.AccessToken));
         var missing = await Assert.ThrowsAsync<ApiException>(() => api.GetServerDetailsAsync("nowhere", null, auth.AccessToken));
         Assert.Equal("server_not_found", missing.ErrorCode);
 
-        await api.SendEvent(auth.AccessToken, new() { ["sessionId"] = "cs2", ["connectionId"] = "fra-1", ["averageMs"] = 30.0, ["jitterMs"] = 2.0, ["packetLossPercent"] = 0.0, ["serverSelectionHash"] = token }, default);
+        await api.SendTelemetryAsync(auth.AccessToken, new() { ["sessionId"] = "cs2", ["connectionId"] = "fra-1", ["averageMs"] = 30.0, ["jitterMs"] = 2.0, ["packetLossPercent"] = 0.0, ["serverSelectionHash"] = token }, default);
         var scores = await api.GetNetworkScoresAsync(auth.AccessToken, "cs2", token, default);
         var score = Assert.Single(scores.Servers, s => s.ServerId == "fra-1");
         Assert.True(score.NetworkSpecific);
@@ -86,7 +86,7 @@ public class ApiClientTests
         var session = await api.CreateSessionAsync(auth.AccessToken, "fra-1", publicKey, false, "valorant", default, null);
         Assert.Equal("edge.test:51820", session.Connection.Endpoint);
         Assert.Equal(32, Convert.FromBase64String(session.Connection.ServerPublicKey).Length);
-        await api.B(auth.AccessToken, session.SessionId, null, default);
+        await api.SendHeartbeatAsync(auth.AccessToken, session.SessionId, null, default);
         await api.EndSessionAsync(auth.AccessToken, session.SessionId, default);
 
         var ended = await Assert.ThrowsAsync<ApiException>(() => api.EndSessionAsync(auth.AccessToken, session.SessionId, default));

@@ -20,13 +20,13 @@ public class ApiRewardsLobbyTests
         Assert.Equal(50, claim.Coins);
         var again = await Assert.ThrowsAsync<ApiException>(() => api.ClaimDailyAsync(auth.AccessToken));
         Assert.Equal(409, again.StatusCode);
-        var dashboard = await api.GetVoucher(auth.AccessToken);
+        var dashboard = await api.GetAchievementsAsync(auth.AccessToken);
         Assert.Equal(50, dashboard!.Wallet.Balance);
         Assert.False(dashboard.Daily.CanClaim);
 
         var all = await api.ClaimRewardsAsync(auth.AccessToken);
         Assert.Equal((20 + 25 + 10, 3), (all.Coins, all.TotalClaims));
-        dashboard = await api.GetVoucher(auth.AccessToken);
+        dashboard = await api.GetAchievementsAsync(auth.AccessToken);
         Assert.True(dashboard!.DailyCombo.Claimed && dashboard.Seasons[0].Tiers[0].Claimed);
         Assert.Equal(0, (await api.ClaimRewardsAsync(auth.AccessToken)).TotalClaims);
     }
@@ -42,7 +42,7 @@ public class ApiRewardsLobbyTests
         Assert.Equal("delivered", bought.Status);
         var refused = await Assert.ThrowsAsync<ApiException>(() => api.PurchaseCatalogItemAsync(auth.AccessToken, "gift-card-5", null, null));
         Assert.Equal("insufficient_coins", refused.ErrorCode);
-        Assert.Equal(10, (await api.GetProfileAsync(auth.AccessToken))!.Wallet.Balance);
+        Assert.Equal(10, (await api.GetAchievementsAsync(auth.AccessToken))!.Wallet.Balance);
     }
 
     [Fact]
@@ -107,7 +107,7 @@ public class ApiRewardsLobbyTests
         var saved = await api.VerifyWowLinkAsync(auth.AccessToken, default);
         Assert.Equal(started.DisplayName, (await api.RefreshWowCharacterAsync(auth.AccessToken, saved.DisplayName, default)).DisplayName);
 
-        Assert.Equal(saved.Id, Assert.Single((await api.GetVoucher(auth.AccessToken))!.WowCharacters!).Id);
+        Assert.Equal(saved.Id, Assert.Single((await api.GetAchievementsAsync(auth.AccessToken))!.WowCharacters!).Id);
         var stale = await Assert.ThrowsAsync<ApiException>(() => api.VerifyWowLinkAsync(auth.AccessToken, default));
         Assert.Equal("wow_challenge_expired", stale.ErrorCode);
     }
@@ -117,12 +117,12 @@ public class ApiRewardsLobbyTests
     {
         var api = await ApiStandIn.ClientAsync();
         var (_, _, auth) = await ApiStandIn.RegisterAsync();
-        Assert.True((await api.GetVoucher(auth.AccessToken))!.FocusGame!.CanChange);
+        Assert.True((await api.GetAchievementsAsync(auth.AccessToken))!.FocusGame!.CanChange);
         var unknown = await Assert.ThrowsAsync<ApiException>(() => api.SetFocusGameAsync(auth.AccessToken, "no-such-game"));
         Assert.Equal("game_not_found", unknown.ErrorCode);
 
         await api.SetFocusGameAsync(auth.AccessToken, "lol");
-        var focus = (await api.GetVoucher(auth.AccessToken))!.FocusGame!;
+        var focus = (await api.GetAchievementsAsync(auth.AccessToken))!.FocusGame!;
         Assert.False(focus.CanChange);
         Assert.Equal("cooldown", focus.Reason);
     }

@@ -20,7 +20,7 @@ public class ApiSeasonDnsTests
         var api = await ApiStandIn.ClientAsync();
         var (username, _, auth) = await ApiStandIn.RegisterAsync();
         await api.ClaimDailyAsync(auth.AccessToken);
-        var season = Assert.Single((await api.GetVoucher(auth.AccessToken))!.Seasons);
+        var season = Assert.Single((await api.GetAchievementsAsync(auth.AccessToken))!.Seasons);
         Assert.Equal(new[] { true, false }, season.Tiers.Take(2).Select(t => t.Unlocked));
 
         Assert.Equal(10, (await api.PurchaseDailyChestAsync(auth.AccessToken, season.Id, 1)).Coins);
@@ -29,7 +29,7 @@ public class ApiSeasonDnsTests
         var locked = await Assert.ThrowsAsync<ApiException>(() => api.PurchaseDailyChestAsync(auth.AccessToken, season.Id, 2));
         Assert.Equal("tier_locked", locked.ErrorCode);
 
-        var dashboard = (await api.GetVoucher(auth.AccessToken))!;
+        var dashboard = (await api.GetAchievementsAsync(auth.AccessToken))!;
         Assert.True(dashboard.Seasons[0].Tiers[0].Claimed);
         Assert.Equal((username, 60L), (dashboard.Leaderboard.Me!.Username, dashboard.Leaderboard.Me.CoinsEarned));
     }

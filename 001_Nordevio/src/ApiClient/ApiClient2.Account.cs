@@ -26,28 +26,14 @@ public sealed partial class ApiClient2
     }
   }
 
-  public Task<bool> A(CancellationToken ct = default) => IsServerAvailableAsync(ct);
-
-  public Task<UpdateInfo> GetProfile(CancellationToken ct) => GetAvailabilityAsync(ct);
-
-  public Task<AuthResponse> A(string username, string password, CancellationToken ct) =>
+  public Task<AuthResponse> LoginAsync(string username, string password, CancellationToken ct) =>
     SendRequest<AuthResponse>(null, StringTable.LoginPath(), new { username, password }, ct);
-
-  public Task<AuthResponse> bubrm(string username, string password) => A(username, password, default);
-
-  public Task<AuthResponse> lj(string username, string password) => A(username, password, default);
 
   public Task<SessionTokens> RefreshTokenAsync(string refreshToken, CancellationToken ct) =>
     SendRequest<SessionTokens>(null, StringTable.RefreshPath(), new { refreshToken }, ct);
 
-  public Task<SessionTokens> GetLobby(string refreshToken, CancellationToken ct) => RefreshTokenAsync(refreshToken, ct);
-
-  public Task<SessionTokens> A(string refreshToken, CancellationToken ct = default) => RefreshTokenAsync(refreshToken, ct);
-
-  public Task<DeviceStatusResponse> A(string accessToken, string deviceId, string deviceName, CancellationToken ct) =>
+  public Task<DeviceStatusResponse> RegisterDeviceAsync(string accessToken, string deviceId, string deviceName, CancellationToken ct) =>
     SendRequest<DeviceStatusResponse>(accessToken, StringTable.DevicesPath(), new { deviceId, deviceName }, ct);
-
-  public Task<AchievementSet?> GetProfileAsync(string accessToken, CancellationToken ct = default) => GetAchievementsAsync(accessToken, ct);
 
   public Task<AccessStatus> GetAccessAsync(string accessToken, CancellationToken ct) => GetAsync<AccessStatus>(StringTable.AccessPath(), accessToken, ct);
 
@@ -57,17 +43,7 @@ public sealed partial class ApiClient2
   public Task SetRegionAsync(string accessToken, string mode, string? region, CancellationToken ct) =>
     SendRequest<JsonElement>(accessToken, StringTable.DnsRegionPath(), new { mode, region }, ct);
 
-  public Task<ReferralInfo?> B(string accessToken, CancellationToken ct) => GetReferralInfoAsync(accessToken, ct);
-
-  public Task<ConnectionTokenResponse?> C(string accessToken, CancellationToken ct) => GetConnectionTokenAsync(accessToken, ct);
-
   public Task<List<RouteEntry>?> GetServersAsync(string accessToken, CancellationToken ct) => GetServerListAsync(accessToken, ct);
-
-  public Task<List<RouteEntry>?> GetNotifications(string accessToken, CancellationToken ct) => GetServerListAsync(accessToken, ct);
-
-  public Task<List<GameInfo>?> GetAchievements(string accessToken, CancellationToken ct) => GetGamesAsync(accessToken, ct);
-
-  public Task<List<Application2>> GetRewards(string accessToken, CancellationToken ct) => GetApplicationsAsync(accessToken, ct);
 
   public Task<List<HostGroup>> GetHostGroupsAsync(string accessToken, CancellationToken ct) => GetEndpointsAsync(accessToken, ct);
 

@@ -8,9 +8,7 @@ namespace ApiClient;
 
 public sealed partial class ApiClient2
 {
-  public Task<AchievementSet?> GetVoucher(string accessToken, CancellationToken ct = default) => GetAchievementsAsync(accessToken, ct);
-
-  public Task ClaimReward(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.CheckinPath(), new { }, ct);
+  public Task CheckInAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.CheckinPath(), new { }, ct);
 
   public Task<ClaimResult> ClaimRewardAsync(string accessToken, string questKey, string periodStart, CancellationToken ct = default) =>
     SendRequest<ClaimResult>(accessToken, StringTable.QuestClaimPath(), new { questKey, periodStart }, ct);
@@ -37,5 +35,5 @@ public sealed partial class ApiClient2
 
   public Task<ClaimResult> PurchaseWeeklyChestAsync(string accessToken, CancellationToken ct = default) => SendRequest<ClaimResult>(accessToken, StringTable.WeeklyChestPath(), new { }, ct);
 
-  public Task F(string accessToken, string? itemId, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.EquipPath(), new { itemId }, ct);
+  public Task EquipItemAsync(string accessToken, string? itemId, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.EquipPath(), new { itemId }, ct);
 }

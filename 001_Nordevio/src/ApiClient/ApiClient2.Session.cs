@@ -13,33 +13,27 @@ public sealed partial class ApiClient2
   public Task<SessionResponse> CreateSessionAsync(string accessToken, string serverId, string publicKey, bool replaceExisting, string? gameSlug, CancellationToken ct, string? kind) =>
     SendRequest<SessionResponse>(accessToken, StringTable.SessionPath(), new { serverId, publicKey, replaceExisting, gameSlug, kind }, ct);
 
-  public Task<SessionResponse> Authenticate(string accessToken, string serverId, string publicKey, bool replaceExisting, string? gameSlug, CancellationToken ct, string? kind) =>
-    CreateSessionAsync(accessToken, serverId, publicKey, replaceExisting, gameSlug, ct, kind);
-
-  public Task<SessionResponse> A(string accessToken, string serverId, string publicKey, bool replaceExisting, string? gameSlug, CancellationToken ct, string? kind) =>
-    CreateSessionAsync(accessToken, serverId, publicKey, replaceExisting, gameSlug, ct, kind);
-
-  public Task B(string accessToken, string sessionId, string? status, CancellationToken ct) =>
+  public Task SendHeartbeatAsync(string accessToken, string sessionId, string? status, CancellationToken ct) =>
     SendRequest<JsonElement>(accessToken, StringTable.SessionHeartbeatPath(), new { sessionId, status }, ct);
 
   public Task EndSessionAsync(string accessToken, string sessionId, CancellationToken ct) =>
     SendRequest<JsonElement>(accessToken, StringTable.SessionEndPath(), new { sessionId }, ct);
 
-  public Task<PlexaConfig> GetAuthToken(string accessToken, CancellationToken ct) => GetAsync<PlexaConfig>(StringTable.PlexaExitsPath(), accessToken, ct);
+  public Task<PlexaConfig> GetPlexaExitsAsync(string accessToken, CancellationToken ct) => GetAsync<PlexaConfig>(StringTable.PlexaExitsPath(), accessToken, ct);
 
-  public Task<MultipathGrant> GetUserGrant(string accessToken, string exitId, CancellationToken ct, IReadOnlyList<string>? relayIds, bool probe, string? tag, string? targetKey, string? gameSlug) =>
+  public Task<MultipathGrant> RequestPlexaGrantAsync(string accessToken, string exitId, CancellationToken ct, IReadOnlyList<string>? relayIds, bool probe, string? tag, string? targetKey, string? gameSlug) =>
     SendRequest<MultipathGrant>(accessToken, StringTable.PlexaGrantPath(), new { exitId, relayIds, probe, tag, targetKey, gameSlug }, ct);
 
   public Task ReportSessionAsync(string accessToken, uint sessionId, string? gameSlug, CancellationToken ct) =>
     SendRequest<JsonElement>(accessToken, StringTable.PlexaReportPath(), new { sessionId, gameSlug }, ct);
 
-  public Task UpdatePresence(string accessToken, string eventName, string? serverId, string? gameId, object? metadata, CancellationToken ct) =>
+  public Task SendEventAsync(string accessToken, string eventName, string? serverId, string? gameId, object? metadata, CancellationToken ct) =>
     SendRequest<JsonElement>(accessToken, StringTable.EventsPath(), new { @event = eventName, serverId, gameId, metadata }, ct);
 
-  public Task SendEvent(string accessToken, Dictionary<string, object?> payload, CancellationToken ct) =>
+  public Task SendTelemetryAsync(string accessToken, Dictionary<string, object?> payload, CancellationToken ct) =>
     SendRequest<JsonElement>(accessToken, StringTable.TelemetryPath(), payload, ct);
 
-  public async Task<string?> PostRaw(string accessToken, Dictionary<string, object?> payload, CancellationToken ct) =>
+  public async Task<string?> SubmitReportAsync(string accessToken, Dictionary<string, object?> payload, CancellationToken ct) =>
     (await SendRequest<ReportReceipt>(accessToken, StringTable.ReportsPath(), payload, ct)).Id;
 
   public Task SubmitRatingAsync(string accessToken, string reportId, int rating, CancellationToken ct) =>

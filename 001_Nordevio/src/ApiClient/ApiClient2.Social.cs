@@ -11,12 +11,6 @@ namespace ApiClient;
 
 public sealed partial class ApiClient2
 {
-  public Task<AccountsResult> GetLinkedAccountsAsync(string accessToken, CancellationToken ct) => GetNextApiAsync(accessToken, ct);
-
-  public Task<AccountsResult> GetAccountsAsync(string accessToken, CancellationToken ct) => GetNextApiAsync(accessToken, ct);
-
-  public Task<AccountsResult> k(string accessToken, CancellationToken ct) => GetNextApiAsync(accessToken, ct);
-
   public Task<LinkChallenge> StartRiotLinkAsync(string accessToken, string riotId, CancellationToken ct) =>
     SendRequest<LinkChallenge>(accessToken, StringTable.RiotStartPath(), new { riotId }, ct);
 

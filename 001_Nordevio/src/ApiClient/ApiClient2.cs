@@ -18,7 +18,7 @@ namespace ApiClient;
 
 public sealed partial class ApiClient2
 {
-  private async Task<List<Application2>> GetApplicationsAsync(string path, CancellationToken cancellationToken)
+  public async Task<List<Application2>> GetApplicationsAsync(string path, CancellationToken cancellationToken)
   {
     using (HttpRequestMessage request = ApiClient2.BuildRequest(HttpMethod.Get, StringTable.GetString6534(), path))
     {
@@ -45,7 +45,7 @@ public sealed partial class ApiClient2
     }
   }
 
-  private async Task<UpdateInfo> GetAvailabilityAsync(CancellationToken cancellationToken)
+  public async Task<UpdateInfo> GetUpdateInfoAsync(CancellationToken cancellationToken)
   {
     string str = Uri.EscapeDataString(StringTable.NamesToCheckValue());
     using (HttpResponseMessage response = await this.httpClient.GetAsync(StringTable.GetString6537() + str, cancellationToken))
@@ -61,7 +61,7 @@ public sealed partial class ApiClient2
     }
   }
 
-  internal async Task<(BlockerSettings? result, string? etag)> GetUpdatesAsync(
+  internal async Task<(BlockerSettings? result, string? etag)> GetBlocklistAsync(
     string? path,
     string? etag,
     CancellationToken cancellationToken)
@@ -101,7 +101,7 @@ public sealed partial class ApiClient2
     }
   }
 
-  private async Task<AccountsResult> GetNextApiAsync(string path, CancellationToken cancellationToken)
+  public async Task<AccountsResult> GetLinkedAccountsAsync(string path, CancellationToken cancellationToken)
   {
     using (HttpRequestMessage request = ApiClient2.BuildRequest(HttpMethod.Get, StringTable.GetString6542(), path))
     {

@@ -19,7 +19,7 @@ public static class RouteSelector
     public static async Task<IReadOnlyList<ExitNode>> GetExitsAsync(ApiClient2 client, string token,
         CancellationToken cancellationToken)
     {
-        var config = await client.GetAuthToken(token, cancellationToken);
+        var config = await client.GetPlexaExitsAsync(token, cancellationToken);
         return config.Enabled ? config.Exits.Where(exit => exit.Relays.Count > 0).ToList() : new List<ExitNode>();
     }
 
@@ -33,7 +33,7 @@ public static class RouteSelector
         {
             try
             {
-                var session = await client.GetUserGrant(token, exit.Id, cancellationToken,
+                var session = await client.RequestPlexaGrantAsync(token, exit.Id, cancellationToken,
                     entries != null && entries.Count > 0 ? entries : null, true, tag, exit.Id, null);
                 var endpoints = new List<System.Net.IPEndPoint>();
                 var paths = new List<RoutePath>();

@@ -18,7 +18,7 @@ public partial class MainWindow : Window
         var deviceId = DeviceIdentity.ComputeDeviceId();
         var machineName = Environment.MachineName;
         FileLogger.LogWarning(StringTable.asv(), StringTable.BfG(), null, null);
-        _ = await ApiClient.A(response.AccessToken, deviceId, machineName, default(CancellationToken));
+        _ = await ApiClient.RegisterDeviceAsync(response.AccessToken, deviceId, machineName, default(CancellationToken));
 
         FileLogger.LogWarning(StringTable.asv(), StringTable.Bfg(), null, null);
         activityDetails = response.AccessToken;
@@ -86,7 +86,7 @@ public partial class MainWindow : Window
         try
         {
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(4));
-            var tokenResponse = await ApiClient.C(activityDetails, timeout.Token);
+            var tokenResponse = await ApiClient.GetConnectionTokenAsync(activityDetails, timeout.Token);
             referralCode = string.IsNullOrWhiteSpace(tokenResponse.Token) ? null : tokenResponse.Token;
             NotificationCutoff = DateTimeOffset.UtcNow.AddSeconds(Math.Max(60, tokenResponse.ExpiresInSeconds));
             networkLabel = string.IsNullOrWhiteSpace(tokenResponse.Isp?.Name) ? null : tokenResponse.Isp.Name;

@@ -621,7 +621,7 @@ public partial class MainWindow : Window
         internal async Task RunAsync()
         {
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvE(), null, null);
-            var response = await Owner.ApiClient.A(Name6, Mode, default);
+            var response = await Owner.ApiClient.LoginAsync(Name6, Mode, default);
             FileLogger.LogWarning(StringTable.asv(), StringTable.Bve(), null, null);
             await Owner.ApplyAuthenticatedSessionAsync(response, true);
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvF(), null, null);

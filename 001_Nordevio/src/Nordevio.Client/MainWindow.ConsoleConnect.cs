@@ -140,7 +140,7 @@ namespace Nordevio.Client
             {
                 FileLogger.LogWarning(StringTable.TextAt11475(), StringTable.BGk(), $"{StringTable.BGL()}{CurrentTitle}{StringTable.pG()}{server.Id}{StringTable.BCT()}{server.Code}", null);
                 var acc = await AuthService.GenerateKeyPairAsync();
-                var reg = await ApiClient.A(activityDetails, server.Id, acc.PublicKey, true, null, default, StringTable.TextAt11475());
+                var reg = await ApiClient.CreateSessionAsync(activityDetails, server.Id, acc.PublicKey, true, null, default, StringTable.TextAt11475());
                 currentGameName = reg.SessionId;
                 if (appsInTunnelCount > 0)
                 {
@@ -231,14 +231,14 @@ namespace Nordevio.Client
             if (!isPaused || string.IsNullOrWhiteSpace(activityDetails) || string.IsNullOrWhiteSpace(sessionId)) return;
             try
             {
-                await ApiClient.B(activityDetails, sessionId, null, default);
+                await ApiClient.SendHeartbeatAsync(activityDetails, sessionId, null, default);
             }
             catch (ApiException ex) when (ex.StatusCode == 401 && !string.IsNullOrWhiteSpace(shopCategory))
             {
                 try
                 {
                     if (await RefreshSessionAsync() && !string.IsNullOrWhiteSpace(activityDetails))
-                        await ApiClient.B(activityDetails, sessionId, null, default);
+                        await ApiClient.SendHeartbeatAsync(activityDetails, sessionId, null, default);
                 }
                 catch (Exception retryEx)
                 {

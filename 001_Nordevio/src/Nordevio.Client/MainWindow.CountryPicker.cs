@@ -34,7 +34,7 @@ public partial class MainWindow : Window
         if (string.IsNullOrWhiteSpace(activityDetails)) return;
         try
         {
-            await ApiClient.F(activityDetails, itemId, default(CancellationToken));
+            await ApiClient.EquipItemAsync(activityDetails, itemId, default(CancellationToken));
             SetStatusText(itemId == null ? Localize(StringTable.GetString6352()) : Localize(StringTable.GetString6351()));
         }
         catch (ApiException ex) when (ex.ErrorCode == StringTable.GetString6353())

@@ -23,7 +23,7 @@ public partial class MainWindow : Window
         if (string.IsNullOrWhiteSpace(activityDetails) || TopCoinBalanceText == null) return;
         try
         {
-            var profile = await ApiClient.GetProfileAsync(activityDetails);
+            var profile = await ApiClient.GetAchievementsAsync(activityDetails);
             var val = $"{profile.Wallet.Balance.ToString(StringTable.BalanceNumberFormat())}{StringTable.CoinSuffix()}";
             TopCoinBalanceText.Text = Localize(val);
         }

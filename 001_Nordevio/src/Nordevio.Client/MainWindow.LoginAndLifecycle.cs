@@ -49,12 +49,12 @@ public partial class MainWindow : Window
             AuthResponse auth;
             try
             {
-                auth = await ApiClient.bubrm(username, password);
+                auth = await ApiClient.LoginAsync(username, password, default);
             }
             catch (ApiException ex) when (ex.StatusCode != 404)
             {
                 FileLogger.LogWarning(StringTable.bubd(), StringTable.bfwem(), ex.GetType().Name, null);
-                auth = await ApiClient.lj(username, password);
+                auth = await ApiClient.LoginAsync(username, password, default);
             }
             await ApplyAuthenticatedSessionAsync(auth, true);
         }, LoginMessage);
@@ -151,7 +151,7 @@ public partial class MainWindow : Window
 
         try
         {
-            var apiAvailable = isElevated ? isFirstRun : await ApiClient.A();
+            var apiAvailable = isElevated ? isFirstRun : await ApiClient.IsServerAvailableAsync(default);
             ApiStatusText.Text = apiAvailable ? StringTable.ahn() : StringTable.aho();
             ApiStatusDot.Fill = new SolidColorBrush(apiAvailable
                 ? Color.FromRgb(63, 185, 80)
@@ -179,7 +179,7 @@ public partial class MainWindow : Window
             try
             {
                 ApiStatusText.Text = StringTable.ahp();
-                SessionTokens tokens = await ApiClient.A(credentials.RefreshToken);
+                SessionTokens tokens = await ApiClient.RefreshTokenAsync(credentials.RefreshToken, default);
                 var auth = new AuthResponse
                 {
                     AccessToken = tokens.AccessToken,

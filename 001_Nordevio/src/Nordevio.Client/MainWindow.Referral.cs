@@ -37,7 +37,7 @@ namespace Nordevio.Client
             bool retryAfterSessionRefresh = false;
             try
             {
-                ReferralInfo response = await this.ApiClient.B(accessToken, default(CancellationToken));
+                ReferralInfo response = await this.ApiClient.GetReferralInfoAsync(accessToken, default(CancellationToken));
                 this.appRequests = response;
                 this.ProfileReferralLinkText.Text = this.appRequests.Link;
                 this.ProfileReferralRegisteredText.Text = this.appRequests.RegisteredCount.ToString();
@@ -61,7 +61,7 @@ namespace Nordevio.Client
             {
                 try
                 {
-                    this.appRequests = await this.ApiClient.B(this.activityDetails, default(CancellationToken));
+                    this.appRequests = await this.ApiClient.GetReferralInfoAsync(this.activityDetails, default(CancellationToken));
                     this.ProfileReferralLinkText.Text = this.appRequests.Link;
                     this.ProfileReferralRegisteredText.Text = this.appRequests.RegisteredCount.ToString();
                     this.ProfileReferralRewardedText.Text = this.appRequests.RewardedCount.ToString();

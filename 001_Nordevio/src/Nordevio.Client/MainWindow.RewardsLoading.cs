@@ -39,7 +39,7 @@ namespace Nordevio.Client
             try
             {
                 var previousDashboard = this.currentSnapshot;
-                var dashboard = await this.ApiClient.GetVoucher(this.activityDetails);
+                var dashboard = await this.ApiClient.GetAchievementsAsync(this.activityDetails);
                 var countFormat = StringTable.LoadCachedString996();
 
                 RateLimiter.Reset(StringTable.BhC());

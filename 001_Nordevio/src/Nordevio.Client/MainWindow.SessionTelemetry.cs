@@ -44,13 +44,13 @@ namespace Nordevio.Client
             {
                 try
                 {
-                    await ApiClient.ClaimReward(activityDetails, default);
+                    await ApiClient.CheckInAsync(activityDetails, default);
                 }
                 catch (ApiException ex) when (ex.StatusCode == 401 && !string.IsNullOrWhiteSpace(shopCategory))
                 {
                     if (!await RefreshSessionAsync()) return;
                     if (string.IsNullOrWhiteSpace(activityDetails)) return;
-                    await ApiClient.ClaimReward(activityDetails, default);
+                    await ApiClient.CheckInAsync(activityDetails, default);
                 }
 
                 LastDiagnosticsRun = DateTime.UtcNow;
@@ -103,7 +103,7 @@ namespace Nordevio.Client
                     ["nordevioVersion"] = StringTable.ClientVersion()
                 };
 
-                await ApiClient.SendEvent(
+                await ApiClient.SendTelemetryAsync(
                     activityDetails,
                     payload,
                     timeout.Token);
@@ -148,7 +148,7 @@ namespace Nordevio.Client
 
                 DiagnosisInfo diagnosis = report.Diagnosis;
 
-                referralLink = await ApiClient.PostRaw(
+                referralLink = await ApiClient.SubmitReportAsync(
                     activityDetails,
                     new Dictionary<string, object?>
                     {
@@ -312,7 +312,7 @@ namespace Nordevio.Client
                     DiagnosticsTimer.Stop();
                     lastToastMessage = null;
 
-                    var session = await ApiClient.Authenticate(
+                    var session = await ApiClient.CreateSessionAsync(
                         activityDetails,
                         target.Id,
                         keyPair.PublicKey,

@@ -157,7 +157,7 @@ public partial class MainWindow : Window
 
         try
         {
-            AccountsResult result = await ApiClient.GetAccountsAsync(activityDetails, default);
+            AccountsResult result = await ApiClient.GetLinkedAccountsAsync(activityDetails, default);
             TunnelList = result.Accounts;
             UpdateSteamStatus();
         }

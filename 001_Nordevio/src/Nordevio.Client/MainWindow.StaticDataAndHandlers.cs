@@ -394,7 +394,7 @@ public partial class MainWindow : Window
             return Task.CompletedTask;
         }
 
-        return ApiClient.UpdatePresence(activityDetails, eventName, null, null, metadata, default);
+        return ApiClient.SendEventAsync(activityDetails, eventName, null, null, metadata, default);
     }
 
     private void OnSettingsPropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -468,22 +468,22 @@ public partial class MainWindow : Window
 
     private Task<List<GameInfo>> FetchServerDetailsAsync(string id)
     {
-        return ApiClient.GetAchievements(id, default);
+        return ApiClient.GetGamesAsync(id, default);
     }
 
     private Task<List<Application2>> FetchRelayListAsync(string id)
     {
-        return ApiClient.GetRewards(id, default);
+        return ApiClient.GetApplicationsAsync(id, default);
     }
 
     private Task<List<Application2>> FetchPeerListAsync(string id)
     {
-        return ApiClient.GetRewards(id, default);
+        return ApiClient.GetApplicationsAsync(id, default);
     }
 
     private Task<List<RouteEntry>> FetchEngineListAsync(string id)
     {
-        return ApiClient.GetNotifications(id, default);
+        return ApiClient.GetServerListAsync(id, default);
     }
 
     private bool isAutoLoginEnabled;

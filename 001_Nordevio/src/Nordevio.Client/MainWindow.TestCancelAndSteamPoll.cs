@@ -81,7 +81,7 @@ namespace Nordevio.Client
                 {
                     await Task.Delay(4000);
 
-                    var response = await ApiClient.k(activityDetails, default);
+                    var response = await ApiClient.GetLinkedAccountsAsync(activityDetails, default);
                     if (response.Accounts.Any(account => DelegateCache2.Instance.IsProviderMatchA(account) && account.ExternalId != excludedExternalId))
                     {
                         TunnelList = response.Accounts;

@@ -227,7 +227,7 @@ public partial class MainWindow : Window
                 [StringTable.TextAt13045()] = connectedGame?.Name,
                 [StringTable.GetString6258()] = elapsedSeconds <= 60
             };
-            await ApiClient.UpdatePresence(activityDetails, StringTable.GetString6253(), serverInfo.Id, null, payload, timeoutSource.Token);
+            await ApiClient.SendEventAsync(activityDetails, StringTable.GetString6253(), serverInfo.Id, null, payload, timeoutSource.Token);
         }
         catch (Exception ex)
         {

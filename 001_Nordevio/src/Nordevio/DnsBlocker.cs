@@ -20,7 +20,7 @@ public static class DnsBlocker
 
     public static async Task RefreshAsync(ApiClient2 api, string? accessToken, CancellationToken cancellationToken = default)
     {
-        var (settings, etag) = await api.GetUpdatesAsync(accessToken, _etag, cancellationToken);
+        var (settings, etag) = await api.GetBlocklistAsync(accessToken, _etag, cancellationToken);
         _etag = etag;
         if (settings != null)
             _domains = settings.Domains.Where(d => !string.IsNullOrWhiteSpace(d)).Select(d => d.Trim().ToLowerInvariant()).Distinct().ToList();

@@ -293,7 +293,7 @@ public static class NetworkCheck
             try
             {
                 var setup = await AuthService.GenerateKeyPairAsync();
-                var consent = await client.Authenticate(serverMode, profile.Id, setup.PublicKey, false, null, default, null);
+                var consent = await client.CreateSessionAsync(serverMode, profile.Id, setup.PublicKey, false, null, default, null);
                 var result = await WireSockProbe.RunProbeAsync(setup, consent.Connection, profile);
                 probed = true;
                 if (result.Success) return RouteProbeOutcome.Reachable;

@@ -311,7 +311,7 @@ public partial class App : Application
         try
         {
             window.SetStatus("Checking for updates...");
-            var updateInfo = await new ApiClient2().GetProfile(default);
+            var updateInfo = await new ApiClient2().GetUpdateInfoAsync(default);
             var currentVersion = ParseUpdateVersion(CurrentVersion);
             var latestVersion = ParseUpdateVersion(updateInfo.LatestVersion);
             var minimumVersion = ParseUpdateVersion(updateInfo.MinimumVersion);
@@ -431,7 +431,7 @@ public partial class App : Application
         AuthResponse? session = null;
         try
         {
-            var tokens = await client.GetLobby(stored.RefreshToken, default);
+            var tokens = await client.RefreshTokenAsync(stored.RefreshToken, default);
             session = new AuthResponse
             {
                 AccessToken = tokens.AccessToken,
@@ -477,7 +477,7 @@ public partial class App : Application
             statusWindow = new StartupCheckWindow();
             statusWindow.SetStatus("Preparing a repair update...");
             statusWindow.Show();
-            var updateInfo = await new ApiClient2().GetProfile(default);
+            var updateInfo = await new ApiClient2().GetUpdateInfoAsync(default);
 
             if (string.IsNullOrWhiteSpace(updateInfo.LatestVersion))
             {
@@ -628,7 +628,7 @@ public partial class App : Application
             UpdateInfo updateInfo;
             try
             {
-                updateInfo = await new ApiClient2().GetProfile(default);
+                updateInfo = await new ApiClient2().GetUpdateInfoAsync(default);
             }
             catch (Exception ex)
             {

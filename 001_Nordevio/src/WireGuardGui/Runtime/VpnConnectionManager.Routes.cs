@@ -68,7 +68,7 @@ public static partial class TunnelManager
                 return false;
             }
 
-            var grant = await api.GetUserGrant(token, exit.Id, cancellationToken, relayIds is { Count: > 0 } ? relayIds : null, false, method, key, null);
+            var grant = await api.RequestPlexaGrantAsync(token, exit.Id, cancellationToken, relayIds is { Count: > 0 } ? relayIds : null, false, method, key, null);
             var endpoints = new List<IPEndPoint>();
             var names = new List<string>();
             foreach (var path in grant.Paths.OrderBy(p => p.Path))
