@@ -68,14 +68,14 @@ public class ApiRewardsLobbyTests
         var (owner, _, ownerAuth) = await ApiStandIn.RegisterAsync();
         var (guest, _, guestAuth) = await ApiStandIn.RegisterAsync();
 
-        var created = await api.A(ownerAuth.AccessToken, NewPublicKey(), "valorant", 4, true, default);
+        var created = await api.CreateLobbyAsync(ownerAuth.AccessToken, NewPublicKey(), "valorant", 4, true, default);
         var joined = await api.JoinLobbyAsync(guestAuth.AccessToken, NewPublicKey(), created.Lobby.Code.ToLowerInvariant(), default);
 
         Assert.Equal(created.Lobby.Code, joined.Lobby.Code);
         Assert.Equal([owner, guest], joined.Lobby.Members.Select(m => m.Username));
         Assert.NotEqual(created.Config.Address, joined.Config.Address);
         Assert.Equal("edge.test", joined.Config.EndpointHost);
-        Assert.Equal(created.Lobby.Code, (await api.h(guestAuth.AccessToken, default)).Code);
+        Assert.Equal(created.Lobby.Code, (await api.GetCurrentLobby(guestAuth.AccessToken, default)).Code);
     }
 
     [Fact]

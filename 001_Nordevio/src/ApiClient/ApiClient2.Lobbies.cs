@@ -67,7 +67,7 @@ public sealed partial class ApiClient2
 		}
 	}
 
-	public Task<LobbyDetails> ListLobbies(string accessToken, CancellationToken cancellationToken)
+	public Task<LobbyDetails> GetCurrentLobby(string accessToken, CancellationToken cancellationToken)
 	{
 		return Run();
 		async Task<LobbyDetails> Run()

@@ -37,35 +37,31 @@ public sealed partial class ApiClient2
 
   public Task<List<LobbySummary>> GetLobbiesAsync(string accessToken, string? searchTerm, CancellationToken ct = default) => SearchLobbies(searchTerm, accessToken, ct);
 
-  public Task<LobbyDetails> h(string accessToken, CancellationToken ct) => ListLobbies(accessToken, ct);
+  public Task LeaveLobbyAsync(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LobbyLeavePath(), new { }, ct);
 
-  public Task i(string accessToken, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LobbyLeavePath(), new { }, ct);
-
-  public async Task<List<BanListEntry>> j(string accessToken, CancellationToken ct = default) =>
+  public async Task<List<BanListEntry>> GetLobbyBansAsync(string accessToken, CancellationToken ct = default) =>
     (await GetAsync<BanList>(StringTable.LobbyBansPath(), accessToken, ct)).Bans;
 
-  public Task<LobbyDetails> J(string accessToken, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyCodePath(), null, ct);
+  public Task<LobbyDetails> RenewLobbyCodeAsync(string accessToken, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyCodePath(), null, ct);
 
-  public Task<LobbyDetails> D(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyKickPath(), memberId, ct);
+  public Task<LobbyDetails> KickLobbyMemberAsync(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyKickPath(), memberId, ct);
 
-  public Task<LobbyDetails> d(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyBanPath(), memberId, ct);
+  public Task<LobbyDetails> BanLobbyMemberAsync(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyBanPath(), memberId, ct);
 
-  public Task<LobbyDetails> c(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyTransferPath(), memberId, ct);
+  public Task<LobbyDetails> TransferLobbyOwnerAsync(string accessToken, string memberId, CancellationToken ct) => LobbyActionAsync(accessToken, StringTable.LobbyTransferPath(), memberId, ct);
 
-  public Task E(string accessToken, string userId, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LobbyUnbanPath(), new { userId }, ct);
+  public Task UnbanLobbyMemberAsync(string accessToken, string userId, CancellationToken ct) => SendRequest<JsonElement>(accessToken, StringTable.LobbyUnbanPath(), new { userId }, ct);
 
-  public Task<LobbyDetails> A(string accessToken, bool isPublic, CancellationToken ct) => SetLobbyVisibility(accessToken, isPublic, ct);
-
-  public Task<ConnectResult> A(string accessToken, string publicKey, string? code, string? lobbyId, CancellationToken ct) =>
+  public Task<ConnectResult> JoinLobbyAsync(string accessToken, string publicKey, string? code, string? lobbyId, CancellationToken ct) =>
     SendRequest<ConnectResult>(accessToken, StringTable.LobbyJoinPath(), new { publicKey, code, lobbyId }, ct);
 
-  public Task<ConnectResult> A(string accessToken, string publicKey, string gameId, int capacity, bool isPublic, CancellationToken ct) =>
+  public Task<ConnectResult> CreateLobbyAsync(string accessToken, string publicKey, string gameId, int capacity, bool isPublic, CancellationToken ct) =>
     SendRequest<ConnectResult>(accessToken, StringTable.BlG(), new { lobbyId = gameId, publicKey, capacity, isPublic }, ct);
 
-  public Task<ConnectResult> JoinLobbyAsync(string accessToken, string publicKey, string code, CancellationToken ct) => A(accessToken, publicKey, code, null, ct);
+  public Task<ConnectResult> JoinLobbyAsync(string accessToken, string publicKey, string code, CancellationToken ct) => JoinLobbyAsync(accessToken, publicKey, code, null, ct);
 
   public Task<ConnectResult> CreateLobbyAsync(string accessToken, string publicKey, GameInfo game, int capacity, bool isPublic, CancellationToken ct) =>
-    A(accessToken, publicKey, game.Id, capacity, isPublic, ct);
+    CreateLobbyAsync(accessToken, publicKey, game.Id, capacity, isPublic, ct);
 
   public Task<List<AccessRequest>> GetGameAppRequestsAsync(string accessToken, CancellationToken ct) => GetRequestsAsync(accessToken, ct);
 

@@ -125,7 +125,7 @@ public partial class MainWindow : Window
         try
         {
             var shownLobby = queuedRequest;
-            var lobby = await ApiClient.h(activityDetails, default(CancellationToken));
+            var lobby = await ApiClient.GetCurrentLobby(activityDetails, default(CancellationToken));
             if (shownLobby != null && shownLobby == queuedRequest)
             {
                 if (lobby == null)
@@ -140,7 +140,7 @@ public partial class MainWindow : Window
             }
             else if (shownLobby == null && lobby != null)
             {
-                await ApiClient.i(activityDetails, default(CancellationToken));
+                await ApiClient.LeaveLobbyAsync(activityDetails, default(CancellationToken));
             }
         }
         catch (Exception ex)

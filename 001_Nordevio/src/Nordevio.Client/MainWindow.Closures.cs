@@ -521,7 +521,7 @@ public partial class MainWindow : Window
 
         internal Task<ConnectResult> LookupByName(string code, CancellationToken cancellationToken)
         {
-            return Owner.ApiClient.A(Owner.activityDetails, code, null, Name3, cancellationToken);
+            return Owner.ApiClient.JoinLobbyAsync(Owner.activityDetails, code, null, Name3, cancellationToken);
         }
     }
 
@@ -532,7 +532,7 @@ public partial class MainWindow : Window
 
         internal Task<ConnectResult> LookupByOwner(string code, CancellationToken cancellationToken)
         {
-            return Owner.ApiClient.A(Owner.activityDetails, code, Name4, null, cancellationToken);
+            return Owner.ApiClient.JoinLobbyAsync(Owner.activityDetails, code, Name4, null, cancellationToken);
         }
     }
 
@@ -555,7 +555,7 @@ public partial class MainWindow : Window
 
         internal Task<ConnectResult> LookupById(string code, CancellationToken cancellationToken)
         {
-            return Owner.ApiClient.A(Owner.activityDetails, code, Server.Id, Count, Flag2, cancellationToken);
+            return Owner.ApiClient.CreateLobbyAsync(Owner.activityDetails, code, Server.Id, Count, Flag2, cancellationToken);
         }
     }
 

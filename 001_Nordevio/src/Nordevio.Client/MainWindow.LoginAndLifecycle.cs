@@ -22,7 +22,7 @@ public partial class MainWindow : Window
 
         try
         {
-            BanEntries = await ApiClient.j(activityDetails);
+            BanEntries = await ApiClient.GetLobbyBansAsync(activityDetails);
         }
         catch (Exception ex)
         {

@@ -82,10 +82,10 @@ public partial class MainWindow
         try
         {
             LobbyDetails? details = mode == StringTable.fk()
-                ? await ApiClient.D(activityDetails, member.MemberId, default)
+                ? await ApiClient.KickLobbyMemberAsync(activityDetails, member.MemberId, default)
                 : mode == StringTable.fi()
-                    ? await ApiClient.d(activityDetails, member.MemberId, default)
-                    : await ApiClient.c(activityDetails, member.MemberId, default);
+                    ? await ApiClient.BanLobbyMemberAsync(activityDetails, member.MemberId, default)
+                    : await ApiClient.TransferLobbyOwnerAsync(activityDetails, member.MemberId, default);
             if (details != null && queuedRequest != null) { queuedRequest = details; RenderLobbyDetails(); }
         }
         catch (ApiException ex) { ShowErrorMessage2(GetErrorMessage(ex.ErrorCode)); }
@@ -99,7 +99,7 @@ public partial class MainWindow
         var isPublic = VlanPublicToggle.IsChecked ?? false;
         try
         {
-            LobbyDetails? details = await ApiClient.A(activityDetails, isPublic, default);
+            LobbyDetails? details = await ApiClient.SetLobbyVisibility(activityDetails, isPublic, default);
             if (details != null && queuedRequest != null) { queuedRequest = details; RenderLobbyDetails(); }
         }
         catch (Exception ex)
@@ -121,7 +121,7 @@ public partial class MainWindow
 
         try
         {
-            LobbyDetails? details = await ApiClient.J(activityDetails, default);
+            LobbyDetails? details = await ApiClient.RenewLobbyCodeAsync(activityDetails, default);
             if (details != null && queuedRequest != null) { queuedRequest = details; RenderLobbyDetails(); }
         }
         catch (Exception ex) { ShowErrorMessage2(ex is ApiException apiException ? GetErrorMessage(apiException.ErrorCode) : Localizer.TranslateText(StringTable.fg())); }
@@ -140,7 +140,7 @@ public partial class MainWindow
         var filter = new EntryFilter2 { UserId = userId };
         try
         {
-            await ApiClient.E(activityDetails, filter.UserId, default);
+            await ApiClient.UnbanLobbyMemberAsync(activityDetails, filter.UserId, default);
             BanEntries.RemoveAll(filter.HasUserId);
             RefreshVlanBanList();
         }
