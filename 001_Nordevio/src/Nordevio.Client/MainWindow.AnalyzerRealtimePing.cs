@@ -238,7 +238,7 @@ public partial class MainWindow : Window
 
         try
         {
-            var fileCheck = new FileCheckHelper { Name2 = dialog.FileName };
+            var fileCheck = new FileCheckHelper { FilePath = dialog.FileName };
             var saved = await Task.Run(() => fileCheck.IsNameValid());
             if (saved)
                 MessageBoxHelper.Show(StringTable.LogSavedText(), StringTable.SaveLogCaption(), MessageBoxButton.OK, MessageBoxImage.Information, null);

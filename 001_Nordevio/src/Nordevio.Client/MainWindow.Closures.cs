@@ -233,9 +233,9 @@ public partial class MainWindow : Window
     {
         public MainWindow Window;
         public TextBlock UptimeText;
-        public TextBlock UploadText2;
-        public TextBlock DownloadText2;
-        public TextBlock PingText2;
+        public TextBlock PeakDownloadText;
+        public TextBlock PeakUploadText;
+        public TextBlock DownloadedText;
         public TextBlock JitterText;
         public TextBlock LossText;
         public TextBlock ScoreText;
@@ -263,9 +263,9 @@ public partial class MainWindow : Window
             }
 
             UptimeText.Text = FormatDuration(DateTime.UtcNow - session.startedUtc);
-            UploadText2.Text = FormatBitsPerSecond(session.peakDownRate);
-            DownloadText2.Text = FormatBitsPerSecond(session.peakUpRate);
-            PingText2.Text = FormatByteCount(session.lastDownBytes);
+            PeakDownloadText.Text = FormatBitsPerSecond(session.peakDownRate);
+            PeakUploadText.Text = FormatBitsPerSecond(session.peakUpRate);
+            DownloadedText.Text = FormatByteCount(session.lastDownBytes);
             JitterText.Text = FormatByteCount(session.lastUpBytes);
             LossText.Text = session.totalBytes.ToString(CultureInfo.InvariantCulture);
 
@@ -517,22 +517,22 @@ public partial class MainWindow : Window
     private sealed class RemoteLookupByName
     {
         public MainWindow Owner;
-        public string Name3;
+        public string LobbyId;
 
         internal Task<ConnectResult> LookupByName(string code, CancellationToken cancellationToken)
         {
-            return Owner.ApiClient.JoinLobbyAsync(Owner.activityDetails, code, null, Name3, cancellationToken);
+            return Owner.ApiClient.JoinLobbyAsync(Owner.activityDetails, code, null, LobbyId, cancellationToken);
         }
     }
 
     private sealed class RemoteLookupByOwner
     {
         public MainWindow Owner;
-        public string Name4;
+        public string JoinCode;
 
         internal Task<ConnectResult> LookupByOwner(string code, CancellationToken cancellationToken)
         {
-            return Owner.ApiClient.JoinLobbyAsync(Owner.activityDetails, code, Name4, null, cancellationToken);
+            return Owner.ApiClient.JoinLobbyAsync(Owner.activityDetails, code, JoinCode, null, cancellationToken);
         }
     }
 
@@ -551,34 +551,34 @@ public partial class MainWindow : Window
         public MainWindow Owner;
         public GameInfo Server;
         public int Count;
-        public bool Flag2;
+        public bool IsPublic;
 
         internal Task<ConnectResult> LookupById(string code, CancellationToken cancellationToken)
         {
-            return Owner.ApiClient.CreateLobbyAsync(Owner.activityDetails, code, Server.Id, Count, Flag2, cancellationToken);
+            return Owner.ApiClient.CreateLobbyAsync(Owner.activityDetails, code, Server.Id, Count, IsPublic, cancellationToken);
         }
     }
 
     private sealed class ErrorDispatcher
     {
         public MainWindow Owner;
-        public string Key2;
+        public string Stage;
 
         internal void ReloadCurrent()
         {
-            Owner.BuildBusySteps(Key2, Owner.isRiotLinked);
+            Owner.BuildBusySteps(Stage, Owner.isRiotLinked);
         }
     }
 
     private sealed class AsyncButtonHandler
     {
         public MainWindow Owner;
-        public string Name5;
+        public string MemberAction;
         public LobbyMember Mode;
 
         internal async void OnAsyncClick(object sender, RoutedEventArgs e)
         {
-            await Owner.ApplyMemberActionAsync(Name5, Mode);
+            await Owner.ApplyMemberActionAsync(MemberAction, Mode);
         }
     }
 
@@ -604,24 +604,24 @@ public partial class MainWindow : Window
 
     private sealed class BackgroundTaskRunner
     {
-        public bool Flag3;
+        public bool Enabled;
 
         internal Task RunBackgroundTask()
         {
-            return NetworkStateManager.SetEnabledAsync(Flag3);
+            return NetworkStateManager.SetEnabledAsync(Enabled);
         }
     }
 
     private sealed class LoginClosure
     {
         public MainWindow Owner;
-        public string Name6;
+        public string Username;
         public string Mode;
 
         internal async Task RunAsync()
         {
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvE(), null, null);
-            var response = await Owner.ApiClient.LoginAsync(Name6, Mode, default);
+            var response = await Owner.ApiClient.LoginAsync(Username, Mode, default);
             FileLogger.LogWarning(StringTable.asv(), StringTable.Bve(), null, null);
             await Owner.ApplyAuthenticatedSessionAsync(response, true);
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvF(), null, null);
@@ -650,39 +650,39 @@ public partial class MainWindow : Window
 
     private sealed class MultiListSubmitter
     {
-        public string Name7;
-        public List<IRouteModel> Items1;
-        public List<IRouteModel> Items2;
-        public List<IRouteModel> Items3;
+        public string AccessToken;
+        public List<IRouteModel> Games;
+        public List<IRouteModel> Apps;
+        public List<IRouteModel> Servers;
         public MainWindow Owner;
 
         internal Task SubmitLists()
         {
-            return ImageCache.PrefetchAllAsync(Owner.ApiClient, Name7, Items1, Items2, Items3, CancellationToken.None);
+            return ImageCache.PrefetchAllAsync(Owner.ApiClient, AccessToken, Games, Apps, Servers, CancellationToken.None);
         }
     }
 
     private sealed class CancellableLookup
     {
-        public string Name8;
+        public string GameExeName;
         public List<string> Items;
         public CancellationTokenSource TokenSource;
 
         internal string[] LookupWithToken()
         {
-            return BrowserFinder.FindInstallPaths(Name8, Items, TokenSource.Token);
+            return BrowserFinder.FindInstallPaths(GameExeName, Items, TokenSource.Token);
         }
     }
 
     private sealed class ProcessLoader
     {
-        public string Name9;
+        public string GameExeName;
         public List<string> Items;
 
         internal string[] LookupWithTimeout()
         {
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(8));
-            return BrowserFinder.FindInstallPaths(Name9, Items, timeout.Token);
+            return BrowserFinder.FindInstallPaths(GameExeName, Items, timeout.Token);
         }
     }
 

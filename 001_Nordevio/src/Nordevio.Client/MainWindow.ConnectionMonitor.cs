@@ -161,9 +161,9 @@ namespace Nordevio.Client
                 {
                     lastLoss = loss;
                 }
-                updater.Loss2 = context.UseFallback ? lastLoss : loss;
+                updater.Loss = context.UseFallback ? lastLoss : loss;
 
-                if (settings.AutoSwitchEnabled && settings.AutoSwitchOnPacketLoss && !context.UseFallback && recentSuccesses.Count >= 10 && updater.Loss2 >= ClampPacketLossPercent(settings.AutoSwitchLossPercent) && DateTime.UtcNow >= ReferralExpiry)
+                if (settings.AutoSwitchEnabled && settings.AutoSwitchOnPacketLoss && !context.UseFallback && recentSuccesses.Count >= 10 && updater.Loss >= ClampPacketLossPercent(settings.AutoSwitchLossPercent) && DateTime.UtcNow >= ReferralExpiry)
                 {
                     highLossCount++;
                 }
@@ -180,7 +180,7 @@ namespace Nordevio.Client
                     }
                 }
 
-                updater.Jitter2 = lastJitter;
+                updater.Jitter = lastJitter;
                 if (samples.Length > 1)
                 {
                     List<double> differences = new List<double>();
@@ -190,10 +190,10 @@ namespace Nordevio.Client
                     }
                     if (differences.Count > 0)
                     {
-                        updater.Jitter2 = differences.Average();
+                        updater.Jitter = differences.Average();
                         if (!context.UseFallback)
                         {
-                            lastJitter = updater.Jitter2;
+                            lastJitter = updater.Jitter;
                         }
                     }
                 }
@@ -204,13 +204,13 @@ namespace Nordevio.Client
                 }
                 if (!isDownloadMode && TrafficMonitor.IsActive && updater.TunnelPing.HasValue && updater.Ping > 0d)
                 {
-                    TrafficMonitor.AddLatencySample(new ProbeRecord(DateTimeOffset.UtcNow, updater.Ping, updater.Jitter2, updater.Loss2, true));
+                    TrafficMonitor.AddLatencySample(new ProbeRecord(DateTimeOffset.UtcNow, updater.Ping, updater.Jitter, updater.Loss, true));
                 }
                 if (!context.UseFallback)
                 {
                     AddSample(CpuSamples, updater.Ping);
-                    AddSample(MemorySamples, updater.Loss2);
-                    AddSample(NetworkSamples, updater.Jitter2);
+                    AddSample(MemorySamples, updater.Loss);
+                    AddSample(NetworkSamples, updater.Jitter);
                 }
 
                 await Dispatcher.InvokeAsync(new Action(updater.Apply));
@@ -282,8 +282,8 @@ namespace Nordevio.Client
                         failureCount,
                         directPing,
                         counters?.GatewayRttMs,
-                        updater.Loss2,
-                        updater.Jitter2,
+                        updater.Loss,
+                        updater.Jitter,
                         latencyPeak,
                         jitterValue,
                         primaryAnalyzerTarget?.Found ?? false,
@@ -441,8 +441,8 @@ namespace Nordevio.Client
             public PingContext Context;
             public long? TunnelPing;
             public double Ping;
-            public double Loss2;
-            public double Jitter2;
+            public double Loss;
+            public double Jitter;
 
             internal void Apply()
             {
@@ -453,9 +453,9 @@ namespace Nordevio.Client
                 }
 
                 window.ConnectedPingText.Text = window.DownloadConnectedPingText.Text = Ping.ToString(StringTable.TextAt12665()) + StringTable.TextAt12666();
-                window.ConnectedLossText.Text = window.DownloadConnectedLossText.Text = Loss2.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669();
-                window.ConnectedJitterText.Text = window.DownloadConnectedJitterText.Text = Jitter2.ToString(StringTable.TextAt7241()) + StringTable.TextAt12666();
-                window.ConnectedQualityText.Text = window.DownloadConnectedQualityText.Text = GetQualityLabel(Ping, Loss2, Jitter2);
+                window.ConnectedLossText.Text = window.DownloadConnectedLossText.Text = Loss.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669();
+                window.ConnectedJitterText.Text = window.DownloadConnectedJitterText.Text = Jitter.ToString(StringTable.TextAt7241()) + StringTable.TextAt12666();
+                window.ConnectedQualityText.Text = window.DownloadConnectedQualityText.Text = GetQualityLabel(Ping, Loss, Jitter);
                 window.ConnectedTunnelPingText.Text = TunnelPing.HasValue ? TunnelPing.Value + StringTable.TextAt12666() : StringTable.TextAt12313();
                 window.ConnectedIranPingText.Text = window.lastBytesSent.HasValue ? window.lastBytesSent.Value + StringTable.TextAt12666() : StringTable.TextAt12313();
                 window.ConnectedHealthText.Text = Context.UseFallback ? StringTable.UnstableQualityText() : StringTable.HealthyStatusText();

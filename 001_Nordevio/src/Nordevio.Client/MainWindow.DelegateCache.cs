@@ -849,11 +849,11 @@ namespace Nordevio.Client
 
         private sealed class FileCheckHelper
         {
-            public string Name2;
+            public string FilePath;
 
             internal bool IsNameValid()
             {
-                return MainWindow.CreateLogArchive(Name2);
+                return MainWindow.CreateLogArchive(FilePath);
             }
         }
 
@@ -884,12 +884,12 @@ namespace Nordevio.Client
 
         private sealed class ConnectionDialog
         {
-            public string Title2;
+            public string Title;
             public string Message;
 
             internal void ShowError()
             {
-                MessageBoxHelper.ShowConfirm(Title2, Message, StringTable.TextAt7330(), null, MessageBoxImage.Warning, null);
+                MessageBoxHelper.ShowConfirm(Title, Message, StringTable.TextAt7330(), null, MessageBoxImage.Warning, null);
             }
         }
 
@@ -983,9 +983,9 @@ namespace Nordevio.Client
         private sealed partial class PresenceContext
         {
             public MainWindow Owner;
-            public string Title3;
+            public string Title;
             public string Address;
-            public string Region2;
+            public string Region;
             public long? Latency;
         }
     }

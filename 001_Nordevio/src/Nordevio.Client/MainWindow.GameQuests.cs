@@ -144,8 +144,8 @@ public partial class MainWindow : Window
     private bool HasAccountProvider(string provider)
     {
         var filter = new AccountFilter();
-        filter.Provider2 = provider;
-        if (filter.Provider2 != StringTable.LoadCachedString888())
+        filter.Provider = provider;
+        if (filter.Provider != StringTable.LoadCachedString888())
         {
             return TunnelList.Any(filter.Matches);
         }
@@ -429,11 +429,11 @@ public partial class MainWindow : Window
 
     private sealed class AccountFilter
     {
-        public string Provider2;
+        public string Provider;
 
         internal bool Matches(LinkedAccount account)
         {
-            return string.Equals(account.Provider, Provider2, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(account.Provider, Provider, StringComparison.OrdinalIgnoreCase);
         }
     }
 

@@ -38,13 +38,13 @@ public partial class MainWindow : Window
                 var submitter = new MultiListSubmitter();
                 submitter.Owner = this;
                 isLobbyVisible = false;
-                submitter.Name7 = activityDetails;
-                if (string.IsNullOrWhiteSpace(submitter.Name7))
+                submitter.AccessToken = activityDetails;
+                if (string.IsNullOrWhiteSpace(submitter.AccessToken))
                     break;
 
-                submitter.Items1 = DownloadSnapshot.Cast<IRouteModel>().ToList();
-                submitter.Items2 = AppEntries.Cast<IRouteModel>().ToList();
-                submitter.Items3 = ServerSnapshot.Cast<IRouteModel>().ToList();
+                submitter.Games = DownloadSnapshot.Cast<IRouteModel>().ToList();
+                submitter.Apps = AppEntries.Cast<IRouteModel>().ToList();
+                submitter.Servers = ServerSnapshot.Cast<IRouteModel>().ToList();
 
                 try
                 {
@@ -439,7 +439,7 @@ public partial class MainWindow : Window
 
     private void ShowErrorOnUiThread(string stage)
     {
-        Dispatcher.BeginInvoke(new Action(new ErrorDispatcher { Owner = this, Key2 = stage }.ReloadCurrent));
+        Dispatcher.BeginInvoke(new Action(new ErrorDispatcher { Owner = this, Stage = stage }.ReloadCurrent));
     }
 
     private void OnLobbyJoined(LobbyDetails lobby, LobbyConnection config)

@@ -462,17 +462,17 @@ namespace Nordevio.Client
             ConnectionDialog dialog = new ConnectionDialog();
             if (isManual)
             {
-                dialog.Title2 = DecorateText(StringTable.gw()) + StringTable.Pt();
+                dialog.Title = DecorateText(StringTable.gw()) + StringTable.Pt();
                 dialog.Message = StringTable.PU() + DecorateText(StringTable.gw()) + StringTable.TextAt13056() + DecorateText(StringTable.TextAt10256()) + StringTable.Pu() + DecorateText(StringTable.gv()) + StringTable.PV() + DecorateText(StringTable.gv()) + StringTable.Pv() + DecorateText(StringTable.gw()) + StringTable.PW() + DecorateText(StringTable.gw()) + StringTable.Pw() + DecorateText(StringTable.TextAt10256()) + StringTable.PX();
             }
             else if (isAuto)
             {
-                dialog.Title2 = DecorateText(StringTable.gw()) + StringTable.Px();
+                dialog.Title = DecorateText(StringTable.gw()) + StringTable.Px();
                 dialog.Message = StringTable.PY() + DecorateText(StringTable.gw()) + StringTable.Py() + DecorateText(StringTable.gv()) + StringTable.PZ() + DecorateText(StringTable.Pz()) + StringTable.pA() + DecorateText(StringTable.gv()) + StringTable.Pv() + DecorateText(StringTable.gw()) + StringTable.pa();
             }
             else
             {
-                dialog.Title2 = DecorateText(StringTable.gw()) + StringTable.Px();
+                dialog.Title = DecorateText(StringTable.gw()) + StringTable.Px();
                 dialog.Message = StringTable.PY() + DecorateText(StringTable.gw()) + StringTable.pB() + DecorateText(StringTable.gv()) + StringTable.PV() + DecorateText(StringTable.gv()) + StringTable.Pv() + DecorateText(StringTable.gw()) + StringTable.pb() + DecorateText(StringTable.gw()) + StringTable.pC();
             }
 

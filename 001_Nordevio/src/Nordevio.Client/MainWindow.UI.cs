@@ -743,9 +743,9 @@ public partial class MainWindow
             {
                 Window = this,
                 UptimeText = AddStat("Uptime"),
-                UploadText2 = AddStat("Peak download"),
-                DownloadText2 = AddStat("Peak upload"),
-                PingText2 = AddStat("Downloaded"),
+                PeakDownloadText = AddStat("Peak download"),
+                PeakUploadText = AddStat("Peak upload"),
+                DownloadedText = AddStat("Downloaded"),
                 JitterText = AddStat("Uploaded"),
                 LossText = AddStat("Total bytes"),
                 ScoreText = AddStat("Ping"),

@@ -130,7 +130,7 @@ public partial class MainWindow
     private async void OnJoinClick(object sender, RoutedEventArgs e)
     {
         var lookup = new RemoteLookupByName { Owner = this };
-        if (sender is not FrameworkElement element || (lookup.Name3 = element.Tag as string) == null) return;
+        if (sender is not FrameworkElement element || (lookup.LobbyId = element.Tag as string) == null) return;
         await RunConnection(lookup.LookupByName, false, false);
     }
 
@@ -228,7 +228,7 @@ public partial class MainWindow
                 foreach (var (mode, text) in new[] { (StringTable.fk(), "Kick"), (StringTable.fi(), "Ban"), ("transfer", "Make owner") })
                 {
                     var button = new Button { Content = Localizer.TranslateText(text), Margin = new Thickness(6, 0, 0, 0) };
-                    button.Click += new AsyncButtonHandler { Owner = this, Name5 = mode, Mode = member }.OnAsyncClick;
+                    button.Click += new AsyncButtonHandler { Owner = this, MemberAction = mode, Mode = member }.OnAsyncClick;
                     DockPanel.SetDock(button, Dock.Right);
                     row.Children.Add(button);
                 }
