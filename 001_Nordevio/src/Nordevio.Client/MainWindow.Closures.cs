@@ -574,11 +574,11 @@ public partial class MainWindow : Window
     {
         public MainWindow Owner;
         public string MemberAction;
-        public LobbyMember Mode;
+        public LobbyMember Member;
 
         internal async void OnAsyncClick(object sender, RoutedEventArgs e)
         {
-            await Owner.ApplyMemberActionAsync(MemberAction, Mode);
+            await Owner.ApplyMemberActionAsync(MemberAction, Member);
         }
     }
 
@@ -616,12 +616,12 @@ public partial class MainWindow : Window
     {
         public MainWindow Owner;
         public string Username;
-        public string Mode;
+        public string Password;
 
         internal async Task RunAsync()
         {
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvE(), null, null);
-            var response = await Owner.ApiClient.LoginAsync(Username, Mode, default);
+            var response = await Owner.ApiClient.LoginAsync(Username, Password, default);
             FileLogger.LogWarning(StringTable.asv(), StringTable.Bve(), null, null);
             await Owner.ApplyAuthenticatedSessionAsync(response, true);
             FileLogger.LogWarning(StringTable.asv(), StringTable.BvF(), null, null);

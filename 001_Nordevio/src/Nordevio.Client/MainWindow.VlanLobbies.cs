@@ -228,7 +228,7 @@ public partial class MainWindow
                 foreach (var (mode, text) in new[] { (StringTable.fk(), "Kick"), (StringTable.fi(), "Ban"), ("transfer", "Make owner") })
                 {
                     var button = new Button { Content = Localizer.TranslateText(text), Margin = new Thickness(6, 0, 0, 0) };
-                    button.Click += new AsyncButtonHandler { Owner = this, MemberAction = mode, Mode = member }.OnAsyncClick;
+                    button.Click += new AsyncButtonHandler { Owner = this, MemberAction = mode, Member = member }.OnAsyncClick;
                     DockPanel.SetDock(button, Dock.Right);
                     row.Children.Add(button);
                 }
