@@ -236,10 +236,10 @@ public partial class MainWindow : Window
         public TextBlock PeakDownloadText;
         public TextBlock PeakUploadText;
         public TextBlock DownloadedText;
-        public TextBlock JitterText;
+        public TextBlock UploadedText;
+        public TextBlock TotalBytesText;
+        public TextBlock PingText;
         public TextBlock LossText;
-        public TextBlock ScoreText;
-        public TextBlock QualityText;
         public Dictionary<string, TextBlock> ServerTextBlocks;
         public Action OnUpdated;
 
@@ -266,8 +266,8 @@ public partial class MainWindow : Window
             PeakDownloadText.Text = FormatBitsPerSecond(session.peakDownRate);
             PeakUploadText.Text = FormatBitsPerSecond(session.peakUpRate);
             DownloadedText.Text = FormatByteCount(session.lastDownBytes);
-            JitterText.Text = FormatByteCount(session.lastUpBytes);
-            LossText.Text = session.totalBytes.ToString(CultureInfo.InvariantCulture);
+            UploadedText.Text = FormatByteCount(session.lastUpBytes);
+            TotalBytesText.Text = session.totalBytes.ToString(CultureInfo.InvariantCulture);
 
             double? lastPing;
             double? firstPing;
@@ -277,10 +277,10 @@ public partial class MainWindow : Window
                 firstPing = session.firstPingValue;
             }
 
-            ScoreText.Text = lastPing is { } ping
+            PingText.Text = lastPing is { } ping
                 ? $"{Math.Round(ping)}{StringTable.TextAt12666()}"
                 : StringTable.TextAt12313();
-            QualityText.Text = firstPing is { } first
+            LossText.Text = firstPing is { } first
                 ? (first.ToString(StringTable.TextAt7241()) + StringTable.TextAt12669()).Replace(',', '.')
                 : StringTable.TextAt12313();
 

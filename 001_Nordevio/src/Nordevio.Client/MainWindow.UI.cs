@@ -746,10 +746,10 @@ public partial class MainWindow
                 PeakDownloadText = AddStat("Peak download"),
                 PeakUploadText = AddStat("Peak upload"),
                 DownloadedText = AddStat("Downloaded"),
-                JitterText = AddStat("Uploaded"),
-                LossText = AddStat("Total bytes"),
-                ScoreText = AddStat("Ping"),
-                QualityText = AddStat("Loss"),
+                UploadedText = AddStat("Uploaded"),
+                TotalBytesText = AddStat("Total bytes"),
+                PingText = AddStat("Ping"),
+                LossText = AddStat("Loss"),
                 ServerTextBlocks = new Dictionary<string, TextBlock>(StringComparer.OrdinalIgnoreCase)
             };
             var details = new DetailsContext { Owner = this, Grid = stats };
