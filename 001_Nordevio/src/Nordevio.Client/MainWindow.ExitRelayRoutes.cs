@@ -29,7 +29,7 @@ public partial class MainWindow
         public Dictionary<string, ConnectionState> RelayStats;
         public List<(ComboBox, TextBlock, StackPanel, Border)> Rows;
         public bool IsRefreshing;
-        public bool isLoaded;
+        public bool isRefreshPending;
         public Action ReconnectAction;
 
         internal ExitNode GetSelectedExit() => (ExitNode)((ComboBoxItem)comboBox.SelectedItem).Tag;
@@ -267,9 +267,9 @@ public partial class MainWindow
                 {
                     RefreshRowsDisplay();
                 }
-                if (isLoaded && !CancelToken.IsCancellationRequested)
+                if (isRefreshPending && !CancelToken.IsCancellationRequested)
                 {
-                    isLoaded = false;
+                    isRefreshPending = false;
                     _ = RefreshAsync();
                 }
             }
@@ -331,7 +331,7 @@ public partial class MainWindow
             ResetRows(null);
             if (IsRefreshing)
             {
-                isLoaded = true;
+                isRefreshPending = true;
             }
             else
             {
@@ -428,7 +428,7 @@ public partial class MainWindow
                 Parent.RefreshRowsDisplay();
                 if (Parent.IsRefreshing)
                 {
-                    Parent.isLoaded = true;
+                    Parent.isRefreshPending = true;
                 }
                 else
                 {

@@ -136,7 +136,7 @@ public partial class MainWindow
         context.RelayStats = new Dictionary<string, ConnectionState>();
         context.Rows = new List<(ComboBox, TextBlock, StackPanel, Border)>();
         context.IsRefreshing = false;
-        context.isLoaded = false;
+        context.isRefreshPending = false;
         context.StatusText = CreateText(string.Empty, 12, false, ThemeBrushes.Muted, false);
 
         var relayPanel = new StackPanel();
