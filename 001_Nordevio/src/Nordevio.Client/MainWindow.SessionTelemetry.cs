@@ -392,7 +392,7 @@ namespace Nordevio.Client
                             StringTable.SwitchFailedDetail());
                     }
 
-                    return true;
+                    return isConnected;
                 }
             }
             finally
