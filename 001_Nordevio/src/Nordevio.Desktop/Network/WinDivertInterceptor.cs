@@ -113,7 +113,7 @@ internal sealed class WinDivertInterceptor : IDriver, IDisposable
         _serverV4 = [.. serverV4.Where(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork).Select(a => BitConverter.ToUInt32(a.GetAddressBytes(), 0))];
         var sb = new StringBuilder(onOutboundIp == null ? WinDivert.DivertFilter : WinDivert.DivertFilterOutbound);
         foreach (var p in serverPorts) sb.Append(" || udp.SrcPort == ").Append(p);
-        foreach (var a in serverV4.Distinct()) sb.Append(" || ip.DstAddr == ").Append(a);
+        foreach (var a in serverV4.Distinct().Where(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)) sb.Append(" || ip.DstAddr == ").Append(a);
         if (onOutboundIp != null) sb.Append(" || ip");
         _handle = WinDivertOpen(sb.ToString(), LayerNetwork, 0, 0);
         if (_handle is 0 or -1) throw new InvalidOperationException($"WinDivert open fallito: {Marshal.GetLastWin32Error()}");
@@ -152,7 +152,7 @@ internal sealed class WinDivertInterceptor : IDriver, IDisposable
                     _knownClients[((uint)BitConverter.ToUInt32(np.SrcIp.GetAddressBytes(), 0), np.SrcPort)]
                         = (target.IfIdx, target.SubIfIdx, Environment.TickCount64);
                     var payload = buf.AsSpan(np.PayloadOffset, np.PayloadLength).ToArray();
-                    send = _onOutbound!(new PacketInfo(np.SrcIp, np.SrcPort, np.DstIp, np.DstPort, payload));
+                    send = _onOutbound != null && _onOutbound(new PacketInfo(np.SrcIp, np.SrcPort, np.DstIp, np.DstPort, payload));
                     if (!send) send = TrySendInbound(buf, len, ref target);
                 }
                 else
