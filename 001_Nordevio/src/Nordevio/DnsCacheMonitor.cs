@@ -110,7 +110,7 @@ internal sealed class DnsCacheMonitor : IDisposable
     }
 
     public bool IsHostBlocked(string host)
-        => Environment.TickCount64 >= Interlocked.Read(ref GetHostState(host).BlockedUntilTicks);
+        => Environment.TickCount64 < Interlocked.Read(ref GetHostState(host).BlockedUntilTicks);
 
     public string? GetResolvedPath(string host)
     {
@@ -123,7 +123,7 @@ internal sealed class DnsCacheMonitor : IDisposable
         if (_learned.ContainsKey(host))
         {
             var path = GetResolvedPath(host);
-            return path == null || IsHostBlocked(path);
+            return path == null || !IsHostBlocked(host);
         }
         return false;
     }
@@ -278,7 +278,7 @@ internal sealed class DnsCacheMonitor : IDisposable
 
     public string GetStatusReport()
     {
-        var held = string.Join(", ", _hosts.Where(p => !IsHostBlocked(p.Key)).Select(p => p.Key));
+        var held = string.Join(", ", _hosts.Where(p => IsHostBlocked(p.Key)).Select(p => p.Key));
         return $"DNS learner: events={Interlocked.Read(ref _eventCount)}, known={_learned.Count}, " +
                $"out={Interlocked.Read(ref OutboundCount)}, in={Interlocked.Read(ref InboundCount)}, " +
                $"matched={Interlocked.Read(ref MatchCount)}, flushed={Interlocked.Read(ref FlushCount)}, held=[{held}]";
