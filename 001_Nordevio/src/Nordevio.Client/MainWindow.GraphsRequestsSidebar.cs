@@ -338,6 +338,11 @@ public partial class MainWindow
             }
         }
 
+        if (isConnected || Tunnel.TunnelManager.IsRunning)
+        {
+            await DisconnectIfNeededAsync();
+        }
+
         await GameAppRequestStore.EnqueueManyAsync(apps);
         GameAppRequestNameTextBox.Text = string.Empty;
         GameAppRequestNameTextBox.IsEnabled = false;
@@ -475,11 +480,6 @@ public partial class MainWindow
     {
         if (!await PendingUninstallGuard.ConfirmAsync(this, "process requests", emptyOk: false))
             return;
-
-        if (isConnected || Tunnel.TunnelManager.IsRunning)
-        {
-            await DisconnectIfNeededAsync();
-        }
 
         await SubmitGameAppRequestAsync();
     }
